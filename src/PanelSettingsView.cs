@@ -1,0 +1,10 @@
+using UnityEngine;
+using UnityEngine.UI;
+
+public class PanelSettingsView : MonoBehaviour
+{
+    /// <summary>
+    /// Tab toggles in the order the settings mediator maps by index.
+    /// </summary>
+    public Toggle[] toggles;
+}
