@@ -43,7 +43,7 @@ namespace Login
         public static string GetVerCode(string account)
         {
             string loginUrl = Url + "/rest/app/login/sms/send";
-            Debug.Log("GetVerCode loginUrl:" + loginUrl);
+            UnityEngine.Debug.Log("GetVerCode loginUrl:" + loginUrl);
             IDictionary<string, string> data = new Dictionary<string, string>();
             data.Add("mobile", account);
             data.Add("type", "6");
@@ -63,7 +63,7 @@ namespace Login
         public static string LoginWithVerCode(string account, string verCode)
         {
             string loginUrl = Url + "/rest/app/login/mobileCode";
-            Debug.Log("LoginWithVerCode loginUrl:" + loginUrl);
+            UnityEngine.Debug.Log("LoginWithVerCode loginUrl:" + loginUrl);
             IDictionary<string, string> data = new Dictionary<string, string>();
             data.Add("code", verCode);
             data.Add("mobile", account);

@@ -2,7 +2,7 @@ using System;
 using System.IO;
 using UnityEngine;
 
-public class oadUtils
+public class LoadUtils
 {
     public enum ImageFilterMode : int
     {

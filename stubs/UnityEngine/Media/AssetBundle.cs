@@ -1,0 +1,119 @@
+// Stand-in for Unity's AssetBundle (engine stand-in). There is no Unity bundle format to read: a bundle opened from
+// an existing file holds no loadable assets; a folder opened as a bundle holds its image (.png/.jpg) and .wav files
+// as Texture2D and AudioClip assets. Async loads finish on the next frame.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+
+namespace UnityEngine
+{
+    public class AssetBundle : Object
+    {
+        string m_Path;
+        readonly Dictionary<string, Object> m_Loaded = new Dictionary<string, Object>();
+        AssetBundle() { }
+
+        public static AssetBundle LoadFromFile(string path) => LoadFromFile(path, 0, 0);
+        public static AssetBundle LoadFromFile(string path, uint crc) => LoadFromFile(path, crc, 0);
+        public static AssetBundle LoadFromFile(string path, uint crc, ulong offset)
+        {
+            if (string.IsNullOrEmpty(path) || !(File.Exists(path) || Directory.Exists(path)))
+            {
+                Debug.LogError("Unable to open archive file: " + path);
+                return null;
+            }
+            return new AssetBundle { m_Path = Path.GetFullPath(path), name = Path.GetFileName(path) };
+        }
+        public static AssetBundleCreateRequest LoadFromFileAsync(string path) => LoadFromFileAsync(path, 0);
+        public static AssetBundleCreateRequest LoadFromFileAsync(string path, uint crc)
+        {
+            var req = new AssetBundleCreateRequest();
+            Engine.Post(() => { req.assetBundle = LoadFromFile(path, crc); req.Done(); });
+            return req;
+        }
+
+        // Asset names as Unity lists them: lower-case paths, here relative to the bundle folder.
+        IEnumerable<string> Files() => Directory.Exists(m_Path)
+            ? Directory.GetFiles(m_Path, "*", SearchOption.AllDirectories).OrderBy(f => f, StringComparer.Ordinal)
+            : Enumerable.Empty<string>();
+        string AssetName(string file) => file.Substring(m_Path.Length).TrimStart(Path.DirectorySeparatorChar, '/').Replace('\\', '/').ToLowerInvariant();
+        public string[] GetAllAssetNames() => Files().Select(AssetName).ToArray();
+        public bool Contains(string name) => Find(name) != null;
+
+        string Find(string name)
+        {
+            if (string.IsNullOrEmpty(name)) return null;
+            string n = name.Replace('\\', '/').ToLowerInvariant();
+            return Files().FirstOrDefault(f => AssetName(f) == n || Path.GetFileNameWithoutExtension(f).ToLowerInvariant() == n || Path.GetFileName(f).ToLowerInvariant() == n);
+        }
+        Object Load(string file)
+        {
+            if (m_Loaded.TryGetValue(file, out Object o) && o != null) return o;
+            string ext = Path.GetExtension(file).ToLowerInvariant();
+            o = null;
+            if (ext == ".png" || ext == ".jpg" || ext == ".jpeg")
+            {
+                var tex = new Texture2D(2, 2) { name = Path.GetFileNameWithoutExtension(file) };
+                if (tex.LoadImage(File.ReadAllBytes(file))) o = tex;
+            }
+            else if (ext == ".wav") o = AudioClip.FromWav(File.ReadAllBytes(file), Path.GetFileNameWithoutExtension(file));
+            if (o != null) m_Loaded[file] = o;
+            return o;
+        }
+        void CheckLoaded() { if (m_Destroyed || m_Path == null) throw new InvalidOperationException("This AssetBundle has been unloaded"); }
+
+        public Object LoadAsset(string name) => LoadAsset(name, typeof(Object));
+        public T LoadAsset<T>(string name) where T : Object => (T)LoadAsset(name, typeof(T));
+        public Object LoadAsset(string name, Type type)
+        {
+            CheckLoaded();
+            if (name == null) throw new NullReferenceException("The input asset name cannot be null.");
+            if (name.Length == 0) throw new ArgumentException("The input asset name cannot be empty.");
+            string file = Find(name);
+            Object o = file == null ? null : Load(file);
+            return o != null && type.IsInstanceOfType(o) ? o : null;
+        }
+        public Object[] LoadAllAssets() => LoadAllAssets(typeof(Object));
+        public T[] LoadAllAssets<T>() where T : Object => LoadAllAssets(typeof(T)).Cast<T>().ToArray();
+        public Object[] LoadAllAssets(Type type)
+        {
+            CheckLoaded();
+            return Files().Select(Load).Where(o => o != null && type.IsInstanceOfType(o)).ToArray();
+        }
+
+        public AssetBundleRequest LoadAssetAsync(string name) => LoadAssetAsync(name, typeof(Object));
+        public AssetBundleRequest LoadAssetAsync<T>(string name) => LoadAssetAsync(name, typeof(T));
+        public AssetBundleRequest LoadAssetAsync(string name, Type type) => Later(() => { Object o = LoadAsset(name, type); return o == null ? new Object[0] : new[] { o }; });
+        public AssetBundleRequest LoadAllAssetsAsync() => LoadAllAssetsAsync(typeof(Object));
+        public AssetBundleRequest LoadAllAssetsAsync<T>() => LoadAllAssetsAsync(typeof(T));
+        public AssetBundleRequest LoadAllAssetsAsync(Type type) => Later(() => LoadAllAssets(type));
+        static AssetBundleRequest Later(Func<Object[]> load)
+        {
+            var req = new AssetBundleRequest();
+            Engine.Post(() => { try { req.allAssets = load(); } finally { req.Done(); } });
+            return req;
+        }
+
+        public void Unload(bool unloadAllLoadedObjects)
+        {
+            if (unloadAllLoadedObjects) foreach (Object o in m_Loaded.Values) DestroyImmediate(o);
+            m_Loaded.Clear();
+            DestroyImmediate(this);
+        }
+    }
+
+    public class AssetBundleCreateRequest : AsyncOperation
+    {
+        public AssetBundle assetBundle { get; internal set; }
+        internal void Done() => Complete();
+    }
+
+    public class AssetBundleRequest : AsyncOperation
+    {
+        Object[] m_All = new Object[0];
+        public Object asset => m_All.Length > 0 ? m_All[0] : null;
+        public Object[] allAssets { get => m_All; internal set => m_All = value ?? new Object[0]; }
+        internal void Done() => Complete();
+    }
+}

@@ -1,0 +1,294 @@
+// Stand-in for Unity's UnityEngine.EventSystems (engine stand-in): UIBehaviour, EventSystem, event data, handler interfaces, EventTrigger, input modules.
+using System;
+using System.Collections.Generic;
+using UnityEngine.Events;
+
+namespace UnityEngine.EventSystems
+{
+    public abstract class UIBehaviour : MonoBehaviour
+    {
+        protected virtual void Awake() { }
+        protected virtual void OnEnable() { }
+        protected virtual void Start() { }
+        protected virtual void OnDisable() { }
+        protected virtual void OnDestroy() { }
+        public virtual bool IsActive() => isActiveAndEnabled;
+        public bool IsDestroyed() => this == null;
+    }
+
+    public abstract class AbstractEventData
+    {
+        protected bool m_Used;
+        public virtual void Reset() { m_Used = false; }
+        public virtual void Use() { m_Used = true; }
+        public virtual bool used => m_Used;
+    }
+
+    public class BaseEventData : AbstractEventData
+    {
+        readonly EventSystem m_EventSystem;
+        public BaseEventData(EventSystem eventSystem) { m_EventSystem = eventSystem; }
+        public BaseInputModule currentInputModule => m_EventSystem != null ? m_EventSystem.currentInputModule : null;
+        public GameObject selectedObject
+        {
+            get => m_EventSystem != null ? m_EventSystem.currentSelectedGameObject : null;
+            set { if (m_EventSystem != null) m_EventSystem.SetSelectedGameObject(value, this); }
+        }
+    }
+
+    public class PointerEventData : BaseEventData
+    {
+        public enum InputButton { Left = 0, Right = 1, Middle = 2 }
+
+        public PointerEventData(EventSystem eventSystem) : base(eventSystem) { }
+
+        public RaycastResult pointerPressRaycast { get; set; }
+        public bool eligibleForClick { get; set; }
+        public int pointerId { get; set; } = -1;
+        public Vector2 position { get; set; }
+        public Vector2 delta { get; set; }
+        public Vector2 pressPosition { get; set; }
+        public float clickTime { get; set; }
+        public int clickCount { get; set; }
+        public Vector2 scrollDelta { get; set; }
+        public InputButton button { get; set; } = InputButton.Left;
+        public Camera pressEventCamera => pointerPressRaycast.module != null ? pointerPressRaycast.module.eventCamera : null;
+        public override string ToString() => "<b>Position</b>: " + position + "\n<b>delta</b>: " + delta + "\n<b>button</b>: " + button;
+    }
+
+    public struct RaycastResult
+    {
+        GameObject m_GameObject;
+        public GameObject gameObject { get => m_GameObject; set => m_GameObject = value; }
+        public BaseRaycaster module;
+        public float distance;
+        public float index;
+        public int depth;
+        public int sortingLayer;
+        public int sortingOrder;
+        public Vector3 worldPosition;
+        public Vector3 worldNormal;
+        public Vector2 screenPosition;
+        public bool isValid => module != null && gameObject != null;
+        public void Clear() { this = default; }
+        public override string ToString() => isValid ? "Name: " + gameObject + "\nmodule: " + module + "\ndistance: " + distance : "";
+    }
+
+    public interface IEventSystemHandler { }
+    public interface IPointerEnterHandler : IEventSystemHandler { void OnPointerEnter(PointerEventData eventData); }
+    public interface IPointerExitHandler : IEventSystemHandler { void OnPointerExit(PointerEventData eventData); }
+    public interface IPointerDownHandler : IEventSystemHandler { void OnPointerDown(PointerEventData eventData); }
+    public interface IPointerUpHandler : IEventSystemHandler { void OnPointerUp(PointerEventData eventData); }
+    public interface IPointerClickHandler : IEventSystemHandler { void OnPointerClick(PointerEventData eventData); }
+    public interface IInitializePotentialDragHandler : IEventSystemHandler { void OnInitializePotentialDrag(PointerEventData eventData); }
+    public interface IBeginDragHandler : IEventSystemHandler { void OnBeginDrag(PointerEventData eventData); }
+    public interface IDragHandler : IEventSystemHandler { void OnDrag(PointerEventData eventData); }
+    public interface IEndDragHandler : IEventSystemHandler { void OnEndDrag(PointerEventData eventData); }
+    public interface IDropHandler : IEventSystemHandler { void OnDrop(PointerEventData eventData); }
+    public interface IScrollHandler : IEventSystemHandler { void OnScroll(PointerEventData eventData); }
+    public interface IUpdateSelectedHandler : IEventSystemHandler { void OnUpdateSelected(BaseEventData eventData); }
+    public interface ISelectHandler : IEventSystemHandler { void OnSelect(BaseEventData eventData); }
+    public interface IDeselectHandler : IEventSystemHandler { void OnDeselect(BaseEventData eventData); }
+    public interface ISubmitHandler : IEventSystemHandler { void OnSubmit(BaseEventData eventData); }
+    public interface ICancelHandler : IEventSystemHandler { void OnCancel(BaseEventData eventData); }
+
+    public enum EventTriggerType
+    {
+        PointerEnter = 0, PointerExit = 1, PointerDown = 2, PointerUp = 3, PointerClick = 4, Drag = 5, Drop = 6, Scroll = 7,
+        UpdateSelected = 8, Select = 9, Deselect = 10, Move = 11, InitializePotentialDrag = 12, BeginDrag = 13, EndDrag = 14,
+        Submit = 15, Cancel = 16
+    }
+
+    public class EventTrigger : MonoBehaviour, IPointerEnterHandler, IPointerExitHandler, IPointerDownHandler, IPointerUpHandler,
+        IPointerClickHandler, IInitializePotentialDragHandler, IBeginDragHandler, IDragHandler, IEndDragHandler, IDropHandler,
+        IScrollHandler, IUpdateSelectedHandler, ISelectHandler, IDeselectHandler, ISubmitHandler, ICancelHandler
+    {
+        [Serializable] public class TriggerEvent : UnityEvent<BaseEventData> { }
+
+        [Serializable]
+        public class Entry
+        {
+            public EventTriggerType eventID = EventTriggerType.PointerClick;
+            public TriggerEvent callback = new TriggerEvent();
+        }
+
+        [SerializeField] List<Entry> m_Delegates = new List<Entry>();
+        public List<Entry> triggers { get => m_Delegates ?? (m_Delegates = new List<Entry>()); set => m_Delegates = value; }
+
+        protected EventTrigger() { }
+
+        void Execute(EventTriggerType id, BaseEventData eventData)
+        {
+            foreach (Entry entry in triggers.ToArray())
+                if (entry != null && entry.eventID == id) entry.callback?.Invoke(eventData);
+        }
+
+        public virtual void OnPointerEnter(PointerEventData eventData) => Execute(EventTriggerType.PointerEnter, eventData);
+        public virtual void OnPointerExit(PointerEventData eventData) => Execute(EventTriggerType.PointerExit, eventData);
+        public virtual void OnPointerDown(PointerEventData eventData) => Execute(EventTriggerType.PointerDown, eventData);
+        public virtual void OnPointerUp(PointerEventData eventData) => Execute(EventTriggerType.PointerUp, eventData);
+        public virtual void OnPointerClick(PointerEventData eventData) => Execute(EventTriggerType.PointerClick, eventData);
+        public virtual void OnInitializePotentialDrag(PointerEventData eventData) => Execute(EventTriggerType.InitializePotentialDrag, eventData);
+        public virtual void OnBeginDrag(PointerEventData eventData) => Execute(EventTriggerType.BeginDrag, eventData);
+        public virtual void OnDrag(PointerEventData eventData) => Execute(EventTriggerType.Drag, eventData);
+        public virtual void OnEndDrag(PointerEventData eventData) => Execute(EventTriggerType.EndDrag, eventData);
+        public virtual void OnDrop(PointerEventData eventData) => Execute(EventTriggerType.Drop, eventData);
+        public virtual void OnScroll(PointerEventData eventData) => Execute(EventTriggerType.Scroll, eventData);
+        public virtual void OnUpdateSelected(BaseEventData eventData) => Execute(EventTriggerType.UpdateSelected, eventData);
+        public virtual void OnSelect(BaseEventData eventData) => Execute(EventTriggerType.Select, eventData);
+        public virtual void OnDeselect(BaseEventData eventData) => Execute(EventTriggerType.Deselect, eventData);
+        public virtual void OnSubmit(BaseEventData eventData) => Execute(EventTriggerType.Submit, eventData);
+        public virtual void OnCancel(BaseEventData eventData) => Execute(EventTriggerType.Cancel, eventData);
+    }
+
+    public class EventSystem : UIBehaviour
+    {
+        static readonly List<EventSystem> s_Systems = new List<EventSystem>();
+        [NonSerialized] GameObject m_Selected;
+        [NonSerialized] bool m_Selecting;
+        [NonSerialized] BaseInputModule m_CurrentInputModule;
+
+        protected EventSystem() { }
+
+        // The most recently enabled EventSystem; when none is enabled, the first active one found in the scene.
+        public static EventSystem current
+        {
+            get
+            {
+                for (int i = s_Systems.Count - 1; i >= 0; i--) if (s_Systems[i] == null) s_Systems.RemoveAt(i);
+                if (s_Systems.Count > 0) return s_Systems[s_Systems.Count - 1];
+                return FindObjectOfType<EventSystem>();
+            }
+            set
+            {
+                if (value == null) return;
+                s_Systems.Remove(value);
+                s_Systems.Add(value);
+            }
+        }
+
+        public BaseInputModule currentInputModule => m_CurrentInputModule != null ? m_CurrentInputModule : (m_CurrentInputModule = GetComponent<BaseInputModule>());
+        public GameObject currentSelectedGameObject => m_Selected;
+
+        protected override void OnEnable() { base.OnEnable(); current = this; }
+        protected override void OnDisable() { s_Systems.Remove(this); base.OnDisable(); }
+
+        protected virtual void Update()
+        {
+            BaseInputModule module = GetComponent<BaseInputModule>();
+            if (module != null && module.IsActive()) { m_CurrentInputModule = module; module.Process(); }
+        }
+
+        public void SetSelectedGameObject(GameObject selected) => SetSelectedGameObject(selected, new BaseEventData(this));
+        public void SetSelectedGameObject(GameObject selected, BaseEventData pointer)
+        {
+            if (m_Selecting) { Debug.LogError("Attempting to select " + selected + " while already selecting an object."); return; }
+            if (selected == m_Selected) return;
+            m_Selecting = true;
+            try
+            {
+                if (m_Selected != null)
+                    foreach (IDeselectHandler h in m_Selected.GetComponents<IDeselectHandler>()) h.OnDeselect(pointer);
+                m_Selected = selected;
+                if (m_Selected != null)
+                    foreach (ISelectHandler h in m_Selected.GetComponents<ISelectHandler>()) h.OnSelect(pointer);
+            }
+            finally { m_Selecting = false; }
+        }
+
+        // Asks every active raycaster in the scene; the stand-in's raycasters have no renderer to hit, so the list stays
+        // as they leave it.
+        public void RaycastAll(PointerEventData eventData, List<RaycastResult> raycastResults)
+        {
+            raycastResults.Clear();
+            foreach (BaseRaycaster raycaster in FindObjectsOfType<BaseRaycaster>())
+                if (raycaster.IsActive()) raycaster.Raycast(eventData, raycastResults);
+            raycastResults.Sort((a, b) => b.depth.CompareTo(a.depth) != 0 ? b.depth.CompareTo(a.depth) : a.distance.CompareTo(b.distance));
+        }
+
+        public bool IsPointerOverGameObject() => IsPointerOverGameObject(-1);
+        public bool IsPointerOverGameObject(int pointerId)
+        {
+            BaseInputModule module = currentInputModule;
+            var data = new PointerEventData(this) { pointerId = pointerId, position = module != null ? module.input.mousePosition : (Vector2)Input.mousePosition };
+            var hits = new List<RaycastResult>();
+            RaycastAll(data, hits);
+            return hits.Count > 0;
+        }
+
+        public override string ToString() => "EventSystem: " + name + "\nSelected: " + m_Selected;
+    }
+
+    public abstract class BaseRaycaster : UIBehaviour
+    {
+        public abstract void Raycast(PointerEventData eventData, List<RaycastResult> resultAppendList);
+        public abstract Camera eventCamera { get; }
+        public virtual int sortOrderPriority => int.MinValue;
+        public virtual int renderOrderPriority => int.MinValue;
+    }
+
+    public class BaseInput : UIBehaviour
+    {
+        public virtual string compositionString => "";
+        public virtual Vector2 compositionCursorPos { get; set; }
+        public virtual bool mousePresent => true;
+        public virtual Vector2 mousePosition => Input.mousePosition;
+        public virtual Vector2 mouseScrollDelta => Input.mouseScrollDelta;
+        public virtual bool GetMouseButtonDown(int button) => Input.GetMouseButtonDown(button);
+        public virtual bool GetMouseButtonUp(int button) => Input.GetMouseButtonUp(button);
+        public virtual bool GetMouseButton(int button) => Input.GetMouseButton(button);
+        public virtual float GetAxisRaw(string axisName) => Input.GetAxis(axisName);
+    }
+
+    public abstract class BaseInputModule : UIBehaviour
+    {
+        [NonSerialized] BaseInput m_InputOverride;
+        [NonSerialized] BaseInput m_DefaultInput;
+
+        public BaseInput inputOverride { get => m_InputOverride; set => m_InputOverride = value; }
+        public BaseInput input
+        {
+            get
+            {
+                if (m_InputOverride != null) return m_InputOverride;
+                if (m_DefaultInput == null)
+                {
+                    foreach (BaseInput b in GetComponents<BaseInput>())
+                        if (b != null && b.GetType() == typeof(BaseInput)) { m_DefaultInput = b; break; }
+                    if (m_DefaultInput == null) m_DefaultInput = gameObject.AddComponent<BaseInput>();
+                }
+                return m_DefaultInput;
+            }
+        }
+        protected EventSystem eventSystem => GetComponent<EventSystem>();
+        public abstract void Process();
+        public virtual bool IsModuleSupported() => true;
+        public virtual bool ShouldActivateModule() => enabled && gameObject.activeInHierarchy;
+    }
+
+    // Keeps the mouse pointer's data up to date each frame from its input (or inputOverride).
+    public class StandaloneInputModule : BaseInputModule
+    {
+        [NonSerialized] PointerEventData m_Pointer;
+        protected StandaloneInputModule() { }
+        protected override void Awake() { base.Awake(); m_Pointer = null; }
+        internal PointerEventData pointerData => m_Pointer;
+
+        public override void Process()
+        {
+            BaseInput inp = input;
+            if (m_Pointer == null) m_Pointer = new PointerEventData(eventSystem) { pointerId = -1, position = inp.mousePosition };
+            Vector2 pos = inp.mousePosition;
+            m_Pointer.delta = pos - m_Pointer.position;
+            m_Pointer.position = pos;
+            m_Pointer.scrollDelta = inp.mouseScrollDelta;
+            if (inp.GetMouseButtonDown(0))
+            {
+                m_Pointer.pressPosition = pos;
+                m_Pointer.clickTime = Time.unscaledTime;
+                m_Pointer.eligibleForClick = true;
+            }
+            if (inp.GetMouseButtonUp(0)) m_Pointer.eligibleForClick = false;
+        }
+    }
+}

@@ -1,0 +1,125 @@
+// Stand-in for Unity's text layout types (engine stand-in): FontStyle, TextAnchor, RectOffset, TextGenerator with sizes estimated from characters and font size.
+using System.Collections.Generic;
+using System.Text;
+using System.Text.RegularExpressions;
+
+namespace UnityEngine
+{
+    public enum FontStyle { Normal = 0, Bold = 1, Italic = 2, BoldAndItalic = 3 }
+    public enum TextAnchor { UpperLeft = 0, UpperCenter = 1, UpperRight = 2, MiddleLeft = 3, MiddleCenter = 4, MiddleRight = 5, LowerLeft = 6, LowerCenter = 7, LowerRight = 8 }
+    public enum HorizontalWrapMode { Wrap = 0, Overflow = 1 }
+    public enum VerticalWrapMode { Truncate = 0, Overflow = 1 }
+
+    [System.Serializable]
+    public class RectOffset
+    {
+        [SerializeField] int m_Left, m_Right, m_Top, m_Bottom;
+        public RectOffset() { }
+        public RectOffset(int left, int right, int top, int bottom) { m_Left = left; m_Right = right; m_Top = top; m_Bottom = bottom; }
+        public int left { get => m_Left; set => m_Left = value; }
+        public int right { get => m_Right; set => m_Right = value; }
+        public int top { get => m_Top; set => m_Top = value; }
+        public int bottom { get => m_Bottom; set => m_Bottom = value; }
+        public int horizontal => m_Left + m_Right;
+        public int vertical => m_Top + m_Bottom;
+        public override string ToString() => $"RectOffset (l:{left} r:{right} t:{top} b:{bottom})";
+    }
+
+    public struct TextGenerationSettings
+    {
+        public Color color;
+        public int fontSize;
+        public float lineSpacing;
+        public bool richText;
+        public float scaleFactor;
+        public FontStyle fontStyle;
+        public TextAnchor textAnchor;
+        public bool alignByGeometry;
+        public bool resizeTextForBestFit;
+        public int resizeTextMinSize;
+        public int resizeTextMaxSize;
+        public bool updateBounds;
+        public VerticalWrapMode verticalOverflow;
+        public HorizontalWrapMode horizontalOverflow;
+        public Vector2 generationExtents;
+        public Vector2 pivot;
+        public bool generateOutOfBounds;
+    }
+
+    public sealed class TextGenerator
+    {
+        static readonly Regex s_Tags = new Regex("</?(b|i|color|size|material|quad)(=[^>]*)?>", RegexOptions.Compiled);
+        readonly List<string> m_Lines = new List<string>();
+
+        public TextGenerator() { }
+        public TextGenerator(int initialCapacity) { }
+
+        public int characterCount { get; private set; }
+        // Every character counts as visible (the stand-in does not truncate to the rectangle).
+        public int characterCountVisible { get; private set; }
+        public int lineCount => m_Lines.Count;
+
+        public bool Populate(string str, TextGenerationSettings settings)
+        {
+            m_Lines.Clear();
+            string shown = Visible(str, settings.richText);
+            characterCount = shown.Length;
+            characterCountVisible = shown.Length;
+            m_Lines.AddRange(Lines(shown, settings));
+            return true;
+        }
+        public void Invalidate() { m_Lines.Clear(); characterCount = characterCountVisible = 0; }
+
+        public float GetPreferredWidth(string str, TextGenerationSettings settings)
+        {
+            float width = 0;
+            foreach (string line in Visible(str, settings.richText).Split('\n')) width = Mathf.Max(width, LineWidth(line, settings.fontSize));
+            return width;
+        }
+        public float GetPreferredHeight(string str, TextGenerationSettings settings)
+        {
+            int lines = Lines(Visible(str, settings.richText), settings).Count;
+            return lines * LineHeight(settings);
+        }
+
+        internal static string Visible(string str, bool richText)
+        {
+            if (string.IsNullOrEmpty(str)) return "";
+            return richText ? s_Tags.Replace(str, "") : str;
+        }
+        internal static float LineHeight(TextGenerationSettings s) => Mathf.Max(1, s.fontSize) * 1.15f * (s.lineSpacing == 0 ? 1f : s.lineSpacing);
+        internal static float CharWidth(char c, int fontSize)
+        {
+            bool wide = c >= 0x1100 && (c <= 0x115F || (c >= 0x2E80 && c <= 0xA4CF) || (c >= 0xAC00 && c <= 0xD7A3) || (c >= 0xF900 && c <= 0xFAFF) || (c >= 0xFE30 && c <= 0xFE4F) || (c >= 0xFF00 && c <= 0xFF60) || (c >= 0xFFE0 && c <= 0xFFE6));
+            return (wide ? 1f : 0.55f) * fontSize;
+        }
+        internal static float LineWidth(string line, int fontSize)
+        {
+            float w = 0;
+            foreach (char c in line) if (c != '\r') w += CharWidth(c, fontSize);
+            return w;
+        }
+
+        // Breaks at newlines, and when wrapping is on, wherever the next character would pass the width of the extents.
+        static List<string> Lines(string shown, TextGenerationSettings s)
+        {
+            var lines = new List<string>();
+            float max = s.horizontalOverflow == HorizontalWrapMode.Wrap && s.generationExtents.x > 0 ? s.generationExtents.x : float.MaxValue;
+            foreach (string raw in shown.Split('\n'))
+            {
+                var cur = new StringBuilder();
+                float w = 0;
+                foreach (char c in raw)
+                {
+                    if (c == '\r') continue;
+                    float cw = CharWidth(c, s.fontSize);
+                    if (w + cw > max && cur.Length > 0) { lines.Add(cur.ToString()); cur.Clear(); w = 0; }
+                    cur.Append(c);
+                    w += cw;
+                }
+                lines.Add(cur.ToString());
+            }
+            return lines;
+        }
+    }
+}
