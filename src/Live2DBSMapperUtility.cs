@@ -2,7 +2,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Text.RegularExpressions;
 using UnityEngine;
-using static AppMain;
+using AppMain;
 using static TxtUtility;
 
 /// <summary>

@@ -161,7 +161,7 @@ public class LoadUtils
     /// Returns null when the file is missing. LoadImage resizes the 1x1 placeholder to the image's
     /// own size.
     /// </summary>
-    public static Texture2D loadTexture(string path)
+    public static Texture2D loadTexture(string path, bool markNonReadable)
     {
         string fileAddr = Path.Combine(new string[] { path });
         bool isExists = File.Exists(fileAddr);
@@ -169,8 +169,26 @@ public class LoadUtils
             return null;
         byte[] bytes = File.ReadAllBytes(fileAddr);
         Texture2D texture = new Texture2D(1, 1);
-        texture.LoadImage(bytes);
+        texture.LoadImage(bytes, markNonReadable);
         return texture;
+    }
+
+    public static byte[] LoadImageByte(string path)
+    {
+        return File.Exists(path) ? File.ReadAllBytes(path) : null;
+    }
+
+    public static Texture2D VerticalFlipTexture(Texture2D texture)
+    {
+        int width = texture.width;
+        int height = texture.height;
+        Texture2D flipped = new Texture2D(width, height);
+        for (int y = 0; y < height; y++)
+        {
+            flipped.SetPixels(0, y, width, 1, texture.GetPixels(0, height - 1 - y, width, 1));
+        }
+        flipped.Apply();
+        return flipped;
     }
 
     public static void saveTexture(Texture2D png, string strSaveFile)

@@ -49,4 +49,14 @@ public class Utils {
         // missing.
         Registry.LocalMachine.OpenSubKey("SOFTWARE", true).CreateSubKey("FentaroVirtual").SetValue(name, tovalue);
     }
+
+    public static class Text
+    {
+        public static string Format(string format, object arg0)
+        {
+            System.Text.StringBuilder sb = JYCommon.StringBuilderCache.Acquire();
+            sb.AppendFormat(format, arg0);
+            return JYCommon.StringBuilderCache.GetStringAndRelease(sb);
+        }
+    }
 }

@@ -44,7 +44,7 @@ namespace AppMain
 		/// </summary>
 		public string mediaPath { get { if (mediaType == DecMediaType.Webp.ToString()) { return dir + "/back.webp"; } else if (mediaType == DecMediaType.Gif.ToString()) { return dir + "/back.gif"; } else if (mediaType == DecMediaType.Mov.ToString()) { return dir + "/back.mov"; } else { return dir + "/back.png"; } } }
 		public string icon { get { return dir + "/icon.png"; } }
-		public string dir { get { return AppMain.FilePath.DataPath + "/Decorations/" + modelAddress; } }
+		public string dir { get { return FilePath.DataPath + "/Decorations/" + modelAddress; } }
 		public Vector3 pos = Vector3.zero;
 		public Vector3 rot = Vector3.zero;
 
@@ -80,7 +80,7 @@ namespace AppMain
 
 		public bool IsEventDec()
 		{
-			return this is AppMain.EventDecoration;
+			return this is EventDecoration;
 		}
 	}
 

@@ -9,14 +9,14 @@ namespace AppMain
 	/// <summary>
 	/// 活动贴纸卡的配置项
 	/// </summary>
-	public class EventDecConfig : AppMain.DecConfig
+	public class EventDecConfig : DecConfig
 	{
 		public int index;
 
 		/// <summary>
 		/// Every instance builds the same progress file path under the data folder.
 		/// </summary>
-		string path = AppMain.FilePath.DataPath + "/" + "EventDecProgress.json";
+		string path = FilePath.DataPath + "/" + "EventDecProgress.json";
 
 		/// <summary>
 		/// 当前活动的进度

@@ -45,7 +45,7 @@ namespace AppMain
 				if (value != Data.setting.screenShotPath)
 				{
 					Data.setting.screenShotPath = value;
-					AppMain.SettingData.Instance2Json();
+					SettingData.Instance2Json();
 				}
 			}
 		}
@@ -61,7 +61,7 @@ namespace AppMain
 				if (value != Data.setting.recordPath)
 				{
 					Data.setting.recordPath = value;
-					AppMain.SettingData.Instance2Json();
+					SettingData.Instance2Json();
 				}
 			}
 		}
@@ -75,7 +75,7 @@ namespace AppMain
 				if (value != Data.setting.aaIndex)
 				{
 					Data.setting.aaIndex = value;
-					AppMain.SettingData.Instance2Json();
+					SettingData.Instance2Json();
 				}
 			}
 		}
@@ -89,7 +89,7 @@ namespace AppMain
 				if (value != Data.setting.fpsIndex)
 				{
 					Data.setting.fpsIndex = value;
-					AppMain.SettingData.Instance2Json();
+					SettingData.Instance2Json();
 				}
 			}
 		}
@@ -106,7 +106,7 @@ namespace AppMain
 				if (value != Data.setting.cameraIndex)
 				{
 					Data.setting.cameraIndex = value;
-					AppMain.SettingData.Instance2Json();
+					SettingData.Instance2Json();
 				}
 			}
 		}
@@ -123,7 +123,7 @@ namespace AppMain
 				if (value != Data.setting.cameraResolutionIndex)
 				{
 					Data.setting.cameraResolutionIndex = value;
-					AppMain.SettingData.Instance2Json();
+					SettingData.Instance2Json();
 				}
 			}
 		}
@@ -136,7 +136,7 @@ namespace AppMain
 				if (value != Data.setting.resolutionIndex)
 				{
 					Data.setting.resolutionIndex = value;
-					AppMain.SettingData.Instance2Json();
+					SettingData.Instance2Json();
 				}
 			}
 		}
@@ -153,7 +153,7 @@ namespace AppMain
 				if (value != Data.setting.eyeLevelIndex)
 				{
 					Data.setting.eyeLevelIndex = value;
-					AppMain.SettingData.Instance2Json();
+					SettingData.Instance2Json();
 				}
 			}
 		}
@@ -172,7 +172,7 @@ namespace AppMain
 				if (value != Data.setting.isHideGiftEffect)
 				{
 					Data.setting.isHideGiftEffect = value;
-					AppMain.SettingData.Instance2Json();
+					SettingData.Instance2Json();
 				}
 			}
 		}
@@ -186,7 +186,7 @@ namespace AppMain
 				if (value != Data.setting.cropEnable)
 				{
 					Data.setting.cropEnable = value;
-					AppMain.SettingData.Instance2Json();
+					SettingData.Instance2Json();
 				}
 			}
 		}
@@ -203,7 +203,7 @@ namespace AppMain
 				if (value != Data.setting.autoWinkEnable)
 				{
 					Data.setting.autoWinkEnable = value;
-					AppMain.SettingData.Instance2Json();
+					SettingData.Instance2Json();
 				}
 			}
 		}
@@ -219,7 +219,7 @@ namespace AppMain
 				if (value != Data.setting.isCheckBodyDriver)
 				{
 					Data.setting.isCheckBodyDriver = value;
-					AppMain.SettingData.Instance2Json();
+					SettingData.Instance2Json();
 				}
 			}
 		}
@@ -236,7 +236,7 @@ namespace AppMain
 				if (value != Data.setting.virtualCapture)
 				{
 					Data.setting.virtualCapture = value;
-					AppMain.SettingData.Instance2Json();
+					SettingData.Instance2Json();
 				}
 			}
 		}
@@ -252,7 +252,7 @@ namespace AppMain
 				if (value != Data.setting.cameraShowEnable)
 				{
 					Data.setting.cameraShowEnable = value;
-					AppMain.SettingData.Instance2Json();
+					SettingData.Instance2Json();
 				}
 			}
 		}
@@ -271,7 +271,7 @@ namespace AppMain
 				if (value != Data.setting.globalHotKeyEnable)
 				{
 					Data.setting.globalHotKeyEnable = value;
-					AppMain.SettingData.Instance2Json();
+					SettingData.Instance2Json();
 				}
 			}
 		}
@@ -290,7 +290,7 @@ namespace AppMain
 				if (value != Data.setting.talkingheadOtherTimeRequest)
 				{
 					Data.setting.talkingheadOtherTimeRequest = value;
-					AppMain.SettingData.Instance2Json();
+					SettingData.Instance2Json();
 				}
 			}
 		}
@@ -309,7 +309,7 @@ namespace AppMain
 				if (value != Data.setting.captureFrequency)
 				{
 					Data.setting.captureFrequency = value;
-					AppMain.SettingData.Instance2Json();
+					SettingData.Instance2Json();
 				}
 			}
 		}
@@ -326,7 +326,7 @@ namespace AppMain
 				if (value != Data.setting.doubleEye)
 				{
 					Data.setting.doubleEye = value;
-					AppMain.SettingData.Instance2Json();
+					SettingData.Instance2Json();
 				}
 			}
 		}
@@ -342,7 +342,7 @@ namespace AppMain
 				if (value != Data.setting.mipmapEnable)
 				{
 					Data.setting.mipmapEnable = value;
-					AppMain.SettingData.Instance2Json();
+					SettingData.Instance2Json();
 				}
 			}
 		}
@@ -358,7 +358,7 @@ namespace AppMain
 				if (value != Data.setting.firstDecorEdit)
 				{
 					Data.setting.firstDecorEdit = value;
-					AppMain.SettingData.Instance2Json();
+					SettingData.Instance2Json();
 				}
 			}
 		}
@@ -374,7 +374,7 @@ namespace AppMain
 				if (value != Data.setting.isShowedToolToast)
 				{
 					Data.setting.isShowedToolToast = value;
-					AppMain.SettingData.Instance2Json();
+					SettingData.Instance2Json();
 				}
 			}
 		}
@@ -388,7 +388,7 @@ namespace AppMain
 			try
 			{
 				string json1 = JsonUtility.ToJson(data, true);
-				File.WriteAllText(AppMain.FilePath.DataPath + "/SettingSet.json", json1, Encoding.UTF8);
+				File.WriteAllText(FilePath.DataPath + "/SettingSet.json", json1, Encoding.UTF8);
 			}
 			catch (Exception ex)
 			{
@@ -401,7 +401,7 @@ namespace AppMain
 		{
 			try
 			{
-				string path = AppMain.FilePath.DataPath + "/SettingSet.json";
+				string path = FilePath.DataPath + "/SettingSet.json";
 				// A missing file gives defaults; a file that exists replaces them with parsed
 				// contents.
 				if (!File.Exists(path))

@@ -1,0 +1,342 @@
+/*
+ * Stand-in for user32.dll (not the real one): this process has one window, the Unity player's, titled after the
+ * program's exe; the window functions read and write its plain state. There is no other process's window here,
+ * so FindWindow finds only this window, and messages reach no other program.
+ */
+#define _GNU_SOURCE
+#include <errno.h>
+#include <pthread.h>
+#include <stdio.h>
+#include <string.h>
+#include <strings.h>
+#include <unistd.h>
+
+#include "win32.h"
+
+#define WS_OVERLAPPEDWINDOW 0x00CF0000
+#define WS_VISIBLE 0x10000000
+#define WS_MINIMIZE 0x20000000
+#define WS_EX_WINDOWEDGE 0x00000100
+#define WS_EX_APPWINDOW 0x00040000
+#define GWL_STYLE (-16)
+#define GWL_EXSTYLE (-20)
+#define HWND_TOPMOST ((HWND)-1)
+#define HWND_NOTOPMOST ((HWND)-2)
+#define SWP_NOSIZE 0x0001
+#define SWP_NOMOVE 0x0002
+#define SWP_NOZORDER 0x0004
+#define SWP_NOACTIVATE 0x0010
+#define SWP_SHOWWINDOW 0x0040
+#define SWP_HIDEWINDOW 0x0080
+#define SM_CXSCREEN 0
+#define SM_CYSCREEN 1
+#define SCREEN_WIDTH 1920
+#define SCREEN_HEIGHT 1080
+
+static window_t window;
+static pthread_once_t window_once = PTHREAD_ONCE_INIT;
+
+/* The Unity player titles its window after the product, which is the exe's name: the first argument that ends in
+   ".exe" (the program run by mono), else the process name. */
+static void title_from_command_line(char *title, size_t size)
+{
+    char args[4096];
+    size_t length = 0;
+    FILE *f = fopen("/proc/self/cmdline", "rb");
+    if (f != NULL)
+    {
+        length = fread(args, 1, sizeof(args) - 1, f);
+        fclose(f);
+    }
+    args[length] = '\0';
+    for (size_t i = 0; i < length; i += strlen(args + i) + 1)
+    {
+        const char *arg = args + i;
+        size_t n = strlen(arg);
+        if (n > 4 && strcasecmp(arg + n - 4, ".exe") == 0)
+        {
+            const char *base = strrchr(arg, '/');
+            base = base != NULL ? base + 1 : arg;
+            snprintf(title, size, "%.*s", (int)(strlen(base) - 4), base);
+            return;
+        }
+    }
+    snprintf(title, size, "%s", program_invocation_short_name);
+}
+
+static void make_window(void)
+{
+    window.hwnd = (HWND)(0x10000 + ((intptr_t)getpid() << 4));
+    title_from_command_line(window.title, sizeof(window.title));
+    snprintf(window.class_name, sizeof(window.class_name), "UnityWndClass");
+    /* A new player window: 1024x768 in the middle of the screen, shown and active. */
+    window.rect.left = (SCREEN_WIDTH - 1024) / 2;
+    window.rect.top = (SCREEN_HEIGHT - 768) / 2;
+    window.rect.right = window.rect.left + 1024;
+    window.rect.bottom = window.rect.top + 768;
+    window.visible = TRUE;
+    window.foreground = TRUE;
+    window.style = WS_OVERLAPPEDWINDOW;
+    window.ex_style = WS_EX_WINDOWEDGE | WS_EX_APPWINDOW;
+}
+
+window_t *standin_window(void)
+{
+    pthread_once(&window_once, make_window);
+    return &window;
+}
+
+window_t *standin_window_of(HWND hwnd)
+{
+    window_t *w = standin_window();
+    return hwnd != 0 && hwnd == w->hwnd ? w : NULL;
+}
+
+typedef BOOL (*WNDENUMPROC)(HWND hwnd, intptr_t lparam);
+
+EXPORT BOOL EnumWindows(WNDENUMPROC proc, intptr_t lparam)
+{
+    proc(standin_window()->hwnd, lparam);
+    return TRUE;
+}
+
+EXPORT uint32_t GetWindowThreadProcessId(HWND hwnd, uint32_t *process_id)
+{
+    window_t *w = standin_window_of(hwnd);
+    if (process_id != NULL)
+    {
+        *process_id = w != NULL ? (uint32_t)getpid() : 0;
+    }
+    /* The window belongs to the process's main thread. */
+    return w != NULL ? (uint32_t)getpid() : 0;
+}
+
+EXPORT int32_t GetClassName(HWND hwnd, char *buffer, int32_t size)
+{
+    window_t *w = standin_window_of(hwnd);
+    if (w == NULL || buffer == NULL || size <= 0)
+    {
+        return 0;
+    }
+    snprintf(buffer, (size_t)size, "%s", w->class_name);
+    return (int32_t)strlen(buffer);
+}
+
+/* Class and title are matched without regard to case; a NULL or empty one matches any. */
+EXPORT HWND FindWindow(const char *class_name, const char *title)
+{
+    window_t *w = standin_window();
+    if (class_name != NULL && class_name[0] != '\0' && strcasecmp(class_name, w->class_name) != 0)
+    {
+        return 0;
+    }
+    if (title != NULL && strcasecmp(title, w->title) != 0)
+    {
+        return 0;
+    }
+    return w->hwnd;
+}
+
+EXPORT HWND GetForegroundWindow(void)
+{
+    window_t *w = standin_window();
+    return w->foreground ? w->hwnd : 0;
+}
+
+EXPORT BOOL SetForegroundWindow(HWND hwnd)
+{
+    window_t *w = standin_window_of(hwnd);
+    if (w == NULL)
+    {
+        return FALSE;
+    }
+    w->foreground = TRUE;
+    return TRUE;
+}
+
+#define SW_HIDE 0
+#define SW_SHOWNORMAL 1
+#define SW_SHOWMINIMIZED 2
+#define SW_SHOWMAXIMIZED 3
+#define SW_SHOWNOACTIVATE 4
+#define SW_SHOW 5
+#define SW_MINIMIZE 6
+#define SW_SHOWMINNOACTIVE 7
+#define SW_SHOWNA 8
+#define SW_RESTORE 9
+
+/* Returns whether the window was visible before. */
+EXPORT BOOL ShowWindow(HWND hwnd, int32_t command)
+{
+    window_t *w = standin_window_of(hwnd);
+    if (w == NULL)
+    {
+        return FALSE;
+    }
+    BOOL was_visible = w->visible;
+    switch (command)
+    {
+    case SW_HIDE:
+        w->visible = FALSE;
+        w->foreground = FALSE;
+        break;
+    case SW_SHOWMINIMIZED:
+    case SW_MINIMIZE:
+    case SW_SHOWMINNOACTIVE:
+        /* A minimized window gives up the keyboard to the window behind it. */
+        w->visible = TRUE;
+        w->minimized = TRUE;
+        w->foreground = FALSE;
+        break;
+    case SW_SHOWNOACTIVATE:
+    case SW_SHOWNA:
+        w->visible = TRUE;
+        w->minimized = FALSE;
+        break;
+    case SW_SHOWNORMAL:
+    case SW_SHOWMAXIMIZED:
+    case SW_SHOW:
+    case SW_RESTORE:
+    default:
+        w->visible = TRUE;
+        w->minimized = FALSE;
+        w->foreground = TRUE;
+        break;
+    }
+    return was_visible;
+}
+
+EXPORT int32_t GetWindowLong(HWND hwnd, int32_t index)
+{
+    window_t *w = standin_window_of(hwnd);
+    if (w == NULL)
+    {
+        return 0;
+    }
+    switch (index)
+    {
+    case GWL_STYLE:
+        return w->style | (w->visible ? WS_VISIBLE : 0) | (w->minimized ? WS_MINIMIZE : 0);
+    case GWL_EXSTYLE:
+        return w->ex_style;
+    default:
+        return 0;
+    }
+}
+
+/* Returns the value before. */
+EXPORT int32_t SetWindowLong(HWND hwnd, int32_t index, int32_t value)
+{
+    window_t *w = standin_window_of(hwnd);
+    int32_t before = GetWindowLong(hwnd, index);
+    if (w == NULL)
+    {
+        return 0;
+    }
+    switch (index)
+    {
+    case GWL_STYLE:
+        w->visible = (value & WS_VISIBLE) != 0;
+        w->minimized = (value & WS_MINIMIZE) != 0;
+        w->style = value & ~(WS_VISIBLE | WS_MINIMIZE);
+        break;
+    case GWL_EXSTYLE:
+        w->ex_style = value;
+        break;
+    default:
+        return 0;
+    }
+    return before;
+}
+
+EXPORT BOOL SetWindowPos(HWND hwnd, HWND insert_after, int32_t x, int32_t y, int32_t cx, int32_t cy, uint32_t flags)
+{
+    window_t *w = standin_window_of(hwnd);
+    if (w == NULL)
+    {
+        return FALSE;
+    }
+    if (!(flags & SWP_NOMOVE))
+    {
+        w->rect.right = x + (w->rect.right - w->rect.left);
+        w->rect.bottom = y + (w->rect.bottom - w->rect.top);
+        w->rect.left = x;
+        w->rect.top = y;
+    }
+    if (!(flags & SWP_NOSIZE))
+    {
+        w->rect.right = w->rect.left + cx;
+        w->rect.bottom = w->rect.top + cy;
+    }
+    if (!(flags & SWP_NOZORDER))
+    {
+        if (insert_after == HWND_TOPMOST)
+        {
+            w->topmost = TRUE;
+        }
+        else if (insert_after == HWND_NOTOPMOST)
+        {
+            w->topmost = FALSE;
+        }
+    }
+    if (flags & SWP_SHOWWINDOW)
+    {
+        w->visible = TRUE;
+    }
+    if (flags & SWP_HIDEWINDOW)
+    {
+        w->visible = FALSE;
+        w->foreground = FALSE;
+    }
+    if (!(flags & SWP_NOACTIVATE) && w->visible)
+    {
+        w->foreground = TRUE;
+    }
+    return TRUE;
+}
+
+EXPORT BOOL MoveWindow(HWND hwnd, int32_t x, int32_t y, int32_t width, int32_t height, BOOL repaint)
+{
+    window_t *w = standin_window_of(hwnd);
+    if (w == NULL)
+    {
+        return FALSE;
+    }
+    w->rect.left = x;
+    w->rect.top = y;
+    w->rect.right = x + width;
+    w->rect.bottom = y + height;
+    return TRUE;
+}
+
+EXPORT BOOL GetWindowRect(HWND hwnd, RECT *rect)
+{
+    window_t *w = standin_window_of(hwnd);
+    if (w == NULL || rect == NULL)
+    {
+        return FALSE;
+    }
+    *rect = w->rect;
+    return TRUE;
+}
+
+/* One screen of 1920x1080; other metrics are 0, as Windows gives for an index it does not know. */
+EXPORT int32_t GetSystemMetrics(int32_t index)
+{
+    switch (index)
+    {
+    case SM_CXSCREEN:
+        return SCREEN_WIDTH;
+    case SM_CYSCREEN:
+        return SCREEN_HEIGHT;
+    default:
+        return 0;
+    }
+}
+
+/* This process's window has only the default window procedure, which handles none of the messages sent to it (for
+   WM_COPYDATA, 0 means "not handled"), and no other program's window is here: the result is 0. */
+EXPORT intptr_t SendMessage(HWND hwnd, uint32_t message, intptr_t wparam, intptr_t lparam)
+{
+    return 0;
+}
