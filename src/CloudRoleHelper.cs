@@ -1,5 +1,5 @@
 using UnityEngine;
-using HttpHelper;
+using static HttpHelper;
 using Cloud;
 using LitJson;
 using System.IO;

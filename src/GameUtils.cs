@@ -5,7 +5,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Collections;
 using UnityEngine.Networking;
-using HttpHelper;
+using static HttpHelper;
 using CustomHuman;
 using System.Security.Cryptography;
 

@@ -9,6 +9,7 @@ using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.UI;
 using Virtual.Klink;
+using static HttpHelper;
 
 /// <summary>
 /// Mediator for the multiplayer room panel: opens the create/join input dialogs, sends the room

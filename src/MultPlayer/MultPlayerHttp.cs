@@ -6,6 +6,7 @@ using System.Net;
 using System.Text;
 using UnityEngine;
 using UnityEngine.Networking;
+using static HttpHelper;
 
 namespace MultPlayer
 {

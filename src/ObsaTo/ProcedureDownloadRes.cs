@@ -6,6 +6,7 @@ using Newtonsoft.Json;
 using UnityEngine;
 using Config;
 using Random = UnityEngine.Random;
+using static HttpHelper;
 
 
 namespace ObsaTo

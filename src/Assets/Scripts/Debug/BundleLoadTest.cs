@@ -1,6 +1,6 @@
 using System.IO;
 using System.Threading;
-using HttpHelper;
+using static HttpHelper;
 using UnityEngine;
 
 namespace Assets.scripts.Debug

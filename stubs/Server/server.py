@@ -1,0 +1,756 @@
+#!/usr/bin/env python3
+# Stand-in for the maker's web services: one plain HTTP/HTTPS server on loopback that answers the host
+# names the code calls (stubs/Server/hosts, which the start script adds to /etc/hosts). Its answers are
+# built from each request and from the plain data files in stubs/Server/data; Python 3 standard library
+# only, plus the `openssl` command line for the certificate.
+#
+#   python3 stubs/Server/server.py [--state DIR] [--data DIR] [--http-port 80] [--https-port 443]
+#
+# It prints "ready" on stdout once both ports listen and stops cleanly on SIGTERM or SIGINT.
+# State folder (default stubs/Server/.state, ignored by git):
+#   tls/server.crt, tls/server.key  self-signed certificate made with openssl at the first start, with every
+#                                   name of the hosts file as subjectAltName (made again when that list changes)
+#   requests.jsonl                  one JSON line per request: what the code sent (time, scheme, method, host,
+#                                   path, query, headers, form, json, files, body) and the status answered
+#   server.log                      what the server answered (also on stdout)
+#   uploads/                        files received by the log upload
+#   cdn/                            zips packed at start from folders of data/cdn
+#
+# Routes dispatch on (Host header, path); both ports serve every route; an unknown route answers 404 and is
+# logged. To add a route, write a function taking a Request and returning reply(...), and decorate it with
+# @route(HOSTS, "/path") (prefix=True to match a path prefix).
+#
+#   host                                   path                                     answer
+#   material-api.example (online ids)      POST /rest/zt/material/briefs            groups of materials of kpn/subBiz
+#   material-staging(2).example (staging)  POST /rest/zt/material/multi             details of the materials in ids
+#   hosts of the cdn URLs in materials.json GET /material/<path>                    files of data/cdn (Range honoured)
+#   api.example, api-staging.example,      POST /rest/pc-client/live/mate/startUpConfig  data/startup_config.json
+#     test.api.example                     POST /rest/app/upgrade/check             built from data/versions.json
+#                                          POST /rest/pc-client/live/mate/file/upload  saves under <state>/uploads
+#                                          GET  /uploads/<name>                     an uploaded file back
+import argparse
+import datetime
+import email.utils
+import hashlib
+import io
+import json
+import os
+import re
+import shutil
+import signal
+import ssl
+import subprocess
+import sys
+import threading
+import time
+import urllib.parse
+import zipfile
+from http.server import BaseHTTPRequestHandler, ThreadingHTTPServer
+
+HERE = os.path.dirname(os.path.abspath(__file__))
+
+API_HOSTS = ("api.example", "api-staging.example", "test.api.example")
+
+
+# ---------------------------------------------------------------------------------------------- logging
+
+class Logs:
+    """The server's own log (stdout and <state>/server.log) and the request record (<state>/requests.jsonl)."""
+
+    def __init__(self, state):
+        self.lock = threading.Lock()
+        self.log_file = open(os.path.join(state, "server.log"), "a", encoding="utf-8")
+        self.req_file = open(os.path.join(state, "requests.jsonl"), "a", encoding="utf-8")
+
+    def log(self, text):
+        line = time.strftime("%Y-%m-%d %H:%M:%S ") + text
+        with self.lock:
+            print(line, flush=True)
+            self.log_file.write(line + "\n")
+            self.log_file.flush()
+
+    def record(self, entry):
+        with self.lock:
+            self.req_file.write(json.dumps(entry, ensure_ascii=False) + "\n")
+            self.req_file.flush()
+
+
+LOGS = None
+DATA = None
+STATE = None
+
+
+# ---------------------------------------------------------------------------------------------- routes
+
+ROUTES = []  # (hosts as a set, path, prefix, methods, function)
+
+
+def route(hosts, path, methods=("GET", "POST"), prefix=False):
+    def add(fn):
+        ROUTES.append((frozenset(h.lower() for h in hosts), path, prefix, tuple(methods), fn))
+        return fn
+    return add
+
+
+def find_route(host, path, method):
+    for hosts, rpath, prefix, methods, fn in ROUTES:
+        if host in hosts and (path.startswith(rpath) if prefix else path == rpath) and method in methods:
+            return fn
+    return None
+
+
+class Reply:
+    def __init__(self, status=200, body=b"", content_type="application/json; charset=utf-8", headers=None,
+                 note="", file_path=None):
+        self.status = status
+        self.body = body
+        self.content_type = content_type
+        self.headers = headers or {}
+        self.note = note
+        self.file_path = file_path
+
+
+def reply(obj, status=200, note=""):
+    """A JSON answer; note says in the server log what was answered."""
+    return Reply(status, json.dumps(obj, ensure_ascii=False).encode("utf-8"), note=note)
+
+
+def error(msg, status=200):
+    return reply({"result": 0, "error_msg": msg}, status, note="error: " + msg)
+
+
+class Request:
+    def __init__(self, scheme, method, host, host_header, path, query, headers, body):
+        self.scheme = scheme
+        self.method = method
+        self.host = host                  # lower case, without the port
+        self.host_header = host_header    # as sent, with the port when there is one
+        self.path = path
+        self.query = query                # dict name -> str (or list when repeated)
+        self.headers = headers
+        self.body = body
+        self.form = {}
+        self.json = None
+        self.files = []                   # dicts: field, filename, content_type, data (bytes)
+        self.text = None                  # the body as text when it is none of the above
+        self._parse_body()
+
+    @property
+    def base_url(self):
+        return "%s://%s" % (self.scheme, self.host_header or self.host)
+
+    def param(self, name, default=None):
+        """A field of the form, else of the JSON body, else of the query string."""
+        for source in (self.form, self.json if isinstance(self.json, dict) else {}, self.query):
+            if name in source:
+                value = source[name]
+                return value[-1] if isinstance(value, list) else value
+        return default
+
+    def _parse_body(self):
+        if not self.body:
+            return
+        ctype = self.headers.get("Content-Type", "")
+        kind = ctype.split(";")[0].strip().lower()
+        if kind == "multipart/form-data":
+            self.form, self.files = parse_multipart(self.body, ctype)
+        elif kind == "application/x-www-form-urlencoded":
+            self.form = to_dict(urllib.parse.parse_qsl(self.body.decode("utf-8", "replace"), keep_blank_values=True))
+        else:
+            text = self.body.decode("utf-8", "replace")
+            try:
+                self.json = json.loads(text)
+            except ValueError:
+                # Form bodies sent without their content type still read as forms.
+                if kind in ("", "text/plain") and re.match(r"^[^=&\s]+=[^&]*(&[^=&]+=[^&]*)*$", text.strip()):
+                    self.form = to_dict(urllib.parse.parse_qsl(text.strip(), keep_blank_values=True))
+                else:
+                    self.text = text[:65536]
+
+    def record(self):
+        return {
+            "scheme": self.scheme, "method": self.method, "host": self.host, "path": self.path,
+            "query": self.query, "headers": self.headers, "form": self.form, "json": self.json,
+            "files": [{"field": f["field"], "filename": f["filename"], "size": len(f["data"])} for f in self.files],
+            "body": self.text,
+        }
+
+
+def to_dict(pairs):
+    out = {}
+    for k, v in pairs:
+        if k in out:
+            out[k] = (out[k] if isinstance(out[k], list) else [out[k]]) + [v]
+        else:
+            out[k] = v
+    return out
+
+
+def parse_multipart(body, ctype):
+    m = re.search(r'boundary="?([^";]+)"?', ctype, re.I)
+    fields, files = [], []
+    delimiter = b"--" + m.group(1).strip().encode("latin-1") if m else None
+    if delimiter is None or delimiter not in body:
+        # The declared boundary does not match the body: take the delimiter from the body's first line.
+        first = body.lstrip(b"\r\n").split(b"\n", 1)[0].rstrip(b"\r")
+        if not first.startswith(b"--"):
+            return {}, files
+        delimiter = first
+    for part in body.split(delimiter)[1:]:
+        if part.startswith(b"--"):
+            break
+        part = part[2:] if part.startswith(b"\r\n") else part.lstrip(b"\n")
+        sep = part.find(b"\r\n\r\n")
+        head, data = (part[:sep], part[sep + 4:]) if sep >= 0 else part.split(b"\n\n", 1) if b"\n\n" in part else (part, b"")
+        if data.endswith(b"\r\n"):
+            data = data[:-2]
+        elif data.endswith(b"\n"):
+            data = data[:-1]
+        headers = {}
+        for line in head.decode("utf-8", "replace").splitlines():
+            if ":" in line:
+                k, v = line.split(":", 1)
+                headers[k.strip().lower()] = v.strip()
+        disp = headers.get("content-disposition", "")
+        name = re.search(r'\bname="([^"]*)"', disp)
+        filename = re.search(r'\bfilename="([^"]*)"', disp)
+        field = name.group(1) if name else ""
+        if filename:
+            files.append({"field": field, "filename": filename.group(1), "data": data,
+                          "content_type": headers.get("content-type", "")})
+        else:
+            fields.append((field, data.decode("utf-8", "replace")))
+    return to_dict(fields), files
+
+
+# ---------------------------------------------------------------------------------------------- data
+
+def file_md5_size(path):
+    h = hashlib.md5()
+    size = 0
+    with open(path, "rb") as f:
+        for chunk in iter(lambda: f.read(1 << 16), b""):
+            h.update(chunk)
+            size += len(chunk)
+    return h.hexdigest(), size
+
+
+def pack_folder(folder, zip_path):
+    """Packs a folder into a zip whose bytes depend only on the files (names sorted, fixed dates)."""
+    os.makedirs(os.path.dirname(zip_path), exist_ok=True)
+    entries = []
+    for root, dirs, names in os.walk(folder):
+        dirs.sort()
+        for n in sorted(names):
+            full = os.path.join(root, n)
+            entries.append((os.path.relpath(full, folder).replace(os.sep, "/"), full))
+    tmp = zip_path + ".tmp"
+    with zipfile.ZipFile(tmp, "w", zipfile.ZIP_DEFLATED) as z:
+        for rel, full in sorted(entries):
+            info = zipfile.ZipInfo(rel, date_time=(1980, 1, 1, 0, 0, 0))
+            info.compress_type = zipfile.ZIP_DEFLATED
+            info.external_attr = 0o644 << 16
+            with open(full, "rb") as f:
+                z.writestr(info, f.read())
+    os.replace(tmp, zip_path)
+
+
+class Data:
+    """The data files, read once at start; sizes and MD5s of the CDN files are computed here."""
+
+    def __init__(self, data_dir, state):
+        self.dir = data_dir
+        self.cdn_dir = os.path.join(data_dir, "cdn")
+        self.packed_dir = os.path.join(state, "cdn")
+        self.startup = self._json("startup_config.json")
+        self.versions = self._json("versions.json")
+        m = self._json("materials.json")
+        self.material_hosts = {h.lower(): env for h, env in m["hosts"].items()}
+        self.cdn_bases = list(m["cdn"])
+        self.groups = list(m["groups"])            # enum order
+        self.group_by_type = {g["type"]: g for g in self.groups}
+        self.files = {}                            # url path under the cdn base -> (file, md5, size)
+        self.materials = {}                        # id -> material (with its catalogue)
+        self.catalogues = []
+        for cat in m["catalogues"]:
+            mats = []
+            for mat in cat["materials"]:
+                if mat["id"] in self.materials:
+                    raise ValueError("materials.json: id %s is listed twice" % mat["id"])
+                if mat["group"] not in self.group_by_type:
+                    raise ValueError("materials.json: material %s names unknown group %s" % (mat["id"], mat["group"]))
+                item = dict(mat, kpn=cat["kpn"], subBiz=cat["subBiz"])
+                item["resourceFile"] = self._cdn_file(mat.get("resource"))
+                item["coverFile"] = self._cdn_file(mat.get("cover"))
+                md5s = [f[1] for f in (item["resourceFile"], item["coverFile"]) if f]
+                # The material's checksum changes whenever one of its files changes.
+                item["checksum"] = hashlib.md5("".join(md5s).encode("ascii")).hexdigest() if md5s else ""
+                self.materials[mat["id"]] = item
+                mats.append(item)
+            self.catalogues.append({"kpn": cat["kpn"], "subBiz": cat["subBiz"], "materials": mats})
+        # Every other file of data/cdn is served too (e.g. the installer an update names).
+        for root, dirs, names in os.walk(self.cdn_dir):
+            for n in names:
+                full = os.path.join(root, n)
+                rel = os.path.relpath(full, self.cdn_dir).replace(os.sep, "/")
+                if rel not in self.files:
+                    self.files[rel] = (full,) + file_md5_size(full)
+
+    def _json(self, name):
+        with open(os.path.join(self.dir, name), encoding="utf-8") as f:
+            return json.load(f)
+
+    def _cdn_file(self, rel):
+        """(url path, md5, size, local file) of a resource or cover; a folder is packed into <folder>.zip."""
+        if not rel:
+            return None
+        rel = rel.strip("/")
+        full = os.path.join(self.cdn_dir, *rel.split("/"))
+        if os.path.isdir(full):
+            zip_rel = rel + ".zip"
+            local = os.path.join(self.packed_dir, *zip_rel.split("/"))
+            pack_folder(full, local)
+            rel, full = zip_rel, local
+        elif not os.path.isfile(full):
+            raise ValueError("materials.json names %s, which is not under data/cdn" % rel)
+        md5, size = file_md5_size(full)
+        self.files[rel] = (full, md5, size)
+        return (rel, md5, size, full)
+
+    def cdn_hosts(self):
+        """(host, path prefix) of each CDN base URL."""
+        out = []
+        for base in self.cdn_bases:
+            u = urllib.parse.urlsplit(base)
+            out.append((u.hostname.lower(), u.path if u.path.endswith("/") else u.path + "/"))
+        return out
+
+    def group_id(self, group_type, env):
+        g = self.group_by_type[group_type]
+        return g["stagingId"] if env == "staging" else g["onlineId"]
+
+    def urls(self, rel):
+        return [base + urllib.parse.quote(rel) for base in self.cdn_bases]
+
+
+# ---------------------------------------------------------------------------------------------- material server
+
+def material_env(req):
+    return DATA.material_hosts.get(req.host, "online")
+
+
+def brief_of(mat):
+    return {"id": mat["id"], "name": mat["name"], "checksum": mat["checksum"]}
+
+
+def file_entries(f):
+    if not f:
+        return []
+    rel, md5, size, _ = f
+    return [{"url": url, "md5": md5, "size": size} for url in DATA.urls(rel)]
+
+
+def detail_of(mat, env):
+    res = mat["resourceFile"]
+    return {
+        "id": mat["id"],
+        "name": mat["name"],
+        "groupId": DATA.group_id(mat["group"], env),
+        "groupType": mat["group"],
+        "checksum": mat["checksum"],
+        "md5": res[1] if res else "",
+        "size": res[2] if res else 0,
+        "resource": file_entries(res),
+        "cover": file_entries(mat["coverFile"]),
+    }
+
+
+MATERIAL_HOSTS_ALL = ("material-api.example", "material-staging.example", "material-staging2.example")
+
+
+@route(MATERIAL_HOSTS_ALL, "/rest/zt/material/briefs")
+def material_briefs(req):
+    kpn, sub_biz = req.param("kpn"), req.param("subBiz")
+    if not kpn:
+        return error("kpn missing")
+    cat = next((c for c in DATA.catalogues if c["kpn"] == kpn and c["subBiz"] == sub_biz), None)
+    if cat is None:
+        return error("no materials for kpn %s subBiz %s" % (kpn, sub_biz))
+    env = material_env(req)
+    groups = []
+    for g in DATA.groups:  # only groups that hold materials are listed
+        mats = [brief_of(m) for m in cat["materials"] if m["group"] == g["type"]]
+        if mats:
+            groups.append({"groupId": DATA.group_id(g["type"], env), "groupName": g["type"], "material": mats})
+    return reply({"result": 1, "groupMaterials": groups},
+                 note="%s %s/%s: %s" % (env, kpn, sub_biz,
+                                         ", ".join("%s(%d)=%d" % (g["groupName"], g["groupId"], len(g["material"]))
+                                                   for g in groups) or "no groups"))
+
+
+@route(MATERIAL_HOSTS_ALL, "/rest/zt/material/multi")
+def material_multi(req):
+    kpn = req.param("kpn")
+    if not kpn:
+        return reply({"result": 0, "error_msg": "kpn missing", "materialList": []}, note="error: kpn missing")
+    if not any(c["kpn"] == kpn for c in DATA.catalogues):
+        return reply({"result": 0, "error_msg": "unknown kpn " + kpn, "materialList": []}, note="error: unknown kpn")
+    ids_text = req.param("ids", "")
+    try:
+        if isinstance(ids_text, list):  # a JSON body may carry the list itself
+            ids = ids_text
+        elif str(ids_text).strip().startswith("["):
+            ids = json.loads(ids_text)
+        else:
+            ids = [x for x in str(ids_text).split(",") if x.strip()]
+        ids = [int(i) for i in ids]
+    except (ValueError, TypeError):
+        return reply({"result": 0, "error_msg": "bad ids %s" % (ids_text,), "materialList": []}, note="error: bad ids")
+    env = material_env(req)
+    found = [detail_of(DATA.materials[i], env) for i in ids if i in DATA.materials]
+    missing = [i for i in ids if i not in DATA.materials]
+    return reply({"result": 1, "materialList": found},
+                 note="%s ids %s -> %d material(s)%s" % (env, ids, len(found),
+                                                         ", unknown ids %s" % missing if missing else ""))
+
+
+def cdn_file(req):
+    for host, prefix in DATA.cdn_hosts():
+        if req.host == host and req.path.startswith(prefix):
+            rel = urllib.parse.unquote(req.path[len(prefix):])
+            entry = DATA.files.get(rel)
+            if entry is None:
+                return error("no file " + rel, 404)
+            return Reply(200, file_path=entry[0], content_type=content_type_of(rel),
+                         note="file %s (%d bytes, md5 %s)" % (rel, entry[2], entry[1]))
+    return error("no file", 404)
+
+
+def content_type_of(name):
+    ext = name.rsplit(".", 1)[-1].lower()
+    return {"zip": "application/zip", "png": "image/png", "jpg": "image/jpeg", "json": "application/json",
+            "txt": "text/plain; charset=utf-8"}.get(ext, "application/octet-stream")
+
+
+# ---------------------------------------------------------------------------------------------- api.example
+
+@route(API_HOSTS, "/rest/pc-client/live/mate/startUpConfig")
+def startup_config(req):
+    kpn = req.param("kpn")
+    if not kpn:
+        return error("kpn missing")
+    data = DATA.startup["products"].get(kpn)
+    if data is None:
+        return error("unknown kpn " + kpn)
+    return reply({"result": 1, "data": data}, note="start-up config of " + kpn)
+
+
+def parse_version(text):
+    """The first three numbers of a dotted version, as ObsaTo.AppVersion compares them; None when invalid."""
+    parts = (text or "").strip().split(".")
+    if not 1 <= len(parts) <= 4 or not all(p.isdigit() and int(p) <= 99 for p in parts):
+        return None
+    nums = [int(p) for p in parts] + [0] * (4 - len(parts))
+    return tuple(nums[:3])
+
+
+def update_info(entry, request_version, min_version):
+    v = parse_version(entry["version"])
+    can = request_version < v
+    info = dict(entry)
+    info["versionCode"] = v[0] * 10000 + v[1] * 100 + v[2]
+    info["forceUpdate"] = bool(can and min_version is not None and request_version < min_version)
+    for k, default in (("downloadUrl", ""), ("title", ""), ("message", ""), ("useMarket", False),
+                       ("silentUpdate", False)):
+        info.setdefault(k, default)
+    return info, can
+
+
+@route(API_HOSTS, "/rest/app/upgrade/check")
+def upgrade_check(req):
+    product = req.param("productName")
+    if not product:
+        return error("productName missing")
+    entry = DATA.versions["products"].get(product)
+    if entry is None:
+        return error("unknown productName " + product)
+    version = parse_version(req.param("version"))
+    if version is None:
+        return error("bad version %r" % req.param("version"))
+    min_version = parse_version(entry.get("minVersion") or "")
+    release, can_release = update_info(entry["release"], version, min_version)
+    beta, can_beta = (update_info(entry["beta"], version, min_version) if entry.get("beta") else (None, False))
+    if beta is not None and not can_beta:
+        beta = None
+    can = can_release or can_beta
+    return reply({"result": 1, "releaseInfo": release, "betaInfo": beta, "canUpgrade": can},
+                 note="%s %s: latest %s, canUpgrade %s, forceUpdate %s" % (
+                     product, req.param("version"), release["version"], can,
+                     release["forceUpdate"] or bool(beta and beta["forceUpdate"])))
+
+
+UPLOAD_LOCK = threading.Lock()
+
+
+def safe_name(name):
+    name = os.path.basename((name or "").replace("\\", "/")) or "upload.bin"
+    return re.sub(r"[^A-Za-z0-9._-]", "_", name)
+
+
+@route(API_HOSTS, "/rest/pc-client/live/mate/file/upload", methods=("POST",))
+def file_upload(req):
+    files = [(f["filename"], f["data"]) for f in req.files]
+    if not files and "file" in req.form:  # a form-encoded upload carries the file's text in "file"
+        name = req.param("fileName") or req.param("filename") or req.param("name") or "upload.txt"
+        files = [(name, str(req.form["file"]).encode("utf-8"))]
+    if not files and req.text is not None:
+        files = [(req.param("fileName") or "upload.bin", req.body)]
+    if not files:
+        return error("no file")
+    folder = os.path.join(STATE, "uploads")
+    os.makedirs(folder, exist_ok=True)
+    urls = []
+    with UPLOAD_LOCK:
+        for name, data in files:
+            n = len(os.listdir(folder)) + 1
+            stored = "%d-%s" % (n, safe_name(name))
+            with open(os.path.join(folder, stored), "wb") as f:
+                f.write(data)
+            urls.append(req.base_url + "/uploads/" + urllib.parse.quote(stored))
+    return reply({"result": 1, "url": urls[0], "urls": urls},
+                 note="saved %s" % ", ".join("%s (%d bytes)" % (n, len(d)) for n, d in files))
+
+
+@route(API_HOSTS, "/uploads/", methods=("GET", "HEAD"), prefix=True)
+def uploaded_file(req):
+    name = safe_name(urllib.parse.unquote(req.path[len("/uploads/"):]))
+    path = os.path.join(STATE, "uploads", name)
+    if not os.path.isfile(path):
+        return error("no upload " + name, 404)
+    return Reply(200, file_path=path, content_type=content_type_of(name), note="upload " + name)
+
+
+# ---------------------------------------------------------------------------------------------- HTTP handler
+
+class Handler(BaseHTTPRequestHandler):
+    protocol_version = "HTTP/1.1"   # keep-alive, and "Expect: 100-continue" answered as .NET clients want
+    server_version = "StandInServer/1.0"
+    scheme = "http"
+    timeout = 120                   # an idle kept-alive connection is closed after this many seconds
+
+    def log_message(self, fmt, *args):  # the server's own log is written by handle_one
+        pass
+
+    def do_GET(self):
+        self.handle_one()
+
+    do_POST = do_PUT = do_DELETE = do_HEAD = do_OPTIONS = do_PATCH = do_GET
+
+    def read_body(self):
+        if "chunked" in self.headers.get("Transfer-Encoding", "").lower():
+            out = io.BytesIO()
+            while True:
+                size = int(self.rfile.readline().split(b";")[0].strip() or b"0", 16)
+                if size == 0:
+                    while self.rfile.readline() not in (b"\r\n", b"\n", b""):
+                        pass
+                    return out.getvalue()
+                out.write(self.rfile.read(size))
+                self.rfile.readline()
+        length = int(self.headers.get("Content-Length") or 0)
+        return self.rfile.read(length) if length > 0 else b""
+
+    def handle_one(self):
+        body = self.read_body()
+        host_header = self.headers.get("Host", "")
+        host = re.sub(r":\d+$", "", host_header).lower()
+        split = urllib.parse.urlsplit(self.path)
+        path = split.path
+        query = to_dict(urllib.parse.parse_qsl(split.query, keep_blank_values=True))
+        headers = {k: v for k, v in self.headers.items()}
+        req = Request(self.scheme, self.command, host, host_header, path, query, headers, body)
+        fn = find_route(host, path, self.command)
+        if fn is None:
+            for h, prefix in DATA.cdn_hosts():
+                if host == h and path.startswith(prefix) and self.command in ("GET", "HEAD"):
+                    fn = cdn_file
+        try:
+            rep = fn(req) if fn else error("no route for %s %s%s" % (self.command, host, path), 404)
+        except Exception as e:  # a broken handler answers 500 and says why in the log
+            rep = error("%s: %s" % (type(e).__name__, e), 500)
+        sent = self.send(rep)
+        entry = {"time": datetime.datetime.now().isoformat(timespec="milliseconds")}
+        entry.update(req.record())
+        entry["status"] = rep.status
+        LOGS.record(entry)
+        params = req.form or (req.json if isinstance(req.json, dict) else None) or req.query
+        LOGS.log("%s %s://%s%s%s -> %d %s%s" % (
+            req.method, self.scheme, host, path,
+            (" " + "&".join("%s=%s" % (k, str(v)[:60]) for k, v in params.items())) if params else "",
+            rep.status, rep.note, "" if sent else " (client gone)"))
+
+    def send(self, rep):
+        try:
+            if rep.file_path:
+                return self.send_file(rep)
+            self.send_response(rep.status)
+            self.send_header("Content-Type", rep.content_type)
+            self.send_header("Content-Length", str(len(rep.body)))
+            for k, v in rep.headers.items():
+                self.send_header(k, v)
+            self.end_headers()
+            if self.command != "HEAD":
+                self.wfile.write(rep.body)
+            return True
+        except (ConnectionError, ssl.SSLError, OSError):
+            self.close_connection = True
+            return False
+
+    def send_file(self, rep):
+        size = os.path.getsize(rep.file_path)
+        start, end, status = 0, size - 1, 200
+        m = re.match(r"bytes=(\d*)-(\d*)$", self.headers.get("Range", "").strip())
+        if m and (m.group(1) or m.group(2)):
+            if m.group(1):
+                start = int(m.group(1))
+                end = min(int(m.group(2)), size - 1) if m.group(2) else size - 1
+            else:
+                start = max(0, size - int(m.group(2)))
+            if start >= size or start > end:
+                self.send_response(416)
+                self.send_header("Content-Range", "bytes */%d" % size)
+                self.send_header("Content-Length", "0")
+                self.end_headers()
+                return True
+            status = 206
+        self.send_response(status)
+        self.send_header("Content-Type", rep.content_type)
+        self.send_header("Content-Length", str(end - start + 1))
+        self.send_header("Accept-Ranges", "bytes")
+        self.send_header("Last-Modified", email.utils.formatdate(os.path.getmtime(rep.file_path), usegmt=True))
+        if status == 206:
+            self.send_header("Content-Range", "bytes %d-%d/%d" % (start, end, size))
+        self.end_headers()
+        if self.command != "HEAD":
+            with open(rep.file_path, "rb") as f:
+                f.seek(start)
+                left = end - start + 1
+                while left > 0:
+                    chunk = f.read(min(left, 1 << 16))
+                    if not chunk:
+                        break
+                    self.wfile.write(chunk)
+                    left -= len(chunk)
+        return True
+
+
+class HttpsHandler(Handler):
+    scheme = "https"
+
+    def setup(self):
+        super().setup()
+        self.request.do_handshake()  # in this connection's thread; a failure ends only this connection
+
+
+class Server(ThreadingHTTPServer):
+    daemon_threads = True
+    allow_reuse_address = True
+
+    def handle_error(self, request, client_address):
+        exc = sys.exc_info()[1]
+        if not isinstance(exc, (ConnectionError, ssl.SSLError, TimeoutError)):
+            LOGS.log("error with %s: %s: %s" % (client_address[0], type(exc).__name__, exc))
+
+
+# ---------------------------------------------------------------------------------------------- certificate
+
+def read_hosts(path):
+    names = []
+    with open(path, encoding="utf-8") as f:
+        for line in f:
+            parts = line.split("#", 1)[0].split()
+            names.extend(parts[1:])
+    return names
+
+
+def ensure_certificate(state, hosts):
+    """Makes <state>/tls/server.crt and server.key with openssl unless they exist for the same host list."""
+    tls = os.path.join(state, "tls")
+    os.makedirs(tls, exist_ok=True)
+    crt, key, names_file = (os.path.join(tls, n) for n in ("server.crt", "server.key", "names.txt"))
+    wanted = "\n".join(hosts) + "\n"
+    if os.path.isfile(crt) and os.path.isfile(key) and os.path.isfile(names_file):
+        with open(names_file, encoding="utf-8") as f:
+            if f.read() == wanted:
+                return crt, key
+    san = ",".join(["DNS:" + h for h in hosts] + ["DNS:localhost", "IP:127.0.0.1"])
+    cmd = ["openssl", "req", "-x509", "-newkey", "rsa:2048", "-nodes", "-sha256", "-days", "3650",
+           "-keyout", key, "-out", crt, "-subj", "/CN=" + hosts[0] + "/O=Stand-in web services",
+           "-addext", "subjectAltName=" + san, "-addext", "extendedKeyUsage=serverAuth"]
+    subprocess.run(cmd, check=True, stdout=subprocess.DEVNULL, stderr=subprocess.PIPE)
+    os.chmod(key, 0o600)
+    with open(names_file, "w", encoding="utf-8") as f:
+        f.write(wanted)
+    LOGS.log("made certificate %s for %d host names" % (crt, len(hosts)))
+    return crt, key
+
+
+# ---------------------------------------------------------------------------------------------- main
+
+def main():
+    global LOGS, DATA, STATE
+    ap = argparse.ArgumentParser(description="Stand-in for the maker's web services")
+    ap.add_argument("--state", default=os.path.join(HERE, ".state"), help="runtime folder (certificate, logs, uploads)")
+    ap.add_argument("--data", default=os.path.join(HERE, "data"), help="data folder")
+    ap.add_argument("--hosts", default=os.path.join(HERE, "hosts"), help="hosts file (names for the certificate)")
+    ap.add_argument("--bind", default="127.0.0.1")
+    ap.add_argument("--http-port", type=int, default=80)
+    ap.add_argument("--https-port", type=int, default=443)
+    args = ap.parse_args()
+
+    STATE = os.path.abspath(args.state)
+    os.makedirs(STATE, exist_ok=True)
+    LOGS = Logs(STATE)
+    hosts = read_hosts(args.hosts)
+    try:
+        DATA = Data(os.path.abspath(args.data), STATE)
+        crt, key = ensure_certificate(STATE, hosts)
+    except (OSError, ValueError, KeyError, subprocess.CalledProcessError) as e:
+        LOGS.log("cannot start: %s: %s" % (type(e).__name__, getattr(e, "stderr", None) or e))
+        return 1
+    for h, _ in DATA.cdn_hosts():
+        if h not in hosts:
+            LOGS.log("warning: CDN host %s is not in %s" % (h, args.hosts))
+
+    try:
+        http = Server((args.bind, args.http_port), Handler)
+        https = Server((args.bind, args.https_port), HttpsHandler)
+    except OSError as e:
+        LOGS.log("cannot listen: %s" % e)
+        return 1
+    ctx = ssl.SSLContext(ssl.PROTOCOL_TLS_SERVER)
+    ctx.load_cert_chain(crt, key)
+    # The handshake runs in the connection's own thread, so a stalled client cannot hold up the others.
+    https.socket = ctx.wrap_socket(https.socket, server_side=True, do_handshake_on_connect=False)
+
+    stop = threading.Event()
+    signal.signal(signal.SIGTERM, lambda *a: stop.set())
+    signal.signal(signal.SIGINT, lambda *a: stop.set())
+    threads = [threading.Thread(target=s.serve_forever, kwargs={"poll_interval": 0.2}, daemon=True)
+               for s in (http, https)]
+    for t in threads:
+        t.start()
+    LOGS.log("listening on %s: http %d, https %d; state %s; %d material(s), %d CDN file(s)" % (
+        args.bind, args.http_port, args.https_port, STATE, len(DATA.materials), len(DATA.files)))
+    print("ready", flush=True)
+    while not stop.wait(0.5):
+        pass
+    for s in (http, https):
+        s.shutdown()
+        s.server_close()
+    LOGS.log("stopped")
+    return 0
+
+
+if __name__ == "__main__":
+    sys.exit(main())
