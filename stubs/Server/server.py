@@ -14,6 +14,7 @@
 #                                   path, query, headers, form, json, files, body) and the status answered
 #   server.log                      what the server answered (also on stdout)
 #   uploads/                        files received by the log upload
+#   bi-events.jsonl                 one JSON line per BI report received by the log collector (name, params, user id)
 #   cdn/                            zips packed at start from folders of data/cdn
 #
 # Routes dispatch on (Host header, path); both ports serve every route; an unknown route answers 404 and is
@@ -28,6 +29,16 @@
 #     test.api.example                     POST /rest/app/upgrade/check             built from data/versions.json
 #                                          POST /rest/pc-client/live/mate/file/upload  saves under <state>/uploads
 #                                          GET  /uploads/<name>                     an uploaded file back
+#   log-sdk.example                        POST /rest/wd/common/log/collect/misc2   BI reports, decoded to <state>/bi-events.jsonl
+#   id.portal.example, id.staging.example  POST /rest/app/login/sms/send            sends an SMS code (server log, <state>/sms.json)
+#                                          POST /rest/app/login/mobileCode          signs in mobile with its code
+#                                          POST /rest/app/token/get                 st token of a signed-in user (cookie)
+#                                          POST /rest/app/login/sns/code            signs in with a partner authorization code
+#   scan.portal.example                    POST /rest/pc-direct/qr/start|scanResult|acceptResult  portal QR login
+#   id.oauth.example, open.oauth.example   POST /rest/c/infra/ks/new/qr/start|scanResult|acceptResult  partner QR
+#   the three above                        POST /stand-in/scan?token=T[&account=A][&action=cancel]  the phone
+#   images.example, imgs.cdn.example       GET  /avatar/<id>.png                    a user's avatar
+#   www.portal.example, www.staging.example GET /faceprivacy, /face-catcher         agreement and help pages
 import argparse
 import datetime
 import email.utils
@@ -528,6 +539,295 @@ def uploaded_file(req):
     if not os.path.isfile(path):
         return error("no upload " + name, 404)
     return Reply(200, file_path=path, content_type=content_type_of(name), note="upload " + name)
+
+
+# ---------------------------------------------------------------------------------------------- analytics (BI)
+# The log collector: a multipart POST with a "common" part (app and identity package) and a "logs" part (a JSON
+# array of reports). Each report is decoded into one line of <state>/bi-events.jsonl.
+
+BI_HOSTS = ("log-sdk.example",)
+BI_LOCK = threading.Lock()
+
+
+def bi_event_line(report, common):
+    """The report's kind, name (the element's action, or the stat's name), params, user id and client time."""
+    identity = (report.get("common_package") or common or {}).get("identity_package") or {}
+    line = {"time": report.get("client_timestamp"), "time_zone": report.get("time_zone"),
+            "increment_id": report.get("client_increment_id"), "user_id": identity.get("user_id"),
+            "device_id": identity.get("device_id"), "event_id": report.get("event_id")}
+    package = report.get("event_package") or {}
+    stat = report.get("stat_package") or {}
+    for kind, event in list(package.items()) + list(stat.items()):
+        if not isinstance(event, dict):
+            continue
+        element = event.get("element_package")
+        line["kind"] = kind
+        if isinstance(element, dict):
+            line["name"] = element.get("action")
+            params = element.get("params")
+            try:
+                line["params"] = json.loads(params) if isinstance(params, str) else params
+            except ValueError:
+                line["params"] = params
+            line.update({k: v for k, v in event.items() if k != "element_package"})
+        else:
+            line["name"] = kind
+            line["params"] = event
+    return line
+
+
+@route(BI_HOSTS, "/rest/wd/common/log/collect/misc2", methods=("POST",))
+def bi_collect(req):
+    try:
+        common = json.loads(req.form.get("common") or "{}")
+        logs = json.loads(req.form.get("logs") or "")
+    except ValueError as e:
+        return error("bad common or logs: %s" % e)
+    if not isinstance(logs, list):
+        return error("logs is not an array")
+    lines = [bi_event_line(r, common) for r in logs if isinstance(r, dict)]
+    with BI_LOCK, open(os.path.join(STATE, "bi-events.jsonl"), "a", encoding="utf-8") as f:
+        for line in lines:
+            f.write(json.dumps(line, ensure_ascii=False) + "\n")
+    return reply({"result": 1}, note="%d event(s): %s" % (len(lines), ", ".join(str(l.get("name")) for l in lines)))
+
+
+# ---------------------------------------------------------------------------------------------- sign-in (launcher)
+# The ID server signs in the account a request names: an SMS code it sends (written to the server log and to
+# <state>/sms.json, as the phone would show it), the portal's QR login, and the partner's OAuth QR login. The phone
+# that scans a QR code is played by POST /stand-in/scan?token=<qrLoginToken>[&account=NAME][&action=cancel].
+# A QR code lives QR_LIFE seconds; the scan and accept waits answer within that time, below the client's 15 s
+# request timeout.
+import base64
+import secrets
+import struct
+import zlib
+
+ID_HOSTS = ("id.portal.example", "id.staging.example")
+SCAN_HOSTS = ("scan.portal.example",)
+OAUTH_HOSTS = ("id.oauth.example", "open.oauth.example")
+AVATAR_HOSTS = ("images.example", "imgs.cdn.example")
+PAGE_HOSTS = ("www.portal.example", "www.staging.example")
+QR_LIFE = 12
+SMS_LIFE = 300
+
+LOGIN_LOCK = threading.Condition()
+SMS_CODES = {}   # mobile -> (code, time sent)
+PASS_TOKENS = {}  # acPassToken -> user record
+QR_CODES = {}    # qrLoginToken -> dict(kind, signature, created, scanned, accepted, canceled, user, code)
+OAUTH_CODES = {}  # partner authorization code -> user record
+
+
+def refuse(msg, result=1):
+    """A refusal of the ID server, whose success is result 0."""
+    return reply({"result": result, "error_msg": msg}, note="refused: " + msg)
+
+
+def user_of(account, via):
+    """The user record of an account: the same account always gets the same id, name and avatar."""
+    uid = str(int(hashlib.md5(account.encode("utf-8")).hexdigest()[:8], 16) % 900000000 + 100000000)
+    name = ("用户" + account[-4:]) if account.isdigit() else account
+    token = secrets.token_hex(16)
+    user = {"account": account, "userid": uid, "username": name, "via": via, "acPassToken": token,
+            "avatar": "https://images.example/avatar/%s.png" % uid}
+    with LOGIN_LOCK:
+        PASS_TOKENS[token] = user
+    return user
+
+
+def png(width, height, pixel):
+    """A PNG of width x height; pixel(x, y) gives (r, g, b)."""
+    rows = b"".join(b"\x00" + b"".join(bytes(pixel(x, y)) for x in range(width)) for y in range(height))
+
+    def chunk(kind, data):
+        return struct.pack(">I", len(data)) + kind + data + struct.pack(">I", zlib.crc32(kind + data) & 0xffffffff)
+    return (b"\x89PNG\r\n\x1a\n" + chunk(b"IHDR", struct.pack(">IIBBBBB", width, height, 8, 2, 0, 0, 0))
+            + chunk(b"IDAT", zlib.compress(rows)) + chunk(b"IEND", b""))
+
+
+def qr_picture(token):
+    """A 25x25-module picture drawn from the token's hash (a stand-in picture, not a scannable code), 4 px a module."""
+    bits = bin(int(hashlib.sha256(token.encode("ascii")).hexdigest() * 3, 16))[2:]
+    return png(100, 100, lambda x, y: (0, 0, 0) if bits[(y // 4) * 25 + x // 4] == "1" else (255, 255, 255))
+
+
+@route(ID_HOSTS, "/rest/app/login/sms/send", methods=("POST",))
+def sms_send(req):
+    mobile = (req.param("mobile") or "").strip()
+    if not re.match(r"^1\d{10}$", mobile):
+        return refuse("手机号格式错误")
+    code = "%06d" % secrets.randbelow(1000000)
+    with LOGIN_LOCK:
+        SMS_CODES[mobile] = (code, time.time())
+        codes = {m: {"code": c, "sent": datetime.datetime.fromtimestamp(t).isoformat(timespec="seconds")}
+                 for m, (c, t) in SMS_CODES.items()}
+        with open(os.path.join(STATE, "sms.json"), "w", encoding="utf-8") as f:
+            json.dump(codes, f, ensure_ascii=False, indent=1)
+    LOGS.log("SMS to %s: verification code %s" % (mobile, code))
+    return reply({"result": 0}, note="SMS code sent to %s" % mobile)
+
+
+@route(ID_HOSTS, "/rest/app/login/mobileCode", methods=("POST",))
+def sms_login(req):
+    mobile, code = (req.param("mobile") or "").strip(), (req.param("code") or "").strip()
+    with LOGIN_LOCK:
+        sent = SMS_CODES.get(mobile)
+    if sent is None:
+        return refuse("请先获取验证码")
+    if time.time() - sent[1] > SMS_LIFE:
+        return refuse("验证码已过期")
+    if code != sent[0]:
+        return refuse("验证码错误")
+    with LOGIN_LOCK:
+        SMS_CODES.pop(mobile, None)
+    user = user_of(mobile, "sms")
+    return reply({"result": 0, "mobile": mobile, "userid": user["userid"], "username": user["username"],
+                  "acPassToken": user["acPassToken"], "avatar": user["avatar"]},
+                 note="signed in %s as %s" % (mobile, user["userid"]))
+
+
+@route(ID_HOSTS, "/rest/app/token/get", methods=("POST",))
+def st_token(req):
+    cookie = {}
+    for part in (req.headers.get("cookie") or req.headers.get("Cookie") or "").split(";"):
+        if "=" in part:
+            k, v = part.split("=", 1)
+            cookie[k.strip()] = v.strip()
+    sid = req.param("sid") or ""
+    with LOGIN_LOCK:
+        user = PASS_TOKENS.get(cookie.get("acPasstoken", ""))
+    if not sid:
+        return refuse("sid missing")
+    if user is None or user["userid"] != cookie.get("auth_key"):
+        return refuse("token invalid")
+    return reply({"result": 0, sid + "_st": secrets.token_hex(24), "ssecurity": secrets.token_hex(8),
+                  "userId": user["userid"]}, note="%s token for %s" % (sid, user["userid"]))
+
+
+@route(ID_HOSTS, "/rest/app/login/sns/code", methods=("POST",))
+def partner_code_login(req):
+    with LOGIN_LOCK:
+        user = OAUTH_CODES.pop(req.param("code") or "", None)
+    if user is None:
+        return refuse("授权码无效")
+    user = user_of(user["account"], "partner")
+    return reply({"result": 0, "userid": user["userid"], "username": user["username"],
+                  "acPassToken": user["acPassToken"], "avatar": user["avatar"]},
+                 note="signed in partner account %s as %s" % (user["account"], user["userid"]))
+
+
+def qr_start(kind, ok):
+    token, signature = secrets.token_hex(16), secrets.token_hex(8)
+    with LOGIN_LOCK:
+        QR_CODES[token] = {"kind": kind, "signature": signature, "created": time.time(), "scanned": False,
+                           "accepted": False, "canceled": False, "user": None, "code": None}
+    LOGS.log("QR code %s (%s), scan it with POST /stand-in/scan?token=%s" % (token, kind, token))
+    return reply({"result": ok, "qrLoginToken": token, "qrLoginSignature": signature,
+                  "imageData": base64.b64encode(qr_picture(token)).decode("ascii"),
+                  "expireTime": int((time.time() + QR_LIFE) * 1000)}, note="%s QR code %s" % (kind, token))
+
+
+def qr_wait(req, kind, stage, fail):
+    """Waits until the phone has done stage ("scanned" or "accepted") for the token, the code has expired, or the
+    phone has canceled; answers the QR code's entry or a refusal built by fail(msg)."""
+    token, signature = req.param("qrLoginToken") or "", req.param("qrLoginSignature") or ""
+    with LOGIN_LOCK:
+        qr = QR_CODES.get(token)
+        if qr is None or qr["kind"] != kind or qr["signature"] != signature:
+            return None, fail("二维码失效")
+        while not (qr[stage] or qr["canceled"]) and time.time() < qr["created"] + QR_LIFE:
+            LOGIN_LOCK.wait(qr["created"] + QR_LIFE - time.time())
+        if qr["canceled"]:
+            return None, fail("token canceled")
+        if not qr[stage]:
+            return None, fail("token expired")
+        if stage == "scanned":
+            qr["signature"] = secrets.token_hex(8)  # the accept step must present the new signature
+        return qr, None
+
+
+@route(SCAN_HOSTS, "/rest/pc-direct/qr/start", methods=("POST",))
+def portal_qr_start(req):
+    return qr_start("portal", 0)
+
+
+@route(SCAN_HOSTS, "/rest/pc-direct/qr/scanResult", methods=("POST",))
+def portal_qr_scan(req):
+    qr, refusal = qr_wait(req, "portal", "scanned", refuse)
+    return refusal or reply({"result": 0, "qrLoginSignature": qr["signature"]}, note="QR code scanned")
+
+
+@route(SCAN_HOSTS, "/rest/pc-direct/qr/acceptResult", methods=("POST",))
+def portal_qr_accept(req):
+    qr, refusal = qr_wait(req, "portal", "accepted", refuse)
+    if refusal:
+        return refusal
+    user = qr["user"]
+    return reply({"result": 0, "userId": user["userid"], "ac_username": user["username"],
+                  "acPasstoken": user["acPassToken"], "ac_userimg": user["avatar"]},
+                 note="QR sign-in of %s as %s" % (user["account"], user["userid"]))
+
+
+@route(OAUTH_HOSTS, "/rest/c/infra/ks/new/qr/start", methods=("POST",))
+def partner_qr_start(req):
+    try:
+        params = json.loads(req.param("serviceOwnParams") or "")
+    except ValueError:
+        params = None
+    if not isinstance(params, dict) or not params.get("appId"):
+        return error("serviceOwnParams missing")
+    return qr_start("partner", 1)
+
+
+@route(OAUTH_HOSTS, "/rest/c/infra/ks/new/qr/scanResult", methods=("POST",))
+def partner_qr_scan(req):
+    qr, refusal = qr_wait(req, "partner", "scanned", error)
+    return refusal or reply({"result": 1, "qrLoginSignature": qr["signature"]}, note="QR code scanned")
+
+
+@route(OAUTH_HOSTS, "/rest/c/infra/ks/new/qr/acceptResult", methods=("POST",))
+def partner_qr_accept(req):
+    qr, refusal = qr_wait(req, "partner", "accepted", error)
+    if refusal:
+        return refusal
+    return reply({"result": 1, "serviceOwnToken": json.dumps({"code": qr["code"]})},
+                 note="partner authorization code for %s" % qr["user"]["account"])
+
+
+@route(ID_HOSTS + SCAN_HOSTS + OAUTH_HOSTS, "/stand-in/scan", methods=("POST",))
+def stand_in_scan(req):
+    """The phone: scans the QR code of token as account and confirms (action=cancel refuses instead)."""
+    token = req.param("token") or ""
+    with LOGIN_LOCK:
+        qr = QR_CODES.get(token)
+        if qr is None or time.time() >= qr["created"] + QR_LIFE:
+            return refuse("no live QR code " + token)
+        account = req.param("account") or "qr-" + token[:6]
+        qr["scanned"] = True
+        if req.param("action") == "cancel":
+            qr["canceled"] = True
+        elif qr["kind"] == "portal":
+            qr["user"], qr["accepted"] = user_of(account, "qr"), True
+        else:
+            qr["code"], qr["user"], qr["accepted"] = secrets.token_hex(12), {"account": account}, True
+            OAUTH_CODES[qr["code"]] = qr["user"]
+        LOGIN_LOCK.notify_all()
+    return reply({"result": 0, "token": token, "account": account, "canceled": qr["canceled"]},
+                 note="phone %s %s QR code %s" % (account, "canceled" if qr["canceled"] else "accepted", token))
+
+
+@route(AVATAR_HOSTS, "/avatar/", methods=("GET", "HEAD"), prefix=True)
+def avatar(req):
+    """A user's avatar: a plain 64x64 picture in a colour drawn from the path."""
+    rgb = tuple(hashlib.md5(req.path.encode("utf-8")).digest()[:3])
+    return Reply(200, png(64, 64, lambda x, y: rgb), content_type="image/png", note="avatar " + req.path)
+
+
+@route(PAGE_HOSTS, "/faceprivacy", methods=("GET",))
+@route(PAGE_HOSTS, "/face-catcher", methods=("GET",))
+def agreement_page(req):
+    body = "<!doctype html><title>%s</title><p>Stand-in page %s%s</p>" % (req.path, req.host, req.path)
+    return Reply(200, body.encode("utf-8"), content_type="text/html; charset=utf-8", note="page " + req.path)
 
 
 # ---------------------------------------------------------------------------------------------- HTTP handler

@@ -38,6 +38,18 @@ namespace UnityEngine
         internal static IEnumerable<GameObject> Roots() => LiveObjects().Where(g => g.transform.parent == null);
         internal static void Post(Action a) { lock (s_MainThread) s_MainThread.Enqueue(a); }
 
+        // Unity's UnitySynchronizationContext: an await in a script continues on the main thread, in the next frame.
+        sealed class MainThreadContext : System.Threading.SynchronizationContext
+        {
+            public override void Post(System.Threading.SendOrPostCallback d, object state) => Engine.Post(() => d(state));
+            public override System.Threading.SynchronizationContext CreateCopy() => this;
+        }
+        static readonly MainThreadContext s_Context = new MainThreadContext();
+        static void UseMainThreadContext()
+        {
+            if (System.Threading.SynchronizationContext.Current != s_Context) System.Threading.SynchronizationContext.SetSynchronizationContext(s_Context);
+        }
+
         // ---- message methods ----
         static MethodInfo Find(Type t, string name, int argc)
         {
@@ -123,7 +135,7 @@ namespace UnityEngine
         }
 
         // ---- scene building (the Player's stand-in for scene data) ----
-        internal static void BeginLoad() => Loading++;
+        internal static void BeginLoad() { UseMainThreadContext(); Loading++; }
         internal static void EndLoad(IEnumerable<GameObject> roots)
         {
             Loading--;
@@ -150,6 +162,7 @@ namespace UnityEngine
             Time.time += Time.deltaTime;
             Time.unscaledTime += dt;
 
+            UseMainThreadContext();
             RunPosted();
             foreach (MonoBehaviour mb in Behaviours())
                 if (!mb.m_Started && mb.isActiveAndEnabled)
@@ -212,6 +225,7 @@ namespace UnityEngine
                 bool moved;
                 try { moved = top.MoveNext(); }
                 catch (Exception e) { Debug.LogException(e); Finish(co); return; }
+                if (co.m_Done) return; // stopped while it ran (e.g. it deactivated its own object)
                 if (!moved)
                 {
                     co.m_Stack.Pop();

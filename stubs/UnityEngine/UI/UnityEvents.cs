@@ -10,11 +10,15 @@ namespace UnityEngine.Events
     public delegate void UnityAction<T0, T1, T2>(T0 arg0, T1 arg1, T2 arg2);
     public delegate void UnityAction<T0, T1, T2, T3>(T0 arg0, T1 arg1, T2 arg2, T3 arg3);
 
-    // Only runtime listeners exist: the stand-in has no serialized (persistent) calls.
+    // Runtime listeners, and the persistent calls that the Player's scene table sets (the inspector's calls), which run
+    // first, as in Unity.
     [Serializable]
     public abstract class UnityEventBase
     {
         [NonSerialized] readonly List<Delegate> m_Calls = new List<Delegate>();
+        [NonSerialized] readonly List<Action> m_PersistentCalls = new List<Action>();
+
+        internal void AddPersistentCall(Action call) => m_PersistentCalls.Add(call);
 
         protected void AddCall(Delegate call) { if (call != null) m_Calls.Add(call); }
         protected void RemoveCall(Delegate call) { m_Calls.RemoveAll(d => d.Equals(call)); }
@@ -25,6 +29,11 @@ namespace UnityEngine.Events
         // listener is logged and the others still run, as in Unity.
         protected void InvokeAll(Action<Delegate> call)
         {
+            foreach (Action a in m_PersistentCalls.ToArray())
+            {
+                try { a(); }
+                catch (Exception e) { Debug.LogException(e is System.Reflection.TargetInvocationException ? e.InnerException : e); }
+            }
             foreach (Delegate d in m_Calls.ToArray())
             {
                 try { call(d); }

@@ -1,0 +1,4 @@
+// Config/ConfigDownload.cs imports this namespace but uses none of its types; it holds none yet.
+namespace Download
+{
+}
