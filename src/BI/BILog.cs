@@ -374,6 +374,22 @@ namespace BI
             LogClick("GIFT_PREVIEW_BUTTON", new Dictionary<string, string>());
         }
 
+        /// <summary>
+        /// A gift the live client reported; giftItem, the gift's entry in the gift list, is null when the list lacks it.
+        /// </summary>
+        public void LogEvent_REF_SEND_GIFT(Gift.MessageSendGiftInfo giftInfo, Gift.MessageGiftItem giftItem, bool dropEnable, bool enablePhysics)
+        {
+            LogBackground("REF_SEND_GIFT", new Dictionary<string, string>()
+            {
+                { "gift_id", giftInfo.data.giftId.ToString() },
+                { "gift_name", giftItem == null ? "" : giftItem.giftName },
+                { "gift_price", giftItem == null ? "" : giftItem.giftPrice.ToString() },
+                { "batch_size", giftInfo.data.batchSize.ToString() },
+                { "drop_enable", Str(dropEnable) },
+                { "physics_enable", Str(enablePhysics) },
+            });
+        }
+
         #endregion
 
         #region 角色 素材

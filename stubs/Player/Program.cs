@@ -34,7 +34,8 @@ namespace Player
             string dir = Path.GetDirectoryName(exe);
             Application.s_DataPath = Path.Combine(dir, program + "_Data");
             Directory.CreateDirectory(Application.dataPath);
-            Application.productName = program;
+            // The four programs are one product: they share persistentDataPath, where the code keeps the user's data.
+            Application.productName = "FentaroVirtual";
 
             var table = new SceneTable(Path.Combine(dir, "scenes.txt"));
             Engine.SceneBuilder = table.BuildScene;

@@ -985,7 +985,7 @@ def ensure_certificate(state, hosts):
                 return crt, key
     san = ",".join(["DNS:" + h for h in hosts] + ["DNS:localhost", "IP:127.0.0.1"])
     cmd = ["openssl", "req", "-x509", "-newkey", "rsa:2048", "-nodes", "-sha256", "-days", "3650",
-           "-keyout", key, "-out", crt, "-subj", "/CN=" + hosts[0] + "/O=Stand-in web services",
+           "-keyout", key, "-out", crt, "-subj", "/CN=" + hosts[0] + "/O=Stand-in web services/OU=" + secrets.token_hex(4),  # unique: Mono's trust store finds issuers by name
            "-addext", "subjectAltName=" + san, "-addext", "extendedKeyUsage=serverAuth"]
     subprocess.run(cmd, check=True, stdout=subprocess.DEVNULL, stderr=subprocess.PIPE)
     os.chmod(key, 0o600)
