@@ -85,6 +85,7 @@ namespace JYCommon
             {
                 CurrentState.OnLeave(this, false);
             }
+            UnityEngine.Debug.Log("FSM '" + Name + "' enters " + stateType.Name);
             CurrentState = next;
             next.OnEnter(this);
         }

@@ -37,6 +37,13 @@ namespace Player
             // The four programs are one product: they share persistentDataPath, where the code keeps the user's data.
             Application.productName = "FentaroVirtual";
 
+            // As Unity's player does, the log of the last run is kept as Player-prev.log and this run writes Player.log
+            // (one folder per program, since the four share the data folder).
+            Application.s_ConsoleLogPath = Path.Combine(Application.persistentDataPath, "Logs", program, "Player.log");
+            Directory.CreateDirectory(Path.GetDirectoryName(Application.consoleLogPath));
+            if (File.Exists(Application.consoleLogPath)) File.Copy(Application.consoleLogPath, Path.Combine(Path.GetDirectoryName(Application.consoleLogPath), "Player-prev.log"), true);
+            Debug.PlayerLog = new StreamWriter(Application.consoleLogPath, false, new UTF8Encoding(false));
+
             var table = new SceneTable(Path.Combine(dir, "scenes.txt"));
             Engine.SceneBuilder = table.BuildScene;
             Engine.PrefabProvider = table.Prefab;

@@ -27,7 +27,8 @@ namespace UnityEngine
                 return s_PersistentDataPath;
             }
         }
-        public static string consoleLogPath => Path.Combine(persistentDataPath, "Player.log");
+        internal static string s_ConsoleLogPath;
+        public static string consoleLogPath => s_ConsoleLogPath ?? Path.Combine(persistentDataPath, "Player.log");
         public static string temporaryCachePath => Path.GetTempPath();
         public static string companyName { get; internal set; } = "DefaultCompany";
         public static string productName { get; internal set; } = "Player";
@@ -73,6 +74,7 @@ namespace UnityEngine
     {
         static readonly object s_Lock = new object();
         public static event Action<string, LogType> Logged;
+        internal static System.IO.TextWriter PlayerLog;   // the player's log file, Application.consoleLogPath
         static void Write(LogType type, string text)
         {
             lock (s_Lock)
@@ -80,6 +82,8 @@ namespace UnityEngine
                 string prefix = type == LogType.Log ? "" : type == LogType.Warning ? "Warning: " : type == LogType.Exception ? "Exception: " : "Error: ";
                 Console.Out.WriteLine(prefix + text);
                 Console.Out.Flush();
+                PlayerLog?.WriteLine(prefix + text);
+                PlayerLog?.Flush();
             }
             Logged?.Invoke(text, type);
         }
