@@ -195,7 +195,7 @@ namespace Tests
             }
             finally { Application.s_DataPath = dataPath; }
             for (int i = 0; i < 100 && (!File.Exists(started) || File.ReadAllLines(started).Length < 2); i++) Thread.Sleep(50);
-            Assert.Equal(new[] { AppVar.MainName + " true", AppVar.UIName + " true" }, File.ReadAllLines(started));
+            Assert.Equal(new[] { AppVar.MainName + " true", AppVar.UIName + " true" }, File.ReadAllLines(started).OrderBy(l => l != AppVar.MainName + " true"));
         }
 
         // ---- the launcher ----

@@ -7,19 +7,22 @@ namespace Tests
     // Starts the web services' stand-in (stubs/Server) on this machine's ports 80 and 443 with a fresh state folder,
     // trusts its certificate in Mono's store, and stops it at the end. The host names must point here (.ci/run
     // and the start script run stubs/Server/use-hosts).
-    public sealed class ServerStandIn : IDisposable
+    public class ServerStandIn : IDisposable
     {
         public readonly string State = Path.Combine(Path.GetTempPath(), "server-" + Guid.NewGuid().ToString("N"));
         readonly Process m_Process;
 
-        public ServerStandIn()
+        public ServerStandIn() : this(null) { }
+
+        // Serves the data folder dataDir (the server's --data), or stubs/Server/data when it is null.
+        protected ServerStandIn(string dataDir)
         {
             string dir = AppDomain.CurrentDomain.BaseDirectory;
             while (!File.Exists(Path.Combine(dir, "stubs", "Server", "server.py"))) dir = Path.GetDirectoryName(dir);
             ServerDir = Path.Combine(dir, "stubs", "Server");
             if (!File.ReadAllText("/etc/hosts").Contains("api.example"))
                 throw new InvalidOperationException("the service host names do not point here: run stubs/Server/use-hosts");
-            m_Process = Process.Start(new ProcessStartInfo("python3", "\"" + Path.Combine(ServerDir, "server.py") + "\" --state \"" + State + "\"")
+            m_Process = Process.Start(new ProcessStartInfo("python3", "\"" + Path.Combine(ServerDir, "server.py") + "\" --state \"" + State + "\" --data \"" + (dataDir ?? Path.Combine(ServerDir, "data")) + "\"")
             { UseShellExecute = false, RedirectStandardOutput = true });
             string line;
             while ((line = m_Process.StandardOutput.ReadLine()) != null && line.Trim() != "ready") { }
