@@ -33,12 +33,7 @@ namespace UnityEngine
         public static string companyName { get; internal set; } = "DefaultCompany";
         public static string productName { get; internal set; } = "Player";
         public static string version { get; internal set; } = "1.0.0";
-        public static string unityVersion => "2019.4.0f1";
         public static RuntimePlatform platform => RuntimePlatform.WindowsPlayer;
-        public static bool isEditor => false;
-        public static bool isPlaying => true;
-        public static bool isFocused => true;
-        public static bool runInBackground { get; set; } = true;
         public static int targetFrameRate { get; set; } = -1;
         public static NetworkReachability internetReachability => NetworkReachability.ReachableViaLocalAreaNetwork;
         internal static readonly List<string> OpenedUrls = new List<string>();
@@ -121,8 +116,6 @@ namespace UnityEngine
                 return Sprite.Create(new Texture2D(2, 2), new Rect(0, 0, 2, 2), new Vector2(0.5f, 0.5f));
             return null;
         }
-        public static T[] LoadAll<T>(string path) where T : Object => new T[0];
-        public static void UnloadUnusedAssets() { }
     }
 
     public static class Screen
@@ -130,16 +123,13 @@ namespace UnityEngine
         public static int width { get; internal set; } = 1280;
         public static int height { get; internal set; } = 720;
         public static float dpi => 96f;
-        public static bool fullScreen { get; set; }
         public static Resolution currentResolution => new Resolution { width = 1920, height = 1080, refreshRate = 60 };
-        public static void SetResolution(int w, int h, bool fullscreen) { width = w; height = h; fullScreen = fullscreen; }
     }
 
     public enum CursorMode { Auto, ForceSoftware }
     public static class Cursor
     {
         public static Texture2D current { get; private set; }
-        public static bool visible { get; set; } = true;
         public static void SetCursor(Texture2D texture, Vector2 hotspot, CursorMode cursorMode) { current = texture; }
     }
 }

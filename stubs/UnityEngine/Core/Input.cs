@@ -39,14 +39,10 @@ namespace UnityEngine
         public static Vector3 mousePosition { get; internal set; }
         public static Vector2 mouseScrollDelta { get; internal set; }
         public static bool anyKeyDown => s_Down.Count > 0 || s_MouseDown.Count > 0;
-        public static bool anyKey => s_Held.Count > 0 || s_Mouse.Count > 0;
         public static bool GetKey(KeyCode key) => s_Held.Contains(key);
         public static bool GetKeyDown(KeyCode key) => s_Down.Contains(key);
-        public static bool GetKeyUp(KeyCode key) => false;
         public static bool GetMouseButton(int button) => s_Mouse.Contains(button);
         public static bool GetMouseButtonDown(int button) => s_MouseDown.Contains(button);
-        public static bool GetMouseButtonUp(int button) => false;
-        public static float GetAxis(string axisName) => axisName == "Mouse ScrollWheel" ? mouseScrollDelta.y : 0f;
 
         // The keys are held and pressed during the next frame only.
         internal static void Press(params KeyCode[] keys)
@@ -76,7 +72,6 @@ namespace UnityEngine
 
     [AttributeUsage(AttributeTargets.All)] public sealed class SerializeField : Attribute { }
     [AttributeUsage(AttributeTargets.Field)] public sealed class HideInInspector : Attribute { }
-    [AttributeUsage(AttributeTargets.Field)] public sealed class NonReorderable : Attribute { }
     [AttributeUsage(AttributeTargets.Field)] public sealed class RangeAttribute : Attribute
     {
         public readonly float min, max;
@@ -87,11 +82,6 @@ namespace UnityEngine
         public readonly string tooltip;
         public TooltipAttribute(string tooltip) { this.tooltip = tooltip; }
     }
-    [AttributeUsage(AttributeTargets.Field)] public sealed class HeaderAttribute : Attribute
-    {
-        public readonly string header;
-        public HeaderAttribute(string header) { this.header = header; }
-    }
     [AttributeUsage(AttributeTargets.Class, AllowMultiple = true)] public sealed class RequireComponent : Attribute
     {
         internal readonly Type m_Type0, m_Type1;
@@ -99,9 +89,4 @@ namespace UnityEngine
         public RequireComponent(Type requiredComponent, Type requiredComponent2) { m_Type0 = requiredComponent; m_Type1 = requiredComponent2; }
     }
     [AttributeUsage(AttributeTargets.Class)] public sealed class DisallowMultipleComponent : Attribute { }
-    [AttributeUsage(AttributeTargets.Class)] public sealed class ExecuteInEditMode : Attribute { }
-    [AttributeUsage(AttributeTargets.Class)] public sealed class AddComponentMenu : Attribute
-    {
-        public AddComponentMenu(string menuName) { }
-    }
 }

@@ -229,15 +229,10 @@ namespace UnityEngine.EventSystems
 
     public class BaseInput : UIBehaviour
     {
-        public virtual string compositionString => "";
-        public virtual Vector2 compositionCursorPos { get; set; }
-        public virtual bool mousePresent => true;
         public virtual Vector2 mousePosition => Input.mousePosition;
         public virtual Vector2 mouseScrollDelta => Input.mouseScrollDelta;
         public virtual bool GetMouseButtonDown(int button) => Input.GetMouseButtonDown(button);
-        public virtual bool GetMouseButtonUp(int button) => Input.GetMouseButtonUp(button);
         public virtual bool GetMouseButton(int button) => Input.GetMouseButton(button);
-        public virtual float GetAxisRaw(string axisName) => Input.GetAxis(axisName);
     }
 
     public abstract class BaseInputModule : UIBehaviour
@@ -288,7 +283,6 @@ namespace UnityEngine.EventSystems
                 m_Pointer.clickTime = Time.unscaledTime;
                 m_Pointer.eligibleForClick = true;
             }
-            if (inp.GetMouseButtonUp(0)) m_Pointer.eligibleForClick = false;
         }
     }
 }
