@@ -106,15 +106,24 @@ namespace Tests
             Assert.False(string.IsNullOrEmpty(UserData.data.user.stToken));
         }
 
-        // Job: auto-login with a saved user: no sign-in request, straight to the start-up panel.
+        // Job: auto-login with a saved user: no sign-in request, straight to the start-up panel. A login 15 days old or
+        // more is not used: the SMS screen comes instead.
         [Fact]
         public void AutoLoginWithSavedUser()
         {
             TestData.NewDataPath();
             UserData.Json2Instance();
             UserData.data.user = new User { id = "123456789", name = "erin", account = "13700003333", token = "t", stToken = "st", stSecurity = "sec",
-                avatar = "https://images.example/avatar/123456789.png", loginTime = DateTime.Now.AddDays(-2).ToString(), loginType = "Fentaro", version = 1 };
+                avatar = "https://images.example/avatar/123456789.png", loginTime = DateTime.Now.AddDays(-15).ToString(), loginType = "Fentaro", version = 1 };
             UserData.data.auto = true;
+            UserData.Instance2Json();
+            StartLauncher(keepData: true);
+            Until(() => Active("Canvas/LoginVerCode") || Active("Canvas/LoginStartUp"));
+            bool autoLoggedIn = Active("Canvas/LoginStartUp");
+            StopStartUp();
+            Assert.False(autoLoggedIn);
+
+            UserData.data.user.loginTime = DateTime.Now.AddDays(-2).ToString();
             UserData.Instance2Json();
             int before = m_Server.Requests().Length;
             StartLauncher(keepData: true);

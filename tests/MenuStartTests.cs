@@ -21,10 +21,12 @@ namespace Tests
         public void Dispose() => End();
 
         // Job: remote config and first-run files. The test plays the installer: it leaves an archive and the list naming it.
+        // This channel is not a live one: no update check.
         [Fact]
         public void DownloadsTheConfigAndUnpacksTheFirstRunFiles()
         {
             string zip = null, dst = null;
+            int before = m_Server.Requests().Length;
             string data = Start(m_Server, dir =>
             {
                 zip = Path.Combine(dir, "first-run.zip");
@@ -43,6 +45,8 @@ namespace Tests
             Assert.Equal("first run", File.ReadAllText(Path.Combine(dst, "libs", "readme.txt")));
             Assert.False(File.Exists(zip));
             Assert.Empty(JObject.Parse(File.ReadAllText(Path.Combine(data, "Config", "HandlerInitFilesJson.json")))["fileInfos"]);
+            Assert.Equal(new[] { "ProcedureLaunch", "ProcedureCheckAppVersion", "ProcedureDownloadRes", "ProcedureHandlerFiles", "ProcedureDefault" }, Entered);
+            Assert.DoesNotContain(m_Server.Requests().Skip(before), r => r.Contains("/rest/app/upgrade/check"));
         }
 
         // Job: old avatar data upgraded (CustomRoleData's version steps) and the last log uploaded.
