@@ -15,15 +15,17 @@ namespace Tests
         readonly ServerStandIn m_Server;
         public BITests(ServerStandIn server) { m_Server = server; }
 
-        JObject[] Events() => File.Exists(Path.Combine(m_Server.State, "bi-events.jsonl"))
-            ? File.ReadAllLines(Path.Combine(m_Server.State, "bi-events.jsonl")).Select(JObject.Parse).ToArray()
+        // The events the stand-in's log collector has recorded.
+        internal static JObject[] Events(ServerStandIn server) => File.Exists(Path.Combine(server.State, "bi-events.jsonl"))
+            ? File.ReadAllLines(Path.Combine(server.State, "bi-events.jsonl")).Select(JObject.Parse).ToArray()
             : new JObject[0];
 
-        JObject WaitForEvent(string name)
+        // Runs frames until the collector has an event of that name.
+        internal static JObject WaitForEvent(ServerStandIn server, string name)
         {
             for (int i = 0; i < 1000; i++)
             {
-                JObject e = Events().FirstOrDefault(x => (string)x["name"] == name);
+                JObject e = Events(server).FirstOrDefault(x => (string)x["name"] == name);
                 if (e != null) return e;
                 Engine.Frame();
                 Thread.Sleep(10);
@@ -42,14 +44,14 @@ namespace Tests
             GameObject app = new GameObject("AppManager");
             new GameObject("BIManager").AddComponent<BIManager>().transform.SetParent(app.transform);
 
-            JObject launch = WaitForEvent("launch_event");
+            JObject launch = WaitForEvent(m_Server, "launch_event");
             Assert.Equal("LAUNCHER", (string)launch["params"]["source"]);
             Assert.Equal("COLD", (string)launch["params"]["mode"]);
             Assert.Equal(BIConfig.default_userId, (string)launch["user_id"]);
 
             UserData.data.user = new User { id = "4242", loginType = "Fentaro" };
             BILog.Instance().LogEvent_Uninstall("[\"不好用\"]", "其他原因", "");
-            JObject uninstall = WaitForEvent("UNINSTALL");
+            JObject uninstall = WaitForEvent(m_Server, "UNINSTALL");
             Assert.Equal("USER_OPERATION", (string)uninstall["type"]);
             Assert.Equal("CLICK", (string)uninstall["operation_type"]);
             Assert.Equal("[\"不好用\"]", (string)uninstall["params"]["reasons"]);
