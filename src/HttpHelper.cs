@@ -21,7 +21,6 @@ public static class HttpHelper
 {
     private const string ApiUrl = "https://api.example";
     private const string MateUrl = ApiUrl + "/rest/pc-client/live/mate";
-    private const string IdUrl = "https://id.portal.example";
     private const string RoomsUrl = "https://rooms.example";
 
     /// <summary>The outcome of a call: succ, and data (the answer text, or the server's message on failure).</summary>
@@ -122,6 +121,22 @@ public static class HttpHelper
             Debug.LogError("POST " + url + " failed: " + e.Message);
             return (e as WebException)?.Response as HttpWebResponse;
         }
+    }
+
+    /// <summary>
+    /// Sends a multipart body that the caller has written (contentType names its boundary) with the referer, and
+    /// returns the answer. Throws when the request fails.
+    /// </summary>
+    public static string PostMultipart(string url, string method, string contentType, string referer, byte[] body)
+    {
+        var request = NewRequest(url, method, referer, null);
+        request.ContentType = contentType;
+        request.ContentLength = body.Length;
+        using (var stream = request.GetRequestStream())
+        {
+            stream.Write(body, 0, body.Length);
+        }
+        return GetResponseString((HttpWebResponse)request.GetResponse());
     }
 
     /// <summary>Reads the body as UTF-8 and closes the response.</summary>
@@ -230,7 +245,7 @@ public static class HttpHelper
     {
         var form = new Dictionary<string, string> { { "sid", "fentaro.midground.api" } };
         var headers = new Dictionary<string, string> { { "cookie", string.Format("acPasstoken={0};auth_key={1};did={2}", passToken, userId, did) } };
-        JObject answer = Parse(Body(CreatePostHttpResponse(IdUrl + "/rest/app/token/get", form, null, headers)));
+        JObject answer = Parse(Body(CreatePostHttpResponse(Login.LoginAPI.Url + "/rest/app/token/get", form, null, headers)));
         stToken = (string)answer?["fentaro.midground.api_st"];
         stSecurity = (string)answer?["ssecurity"];
         return (string)answer?["result"] == "0" && !string.IsNullOrEmpty(stToken) && !string.IsNullOrEmpty(stSecurity);

@@ -161,15 +161,15 @@ public class LoadUtils
     /// Returns null when the file is missing. LoadImage resizes the 1x1 placeholder to the image's
     /// own size.
     /// </summary>
-    public static Texture2D loadTexture(string path, bool markNonReadable)
+    public static Texture2D loadTexture(string path, bool mipChain)
     {
         string fileAddr = Path.Combine(new string[] { path });
         bool isExists = File.Exists(fileAddr);
         if (!isExists)
             return null;
         byte[] bytes = File.ReadAllBytes(fileAddr);
-        Texture2D texture = new Texture2D(1, 1);
-        texture.LoadImage(bytes, markNonReadable);
+        Texture2D texture = new Texture2D(1, 1, TextureFormat.RGBA32, mipChain);
+        texture.LoadImage(bytes);
         return texture;
     }
 

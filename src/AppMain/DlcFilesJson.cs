@@ -60,8 +60,7 @@ namespace AppMain
         }
 
         /// <summary>
-        /// A missing or unreadable file gives a fresh record with both add-ons at None; a file
-        /// written before one of the add-ons existed gets that entry added.
+        /// A missing or unreadable file gives a fresh record with both add-ons at None.
         /// </summary>
         public static void Json2Instance()
         {
@@ -78,14 +77,6 @@ namespace AppMain
             if (data == null)
             {
                 data = new DlcFiles();
-            }
-            if (data.mocapDlc == null)
-            {
-                data.mocapDlc = new DlcFileState();
-            }
-            if (data.talkingHeadDlc == null)
-            {
-                data.talkingHeadDlc = new DlcFileState();
             }
         }
 

@@ -1,8 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Globalization;
-using System.IO;
-using System.Net;
 using System.Text;
 using System.Threading.Tasks;
 using LitJson;
@@ -674,28 +672,12 @@ namespace BI
                 AppendPart(body, boundary, BIConfig.common_json_name, common);
                 AppendPart(body, boundary, BIConfig.logs_json_name, logs);
                 body.Append("--").Append(boundary).Append("--\r\n");
-                byte[] bytes = Encoding.UTF8.GetBytes(body.ToString());
-
-                HttpWebRequest request = (HttpWebRequest)WebRequest.Create(BIConfig.request_url);
-                request.Method = BIConfig.request_method;
-                request.ContentType = BIConfig.request_pre_contentType + boundary.TrimStart('-');
-                request.Referer = BIConfig.request_referer;
-                request.Timeout = 15000;
-                request.ReadWriteTimeout = 10000;
-                request.ContentLength = bytes.Length;
-                using (Stream stream = request.GetRequestStream())
+                string answer = HttpHelper.PostMultipart(BIConfig.request_url, BIConfig.request_method,
+                    BIConfig.request_pre_contentType + boundary.TrimStart('-'), BIConfig.request_referer, Encoding.UTF8.GetBytes(body.ToString()));
+                JsonData result = JsonMapper.ToObject(answer);
+                if (!result.ContainsKey("result") || result["result"].ToString() != "1")
                 {
-                    stream.Write(bytes, 0, bytes.Length);
-                }
-                using (HttpWebResponse response = (HttpWebResponse)request.GetResponse())
-                using (StreamReader reader = new StreamReader(response.GetResponseStream(), Encoding.UTF8))
-                {
-                    string answer = reader.ReadToEnd();
-                    JsonData result = JsonMapper.ToObject(answer);
-                    if (!result.ContainsKey("result") || result["result"].ToString() != "1")
-                    {
-                        Debug.LogError("BI: the log collector refused the report: " + answer);
-                    }
+                    Debug.LogError("BI: the log collector refused the report: " + answer);
                 }
             }
             catch (Exception e)

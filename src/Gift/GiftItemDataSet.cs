@@ -55,17 +55,7 @@ namespace Gift {
         /// after this call.
         /// </summary>
         public static void Json2Instance() {
-            try {
-                string path = FilePath.DataPath + jsonFile;
-                if (System.IO.File.Exists(path)) {
-                    itemDataList = UnityEngine.JsonUtility.FromJson<GiftItemData>(System.IO.File.ReadAllText(path));
-                } else {
-                    itemDataList = new GiftItemData();
-                }
-            } catch (System.Exception e) {
-                UnityEngine.Debug.LogError(e.ToString());
-                itemDataList = new GiftItemData();
-            }
+            itemDataList = GiftItemData.Json2Instance(FilePath.DataPath + jsonFile);
         }
 
         /// <summary>

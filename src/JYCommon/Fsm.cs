@@ -11,7 +11,6 @@ namespace JYCommon
         string Name { get; }
         T Owner { get; }
         FsmState<T> CurrentState { get; }
-        bool IsRunning { get; }
         void Start<TState>() where TState : FsmState<T>;
     }
 
@@ -48,7 +47,6 @@ namespace JYCommon
     internal sealed class Fsm<T> : IFsm<T>, IFsmUpdate where T : class
     {
         private readonly Dictionary<Type, FsmState<T>> m_States = new Dictionary<Type, FsmState<T>>();
-        private bool m_Destroyed;
 
         public Fsm(string name, T owner, FsmState<T>[] states)
         {
@@ -63,11 +61,10 @@ namespace JYCommon
         public string Name { get; private set; }
         public T Owner { get; private set; }
         public FsmState<T> CurrentState { get; private set; }
-        public bool IsRunning { get { return CurrentState != null; } }
 
         public void Start<TState>() where TState : FsmState<T>
         {
-            if (IsRunning)
+            if (CurrentState != null)
             {
                 throw new InvalidOperationException("FSM '" + Name + "' is running, it can not start again.");
             }
@@ -92,7 +89,7 @@ namespace JYCommon
 
         public void Update(float elapseSeconds, float realElapseSeconds)
         {
-            if (CurrentState != null && !m_Destroyed)
+            if (CurrentState != null)
             {
                 CurrentState.OnUpdate(this, elapseSeconds, realElapseSeconds);
             }
@@ -100,7 +97,6 @@ namespace JYCommon
 
         public void Shutdown()
         {
-            m_Destroyed = true;
             if (CurrentState != null)
             {
                 CurrentState.OnLeave(this, true);

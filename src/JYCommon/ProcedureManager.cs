@@ -11,12 +11,6 @@ namespace JYCommon
     public class ProcedureManager : MonoBehaviour
     {
         public string entranceProcedure = "ObsaTo.ProcedureLaunch";
-        private IFsm<ProcedureManager> m_ProcedureFsm;
-
-        public ProcedureBase CurrentProcedure
-        {
-            get { return m_ProcedureFsm == null ? null : (ProcedureBase)m_ProcedureFsm.CurrentState; }
-        }
 
         private void Start()
         {
@@ -37,8 +31,8 @@ namespace JYCommon
             {
                 throw new InvalidOperationException("Entrance procedure '" + entranceProcedure + "' is invalid.");
             }
-            m_ProcedureFsm = AppManager.Fsm.CreateFsm("Procedure", this, procedures.ToArray());
-            ((Fsm<ProcedureManager>)m_ProcedureFsm).ChangeState(entrance);
+            IFsm<ProcedureManager> procedureFsm = AppManager.Fsm.CreateFsm("Procedure", this, procedures.ToArray());
+            ((Fsm<ProcedureManager>)procedureFsm).ChangeState(entrance);
         }
     }
 }

@@ -1,6 +1,5 @@
 using System;
 using System.IO;
-using System.Net;
 using System.Text;
 using System.Threading.Tasks;
 using Main.BugLog;
@@ -54,24 +53,8 @@ namespace ObsaTo.Cloud
                 WriteText(body, "Content-Type: text/plain\r\n\r\n");
                 body.Write(log, 0, log.Length);
                 WriteText(body, "\r\n--" + boundary + "--\r\n");
-                byte[] bytes = body.ToArray();
-
-                HttpWebRequest request = (HttpWebRequest)WebRequest.Create(url);
-                request.Method = FentaRoServerReportConfig.request_method;
-                request.ContentType = FentaRoServerReportConfig.request_pre_contentType + boundary.TrimStart('-');
-                request.Referer = FentaRoServerReportConfig.request_referer;
-                request.Timeout = 15000;
-                request.ReadWriteTimeout = 10000;
-                request.ContentLength = bytes.Length;
-                using (Stream stream = request.GetRequestStream())
-                {
-                    stream.Write(bytes, 0, bytes.Length);
-                }
-                using (HttpWebResponse response = (HttpWebResponse)request.GetResponse())
-                using (StreamReader reader = new StreamReader(response.GetResponseStream(), Encoding.UTF8))
-                {
-                    Debug.Log("UploadLocalLogToServer: " + reader.ReadToEnd());
-                }
+                Debug.Log("UploadLocalLogToServer: " + HttpHelper.PostMultipart(url, FentaRoServerReportConfig.request_method,
+                    FentaRoServerReportConfig.request_pre_contentType + boundary.TrimStart('-'), FentaRoServerReportConfig.request_referer, body.ToArray()));
             }
             catch (Exception e)
             {

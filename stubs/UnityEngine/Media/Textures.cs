@@ -183,8 +183,7 @@ namespace UnityEngine
                 }
         }
 
-        public bool LoadImage(byte[] data) => LoadImage(data, false);
-        public bool LoadImage(byte[] data, bool markNonReadable)
+        public bool LoadImage(byte[] data)
         {
             if (data == null || data.Length == 0) return false;
             Color32[] px; int w, h;
@@ -195,7 +194,6 @@ namespace UnityEngine
             mipmapCount = mipmapCount > 1 ? MipCount(w, h) : 1;
             m_Pixels = px;
             if (jpg) for (int i = 0; i < px.Length; i++) px[i].a = 255;
-            m_Readable = !markNonReadable;
             return true;
         }
         public byte[] EncodeToPNG() { CheckReadable(); return ImageCodec.Encode(this, ImageFormat.Png, HasAlpha(m_Format), 0); }
