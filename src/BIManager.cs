@@ -3,7 +3,7 @@ using BI;
 using UnityEngine;
 
 /// <summary>
-/// The analytics manager, a child of AppManager. It sends the launch report at
+/// The analytics manager, a child of AppManager. It points BILog at the data folder, sends the launch report at
 /// start, a heartbeat every BIConfig.heart_beat_frequency seconds and the face-check heartbeat every
 /// BIConfig.check_face_heart_beat_frequency seconds, and the quit report when the application quits.
 /// </summary>
@@ -11,6 +11,11 @@ public class BIManager : MonoBehaviour
 {
     private float m_StartTime;
     private int m_HeartBeatSeq;
+
+    private void Awake()
+    {
+        BILog.Instance().Init(FilePath.DataPath);
+    }
 
     private void Start()
     {

@@ -50,8 +50,7 @@ namespace Tests
 
             Type("Canvas/LoginVerCode/inputAccount", "13900002222");
             Click("Canvas/LoginVerCode/btnGetVerCode");
-            string code = (string)JObject.Parse(File.ReadAllText(Path.Combine(m_Server.State, "sms.json")))["13900002222"]["code"];
-            Assert.Contains("SMS to 13900002222: verification code " + code, File.ReadAllText(Path.Combine(m_Server.State, "server.log")));
+            string code = Regex.Matches(File.ReadAllText(Path.Combine(m_Server.State, "server.log")), @"SMS to 13900002222: verification code (\d+)").Cast<Match>().Last().Groups[1].Value;
             Find("Canvas/LoginVerCode/tgUserAgreement").GetComponent<Toggle>().isOn = true;
 
             Type("Canvas/LoginVerCode/inputVer1", code == "000000" ? "111111" : "000000");

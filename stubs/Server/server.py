@@ -28,17 +28,15 @@
 #   api.example, api-staging.example,      POST /rest/pc-client/live/mate/startUpConfig  data/startup_config.json
 #     test.api.example                     POST /rest/app/upgrade/check             built from data/versions.json
 #                                          POST /rest/pc-client/live/mate/file/upload  saves under <state>/uploads
-#                                          GET  /uploads/<name>                     an uploaded file back
 #   log-sdk.example                        POST /rest/wd/common/log/collect/misc2   BI reports, decoded to <state>/bi-events.jsonl
-#   id.portal.example, id.staging.example  POST /rest/app/login/sms/send            sends an SMS code (server log, <state>/sms.json)
+#   id.portal.example, id.staging.example  POST /rest/app/login/sms/send            sends an SMS code (to the server log)
 #                                          POST /rest/app/login/mobileCode          signs in mobile with its code
 #                                          POST /rest/app/token/get                 st token of a signed-in user (cookie)
 #                                          POST /rest/app/login/sns/code            signs in with a partner authorization code
 #   scan.portal.example                    POST /rest/pc-direct/qr/start|scanResult|acceptResult  portal QR login
-#   id.oauth.example, open.oauth.example   POST /rest/c/infra/ks/new/qr/start|scanResult|acceptResult  partner QR
+#   id.oauth.example                       POST /rest/c/infra/ks/new/qr/start|scanResult|acceptResult  partner QR
 #   the three above                        POST /stand-in/scan?token=T[&account=A][&action=cancel]  the phone
-#   images.example, imgs.cdn.example       GET  /avatar/<id>.png                    a user's avatar
-#   www.portal.example, www.staging.example GET /faceprivacy, /face-catcher         agreement and help pages
+#   images.example                         GET  /avatar/<id>.png                    a user's avatar
 import argparse
 import datetime
 import email.utils
@@ -141,9 +139,8 @@ class Request:
         self.headers = headers
         self.body = body
         self.form = {}
-        self.json = None
         self.files = []                   # dicts: field, filename, content_type, data (bytes)
-        self.text = None                  # the body as text when it is none of the above
+        self.text = None                  # the body as text when it is neither a form nor multipart
         self._parse_body()
 
     @property
@@ -151,8 +148,8 @@ class Request:
         return "%s://%s" % (self.scheme, self.host_header or self.host)
 
     def param(self, name, default=None):
-        """A field of the form, else of the JSON body, else of the query string."""
-        for source in (self.form, self.json if isinstance(self.json, dict) else {}, self.query):
+        """A field of the form, else of the query string."""
+        for source in (self.form, self.query):
             if name in source:
                 value = source[name]
                 return value[-1] if isinstance(value, list) else value
@@ -168,20 +165,12 @@ class Request:
         elif kind == "application/x-www-form-urlencoded":
             self.form = to_dict(urllib.parse.parse_qsl(self.body.decode("utf-8", "replace"), keep_blank_values=True))
         else:
-            text = self.body.decode("utf-8", "replace")
-            try:
-                self.json = json.loads(text)
-            except ValueError:
-                # Form bodies sent without their content type still read as forms.
-                if kind in ("", "text/plain") and re.match(r"^[^=&\s]+=[^&]*(&[^=&]+=[^&]*)*$", text.strip()):
-                    self.form = to_dict(urllib.parse.parse_qsl(text.strip(), keep_blank_values=True))
-                else:
-                    self.text = text[:65536]
+            self.text = self.body.decode("utf-8", "replace")[:65536]
 
     def record(self):
         return {
             "scheme": self.scheme, "method": self.method, "host": self.host, "path": self.path,
-            "query": self.query, "headers": self.headers, "form": self.form, "json": self.json,
+            "query": self.query, "headers": self.headers, "form": self.form,
             "files": [{"field": f["field"], "filename": f["filename"], "size": len(f["data"])} for f in self.files],
             "body": self.text,
         }
@@ -299,13 +288,6 @@ class Data:
                 self.materials[mat["id"]] = item
                 mats.append(item)
             self.catalogues.append({"kpn": cat["kpn"], "subBiz": cat["subBiz"], "materials": mats})
-        # Every other file of data/cdn is served too (e.g. the installer an update names).
-        for root, dirs, names in os.walk(self.cdn_dir):
-            for n in names:
-                full = os.path.join(root, n)
-                rel = os.path.relpath(full, self.cdn_dir).replace(os.sep, "/")
-                if rel not in self.files:
-                    self.files[rel] = (full,) + file_md5_size(full)
 
     def _json(self, name):
         with open(os.path.join(self.dir, name), encoding="utf-8") as f:
@@ -511,11 +493,6 @@ def safe_name(name):
 @route(API_HOSTS, "/rest/pc-client/live/mate/file/upload", methods=("POST",))
 def file_upload(req):
     files = [(f["filename"], f["data"]) for f in req.files]
-    if not files and "file" in req.form:  # a form-encoded upload carries the file's text in "file"
-        name = req.param("fileName") or req.param("filename") or req.param("name") or "upload.txt"
-        files = [(name, str(req.form["file"]).encode("utf-8"))]
-    if not files and req.text is not None:
-        files = [(req.param("fileName") or "upload.bin", req.body)]
     if not files:
         return error("no file")
     folder = os.path.join(STATE, "uploads")
@@ -527,18 +504,9 @@ def file_upload(req):
             stored = "%d-%s" % (n, safe_name(name))
             with open(os.path.join(folder, stored), "wb") as f:
                 f.write(data)
-            urls.append(req.base_url + "/uploads/" + urllib.parse.quote(stored))
-    return reply({"result": 1, "url": urls[0], "urls": urls},
+            urls.append(stored)
+    return reply({"result": 1, "files": urls},
                  note="saved %s" % ", ".join("%s (%d bytes)" % (n, len(d)) for n, d in files))
-
-
-@route(API_HOSTS, "/uploads/", methods=("GET", "HEAD"), prefix=True)
-def uploaded_file(req):
-    name = safe_name(urllib.parse.unquote(req.path[len("/uploads/"):]))
-    path = os.path.join(STATE, "uploads", name)
-    if not os.path.isfile(path):
-        return error("no upload " + name, 404)
-    return Reply(200, file_path=path, content_type=content_type_of(name), note="upload " + name)
 
 
 # ---------------------------------------------------------------------------------------------- analytics (BI)
@@ -593,8 +561,8 @@ def bi_collect(req):
 
 
 # ---------------------------------------------------------------------------------------------- sign-in (launcher)
-# The ID server signs in the account a request names: an SMS code it sends (written to the server log and to
-# <state>/sms.json, as the phone would show it), the portal's QR login, and the partner's OAuth QR login. The phone
+# The ID server signs in the account a request names: an SMS code it sends (written to the server log, as the
+# phone would show it), the portal's QR login, and the partner's OAuth QR login. The phone
 # that scans a QR code is played by POST /stand-in/scan?token=<qrLoginToken>[&account=NAME][&action=cancel].
 # A QR code lives QR_LIFE seconds; the scan and accept waits answer within that time, below the client's 15 s
 # request timeout.
@@ -605,9 +573,8 @@ import zlib
 
 ID_HOSTS = ("id.portal.example", "id.staging.example")
 SCAN_HOSTS = ("scan.portal.example",)
-OAUTH_HOSTS = ("id.oauth.example", "open.oauth.example")
-AVATAR_HOSTS = ("images.example", "imgs.cdn.example")
-PAGE_HOSTS = ("www.portal.example", "www.staging.example")
+OAUTH_HOSTS = ("id.oauth.example",)
+AVATAR_HOSTS = ("images.example",)
 QR_LIFE = 12
 SMS_LIFE = 300
 
@@ -659,10 +626,6 @@ def sms_send(req):
     code = "%06d" % secrets.randbelow(1000000)
     with LOGIN_LOCK:
         SMS_CODES[mobile] = (code, time.time())
-        codes = {m: {"code": c, "sent": datetime.datetime.fromtimestamp(t).isoformat(timespec="seconds")}
-                 for m, (c, t) in SMS_CODES.items()}
-        with open(os.path.join(STATE, "sms.json"), "w", encoding="utf-8") as f:
-            json.dump(codes, f, ensure_ascii=False, indent=1)
     LOGS.log("SMS to %s: verification code %s" % (mobile, code))
     return reply({"result": 0}, note="SMS code sent to %s" % mobile)
 
@@ -802,7 +765,9 @@ def stand_in_scan(req):
         qr = QR_CODES.get(token)
         if qr is None or time.time() >= qr["created"] + QR_LIFE:
             return refuse("no live QR code " + token)
-        account = req.param("account") or "qr-" + token[:6]
+        account = req.param("account")
+        if not account and req.param("action") != "cancel":
+            return refuse("name the account that scans: &account=NAME")
         qr["scanned"] = True
         if req.param("action") == "cancel":
             qr["canceled"] = True
@@ -821,13 +786,6 @@ def avatar(req):
     """A user's avatar: a plain 64x64 picture in a colour drawn from the path."""
     rgb = tuple(hashlib.md5(req.path.encode("utf-8")).digest()[:3])
     return Reply(200, png(64, 64, lambda x, y: rgb), content_type="image/png", note="avatar " + req.path)
-
-
-@route(PAGE_HOSTS, "/faceprivacy", methods=("GET",))
-@route(PAGE_HOSTS, "/face-catcher", methods=("GET",))
-def agreement_page(req):
-    body = "<!doctype html><title>%s</title><p>Stand-in page %s%s</p>" % (req.path, req.host, req.path)
-    return Reply(200, body.encode("utf-8"), content_type="text/html; charset=utf-8", note="page " + req.path)
 
 
 # ---------------------------------------------------------------------------------------------- HTTP handler
