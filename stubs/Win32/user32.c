@@ -122,7 +122,7 @@ EXPORT int32_t GetClassName(HWND hwnd, char *buffer, int32_t size)
     return (int32_t)strlen(buffer);
 }
 
-/* Class and title are matched without regard to case; a NULL or empty one matches any. */
+/* Class and title are matched without regard to case; a NULL or empty class and a NULL title match any. */
 EXPORT HWND FindWindow(const char *class_name, const char *title)
 {
     window_t *w = standin_window();

@@ -1,4 +1,4 @@
-/* Stand-in for the Windows API (not the real one): types and the window state shared by the stand-in's files. */
+/* Stand-in for the Windows API (not the real one): its types and the process's window. */
 #ifndef WIN32_STANDIN_H
 #define WIN32_STANDIN_H
 
@@ -8,11 +8,9 @@
 
 typedef int32_t BOOL;
 typedef intptr_t HWND;
-typedef int32_t HRESULT;
 
 #define TRUE 1
 #define FALSE 0
-#define E_FAIL ((HRESULT)0x80004005)
 
 typedef struct
 {
