@@ -56,7 +56,7 @@ namespace Player
             {
                 string line;
                 while ((line = Console.In.ReadLine()) != null) commands.Add(line);
-                commands.Add("quit");
+                commands.Add(null);
             }) { IsBackground = true }.Start();
 
             int waitUntil = 0;
@@ -68,6 +68,13 @@ namespace Player
                 if (waitUntil > 0 && Time.frameCount >= waitUntil) { Console.Out.WriteLine("frame " + Time.frameCount); waitUntil = 0; }
                 while (waitUntil == 0 && !Engine.QuitRequested && commands.TryTake(out string command))
                 {
+                    if (command == null)
+                    {
+                        // The end of input closes the window: the program ends even if it refuses to quit.
+                        if (!Engine.Quit()) Console.Out.WriteLine("end of input: the program refused to quit (wantsToQuit) and is closed anyway");
+                        Engine.QuitRequested = true;
+                        break;
+                    }
                     try { waitUntil = Run(command.Trim()); }
                     catch (Exception e) { Console.Out.WriteLine("error: " + e.Message); }
                 }
@@ -94,8 +101,7 @@ namespace Player
                 case "frames":
                     return Time.frameCount + int.Parse(rest);
                 case "quit":
-                    if (!Engine.Quit()) Console.Out.WriteLine("the program refused to quit (wantsToQuit); the window is closed anyway");
-                    Engine.QuitRequested = true;
+                    if (!Engine.Quit()) Console.Out.WriteLine("the program refused to quit (wantsToQuit)");
                     return 0;
                 case "click":
                     Click(Find(rest));

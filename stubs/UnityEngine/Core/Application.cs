@@ -35,7 +35,8 @@ namespace UnityEngine
         public static string version { get; internal set; } = "1.0.0";
         public static RuntimePlatform platform => RuntimePlatform.WindowsPlayer;
         public static int targetFrameRate { get; set; } = -1;
-        public static NetworkReachability internetReachability => NetworkReachability.ReachableViaLocalAreaNetwork;
+        public static NetworkReachability internetReachability => System.Net.NetworkInformation.NetworkInterface.GetIsNetworkAvailable()
+            ? NetworkReachability.ReachableViaLocalAreaNetwork : NetworkReachability.NotReachable;
         internal static readonly List<string> OpenedUrls = new List<string>();
 
         public static event Func<bool> wantsToQuit { add => s_WantsToQuit.Add(value); remove => s_WantsToQuit.Remove(value); }

@@ -30,7 +30,6 @@ namespace UnityEngine
         internal static bool QuitRequested;
         internal static Func<string, bool> SceneBuilder;
         internal static Func<string, GameObject> PrefabProvider;
-        internal static string ActiveScene = "";
 
         internal static void Register(GameObject go) => s_Objects.Add(go);
         internal static void Unregister(GameObject go) => s_Objects.Remove(go);
@@ -136,11 +135,6 @@ namespace UnityEngine
 
         // ---- scene building (the Player's stand-in for scene data) ----
         internal static void BeginLoad() { UseMainThreadContext(); Loading++; }
-        internal static void EndLoad(IEnumerable<GameObject> roots)
-        {
-            Loading--;
-            foreach (GameObject go in roots.ToArray()) Activate(go);
-        }
 
         // ---- frame ----
         static readonly System.Diagnostics.Stopwatch s_Clock = System.Diagnostics.Stopwatch.StartNew();
@@ -312,7 +306,6 @@ namespace UnityEngine
             {
                 s_SceneLoads.Remove(load);
                 foreach (GameObject root in Roots().ToArray()) if (!root.m_DontDestroy) root.DestroyNow();
-                ActiveScene = load.scene;
                 bool built = SceneBuilder != null && SceneBuilder(load.scene);
                 if (!built) Debug.LogError("Scene '" + load.scene + "' couldn't be loaded because it has not been added to the build settings");
                 load.op.Complete();

@@ -48,6 +48,7 @@ namespace UnityEngine
             try
             {
                 root = CopyTree(source, map);
+                root.name += "(Clone)";
                 foreach (var pair in map.ToArray())
                     if (pair.Key is Component from && !(from is Transform)) CopyFields(from, (Component)pair.Value, map);
                 if (parent != null) root.transform.SetParent(parent, worldSpace);
