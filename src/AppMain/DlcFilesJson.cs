@@ -45,7 +45,7 @@ namespace AppMain
     {
         private static DlcFiles data;
 
-        public static string GetFilePath() { return FilePath.DataPath + "/DlcFiles.json"; }
+        private static string GetFilePath() { return FilePath.DataPath + "/DlcFiles.json"; }
 
         public static DlcFiles Data
         {
@@ -80,7 +80,7 @@ namespace AppMain
             }
         }
 
-        public static void Instance2Json()
+        private static void Instance2Json()
         {
             try
             {

@@ -161,15 +161,18 @@ namespace Player
             var data = new PointerEventData(EventSystem.current);
             for (Transform t = target.transform; t != null; t = t.parent)
             {
-                var handlers = t.GetComponents<IPointerClickHandler>();
+                var handlers = Enabled<IPointerClickHandler>(t);
                 if (handlers.Length == 0) continue;
-                foreach (var h in t.GetComponents<IPointerDownHandler>()) h.OnPointerDown(data);
-                foreach (var h in t.GetComponents<IPointerUpHandler>()) h.OnPointerUp(data);
+                foreach (var h in Enabled<IPointerDownHandler>(t)) h.OnPointerDown(data);
+                foreach (var h in Enabled<IPointerUpHandler>(t)) h.OnPointerUp(data);
                 foreach (var h in handlers) h.OnPointerClick(data);
                 return;
             }
             throw new Exception(target.name + " does not handle clicks");
         }
+
+        // The handlers of an object that receive events: components that are active and enabled.
+        static T[] Enabled<T>(Transform t) => t.GetComponents<T>().Where(h => !(h is Behaviour b) || b.isActiveAndEnabled).ToArray();
 
         static void Tree(GameObject go, int depth)
         {

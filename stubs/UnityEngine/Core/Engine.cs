@@ -264,7 +264,7 @@ namespace UnityEngine
         internal static void StopCoroutine(MonoBehaviour owner, string method)
         {
             foreach (Coroutine c in s_Coroutines.ToArray())
-                if (c.m_Owner == owner && c.m_Root != null && c.m_Root.GetType().Name.Contains("<" + method + ">")) Finish(c);
+                if (c.m_Owner == owner && c.m_Method == method) Finish(c);
         }
         internal static void StopAllCoroutines(MonoBehaviour owner)
         {

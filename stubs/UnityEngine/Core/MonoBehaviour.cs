@@ -8,8 +8,13 @@ namespace UnityEngine
     {
         public Coroutine StartCoroutine(IEnumerator routine) => Engine.StartCoroutine(this, routine);
         public Coroutine StartCoroutine(string methodName) => StartCoroutine(methodName, null);
-        public Coroutine StartCoroutine(string methodName, object value) =>
-            StartCoroutine((IEnumerator)Engine.Call(this, methodName, value == null ? null : new[] { value }));
+        // Only a coroutine started by name can be stopped by name.
+        public Coroutine StartCoroutine(string methodName, object value)
+        {
+            Coroutine co = StartCoroutine((IEnumerator)Engine.Call(this, methodName, value == null ? null : new[] { value }));
+            if (co != null) co.m_Method = methodName;
+            return co;
+        }
         public void StopCoroutine(Coroutine routine) => Engine.StopCoroutine(this, routine, null);
         public void StopCoroutine(IEnumerator routine) => Engine.StopCoroutine(this, null, routine);
         public void StopCoroutine(string methodName) => Engine.StopCoroutine(this, methodName);

@@ -61,7 +61,7 @@ namespace UnityEngine
                 if (!go.activeInHierarchy) continue;
                 if (type.IsAssignableFrom(typeof(GameObject))) { found.Add(go); continue; }
                 foreach (Component c in go.m_Components)
-                    if (!c.m_Destroyed && type.IsInstanceOfType(c) && (!(c is Behaviour b) || b.enabled)) found.Add(c);
+                    if (!c.m_Destroyed && type.IsInstanceOfType(c)) found.Add(c);
             }
             return found.ToArray();
         }

@@ -91,9 +91,7 @@ namespace UnityEngine
                 foreach (Type k in chain)
                     foreach (FieldInfo f in k.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
                     {
-                        if (f.IsInitOnly || f.IsNotSerialized || f.IsDefined(typeof(NonSerializedAttribute), false)) continue;
-                        if (!f.IsPublic && !f.IsDefined(typeof(SerializeField), false)) continue;
-                        if (!Supported(f.FieldType) || list.Any(g => g.Name == f.Name)) continue;
+                        if (!Cloner.IsSerialized(f) || !Supported(f.FieldType) || list.Any(g => g.Name == f.Name)) continue;
                         list.Add(f);
                     }
                 return s_Fields[type] = list.ToArray();

@@ -261,28 +261,11 @@ namespace UnityEngine.EventSystems
         public virtual bool ShouldActivateModule() => enabled && gameObject.activeInHierarchy;
     }
 
-    // Keeps the mouse pointer's data up to date each frame from its input (or inputOverride).
+    // Raycasts hit nothing on the blank renderer, so the pointer reaches no object: the Player's commands send the
+    // clicks and keys to their targets.
     public class StandaloneInputModule : BaseInputModule
     {
-        [NonSerialized] PointerEventData m_Pointer;
         protected StandaloneInputModule() { }
-        protected override void Awake() { base.Awake(); m_Pointer = null; }
-        internal PointerEventData pointerData => m_Pointer;
-
-        public override void Process()
-        {
-            BaseInput inp = input;
-            if (m_Pointer == null) m_Pointer = new PointerEventData(eventSystem) { pointerId = -1, position = inp.mousePosition };
-            Vector2 pos = inp.mousePosition;
-            m_Pointer.delta = pos - m_Pointer.position;
-            m_Pointer.position = pos;
-            m_Pointer.scrollDelta = inp.mouseScrollDelta;
-            if (inp.GetMouseButtonDown(0))
-            {
-                m_Pointer.pressPosition = pos;
-                m_Pointer.clickTime = Time.unscaledTime;
-                m_Pointer.eligibleForClick = true;
-            }
-        }
+        public override void Process() { }
     }
 }

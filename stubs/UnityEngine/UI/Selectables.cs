@@ -151,15 +151,18 @@ namespace UnityEngine.UI
             }
         }
 
-        // In a group that does not allow all toggles off, the last toggle that is on stays on.
+        // In a group that does not allow all toggles off, the last toggle that is on stays on (and says so).
         void Set(bool value, bool sendCallback)
         {
             if (m_IsOn == value) return;
             m_IsOn = value;
             if (m_Group != null && m_Group.isActiveAndEnabled && IsActive())
             {
-                if (!m_IsOn && !m_Group.allowSwitchOff && !m_Group.AnyTogglesOn()) { m_IsOn = true; return; }
-                if (m_IsOn) m_Group.NotifyToggleOn(this, sendCallback);
+                if (m_IsOn || (!m_Group.AnyTogglesOn() && !m_Group.allowSwitchOff))
+                {
+                    m_IsOn = true;
+                    m_Group.NotifyToggleOn(this, sendCallback);
+                }
             }
             if (sendCallback) onValueChanged.Invoke(m_IsOn);
         }

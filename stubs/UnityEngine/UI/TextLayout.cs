@@ -55,7 +55,7 @@ namespace UnityEngine
         public TextGenerator(int initialCapacity) { }
 
         public int characterCount { get; private set; }
-        // Every character counts as visible (the stand-in does not truncate to the rectangle).
+        // The characters of the lines that fit the extents' height when vertical overflow truncates.
         public int characterCountVisible { get; private set; }
         public int lineCount => m_Lines.Count;
 
@@ -64,8 +64,11 @@ namespace UnityEngine
             m_Lines.Clear();
             string shown = Visible(str, settings.richText);
             characterCount = shown.Length;
-            characterCountVisible = shown.Length;
             m_Lines.AddRange(Lines(shown, settings));
+            int fit = settings.verticalOverflow == VerticalWrapMode.Truncate && settings.generationExtents.y > 0
+                ? (int)(settings.generationExtents.y / LineHeight(settings)) : m_Lines.Count;
+            characterCountVisible = fit >= m_Lines.Count ? shown.Length : 0;
+            for (int i = 0; i < fit && fit < m_Lines.Count; i++) characterCountVisible += m_Lines[i].Length;
             return true;
         }
         public void Invalidate() { m_Lines.Clear(); characterCount = characterCountVisible = 0; }
@@ -100,13 +103,16 @@ namespace UnityEngine
             return w;
         }
 
-        // Breaks at newlines, and when wrapping is on, wherever the next character would pass the width of the extents.
+        // Breaks after newlines (a line keeps its '\n'), and when wrapping is on, wherever the next character would pass
+        // the width of the extents.
         static List<string> Lines(string shown, TextGenerationSettings s)
         {
             var lines = new List<string>();
             float max = s.horizontalOverflow == HorizontalWrapMode.Wrap && s.generationExtents.x > 0 ? s.generationExtents.x : float.MaxValue;
-            foreach (string raw in shown.Split('\n'))
+            string[] raws = shown.Split('\n');
+            for (int r = 0; r < raws.Length; r++)
             {
+                string raw = raws[r];
                 var cur = new StringBuilder();
                 float w = 0;
                 foreach (char c in raw)
@@ -117,6 +123,7 @@ namespace UnityEngine
                     cur.Append(c);
                     w += cw;
                 }
+                if (r < raws.Length - 1) cur.Append('\n');
                 lines.Add(cur.ToString());
             }
             return lines;
