@@ -63,6 +63,7 @@ namespace Tests
             StopStartUp();
 
             Assert.Equal("用户2222", TextOf("Canvas/LoginStartUp/textUserName"));
+            AssertServedAvatar();
             JObject saved = JObject.Parse(File.ReadAllText(Path.Combine(dir, "UserSet.json")));
             Assert.Equal("13900002222", (string)saved["user"]["account"]);
             Assert.False(string.IsNullOrEmpty((string)saved["user"]["stSecurity"]));
@@ -101,6 +102,7 @@ namespace Tests
             Until(() => Active("Canvas/LoginStartUp"));
             StopStartUp();
             Assert.Equal(account, TextOf("Canvas/LoginStartUp/textUserName"));
+            AssertServedAvatar();
             Assert.Equal(account, UserData.data.user.name);
             Assert.False(string.IsNullOrEmpty(UserData.data.user.stToken));
         }
@@ -245,6 +247,14 @@ namespace Tests
         }
 
         static bool Active(string path) => Find(path).activeInHierarchy;
+
+        // The start-up panel shows the avatar that the stand-in served: a 64x64 picture.
+        static void AssertServedAvatar()
+        {
+            Sprite avatar = Find("Canvas/LoginStartUp/imgAvatar").GetComponent<Image>().sprite;
+            Assert.Equal(64, avatar.texture.width);
+            Assert.Equal(64, avatar.texture.height);
+        }
 
         static string TextOf(string path) => Find(path).GetComponent<Text>().text;
 

@@ -11,7 +11,7 @@
 #   tls/server.crt, tls/server.key  self-signed certificate made with openssl at the first start, with every
 #                                   name of the hosts file as subjectAltName (made again when that list changes)
 #   requests.jsonl                  one JSON line per request: what the code sent (time, scheme, method, host,
-#                                   path, query, headers, form, json, files, body) and the status answered
+#                                   path, query, headers, form, files, body) and the status answered
 #   server.log                      what the server answered (also on stdout)
 #   uploads/                        files received by the log upload
 #   bi-events.jsonl                 one JSON line per BI report received by the log collector (name, params, user id)
@@ -841,7 +841,7 @@ class Handler(BaseHTTPRequestHandler):
         entry.update(req.record())
         entry["status"] = rep.status
         LOGS.record(entry)
-        params = req.form or (req.json if isinstance(req.json, dict) else None) or req.query
+        params = req.form or req.query
         LOGS.log("%s %s://%s%s%s -> %d %s%s" % (
             req.method, self.scheme, host, path,
             (" " + "&".join("%s=%s" % (k, str(v)[:60]) for k, v in params.items())) if params else "",

@@ -206,7 +206,12 @@ namespace UnityEngine
     public static class ImageConversion
     {
         public static bool LoadImage(this Texture2D tex, byte[] data) => tex.LoadImage(data);
-        public static bool LoadImage(this Texture2D tex, byte[] data, bool markNonReadable) => tex.LoadImage(data, markNonReadable);
+        public static bool LoadImage(this Texture2D tex, byte[] data, bool markNonReadable)
+        {
+            if (!tex.LoadImage(data)) return false;
+            if (markNonReadable) tex.Apply(false, true);
+            return true;
+        }
         public static byte[] EncodeToPNG(this Texture2D tex) => tex.EncodeToPNG();
         public static byte[] EncodeToJPG(this Texture2D tex) => tex.EncodeToJPG();
         public static byte[] EncodeToJPG(this Texture2D tex, int quality) => tex.EncodeToJPG(quality);
