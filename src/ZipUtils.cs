@@ -53,4 +53,32 @@ public static class ZipUtils
             return false;
         }
     }
+    /// <summary>
+    /// Packs every file under srcDir into a new zipFile (replacing one that is there), with paths relative to
+    /// srcDir. Returns false, with the error logged, when srcDir does not exist or the archive cannot be written.
+    /// </summary>
+    public static bool ZipPath(string srcDir, string zipFile)
+    {
+        try
+        {
+            if (!Directory.Exists(srcDir))
+            {
+                Debug.LogError("ZipUtils.ZipPath: no folder " + srcDir);
+                return false;
+            }
+            string dir = Path.GetDirectoryName(Path.GetFullPath(zipFile));
+            Directory.CreateDirectory(dir);
+            if (File.Exists(zipFile))
+            {
+                File.Delete(zipFile);
+            }
+            ZipFile.CreateFromDirectory(srcDir, zipFile, CompressionLevel.Optimal, false);
+            return true;
+        }
+        catch (Exception e)
+        {
+            Debug.LogError("ZipUtils.ZipPath " + srcDir + ": " + e);
+            return false;
+        }
+    }
 }

@@ -39,6 +39,11 @@ namespace AppMain
 
         public bool usePhysics;
 
+        /// <summary>
+        /// The model's parameters and their expression mapping (Live2DBSMapperUtility fills it).
+        /// </summary>
+        public RuntimeConfig runtimeConfigInfo = new RuntimeConfig();
+
         public List<SpecialAction> specialActionsSet = new List<SpecialAction>();
 
         public List<SpecialPose> specialPosesSet = new List<SpecialPose>();

@@ -16,6 +16,9 @@
 #   uploads/                        files received by the log upload
 #   bi-events.jsonl                 one JSON line per BI report received by the log collector (name, params, user id)
 #   cdn/                            zips packed at start from folders of data/cdn
+#   cloud/                          upload tokens (tokens.json), the bytes sent under each (<token>.<fileType>) and the
+#                                   users' cloud models (models.json: userId -> resId -> record)
+#   talking-head/                   portraits made (<id>.png) and portraits.json (next id, owner of each id, choices)
 #
 # Routes dispatch on (Host header, path); both ports serve every route; an unknown route answers 404 and is
 # logged. To add a route, write a function taking a Request and returning reply(...), and decorate it with
@@ -28,6 +31,16 @@
 #   api.example, api-staging.example,      POST /rest/pc-client/live/mate/startUpConfig  data/startup_config.json
 #     test.api.example                     POST /rest/app/upgrade/check             built from data/versions.json
 #                                          POST /rest/pc-client/live/mate/file/upload  saves under <state>/uploads
+#                                          (below, under /rest/pc-client/live/mate; a user is the form's userId)
+#                                          POST /file/uploadToken                   a token for one upload (fileType, bizName)
+#                                          POST /file/cdnUpload?token=T             stores the body as <state>/cloud/T.<fileType>
+#                                          POST /cloud/uploadEnable                 true while the user has < data/cloud.json maxModels
+#                                          POST /cloud/upload|modify|remove         the user's models in <state>/cloud/models.json
+#                                          POST /cloud/detail                       {resourceUrl, resourceConfig} of a model
+#                                          GET  /cloud/file/<token>.<fileType>      an uploaded file (Range honoured)
+#                                          POST /talkingHead/download               `count` new portraits {code, msg, data [{id, url}]}
+#                                          GET  /talkingHead/portrait/<id>.png      a portrait made by the download
+#                                          POST /talkingHead/select                 records the chosen ids of the user's portraits
 #   log-sdk.example                        POST /rest/wd/common/log/collect/misc2   BI reports, decoded to <state>/bi-events.jsonl
 #   id.portal.example, id.staging.example  POST /rest/app/login/sms/send            sends an SMS code (to the server log)
 #                                          POST /rest/app/login/mobileCode          signs in mobile with its code
@@ -164,6 +177,8 @@ class Request:
             self.form, self.files = parse_multipart(self.body, ctype)
         elif kind == "application/x-www-form-urlencoded":
             self.form = to_dict(urllib.parse.parse_qsl(self.body.decode("utf-8", "replace"), keep_blank_values=True))
+        elif kind == "application/octet-stream":  # raw file bytes: recorded by size, not as text
+            self.files = [{"field": "", "filename": "", "content_type": kind, "data": self.body}]
         else:
             self.text = self.body.decode("utf-8", "replace")[:65536]
 
@@ -264,6 +279,8 @@ class Data:
         self.packed_dir = os.path.join(state, "cdn")
         self.startup = self._json("startup_config.json")
         self.versions = self._json("versions.json")
+        self.cloud = self._json("cloud.json")
+        self.talking_head = self._json("talking_head.json")
         m = self._json("materials.json")
         self.material_hosts = {h.lower(): env for h, env in m["hosts"].items()}
         self.cdn_bases = list(m["cdn"])
@@ -788,6 +805,317 @@ def avatar(req):
     return Reply(200, png(64, 64, lambda x, y: rgb), content_type="image/png", note="avatar " + req.path)
 
 
+# ---------------------------------------------------------------------------------------------- cloud models
+# A model goes up in three steps: a token per file (/file/uploadToken), the file's bytes under its token
+# (/file/cdnUpload), then the record naming both tokens (/cloud/upload). A token takes one upload, and its file
+# belongs to one record. Answers are {"result": 1, "data": ...} or error(msg), as HttpHelper.MateData reads them.
+
+MATE = "/rest/pc-client/live/mate"
+CLOUD_LOCK = threading.Lock()
+
+
+def load_json(path, default):
+    if not os.path.isfile(path):
+        return default
+    with open(path, encoding="utf-8") as f:
+        return json.load(f)
+
+
+def save_json(path, obj):
+    os.makedirs(os.path.dirname(path), exist_ok=True)
+    with open(path + ".tmp", "w", encoding="utf-8") as f:
+        json.dump(obj, f, ensure_ascii=False, indent=1)
+    os.replace(path + ".tmp", path)
+
+
+def cloud_path(*names):
+    return os.path.join(STATE, "cloud", *names)
+
+
+def cloud_file_url(req, record):
+    """The URL that serves a token's file (GET /cloud/file/<token>.<fileType>)."""
+    return req.base_url + MATE + "/cloud/file/" + record["file"]
+
+
+def user_models(req):
+    """(all models, this user's models by resId), or (None, None) when the request names no user."""
+    user = req.param("userId") or ""
+    if not user:
+        return None, None
+    models = load_json(cloud_path("models.json"), {})
+    return models, models.setdefault(user, {})
+
+
+def take_token(tokens, token, file_type, user):
+    """The uploaded, still unattached token of the user and file type, or an error message."""
+    t = tokens.get(token or "")
+    if t is None or t["userId"] != user:
+        return "unknown token %s" % token
+    if t["fileType"] != file_type:
+        return "token %s is for a %s file, not %s" % (token, t["fileType"], file_type)
+    if "size" not in t:
+        return "nothing uploaded under token %s" % token
+    if t.get("resId"):
+        return "token %s already belongs to model %s" % (token, t["resId"])
+    return None
+
+
+def drop_file(tokens, token):
+    t = tokens.pop(token, None)
+    if t and os.path.isfile(cloud_path(t["file"])):
+        os.remove(cloud_path(t["file"]))
+
+
+@route(API_HOSTS, MATE + "/file/uploadToken", methods=("POST",))
+def upload_token(req):
+    file_type, biz, user = req.param("fileType") or "", req.param("bizName") or "", req.param("userId") or ""
+    if not re.match(r"^[A-Za-z0-9]{1,8}$", file_type):
+        return error("bad fileType %r" % file_type)
+    if not biz:
+        return error("bizName missing")
+    if not user:
+        return error("请先登录")
+    token = secrets.token_hex(16)
+    with CLOUD_LOCK:
+        tokens = load_json(cloud_path("tokens.json"), {})
+        tokens[token] = {"fileType": file_type.lower(), "bizName": biz, "userId": user, "created": int(time.time()),
+                         "file": "%s.%s" % (token, file_type.lower())}
+        save_json(cloud_path("tokens.json"), tokens)
+    return reply({"result": 1, "data": token}, note="%s token %s for %s of %s" % (file_type, token, biz, user))
+
+
+@route(API_HOSTS, MATE + "/file/cdnUpload", methods=("POST",))
+def cdn_upload(req):
+    token = req.param("token") or ""
+    if not req.body:
+        return error("empty file")
+    with CLOUD_LOCK:
+        tokens = load_json(cloud_path("tokens.json"), {})
+        t = tokens.get(token)
+        if t is None:
+            return error("unknown token %s" % token)
+        if "size" in t:
+            return error("token %s was used already" % token)
+        with open(cloud_path(t["file"]), "wb") as f:
+            f.write(req.body)
+        t["size"], t["md5"] = len(req.body), hashlib.md5(req.body).hexdigest()
+        save_json(cloud_path("tokens.json"), tokens)
+    return reply({"result": 1, "data": {"token": token, "url": cloud_file_url(req, t), "size": t["size"],
+                                        "md5": t["md5"]}},
+                 note="stored %s (%d bytes)" % (t["file"], t["size"]))
+
+
+@route(API_HOSTS, MATE + "/cloud/file/", methods=("GET", "HEAD"), prefix=True)
+def cloud_file(req):
+    name = req.path.rsplit("/", 1)[-1]
+    with CLOUD_LOCK:
+        t = load_json(cloud_path("tokens.json"), {}).get(name.split(".")[0])
+    if t is None or t["file"] != name or "size" not in t:
+        return error("no file " + name, 404)
+    return Reply(200, file_path=cloud_path(name), content_type=content_type_of(name),
+                 note="cloud file %s (%d bytes)" % (name, t["size"]))
+
+
+@route(API_HOSTS, MATE + "/cloud/uploadEnable", methods=("POST",))
+def cloud_upload_enable(req):
+    with CLOUD_LOCK:
+        _, mine = user_models(req)
+    if mine is None:
+        return error("请先登录")
+    limit = DATA.cloud["maxModels"]
+    return reply({"result": 1, "data": len(mine) < limit}, note="%d of %d model(s)" % (len(mine), limit))
+
+
+@route(API_HOSTS, MATE + "/cloud/upload", methods=("POST",))
+def cloud_upload(req):
+    p = {k: req.param(k) or "" for k in ("resId", "name", "resType", "iconToken", "zipToken", "resourceConfig", "version")}
+    missing = [k for k, v in p.items() if not v]
+    if missing:
+        return error("missing " + ", ".join(missing))
+    try:
+        json.loads(p["resourceConfig"])
+    except ValueError:
+        return error("resourceConfig is not JSON")
+    with CLOUD_LOCK:
+        models, mine = user_models(req)
+        if mine is None:
+            return error("请先登录")
+        user = req.param("userId")
+        if p["resId"] not in mine and len(mine) >= DATA.cloud["maxModels"]:
+            return error("云端模型数量已达到上限")
+        tokens = load_json(cloud_path("tokens.json"), {})
+        problem = take_token(tokens, p["iconToken"], "png", user) or take_token(tokens, p["zipToken"], "zip", user)
+        if problem:
+            return error(problem)
+        old = mine.get(p["resId"])
+        if old:  # uploaded again: the new files replace the old ones
+            drop_file(tokens, old["iconToken"])
+            drop_file(tokens, old["zipToken"])
+        for k in ("iconToken", "zipToken"):
+            tokens[p[k]]["resId"] = p["resId"]
+        now = int(time.time())
+        mine[p["resId"]] = dict(p, created=old["created"] if old else now, modified=now)
+        icon_url = cloud_file_url(req, tokens[p["iconToken"]])
+        save_json(cloud_path("tokens.json"), tokens)
+        save_json(cloud_path("models.json"), models)
+    return reply({"result": 1, "data": {"resId": p["resId"], "iconUrl": icon_url}},
+                 note="%s model %s (%s) of %s, %d in all" % ("replaced" if old else "new", p["resId"], p["resType"],
+                                                             user, len(mine)))
+
+
+@route(API_HOSTS, MATE + "/cloud/modify", methods=("POST",))
+def cloud_modify(req):
+    res_id = req.param("resId") or ""
+    with CLOUD_LOCK:
+        models, mine = user_models(req)
+        if mine is None:
+            return error("请先登录")
+        model = mine.get(res_id)
+        if model is None:
+            return error("unknown resId %s" % res_id)
+        changed = []
+        config, icon, name = req.param("resourceConfig"), req.param("iconToken"), req.param("name")
+        if config is not None:
+            try:
+                json.loads(config)
+            except ValueError:
+                return error("resourceConfig is not JSON")
+            model["resourceConfig"] = config
+            changed.append("resourceConfig")
+        tokens = load_json(cloud_path("tokens.json"), {})
+        if icon is not None and icon != model["iconToken"]:
+            problem = take_token(tokens, icon, "png", req.param("userId"))
+            if problem:
+                return error(problem)
+            drop_file(tokens, model["iconToken"])
+            tokens[icon]["resId"], model["iconToken"] = res_id, icon
+            changed.append("icon")
+        if name:
+            model["name"] = name
+            changed.append("name")
+        model["modified"] = int(time.time())
+        save_json(cloud_path("tokens.json"), tokens)
+        save_json(cloud_path("models.json"), models)
+    return reply({"result": 1, "data": {"resId": res_id, "name": model["name"]}},
+                 note="model %s: %s" % (res_id, ", ".join(changed) or "nothing changed"))
+
+
+@route(API_HOSTS, MATE + "/cloud/remove", methods=("POST",))
+def cloud_remove(req):
+    res_id = req.param("resId") or ""
+    with CLOUD_LOCK:
+        models, mine = user_models(req)
+        if mine is None:
+            return error("请先登录")
+        model = mine.pop(res_id, None)
+        if model is None:
+            return error("unknown resId %s" % res_id)
+        tokens = load_json(cloud_path("tokens.json"), {})
+        drop_file(tokens, model["iconToken"])
+        drop_file(tokens, model["zipToken"])
+        save_json(cloud_path("tokens.json"), tokens)
+        save_json(cloud_path("models.json"), models)
+    return reply({"result": 1, "data": {"resId": res_id}}, note="removed model %s, %d left" % (res_id, len(mine)))
+
+
+@route(API_HOSTS, MATE + "/cloud/detail", methods=("POST",))
+def cloud_detail(req):
+    res_id = req.param("resId") or ""
+    with CLOUD_LOCK:
+        _, mine = user_models(req)
+        if mine is None:
+            return error("请先登录")
+        model = mine.get(res_id)
+        if model is None:
+            return error("unknown resId %s" % res_id)
+        url = cloud_file_url(req, load_json(cloud_path("tokens.json"), {})[model["zipToken"]])
+    return reply({"result": 1, "data": {"resourceUrl": url, "resourceConfig": model["resourceConfig"],
+                                        "name": model["name"], "resType": model["resType"], "version": model["version"]}},
+                 note="model %s -> %s" % (res_id, url))
+
+
+# ---------------------------------------------------------------------------------------------- talking-head portraits
+# /talkingHead/download makes `count` new portraits, each a PNG drawn from its own random seed and kept as
+# <state>/talking-head/<id>.png; the answer is {code: 0, msg, data [{id, url}]} (code 1 and no data when refused).
+
+TALKING_LOCK = threading.Lock()
+
+
+def talking_path(*names):
+    return os.path.join(STATE, "talking-head", *names)
+
+
+def portrait(seed, size):
+    """A plain portrait: a head (skin tone) with two eyes and a mouth on a coloured background, all from the seed."""
+    d = hashlib.sha256(seed).digest()
+    back, skin, eye = tuple(d[0:3]), (200 + d[3] % 56, 150 + d[4] % 70, 110 + d[5] % 70), tuple(b // 4 for b in d[6:9])
+    c, r = size / 2.0, size * (0.30 + d[9] % 10 / 100.0)
+
+    def pixel(x, y):
+        dx, dy = x - c, y - c
+        if (dx / 0.8) ** 2 + dy ** 2 > r * r:
+            return back
+        ex, ey = abs(dx) - r * 0.3, dy + r * 0.2
+        if ex * ex + ey * ey < (r * 0.1) ** 2 or (abs(dx) < r * 0.3 and abs(dy - r * 0.45) < r * 0.05):
+            return eye
+        return skin
+    return png(size, size, pixel)
+
+
+@route(API_HOSTS, MATE + "/talkingHead/download", methods=("POST",))
+def talking_head_download(req):
+    limit = DATA.talking_head["maxCount"]
+    try:
+        count = int(req.param("count") or "")
+    except ValueError:
+        count = 0
+    if not 1 <= count <= limit:
+        return reply({"code": 1, "msg": "count must be 1..%d" % limit, "data": []}, note="refused count %s" % req.param("count"))
+    user = req.param("userId") or ""
+    items = []
+    with TALKING_LOCK:
+        book = load_json(talking_path("portraits.json"), {"next": 1, "portraits": {}, "selected": {}})
+        for _ in range(count):
+            pid = book["next"]
+            book["next"] += 1
+            with open(talking_path("%d.png" % pid), "wb") as f:
+                f.write(portrait(secrets.token_bytes(16), DATA.talking_head["size"]))
+            book["portraits"][str(pid)] = {"userId": user, "created": int(time.time())}
+            items.append({"id": pid, "url": req.base_url + MATE + "/talkingHead/portrait/%d.png" % pid})
+        save_json(talking_path("portraits.json"), book)
+    return reply({"code": 0, "msg": "ok", "data": items},
+                 note="%d portrait(s) for %s: ids %s" % (count, user or "-", [i["id"] for i in items]))
+
+
+@route(API_HOSTS, MATE + "/talkingHead/portrait/", methods=("GET", "HEAD"), prefix=True)
+def talking_head_portrait(req):
+    name = req.path.rsplit("/", 1)[-1]
+    with TALKING_LOCK:
+        book = load_json(talking_path("portraits.json"), {"portraits": {}})
+    if not re.match(r"^\d+\.png$", name) or name[:-4] not in book["portraits"]:
+        return error("no portrait " + name, 404)
+    return Reply(200, file_path=talking_path(name), content_type="image/png", note="portrait " + name)
+
+
+@route(API_HOSTS, MATE + "/talkingHead/select", methods=("POST",))
+def talking_head_select(req):
+    user = req.param("userId") or ""
+    try:
+        ids = [int(x) for x in (req.param("ids") or "").split(",") if x.strip()]
+    except ValueError:
+        return reply({"code": 1, "msg": "bad ids %r" % req.param("ids")}, note="refused ids %r" % req.param("ids"))
+    with TALKING_LOCK:
+        book = load_json(talking_path("portraits.json"), {"next": 1, "portraits": {}, "selected": {}})
+        unknown = [i for i in ids if book["portraits"].get(str(i), {}).get("userId") != user]
+        if not ids or unknown:
+            msg = "unknown portrait ids %s" % unknown if ids else "no ids"
+            return reply({"code": 1, "msg": msg}, note="refused: " + msg)
+        chosen = book["selected"].setdefault(user, [])
+        chosen.extend(i for i in ids if i not in chosen)
+        save_json(talking_path("portraits.json"), book)
+    return reply({"code": 0, "msg": "ok", "data": {"ids": ids}}, note="%s chose %s" % (user or "-", ids))
+
+
 # ---------------------------------------------------------------------------------------------- HTTP handler
 
 class Handler(BaseHTTPRequestHandler):
@@ -967,7 +1295,8 @@ def main():
     args = ap.parse_args()
 
     STATE = os.path.abspath(args.state)
-    os.makedirs(STATE, exist_ok=True)
+    for sub in ("cloud", "talking-head"):
+        os.makedirs(os.path.join(STATE, sub), exist_ok=True)
     LOGS = Logs(STATE)
     hosts = read_hosts(args.hosts)
     try:
