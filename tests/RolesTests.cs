@@ -1,0 +1,56 @@
+using System.IO;
+using AppMain;
+using Login;
+using Xunit;
+
+namespace Tests
+{
+    // Roles (issue 13) in the menu program as it runs (MenuStartTests.Start: AppManager with its toasts), against the web
+    // services' stand-in.
+    public class RolesTests : IClassFixture<ServerStandIn>, System.IDisposable
+    {
+        readonly ServerStandIn m_Server;
+        public RolesTests(ServerStandIn server) { m_Server = server; }
+        public void Dispose() => MenuStartTests.End();
+
+        // Job: upload a model to the cloud, download it back, remove it. Removing it again is refused by the server.
+        [Fact]
+        public void UploadDownloadAndRemoveACloudModel()
+        {
+            MenuStartTests.Start(m_Server, dir =>
+            {
+                UserData.Json2Instance();
+                UserData.data.user = new User { id = "323456789", name = "gina", stToken = "st" };
+                UserData.Instance2Json();
+            });
+            MenuStartTests.Until(() => MenuStartTests.Entered.Contains("ProcedureDefault"));
+            var role = new VRMRole { id = "vrm-1", modelAddress = "vrm-1", name = "mine" };
+            Directory.CreateDirectory(role.GetDir());
+            File.WriteAllText(Path.Combine(role.GetDir(), "model.vrm"), "glTF model");
+            role.icon = Path.Combine(role.GetDir(), "icon.png");
+            File.WriteAllBytes(role.icon, new UnityEngine.Texture2D(4, 4).EncodeToPNG());
+
+            BaseRoleJson done = null;
+            bool failed = false;
+            CloudRoleHelper.UploadModelToCloud(role, r => done = r, r => failed = true);
+            MenuStartTests.Until(() => done != null || failed);
+            Assert.False(failed);
+            Assert.True(role.isCloud);
+
+            Directory.Delete(role.GetDir(), true);
+            done = null;
+            CloudRoleHelper.DownlaodModel(role, r => done = r, r => failed = true);
+            MenuStartTests.Until(() => done != null || failed);
+            Assert.False(failed);
+            Assert.Equal("glTF model", File.ReadAllText(Path.Combine(done.GetDir(), "model.vrm")));
+            Assert.Equal("mine", done.name);
+
+            done = null;
+            CloudRoleHelper.RemoveModelFromCloud(role, r => done = r, r => failed = true);
+            MenuStartTests.Until(() => done != null || failed);
+            Assert.False(role.isCloud);
+            CloudRoleHelper.RemoveModelFromCloud(role, r => done = null, r => failed = true);
+            MenuStartTests.Until(() => failed);
+        }
+    }
+}
