@@ -2,6 +2,7 @@
 #ifndef WIN32_STANDIN_H
 #define WIN32_STANDIN_H
 
+#include <stddef.h>
 #include <stdint.h>
 
 #define EXPORT __attribute__((visibility("default")))
@@ -35,5 +36,15 @@ typedef struct
 /* This process's window, made on first use; NULL for a handle that is not it. */
 window_t *standin_window(void);
 window_t *standin_window_of(HWND hwnd);
+
+/* The answer the user of a file or folder dialog gives (dialog.c): 1 with the chosen path in answer, 0 when the
+   user cancels. */
+typedef enum
+{
+    DIALOG_OPEN,
+    DIALOG_SAVE,
+    DIALOG_FOLDER
+} dialog_kind;
+int dialog_answer(dialog_kind kind, char *answer, size_t size);
 
 #endif
