@@ -13,6 +13,38 @@ namespace Tests
         public RolesTests(ServerStandIn server) { m_Server = server; }
         public void Dispose() => MenuStartTests.End();
 
+        // Job: restore the saved scene: a picture scene shows its picture behind the avatar; a video scene plays its video,
+        // which hides the picture once it is ready.
+        [Fact]
+        public void SavedSceneShowsItsPictureOrVideo()
+        {
+            TestData.NewDataPath();
+            var table = new Player.SceneTable(Path.Combine(m_Server.ServerDir, "..", "Player", "scenes.txt"));
+            UnityEngine.Engine.PrefabProvider = table.Prefab;
+            SceneData.Json2Instance();
+            var beach = new Scene { name = "beach" };
+            var film = new Scene { name = "film", mediaType = Scene.SceneMediaType.Video.ToString() };
+            SceneData.data.scenes.Add(beach);
+            SceneData.data.scenes.Add(film);
+            Directory.CreateDirectory(beach.dir);
+            File.WriteAllBytes(beach.mediaPath, new UnityEngine.Texture2D(8, 4).EncodeToPNG());
+            Directory.CreateDirectory(film.dir);
+            File.WriteAllBytes(film.mediaPath, new byte[16]);
+
+            ScenesManager.curIndex = -1;
+            ScenesManager.ActiveScene(0);
+            Assert.Equal("beach", ScenesManager.curName);
+            Assert.Equal(8, BackgroundCanvas.bkg.sprite.texture.width);
+            Assert.True(BackgroundCanvas.bkg.gameObject.activeSelf);
+            Assert.False(BackgroundCanvas.disPlayer.gameObject.activeSelf);
+
+            ScenesManager.ActiveScene("film");
+            UnityEngine.Engine.Frame();
+            Assert.True(BackgroundCanvas.disPlayer.gameObject.activeSelf);
+            Assert.Equal(film.mediaPath, BackgroundCanvas.mediaPlayer.m_VideoPath);
+            Assert.False(BackgroundCanvas.bkg.gameObject.activeSelf);
+        }
+
         // Job: upload a model to the cloud, download it back, remove it. Removing it again is refused by the server.
         [Fact]
         public void UploadDownloadAndRemoveACloudModel()
