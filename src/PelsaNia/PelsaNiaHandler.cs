@@ -267,6 +267,19 @@ namespace PelsaNia
             Log("SetCaptureFrequency:" + CAMERA_SEG[value]);
             m_sdk.SetCaptureTimeSeg(CAMERA_SEG[value]);
         }
+        /// <summary>
+        /// Replays a capture file (the SDK's recorded source) in place of the camera until StopMcnData.
+        /// </summary>
+        public void PlayMcnData(string path)
+        {
+            Log("PlayMcnData:" + path);
+            m_sdk.SetVideoPath(path);
+        }
+        public void StopMcnData()
+        {
+            Log("StopMcnData");
+            m_sdk.SetVideoPath("");
+        }
         class FaceChecker
         {
             bool m_first_send = true;

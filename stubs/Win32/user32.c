@@ -16,7 +16,9 @@
 #define WS_OVERLAPPEDWINDOW 0x00CF0000
 #define WS_VISIBLE 0x10000000
 #define WS_MINIMIZE 0x20000000
+#define WS_EX_TOPMOST 0x00000008
 #define WS_EX_WINDOWEDGE 0x00000100
+#define WS_EX_LAYERED 0x00080000
 #define WS_EX_APPWINDOW 0x00040000
 #define GWL_STYLE (-16)
 #define GWL_EXSTYLE (-20)
@@ -30,8 +32,6 @@
 #define SWP_HIDEWINDOW 0x0080
 #define SM_CXSCREEN 0
 #define SM_CYSCREEN 1
-#define SCREEN_WIDTH 1920
-#define SCREEN_HEIGHT 1080
 
 static window_t window;
 static pthread_once_t window_once = PTHREAD_ONCE_INIT;
@@ -218,7 +218,7 @@ EXPORT int32_t GetWindowLong(HWND hwnd, int32_t index)
     case GWL_STYLE:
         return w->style | (w->visible ? WS_VISIBLE : 0) | (w->minimized ? WS_MINIMIZE : 0);
     case GWL_EXSTYLE:
-        return w->ex_style;
+        return w->ex_style | (w->topmost ? WS_EX_TOPMOST : 0);
     default:
         return 0;
     }
@@ -241,7 +241,8 @@ EXPORT int32_t SetWindowLong(HWND hwnd, int32_t index, int32_t value)
         w->style = value & ~(WS_VISIBLE | WS_MINIMIZE);
         break;
     case GWL_EXSTYLE:
-        w->ex_style = value;
+        /* The topmost state is set by SetWindowPos, not by the style. */
+        w->ex_style = value & ~WS_EX_TOPMOST;
         break;
     default:
         return 0;
@@ -339,4 +340,29 @@ EXPORT int32_t GetSystemMetrics(int32_t index)
 EXPORT intptr_t SendMessage(HWND hwnd, uint32_t message, intptr_t wparam, intptr_t lparam)
 {
     return 0;
+}
+
+/* The screen's device context (gdi32.c answers for it); a window's is the screen's too, as there is one screen. */
+EXPORT intptr_t GetDC(HWND hwnd)
+{
+    return hwnd == 0 || standin_window_of(hwnd) != NULL ? SCREEN_DC : 0;
+}
+
+EXPORT int32_t ReleaseDC(HWND hwnd, intptr_t hdc)
+{
+    return hdc == SCREEN_DC ? 1 : 0;
+}
+
+/* Only a layered window (WS_EX_LAYERED) takes the attributes. */
+EXPORT BOOL SetLayeredWindowAttributes(HWND hwnd, uint32_t key, uint8_t alpha, uint32_t flags)
+{
+    window_t *w = standin_window_of(hwnd);
+    if (w == NULL || !(w->ex_style & WS_EX_LAYERED))
+    {
+        return FALSE;
+    }
+    w->layered_key = key;
+    w->layered_alpha = alpha;
+    w->layered_flags = flags;
+    return TRUE;
 }

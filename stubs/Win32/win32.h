@@ -18,6 +18,12 @@ typedef struct
     int32_t left, top, right, bottom;
 } RECT;
 
+/* The one screen: its size, its dots per inch, and the device context GetDC gives for it. */
+#define SCREEN_WIDTH 1920
+#define SCREEN_HEIGHT 1080
+#define SCREEN_DPI 96
+#define SCREEN_DC ((intptr_t)0x5DC)
+
 /* The one window of this process, as the Unity player makes it. */
 typedef struct
 {
@@ -31,6 +37,10 @@ typedef struct
     BOOL topmost;
     int32_t style;
     int32_t ex_style;
+    /* SetLayeredWindowAttributes: the colour keyed out, the opacity and which of the two apply. */
+    uint32_t layered_key;
+    uint8_t layered_alpha;
+    uint32_t layered_flags;
 } window_t;
 
 /* This process's window, made on first use; NULL for a handle that is not it. */
