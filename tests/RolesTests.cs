@@ -1,4 +1,5 @@
 using System.IO;
+using System.Linq;
 using AppMain;
 using Login;
 using Xunit;
@@ -43,6 +44,51 @@ namespace Tests
             Assert.True(BackgroundCanvas.disPlayer.gameObject.activeSelf);
             Assert.Equal(film.mediaPath, BackgroundCanvas.mediaPlayer.m_VideoPath);
             Assert.False(BackgroundCanvas.bkg.gameObject.activeSelf);
+        }
+
+        // Job: talking-head portraits: the talking-head manager asks the generation service for a batch, downloads each
+        // portrait and announces it to the page (UPDATE_TALKINGHEAD_ROLE_ICON); one is kept as the user's role and the
+        // service is told which.
+        [Fact]
+        public void TalkingHeadPortraitsAreFetchedAndOneIsKept()
+        {
+            MenuStartTests.Start(m_Server, dir =>
+            {
+                UserData.Json2Instance();
+                UserData.data.user = new User { id = "523456789", name = "ivy", stToken = "st" };
+                UserData.Instance2Json();
+            });
+            MenuStartTests.Until(() => MenuStartTests.Entered.Contains("ProcedureDefault"));
+            var page = new Listener("UPDATE_TALKINGHEAD_ROLE_ICON", "DOWNLOAD_TALKINGHEAD_ROLES");
+            PureMVC.Patterns.Facade.Instance.RegisterMediator(page);
+            try
+            {
+                AppManager.TalkingHead.DownloadTalkingHeadRoles(3);
+                MenuStartTests.Until(() => page.Bodies.Count == 3);
+            }
+            finally { PureMVC.Patterns.Facade.Instance.RemoveMediator(page.MediatorName); }
+            var items = page.Bodies.Cast<TalkingHeadRequestRoleItem>().OrderBy(i => i.index).ToList();
+            Assert.Equal(new[] { 0, 1, 2 }, items.Select(i => i.index));
+            Assert.All(items, i => Assert.True(File.Exists(i.GetDownloadPath())));
+
+            TalkingHeadRole role = AppManager.TalkingHead.CreateJsonData(items[1]);
+            Assert.True(File.Exists(role.icon));
+            AppManager.TalkingHead.SelectTalkingHeadRoles(new System.Collections.Generic.List<int> { items[1].id });
+            MenuStartTests.Until(() => m_Server.Requests().Any(r => r.Contains("/talkingHead/select")));
+        }
+
+        // Records the notifications a page listens to.
+        sealed class Listener : PureMVC.Patterns.Mediator
+        {
+            readonly string[] m_Names;
+            public readonly System.Collections.Generic.List<object> Bodies = new System.Collections.Generic.List<object>();
+            public Listener(params string[] names) : base("TestListener", null) { m_Names = names; }
+            public override System.Collections.Generic.IList<string> ListNotificationInterests() => m_Names;
+            public override void HandleNotification(PureMVC.Interfaces.INotification notification)
+            {
+                Assert.NotEqual("DOWNLOAD_TALKINGHEAD_ROLES", notification.Name);
+                Bodies.Add(notification.Body);
+            }
         }
 
         // Job: upload a model to the cloud, download it back, remove it. Removing it again is refused by the server.
