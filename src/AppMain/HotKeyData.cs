@@ -17,6 +17,14 @@ namespace AppMain
 		/// The second key of each hotkey, one character each, in the order of the hotkeys.
 		/// </summary>
 		public List<string> keysListener = new List<string>();
+		/// <summary>
+		/// What each hotkey of keysListener plays, in the same order.
+		/// </summary>
+		public List<ModelHotKey> models = new List<ModelHotKey>();
+		/// <summary>
+		/// The two-key combinations for default expressions and motions.
+		/// </summary>
+		public List<ModelHotKey2> models2 = new List<ModelHotKey2>();
 	}
 
 	/// <summary>

@@ -5,6 +5,7 @@ using System.Collections.Concurrent;
 using System.Globalization;
 using System.IO;
 using System.Linq;
+using System.Runtime.InteropServices;
 using System.Text;
 using System.Threading;
 using UnityEngine;
@@ -65,8 +66,11 @@ namespace Player
             {
                 double start = clock.Elapsed.TotalSeconds;
                 Engine.Frame();
+                // The keys of a `key` command go up after the frame that saw them down, and the next command waits for
+                // one more frame with them up, so that each `key` command is a keystroke of its own.
+                if (s_KeyFrames > 0 && --s_KeyFrames == 1) ReleaseKeys();
                 if (waitUntil > 0 && Time.frameCount >= waitUntil) { Console.Out.WriteLine("frame " + Time.frameCount); waitUntil = 0; }
-                while (waitUntil == 0 && !Engine.QuitRequested && commands.TryTake(out string command))
+                while (waitUntil == 0 && s_KeyFrames == 0 && !Engine.QuitRequested && commands.TryTake(out string command))
                 {
                     if (command == null)
                     {
@@ -133,13 +137,77 @@ namespace Player
                         break;
                     }
                 case "key":
-                    Input.Press(rest.Split('+').Select(k => (KeyCode)Enum.Parse(typeof(KeyCode), k, true)).ToArray());
+                    PressKeys(rest.Split('+').Select(k => (KeyCode)Enum.Parse(typeof(KeyCode), k, true)).ToArray());
                     break;
                 default:
                     Console.Out.WriteLine("unknown command: " + w[0] + " (tree, click, type, toggle, select, key, frames, quit)");
                     return 0;
             }
             Console.Out.WriteLine("ok " + command);
+            return 0;
+        }
+
+        // The keyboard of the Windows API stand-in (stubs/Win32): a key goes down or up, through the installed
+        // low-level keyboard hooks to the key state; 1 when a hook swallowed it.
+        [DllImport("win32standin")]
+        static extern int standin_keyboard_input(uint vk, bool down);
+
+        // The keys of the last `key` command, held until the frame that sees them has run.
+        static readonly System.Collections.Generic.List<KeyCode> s_HeldKeys = new System.Collections.Generic.List<KeyCode>();
+        // Frames the last `key` command still takes: 2 while its keys are down, 1 while the frame with them up runs.
+        static int s_KeyFrames;
+
+        // As a user's keystroke: each key goes down in order on Windows' side (its hooks and key state), and the keys
+        // that no hook swallowed are held and pressed for the next frame on Unity's side (Input and OnGUI's key
+        // events); after that frame they go up in reverse order. Mouse buttons are no keyboard keys.
+        static void PressKeys(KeyCode[] keys)
+        {
+            ReleaseKeys();
+            var pressed = new System.Collections.Generic.List<KeyCode>();
+            foreach (KeyCode k in keys)
+            {
+                uint vk = VirtualKey(k);
+                if (vk != 0 && standin_keyboard_input(vk, true) != 0) continue;
+                if (vk != 0) s_HeldKeys.Add(k);
+                pressed.Add(k);
+            }
+            Input.Press(pressed.ToArray());
+            s_KeyFrames = 2;
+        }
+
+        static void ReleaseKeys()
+        {
+            for (int i = s_HeldKeys.Count - 1; i >= 0; i--) standin_keyboard_input(VirtualKey(s_HeldKeys[i]), false);
+            s_HeldKeys.Clear();
+        }
+
+        // Windows' virtual-key code of a Unity key (0 for none, and for the mouse buttons).
+        static uint VirtualKey(KeyCode k)
+        {
+            int c = (int)k;
+            switch (k)
+            {
+                case KeyCode.Backspace: return 0x08;
+                case KeyCode.Tab: return 0x09;
+                case KeyCode.Return: return 0x0D;
+                case KeyCode.Escape: return 0x1B;
+                case KeyCode.Space: return 0x20;
+                case KeyCode.Delete: return 0x2E;
+                case KeyCode.LeftArrow: return 0x25;
+                case KeyCode.UpArrow: return 0x26;
+                case KeyCode.RightArrow: return 0x27;
+                case KeyCode.DownArrow: return 0x28;
+                case KeyCode.LeftShift: return 0xA0;
+                case KeyCode.RightShift: return 0xA1;
+                case KeyCode.LeftControl: return 0xA2;
+                case KeyCode.RightControl: return 0xA3;
+                case KeyCode.LeftAlt: return 0xA4;
+                case KeyCode.RightAlt: return 0xA5;
+            }
+            if (k >= KeyCode.Alpha0 && k <= KeyCode.Alpha9) return (uint)(0x30 + c - (int)KeyCode.Alpha0);
+            if (k >= KeyCode.A && k <= KeyCode.Z) return (uint)(0x41 + c - (int)KeyCode.A);
+            if (k >= KeyCode.Keypad0 && k <= KeyCode.Keypad9) return (uint)(0x60 + c - (int)KeyCode.Keypad0);
+            if (k >= KeyCode.F1 && k <= KeyCode.F12) return (uint)(0x70 + c - (int)KeyCode.F1);
             return 0;
         }
 
