@@ -14,9 +14,9 @@ namespace Tests
 {
     // The menu's shell (issue 19): the menu program starts (MenuStartTests.Start) and loads LiveToolUI, whose UI root
     // (stubs/Player/scenes.txt) holds the title bar, the top menu, the settings and the window overlays. The facade's
-    // launch (MyFacade, with AppMain: not in the build yet) is played by Launch: it registers the shell's proxy and
-    // mediators on the scene's objects, and takes AppMain's single-process flag, so that each ProcessSender call reaches
-    // OnSendMsg, which the tests record.
+    // launch (MyFacade) is called by Launch, which plays the rest of AppMain's start-up (not run by the scene yet): it
+    // takes AppMain's single-process flag, so that each ProcessSender call reaches OnSendMsg, which the tests record,
+    // and loads the start-up's stores.
     public class MenuShellTests : IClassFixture<ServerStandIn>, IDisposable
     {
         readonly ServerStandIn m_Server;
@@ -269,7 +269,7 @@ namespace Tests
             Calls.Add(msg.Substring(CdMsg.MsgType.Call.ToString().Length));
         }
 
-        // Starts the menu to LiveToolUI on a new data folder (seed fills it first), then plays the facade's launch.
+        // Starts the menu to LiveToolUI on a new data folder (seed fills it first), then runs the facade's launch.
         static string Launch(ServerStandIn server, Action<string> seed = null)
         {
             End();
@@ -283,12 +283,9 @@ namespace Tests
             Live2DRoleData.Json2Instance();
             CdMsg.ProcessSender.Instance.OnSendMsg += OnCall;
 
-            Facade.Instance.RegisterProxy(new PlayerDataProxy());
-            Facade.Instance.RegisterMediator(new UIRootMediator(Find("UIRoot")));
-            Facade.Instance.RegisterMediator(new PanelTopMediator(Find("UIRoot/PanelTop")));
-            Facade.Instance.RegisterMediator(new PanelTopMenuMediator(Find("UIRoot/PanelTopMenu")));
-            Facade.Instance.RegisterMediator(new PanelWindowMediator(Find("UIRoot/PanelWindow")));
-            Facade.Instance.RegisterMediator(new PanelSettingsMediator(Find("UIRoot/PanelSettings")));
+            // The facade's launch: the proxy, the UI root's mediator and the shell's panels' mediators on the scene's objects.
+            MyFacade.GetInstance().Launch();
+            Assert.Same(MyFacade.GetInstance(), Facade.Instance);
             return data;
         }
 
