@@ -92,7 +92,7 @@ namespace AppMain
                 LipSyncHandler.GetInstance().m_DebugMode = true;
                 LipSyncHandler.GetInstance().m_DriveEnable = true;
                 LipSyncHandler.GetInstance().m_AudioType = LipSyncHandler.AudioType.Audio;
-                LipSyncHandler.GetInstance().m_DriveType = DriveType.FastApi;
+                LipSyncHandler.GetInstance().m_DriveType = LipSyncHandler.DriveType.FastApi;
 
                 m_AudioSource = LipSyncHandler.GetInstance().m_Processor[3].GetComponent<AudioSource>();
                 m_AudioSource.loop = false;

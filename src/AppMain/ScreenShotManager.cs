@@ -12,10 +12,10 @@ namespace AppMain
         [HideInInspector] public bool isRecording;
         private static string exeFilePath;
         /// <summary>
-        /// The folder sits at the root of the drive holding the Windows folder; Substring(0, 3)
+        /// The folder sits at the root of the drive holding the Windows folder; GetPathRoot
         /// keeps a root such as "C:\".
         /// </summary>
-        private string tempDir = Environment.GetFolderPath(Environment.SpecialFolder.Windows).Substring(0, 3) +"VideoCache\\";
+        private string tempDir = System.IO.Path.GetPathRoot(Environment.GetFolderPath(Environment.SpecialFolder.Windows) + "\\") +"VideoCache\\";
 
         public static ScreenShotManager GetInstance()
         {
@@ -37,7 +37,7 @@ namespace AppMain
             {
                 System.IO.Directory.Delete(path, true);
             }
-            FFmpeg.folder = Environment.GetFolderPath(Environment.SpecialFolder.Windows).Substring(0, 3) + "ffmpeg\\";
+            FFmpeg.folder = System.IO.Path.GetPathRoot(Environment.GetFolderPath(Environment.SpecialFolder.Windows) + "\\") + "ffmpeg\\";
         }
 
         public static void ScreenShot(string path)

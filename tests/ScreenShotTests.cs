@@ -1,0 +1,213 @@
+using System;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using AppMain;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+namespace Tests
+{
+    // Screenshots, recording and batch drive (issue 20). The menu's PanelScreenShotMediator sends its calls by name to the
+    // view's ScreenShotManager (no in-process receiver yet): the tests assert each call, then call the method as the
+    // receiver will. The view's objects are made as its scene will hold them: the main camera, AppMain (a split process
+    // not started, so its Awake launches nothing), FaceBuildManager, the receiver and ScreenShotManager with its
+    // VideoCapture. ScreenShotManager's Start points FFmpeg.folder at the system drive's ffmpeg folder (C:\ffmpeg\, here
+    // /ffmpeg/), where the start script links Debian's ffmpeg; View links it the same way.
+    public class ScreenShotTests : IDisposable
+    {
+        readonly List<string> m_Calls = new List<string>();   // the cross-process calls, as ProcessSender hands them on
+        readonly string m_Dir = TestData.NewDataPath();
+
+        public ScreenShotTests()
+        {
+            new GameObject("ProcessSender").AddComponent<CdMsg.ProcessSender>().OnSendMsg += (msg, source) => m_Calls.Add(msg);
+        }
+
+        public void Dispose()
+        {
+            MenuStartTests.End();
+            Evereal.VideoCapture.FFmpeg.folder = null;
+        }
+
+        // Job J39: take screenshots: the panel's button asks the view for a shot into the settings' folder; each is a PNG
+        // of the screen's size there (two a second apart: shots in the same second share a name, as the code says).
+        [Fact]
+        public void ScreenshotsArePngsOfTheScreenInTheSettingsFolder()
+        {
+            string shots = Path.Combine(m_Dir, "shots");
+            SettingData.ScreenShotPath = shots + "\\";
+            var panel = Panel();
+            panel.transform.Find("btnScreenShot").GetComponent<Button>().onClick.Invoke();
+            Assert.Equal("CallAppMain\nScreenShotManager\nScreenShot\n", Head(m_Calls.Single()));
+            Assert.Contains(Json(shots + "\\"), m_Calls[0]);
+
+            ScreenShotManager.ScreenShot(SettingData.ScreenShotPath);
+            string first = DateTime.Now.ToString();
+            while (DateTime.Now.ToString() == first) System.Threading.Thread.Sleep(50);
+            ScreenShotManager.ScreenShot(SettingData.ScreenShotPath);
+
+            string[] files = Directory.GetFiles(shots, "*.png");
+            Assert.Equal(2, files.Length);
+            foreach (string file in files)
+            {
+                byte[] png = File.ReadAllBytes(file);
+                Assert.Equal(Screen.width, BigEndian(png, 16));
+                Assert.Equal(Screen.height, BigEndian(png, 20));
+            }
+        }
+
+        // Job J43: record a video and stop: the record switch starts a recording into the settings' folder (the window is
+        // fixed and may not be resized meanwhile); a second start while it runs is refused by the capture, so the first
+        // goes on; switching off ends it. ffmpeg writes one video of the screen's size, in the capture folder the code
+        // gives the capture (ScreenShotManager's tempDir, /VideoCache/ here).
+        [Fact]
+        public void RecordingWritesAVideoThatFfmpegReadsBack()
+        {
+            ScreenShotManager manager = View();
+            SettingData.RecordPath = Path.Combine(m_Dir, "videos") + "\\";
+            Toggle record = Panel().transform.Find("tgRecord").GetComponent<Toggle>();
+            record.isOn = true;
+            Assert.Equal("CallAppMain\nScreenShotManager\nScreenRecordStart\n", Head(m_Calls.Single()));
+            Assert.Contains(Json(SettingData.RecordPath), m_Calls[0]);
+
+            manager.ScreenRecordStart(SettingData.RecordPath);
+            Assert.True(manager.isRecording);
+            Assert.False(CdMsg.ProcessReceiver.Instance.resizeable);
+            Assert.True(Directory.Exists(SettingData.RecordPath));
+            Frames(0.5);
+            manager.ScreenRecordStart(SettingData.RecordPath);
+            Frames(0.5);
+
+            record.isOn = false;
+            Assert.Equal("CallAppMain\nScreenShotManager\nScreenRecordEnd\n", m_Calls[1]);
+            manager.ScreenRecordEnd();
+            Assert.False(manager.isRecording);
+            Assert.True(CdMsg.ProcessReceiver.Instance.resizeable);
+
+            string video = WaitForVideo("/VideoCache");
+            Assert.Equal(Screen.width + "x" + Screen.height + " h264", Probe(video));
+        }
+
+        // Job J44: batch drive: the models named by id are driven in turn by each WAV file of a folder (lip sync from the
+        // file's audio) and each drive is recorded by FFRecorder into OutputPath/<model name>/<file name>.mp4; the menu is
+        // told when all are done.
+        [Fact]
+        public void BatchDriveRecordsTheModelForEachWavFile()
+        {
+            View();
+            new GameObject("LipSync").AddComponent<LipSync.LipSyncHandler>();
+            string wavs = Path.Combine(m_Dir, "wavs");
+            Directory.CreateDirectory(wavs);
+            WriteWav(Path.Combine(wavs, "hello.wav"), 0.5);
+            WriteWav(Path.Combine(wavs, "bye.wav"), 0.5);
+            File.WriteAllText(Path.Combine(wavs, "notes.txt"), "not audio");
+            SceneData.Json2Instance();   // the stores the view's start-up loads
+            RoleTransJson.init();
+            Live2DRoleData.Json2Instance();
+            string model = Path.Combine(m_Dir, "kiri");
+            Directory.CreateDirectory(model);
+            File.WriteAllBytes(Path.Combine(model, "kiri.moc3"), new byte[16]);
+            File.WriteAllText(Path.Combine(model, "kiri.model3.json"), "{\"Version\":3,\"FileReferences\":{\"Moc\":\"kiri.moc3\"}}");
+            Live2DRoleData.data.roles.Add(new Live2DRole { id = "l2d-1", name = "kiri", json = Path.Combine(model, "kiri.model3.json") });
+            Live2DRoleData.Instance2Json();
+
+            string output = Path.Combine(m_Dir, "out") + "/";
+            var batch = new GameObject("MultiModelManager").AddComponent<MultiModelManager>();
+            batch.StartBatchModelDrive(Newtonsoft.Json.JsonConvert.SerializeObject(new MultiModelData
+                { AudioPath = wavs, OutputPath = output, ModelsId = new List<string> { "Live2D:l2d-1:False" } }));
+            MenuStartTests.Until(() => m_Calls.Contains("Call\nBackgroundCanvas\nMultiModelEndMessage\n"));
+            Assert.Equal("kiri", SceneData.data.cache.roleName);
+
+            // The end message goes out as the last recording stops; ffmpeg finishes that file a moment later.
+            string[] videos = { Path.Combine(output, "kiri", "bye.mp4"), Path.Combine(output, "kiri", "hello.mp4") };
+            MenuStartTests.Until(() => videos.All(v => File.Exists(v) && Probe(v) != ""));
+            Assert.All(videos, v => Assert.Equal(Screen.width + "x" + Screen.height + " h264", Probe(v)));
+            Assert.Equal(2, Directory.GetFiles(Path.Combine(output, "kiri")).Length);
+        }
+
+        static void WriteWav(string path, double seconds)
+        {
+            int rate = 16000, n = (int)(rate * seconds);
+            using (var w = new BinaryWriter(File.Create(path)))
+            {
+                w.Write(System.Text.Encoding.ASCII.GetBytes("RIFF")); w.Write(36 + n * 2); w.Write(System.Text.Encoding.ASCII.GetBytes("WAVEfmt "));
+                w.Write(16); w.Write((short)1); w.Write((short)1); w.Write(rate); w.Write(rate * 2); w.Write((short)2); w.Write((short)16);
+                w.Write(System.Text.Encoding.ASCII.GetBytes("data")); w.Write(n * 2);
+                for (int i = 0; i < n; i++) w.Write((short)(Math.Sin(2 * Math.PI * 220 * i / rate) * 12000));
+            }
+        }
+
+        // ---- the menu's panel and the view's objects ----
+
+        GameObject Panel()
+        {
+            var panel = new GameObject("Panel_display_screenShot");
+            new GameObject("btnScreenShot").AddComponent<Button>().transform.SetParent(panel.transform);
+            new GameObject("tgRecord").AddComponent<Toggle>().transform.SetParent(panel.transform);
+            new PanelScreenShotMediator(panel);
+            return panel;
+        }
+
+        ScreenShotManager View()
+        {
+            if (!File.Exists("/ffmpeg/ffmpeg.exe"))
+            {
+                Directory.CreateDirectory("/ffmpeg");
+                Process.Start("ln", "-sf " + Which("ffmpeg") + " /ffmpeg/ffmpeg.exe").WaitForExit();
+            }
+            new GameObject("Main Camera") { tag = "MainCamera" }.AddComponent<Camera>();
+            var main = new GameObject("AppMain");
+            main.SetActive(false);
+            main.AddComponent<AppMain.AppMain>().IsSplit = true;
+            main.SetActive(true);
+            Config.GlobalOtherConfig.IsSplit = false;   // one process: the calls reach OnSendMsg
+            var faceBuild = new GameObject("FaceBuild");
+            faceBuild.AddComponent<Camera>();
+            faceBuild.AddComponent<FaceBuildManager>().faceBuildCanvas = new GameObject("FaceBuildCanvas");
+            new GameObject("ProcessReceiver").AddComponent<CdMsg.ProcessReceiver>();
+            var shot = new GameObject("ScreenShotManager");
+            ScreenShotManager manager = shot.AddComponent<ScreenShotManager>();
+            manager.videoCapture = shot.AddComponent<Evereal.VideoCapture.VideoCapture>();
+            Engine.Frame();
+            return manager;
+        }
+
+        static void Frames(double seconds)
+        {
+            var clock = Stopwatch.StartNew();
+            while (clock.Elapsed.TotalSeconds < seconds) { Engine.Frame(); System.Threading.Thread.Sleep(10); }
+        }
+
+        // The one video in folder once ffmpeg has finished it (a moment after the stop, on a worker thread).
+        static string WaitForVideo(string folder)
+        {
+            MenuStartTests.Until(() => Directory.Exists(folder) && Directory.GetFiles(folder).Length > 0 && Probe(Directory.GetFiles(folder)[0]) != "");
+            return Directory.GetFiles(folder).Single();
+        }
+
+        // "WxH codec" of a file's video stream, as ffprobe reads it back; "" when it reads none.
+        internal static string Probe(string file)
+        {
+            var p = Process.Start(new ProcessStartInfo("ffprobe", "-v error -select_streams v:0 -show_entries stream=width,height,codec_name -of csv=p=0 \"" + file + "\"")
+                { UseShellExecute = false, RedirectStandardOutput = true, RedirectStandardError = true });
+            string[] f = p.StandardOutput.ReadToEnd().Trim().Split(',');
+            p.WaitForExit();
+            return f.Length == 3 ? f[1] + "x" + f[2] + " " + f[0] : "";
+        }
+
+        static string Which(string program)
+        {
+            var p = Process.Start(new ProcessStartInfo("sh", "-c \"command -v " + program + "\"") { UseShellExecute = false, RedirectStandardOutput = true });
+            string path = p.StandardOutput.ReadToEnd().Trim();
+            p.WaitForExit();
+            return path;
+        }
+
+        static string Head(string call) => call.Substring(0, call.LastIndexOf('\n') + 1);
+        static string Json(string s) => Newtonsoft.Json.JsonConvert.SerializeObject(s);
+        static int BigEndian(byte[] b, int at) => b[at] << 24 | b[at + 1] << 16 | b[at + 2] << 8 | b[at + 3];
+    }
+}
