@@ -1,9 +1,12 @@
 // Stand-in for Unity's AssetBundle (engine stand-in). There is no Unity bundle format to read: a bundle opened from
-// an existing file holds no loadable assets; a folder opened as a bundle holds its image (.png/.jpg) and .wav files
-// as Texture2D and AudioClip assets. Async loads finish on the next frame.
+// an existing file holds no loadable assets unless the file is a zip archive, which holds its files as a folder does
+// (the stand-in's bundle file); a folder opened as a bundle holds its image (.png/.jpg) and .wav files
+// as Texture2D and AudioClip assets, and its .prefab files as GameObject assets, which the prefab provider (the
+// Player's table) builds from the file. Async loads finish on the next frame.
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.IO.Compression;
 using System.Linq;
 
 namespace UnityEngine
@@ -23,7 +26,31 @@ namespace UnityEngine
                 Debug.LogError("Unable to open archive file: " + path);
                 return null;
             }
-            return new AssetBundle { m_Path = Path.GetFullPath(path), name = Path.GetFileName(path) };
+            string full = Path.GetFullPath(path);
+            if (File.Exists(full) && IsZip(full)) full = Unpack(full);
+            return new AssetBundle { m_Path = full, name = Path.GetFileName(path) };
+        }
+
+        static bool IsZip(string file)
+        {
+            var head = new byte[4];
+            using (FileStream s = File.OpenRead(file)) if (s.Read(head, 0, 4) < 4) return false;
+            return head[0] == 'P' && head[1] == 'K' && head[2] == 3 && head[3] == 4;
+        }
+
+        // The archive's files, in a folder of their own.
+        static string Unpack(string file)
+        {
+            string dir = Path.Combine(Path.GetTempPath(), "bundle-" + Guid.NewGuid().ToString("N"));
+            using (var zip = new ZipArchive(File.OpenRead(file), ZipArchiveMode.Read))
+                foreach (ZipArchiveEntry e in zip.Entries)
+                {
+                    if (e.Name.Length == 0) continue;
+                    string target = Path.Combine(dir, e.FullName);
+                    Directory.CreateDirectory(Path.GetDirectoryName(target));
+                    using (Stream from = e.Open(), to = File.Create(target)) from.CopyTo(to);
+                }
+            return dir;
         }
         public static AssetBundleCreateRequest LoadFromFileAsync(string path) => LoadFromFileAsync(path, 0);
         public static AssetBundleCreateRequest LoadFromFileAsync(string path, uint crc)
@@ -58,6 +85,7 @@ namespace UnityEngine
                 if (tex.LoadImage(File.ReadAllBytes(file))) o = tex;
             }
             else if (ext == ".wav") o = AudioClip.FromWav(File.ReadAllBytes(file), Path.GetFileNameWithoutExtension(file));
+            else if (ext == ".prefab") o = Engine.PrefabProvider?.Invoke(file);
             if (o != null) m_Loaded[file] = o;
             return o;
         }
