@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using AppMain;
 using UnityEngine;
 using UnityEngine.UI;
@@ -15,7 +16,8 @@ namespace Tests
     // receiver will. The view's objects are made as its scene will hold them: the main camera, AppMain (a split process
     // not started, so its Awake launches nothing), FaceBuildManager, the receiver and ScreenShotManager with its
     // VideoCapture. ScreenShotManager's Start points FFmpeg.folder at the system drive's ffmpeg folder (C:\ffmpeg\, here
-    // /ffmpeg/), where the start script links Debian's ffmpeg; View links it the same way.
+    // /ffmpeg/), where the start script links Debian's ffmpeg; View links it the same way. The debug recorder runs the
+    // ffmpeg that the program's StreamingAssets hold (RockVR's, the start script's link to stubs/Plugins/RockVR/ffmpeg).
     public class ScreenShotTests : IDisposable
     {
         readonly List<string> m_Calls = new List<string>();   // the cross-process calls, as ProcessSender hands them on
@@ -28,8 +30,12 @@ namespace Tests
 
         public void Dispose()
         {
+            PlayerCall("ReleaseKeys");
             MenuStartTests.End();
             Evereal.VideoCapture.FFmpeg.folder = null;
+            if (m_ProgramPath != null) Application.s_DataPath = m_ProgramPath;
+            Environment.SetEnvironmentVariable("MIC_WAV", null);
+            if (File.Exists(RecorderWav)) File.Delete(RecorderWav);
         }
 
         // Job J39: take screenshots: the panel's button asks the view for a shot into the settings' folder; each is a PNG
@@ -128,6 +134,51 @@ namespace Tests
             Assert.Equal(2, Directory.GetFiles(Path.Combine(output, "kiri")).Length);
         }
 
+        // Job J66: record the microphone with the debug recorder's keys: A starts the program's packaged ffmpeg (RockVR's)
+        // on the first microphone, S asks it to stop ("q"), and ffmpeg finishes the WAV the code names
+        // (E:\中文路径测试\temp1.wav, a folder the developer made: /中文路径测试/ here). The microphone is the stand-in's
+        // WAV, looped in real time: the recording is its samples over and over, for as long as the keys held it open.
+        [Fact]
+        public void DebugRecorderKeysRecordTheMicrophoneToAWav()
+        {
+            string mic = Path.Combine(m_Dir, "mic.wav");
+            WriteWav(mic, 0.5);
+            Environment.SetEnvironmentVariable("MIC_WAV", mic);
+            PackagedPrograms();
+            Directory.CreateDirectory(Path.GetDirectoryName(RecorderWav));
+            if (File.Exists(RecorderWav)) File.Delete(RecorderWav);
+            new GameObject("AudioRecordTest").AddComponent<Assets.scripts.Debug.AudioRecordTest>();
+            Engine.Frame();
+
+            Key("A");
+            Frames(1.5);
+            Key("S");
+
+            short[] recorded = null;
+            MenuStartTests.Until(() => (recorded = Samples(RecorderWav)) != null);
+            short[] spoken = Samples(mic);
+            Assert.True(recorded.Length > 2 * spoken.Length, recorded.Length + " samples: shorter than the time between the keys");
+            Assert.Equal(Enumerable.Range(0, recorded.Length).Select(i => spoken[i % spoken.Length]), recorded);
+        }
+
+        // Job J70: convert a video with FFmpegUtility (no caller: through its class, with the ffmpeg folder the view's
+        // ScreenShotManager sets): a video becomes a HAP video with alpha (tag Hap5) of the same size and frames; the call
+        // blocks until the output stops growing, then reports true.
+        [Fact]
+        public void FfmpegUtilityConvertsAVideoToHapWithAlpha()
+        {
+            View();
+            string mov = Path.Combine(m_Dir, "clip.mov"), hap = Path.Combine(m_Dir, "clip-hap.mov");
+            Process.Start(new ProcessStartInfo("ffmpeg", "-v error -f lavfi -i testsrc=size=64x48:rate=10:duration=1 -c:v qtrle -pix_fmt argb \"" + mov + "\"")
+                { UseShellExecute = false }).WaitForExit();
+
+            bool? ended = null;
+            Assert.True(FFmpegUtility.ConvertMovHapCmd(mov, hap, ok => ended = ok));
+            Assert.True(ended);
+            Assert.Equal("64x48 hap", Probe(hap));
+            Assert.Equal("Hap5,10", Ffprobe(hap, "codec_tag_string,nb_read_frames", "-count_frames"));
+        }
+
         static void WriteWav(string path, double seconds)
         {
             int rate = 16000, n = (int)(rate * seconds);
@@ -138,6 +189,56 @@ namespace Tests
                 w.Write(System.Text.Encoding.ASCII.GetBytes("data")); w.Write(n * 2);
                 for (int i = 0; i < n; i++) w.Write((short)(Math.Sin(2 * Math.PI * 220 * i / rate) * 12000));
             }
+        }
+
+        // ---- the debug recorder ----
+
+        // The WAV the debug recorder writes (E:\中文路径测试\temp1.wav, as the ffmpeg stand-in reads a Windows path).
+        const string RecorderWav = "/中文路径测试/temp1.wav";
+        string m_ProgramPath;
+
+        // The program's folder as the start script lays it out: its packaged StreamingAssets hold RockVR's ffmpeg, the
+        // stand-in program that reads the microphone.
+        void PackagedPrograms()
+        {
+            m_ProgramPath = Application.s_DataPath;
+            Application.s_DataPath = m_Dir + "-program";
+            string rockVR = Path.Combine(Application.streamingAssetsPath, "RockVR", "FFmpeg", "Windows");
+            Directory.CreateDirectory(rockVR);
+            string root = AppDomain.CurrentDomain.BaseDirectory;
+            while (!File.Exists(Path.Combine(root, "stubs", "Plugins", "RockVR", "ffmpeg"))) root = Path.GetDirectoryName(root);
+            Process.Start("ln", "-sf \"" + Path.Combine(root, "stubs", "Plugins", "RockVR", "ffmpeg") + "\" \"" + Path.Combine(rockVR, "ffmpeg.exe") + "\"").WaitForExit();
+        }
+
+        // The 16-bit samples of a finished WAV; null while it is missing or its data chunk's size is not yet written.
+        static short[] Samples(string path)
+        {
+            if (!File.Exists(path)) return null;
+            byte[] b = File.ReadAllBytes(path);
+            for (int at = 12; at + 8 <= b.Length; at += 8 + BitConverter.ToInt32(b, at + 4))
+            {
+                uint size = BitConverter.ToUInt32(b, at + 4);
+                if (System.Text.Encoding.ASCII.GetString(b, at, 4) != "data") continue;
+                if (at + 8 + size > b.Length) return null;
+                var samples = new short[size / 2];
+                Buffer.BlockCopy(b, at + 8, samples, 0, samples.Length * 2);
+                return samples;
+            }
+            return null;
+        }
+
+        // The Player's `key` command: its keys go down (Windows' keyboard, then Unity's) for one frame, then up for one.
+        static void Key(string keys)
+        {
+            PlayerCall("Run", "key " + keys);
+            Engine.Frame();
+            PlayerCall("ReleaseKeys");
+            Engine.Frame();
+        }
+
+        static void PlayerCall(string method, params object[] args)
+        {
+            typeof(Player.Program).GetMethod(method, BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, args);
         }
 
         // ---- the menu's panel and the view's objects ----
@@ -191,11 +292,18 @@ namespace Tests
         // "WxH codec" of a file's video stream, as ffprobe reads it back; "" when it reads none.
         internal static string Probe(string file)
         {
-            var p = Process.Start(new ProcessStartInfo("ffprobe", "-v error -select_streams v:0 -show_entries stream=width,height,codec_name -of csv=p=0 \"" + file + "\"")
-                { UseShellExecute = false, RedirectStandardOutput = true, RedirectStandardError = true });
-            string[] f = p.StandardOutput.ReadToEnd().Trim().Split(',');
-            p.WaitForExit();
+            string[] f = Ffprobe(file, "width,height,codec_name").Split(',');
             return f.Length == 3 ? f[1] + "x" + f[2] + " " + f[0] : "";
+        }
+
+        // The given entries of a file's video stream, as ffprobe reads them back (comma-separated, in ffprobe's order).
+        static string Ffprobe(string file, string entries, string options = "")
+        {
+            var p = Process.Start(new ProcessStartInfo("ffprobe", "-v error " + options + " -select_streams v:0 -show_entries stream=" + entries + " -of csv=p=0 \"" + file + "\"")
+                { UseShellExecute = false, RedirectStandardOutput = true, RedirectStandardError = true });
+            string output = p.StandardOutput.ReadToEnd().Trim();
+            p.WaitForExit();
+            return output;
         }
 
         static string Which(string program)
