@@ -60,6 +60,7 @@ public class MyFacade : Facade
         if ((panel = FindPanel<PanelLive2DSettingView>(uiRoot)) != null) RegisterMediator(new PanelLive2DSettingMediator(panel));
         if ((panel = FindPanel<PanelTalkingHeadView>(uiRoot)) != null) RegisterMediator(new PanelTalkingHeadMediator(panel));
         if ((panel = FindPanel<PanelTalkingHeadSelectView>(uiRoot)) != null) RegisterMediator(new PanelTalkingHeadSelectMediator(panel));
+        if ((panel = FindPanel<PanelGiftView>(uiRoot)) != null) RegisterMediator(new PanelGiftMediator(panel));
     }
 
     private static GameObject FindPanel<T>(UIRootView uiRoot) where T : Component

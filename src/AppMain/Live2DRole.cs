@@ -66,6 +66,29 @@ namespace AppMain
             return icon;
         }
 
+        /// <summary>
+        /// The special pose's own icon (SpecialPose/&lt;id&gt;.png in the role's folder); false, with no texture, when it
+        /// has none.
+        /// </summary>
+        public bool GetIcon(SpecialPose pose, out Texture2D texture)
+        {
+            return LoadIcon(GetDir() + "/SpecialPose/" + pose.id + ".png", out texture);
+        }
+
+        /// <summary>
+        /// The special action's own icon (SpecialAction/&lt;id&gt;.png in the role's folder), likewise.
+        /// </summary>
+        public bool GetIcon(SpecialAction action, out Texture2D texture)
+        {
+            return LoadIcon(GetDir() + "/SpecialAction/" + action.id + ".png", out texture);
+        }
+
+        private static bool LoadIcon(string path, out Texture2D texture)
+        {
+            texture = System.IO.File.Exists(path) ? LoadUtils.loadTexture(path, false) : null;
+            return texture != null;
+        }
+
         public override RoleType GetRoleType()
         {
             return RoleType.Live2D;

@@ -22,8 +22,34 @@ namespace AppMain
     public class LiveGiftConfig
     {
         public int liveType;
+        /// <summary>
+        /// The platform's room id, restored when the platform is chosen again.
+        /// </summary>
+        public string liveId;
+        /// <summary>
+        /// The room's gifts as the platform last sent them; null until a list has arrived.
+        /// </summary>
+        public Gift.MessageGiftItem[] liveGiftList;
         public bool dropEnable = true;
+        public bool releEnable = true;
         public List<GiftDropConfig> dropConfigs = new List<GiftDropConfig>();
+        public List<GiftReleConfig> releConfigs = new List<GiftReleConfig>();
+
+        /// <summary>
+        /// The trigger settings of the gift, or null when it has none.
+        /// </summary>
+        public GiftReleConfig FindReleConfig(int giftId)
+        {
+            return releConfigs.Find(f => f.id == giftId);
+        }
+
+        /// <summary>
+        /// Whether the room's gift list holds the gift; false while there is no list.
+        /// </summary>
+        public bool ExistGiftId(int giftId)
+        {
+            return liveGiftList != null && Array.Exists(liveGiftList, f => f.giftId == giftId);
+        }
 
         /// <summary>
         /// The drop settings of the gift, or null when it has none.
@@ -45,7 +71,21 @@ namespace AppMain
     [Serializable]
     public class LiveConfigSet
     {
+        /// <summary>
+        /// The chosen platform (a LiveStartType value) and its room id.
+        /// </summary>
+        public int curLiveType;
+        public string curLiveId;
         public List<LiveGiftConfig> configs = new List<LiveGiftConfig>();
+
+        /// <summary>
+        /// The config of the chosen platform, or null when it has none.
+        /// </summary>
+        public LiveGiftConfig GetCurLiveConfig()
+        {
+            GetLiveConfigFromType(curLiveType, out LiveGiftConfig config);
+            return config;
+        }
 
         /// <summary>
         /// The config of the platform (a LiveStartType value); false with null when there is none.
@@ -83,6 +123,32 @@ namespace AppMain
             {
                 data = new LiveConfigSet();
             }
+        }
+
+        public static void Instance2Json()
+        {
+            try
+            {
+                File.WriteAllText(FilePath.DataPath + "/LiveConfigSet.json", JsonUtility.ToJson(data, true), System.Text.Encoding.UTF8);
+            }
+            catch (Exception e)
+            {
+                Debug.LogError(e.ToString());
+            }
+        }
+
+        /// <summary>
+        /// Saves, then has the other program reload the file.
+        /// </summary>
+        public static void SaveDataAndSync()
+        {
+            Instance2Json();
+            CdMsg.ProcessSender.Instance.DoProcessCall(new CdMsg.FunCall()
+            {
+                Namespace = "AppMain",
+                className = "LiveConfigData",
+                MethodName = "Json2Instance",
+            });
         }
     }
 }

@@ -15,12 +15,16 @@ namespace Gift
         public int giftId;
         public string giftName;
         public int giftPrice;
+        /// <summary>
+        /// The wallet the gift is paid from; 2 is a free gift.
+        /// </summary>
+        public int payWalletType;
     }
 
     [Serializable]
     public class MessageGiftData
     {
-        public List<MessageGiftItem> giftList = new List<MessageGiftItem>();
+        public MessageGiftItem[] giftList = new MessageGiftItem[0];
     }
 
     /// <summary>

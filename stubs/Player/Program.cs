@@ -139,8 +139,23 @@ namespace Player
                 case "key":
                     PressKeys(rest.Split('+').Select(k => (KeyCode)Enum.Parse(typeof(KeyCode), k, true)).ToArray());
                     break;
+                case "live":
+                    {
+                        // The host live client's message (its JSON text), as the program receives it (FucType
+                        // FentaroLiveAppMsg or PriveniaRoomMsg): handed to that client's manager's MsgHandle.
+                        int space = rest.IndexOf(' ');
+                        string client = space < 0 ? rest : rest.Substring(0, space);
+                        string json = space < 0 ? "" : rest.Substring(space + 1);
+                        if (client == "fentaro")
+                            (FentaroMsgManager.Instance ?? throw new Exception("no FentaroMsgManager in the scene")).MsgHandle(json);
+                        else if (client == "privenia")
+                            (PriveniaMsgManager.Instance ?? throw new Exception("no PriveniaMsgManager in the scene")).MsgHandle(json);
+                        else
+                            throw new Exception("live (fentaro|privenia) JSON");
+                        break;
+                    }
                 default:
-                    Console.Out.WriteLine("unknown command: " + w[0] + " (tree, click, type, toggle, select, key, frames, quit)");
+                    Console.Out.WriteLine("unknown command: " + w[0] + " (tree, click, type, toggle, select, key, live, frames, quit)");
                     return 0;
             }
             Console.Out.WriteLine("ok " + command);

@@ -41,6 +41,8 @@
 #                                          POST /talkingHead/download               `count` new portraits {code, msg, data [{id, url}]}
 #                                          GET  /talkingHead/portrait/<id>.png      a portrait made by the download
 #                                          POST /talkingHead/select                 records the chosen ids of the user's portraits
+#                                          POST /rest/zt/live/web/startPlay         the signed-in user's live room {liveId}
+#                                          POST /rest/zt/live/web/gift/list         the gifts of the user's room (data/live_gifts.json)
 #   log-sdk.example                        POST /rest/wd/common/log/collect/misc2   BI reports, decoded to <state>/bi-events.jsonl
 #   id.portal.example, id.staging.example  POST /rest/app/login/sms/send            sends an SMS code (to the server log)
 #                                          POST /rest/app/login/mobileCode          signs in mobile with its code
@@ -281,6 +283,7 @@ class Data:
         self.versions = self._json("versions.json")
         self.cloud = self._json("cloud.json")
         self.talking_head = self._json("talking_head.json")
+        self.live_gifts = self._json("live_gifts.json")
         m = self._json("materials.json")
         self.material_hosts = {h.lower(): env for h, env in m["hosts"].items()}
         self.cdn_bases = list(m["cdn"])
@@ -1114,6 +1117,32 @@ def talking_head_select(req):
         chosen.extend(i for i in ids if i not in chosen)
         save_json(talking_path("portraits.json"), book)
     return reply({"code": 0, "msg": "ok", "data": {"ids": ids}}, note="%s chose %s" % (user or "-", ids))
+
+
+# ---------------------------------------------------------------------------------------------- live rooms
+# A signed-in user (the form's userId with its service token) has one live room, whose id is made from the user id;
+# the room's gifts are data/live_gifts.json's list. Answers are {"result": 1, "data": ...} or error(msg).
+
+def live_id_of(user):
+    return "live" + hashlib.md5(("room " + user).encode("utf-8")).hexdigest()[:12]
+
+
+@route(API_HOSTS, "/rest/zt/live/web/startPlay", methods=("POST",))
+def live_start_play(req):
+    user = req.param("userId") or ""
+    if not user or not req.param("fentaro.midground.api_st"):
+        return error("请先登录")
+    live_id = live_id_of(user)
+    return reply({"result": 1, "data": {"liveId": live_id}}, note="%s plays in room %s" % (user, live_id))
+
+
+@route(API_HOSTS, "/rest/zt/live/web/gift/list", methods=("POST",))
+def live_gift_list(req):
+    user, live_id = req.param("userId") or "", req.param("liveId") or ""
+    if not user or live_id != live_id_of(user):
+        return error("unknown live room %r" % live_id)
+    gifts = DATA.live_gifts["giftList"]
+    return reply({"result": 1, "data": {"giftList": gifts}}, note="%d gifts of room %s" % (len(gifts), live_id))
 
 
 # ---------------------------------------------------------------------------------------------- HTTP handler

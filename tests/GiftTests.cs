@@ -1,0 +1,320 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using AppMain;
+using Gift;
+using GiftDrop;
+using Login;
+using Newtonsoft.Json.Linq;
+using PureMVC.Patterns;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+namespace Tests
+{
+    // Gifts (issue 16) after the menu's start-up (MenuStartTests.Start: AppManager with its GiftManager, the downloaded
+    // config), in the single-process form: the host live client's messages go to FentaroMsgManager/PriveniaMsgManager's
+    // MsgHandle (as the Player's `live` command hands them); their cross-process calls are captured from
+    // ProcessSender.OnSendMsg and the receiving method is then called as the receiver will.
+    public class GiftTests : IClassFixture<ServerStandIn>, IDisposable
+    {
+        readonly ServerStandIn m_Server;
+        readonly List<string> m_Calls = new List<string>();
+        public GiftTests(ServerStandIn server) { m_Server = server; }
+
+        public void Dispose()
+        {
+            // The facade's launch registers the shell's mediators too.
+            foreach (string name in new[] { PanelGiftMediator.NAME, PanelGiftDropMediator.NAME, PanelGiftReleMediator.NAME, UIRootMediator.NAME,
+                PanelTopMediator.NAME, PanelTopMenuMediator.NAME, PanelWindowMediator.NAME, PanelSettingsMediator.NAME, PanelFaceSettingMediator.NAME,
+                PanelScreenShotMediator.NAME, PanelBaseSettingMediator.NAME, PanelUserSettingMediator.NAME }) Facade.Instance.RemoveMediator(name);
+            Facade.Instance.RemoveProxy(PlayerDataProxy.NAME);
+            ActionManager.clips3d.Clear();
+            ActionManager.clips3dIcon.Clear();
+            ActionManager.clipTransName.Remove("idle");
+            ActionManager.clipTransName.Remove("wave");
+            RoleManager.roleCurrent = null;
+            Environment.SetEnvironmentVariable("WIN32_OPEN_FILE", null);
+            MenuStartTests.End();
+        }
+
+        const string GiftList = @"{""eventId"": 64, ""data"": {""giftList"": [{""giftId"": 1, ""giftName"": ""棒棒糖"", ""giftPrice"": 1, ""payWalletType"": 1},
+            {""giftId"": 3, ""giftName"": ""火箭"", ""giftPrice"": 100, ""payWalletType"": 1}]}}";
+
+        static string Gift(int id, string user, string head) => new JObject { ["eventId"] = 0x42, ["data"] = new JObject {
+            ["giftId"] = id, ["batchSize"] = 1, ["comboKey"] = "combo", ["liveId"] = "room", ["userId"] = user, ["userHeadUrl"] = head } }.ToString();
+
+        // Job J52: the room's gift list, then two gifts: a picture drops onto the avatar for the first; the second also
+        // drops its sender's GIF head picture (its first frame). The role gets its colliders.
+        [Fact]
+        public void GiftsFromTheRoomDropOntoTheAvatar()
+        {
+            FentaroMsgManager host = StartView();
+            GiftDropHandler drop = NewDropHandler();
+            string head = Path.Combine(FilePath.DataPath, "head.gif");
+            using (var gif = new System.Drawing.Bitmap(12, 6)) gif.Save(head, System.Drawing.Imaging.ImageFormat.Gif);
+            // A picture the user gave the gift, kept as the drop panel keeps one (raw.png in its own folder).
+            var picture = new GiftDropTexture(Guid.NewGuid().ToString());
+            Directory.CreateDirectory(picture.dir);
+            File.WriteAllBytes(picture.filePath, new Texture2D(8, 8).EncodeToPNG());
+
+            host.MsgHandle(GiftList);
+            GiftManager.GetInstance().SetAllGiftInfo(Sent("SetAllGiftInfo"));
+            LiveGiftConfig live = LiveConfigData.data.GetCurLiveConfig();
+            var candy = new GiftDropConfig(live.liveGiftList[0]) { dropNum = 3 };
+            candy.textures[0] = picture;
+            var rocket = new GiftDropConfig(live.liveGiftList[1]) { dropNum = 30, dropUserIcon = true };
+            rocket.textures[0] = candy.textures[0];
+            live.dropConfigs.AddRange(new[] { candy, rocket });
+
+            host.MsgHandle(Gift(1, "u1", "https://images.example/avatar/u1.png"));
+            GiftManager.GetInstance().ReceiveGift(Sent("ReceiveGift"));
+            host.MsgHandle(Gift(3, "u2", head));
+            GiftManager.GetInstance().ReceiveGift(Sent("ReceiveGift"));
+            MenuStartTests.Until(() => drop.m_container.childCount == 33);
+
+            Assert.NotNull(RoleManager.roleCurrent.GetComponent<RoleCollider>());
+            Transform[] drops = Enumerable.Range(0, 33).Select(i => drop.m_container.GetChild(i)).ToArray();
+            Assert.Contains(drops, d => d.name == head);
+            Assert.Equal(12, drops.First(d => d.name == head).GetComponentInChildren<SpriteRenderer>().sprite.texture.width);
+            Assert.True(drops.Count(d => d.name == candy.textures[0].guid) >= 3);
+            Assert.Equal(8, drops.First(d => d.name == candy.textures[0].guid).GetComponent<SpriteRenderer>().sprite.texture.width);
+        }
+
+        // A gift that the room's gift list lacks: the drop looks it up by id and throws, as the code says; nothing drops.
+        [Fact]
+        public void AGiftMissingFromTheGiftListThrows()
+        {
+            FentaroMsgManager host = StartView();
+            GiftDropHandler drop = NewDropHandler();
+            host.MsgHandle(GiftList);
+            GiftManager.GetInstance().SetAllGiftInfo(Sent("SetAllGiftInfo"));
+            host.MsgHandle(Gift(9, "u1", "https://images.example/avatar/u1.png"));
+            Assert.Throws<KeyNotFoundException>(() => GiftManager.GetInstance().ReceiveGift(Sent("ReceiveGift")));
+            Engine.Frame();
+            Assert.Equal(0, drop.m_container.childCount);
+        }
+
+        // Job J53: configure a gift's drop in its panel (its picture replaced by one picked in the open dialog, the threshold)
+        // and preview it:
+        // the preview call carries the setting, which drops the picture.
+        [Fact]
+        public void ConfigureAGiftDropAndPreviewIt()
+        {
+            FentaroMsgManager host = StartView();
+            GiftDropHandler drop = NewDropHandler();
+            host.MsgHandle(GiftList);
+            GiftManager.GetInstance().SetAllGiftInfo(Sent("SetAllGiftInfo"));
+            PanelGiftView panel = NewGiftPanel();
+            Facade.Instance.SendNotification("show_gift", true);
+
+            panel.transGiftListContent.Find("1").GetComponent<GiftSettingObj>().btnDrop.onClick.Invoke();
+            var dropView = UnityEngine.Object.FindObjectOfType<PanelGiftDropView>();
+            Assert.True(dropView.gameObject.activeSelf);
+            Assert.Equal("棒棒糖", dropView.m_textGiftName.text);
+            dropView.m_inputFieldThreshold.inputField.text = "5";
+            string picture = Path.Combine(FilePath.DataPath, "star.png");
+            File.WriteAllBytes(picture, new Texture2D(10, 10).EncodeToPNG());
+            Environment.SetEnvironmentVariable("WIN32_OPEN_FILE", picture);
+            // The gift's first picture (a live gift has none of its own yet) is replaced by the one picked.
+            var first = dropView.m_textureContent.GetChild(0).gameObject;
+            EventListener.Get(first).onEnter(null);
+            EventListener.Get(first).onLeftClick(null);
+
+            GiftDropConfig setting = LiveConfigData.data.GetCurLiveConfig().FindDropConfig(1);
+            Assert.Equal(5, setting.triggerThreshold);
+            Assert.Contains("\"triggerThreshold\": 5", File.ReadAllText(Path.Combine(FilePath.DataPath, "LiveConfigSet.json")));
+            Assert.False(setting.textures[0].isDefault);
+            Assert.True(File.Exists(setting.textures[0].filePath));
+            dropView.m_btnPreview.onClick.Invoke();
+            Assert.StartsWith("CallGiftDrop\nGiftDropHandler\nDropGift\n", m_Calls.Last());
+            drop.DropGift(setting);
+            string star = setting.textures[0].guid;
+            MenuStartTests.Until(() => drop.m_container.childCount > 0);
+            Assert.Equal(star, drop.m_container.GetChild(0).name);
+        }
+
+        // Job J54: a gift triggers the motion chosen for it in the trigger panel (the choice previews it), on the role it
+        // was chosen for; the motion plays once.
+        [Fact]
+        public void AGiftTriggersItsMotion()
+        {
+            FentaroMsgManager host = StartView();
+            NewDropHandler();
+            SceneData.data.cache.roleType = (int)RoleType.VRM;
+            RoleManager.roleCurrent.AddComponent<Animator>();
+            new GameObject("PelsaNiaHandler").AddComponent<PelsaNia.PelsaNiaHandler>();
+            ActionManager.clips3d.AddRange(new[] { new AnimationClip { name = "idle" }, new AnimationClip { name = "wave" } });
+            ActionManager.clips3dIcon.AddRange(new[] { new Texture2D(2, 2) { name = "idle" }, new Texture2D(2, 2) { name = "wave" } });
+            ActionManager.clipTransName["idle"] = "站立";
+            ActionManager.clipTransName["wave"] = "挥手";
+            host.MsgHandle(GiftList);
+            GiftManager.GetInstance().SetAllGiftInfo(Sent("SetAllGiftInfo"));
+            PanelGiftView panel = NewGiftPanel();
+            Facade.Instance.SendNotification("show_gift", true);
+            // Chosen earlier for this role: the first motion.
+            GiftReleConfig choice = LiveConfigData.data.GetCurLiveConfig().FindReleConfig(3);
+            choice.SetValue("0", HotKeyType.Action.ToString(), false);
+            panel.transGiftListContent.Find("3").GetComponent<GiftSettingObj>().btnRele.onClick.Invoke();
+
+            var rele = UnityEngine.Object.FindObjectOfType<PanelGiftReleView>();
+            rele.btnSelAction.onClick.Invoke();
+            GameObject wave = rele.panelAction.content.GetChild(0).gameObject;
+            EventListener.Get(wave).onLeftClick(null);
+            Assert.StartsWith("CallAppMain\nGiftReleHandler\nPlayMedia\n", m_Calls.Last());
+            Assert.Equal("1", choice.actionId);
+            Assert.Equal("挥手", rele.tgObjAction.GetComponentInChildren<InputField>().text);
+            Assert.Equal(SceneData.data.cache.roleIndex, choice.roleId);
+
+            host.MsgHandle(Gift(3, "u1", "https://images.example/avatar/u1.png"));
+            GiftManager.GetInstance().ReceiveGift(Sent("ReceiveGift"));
+            Assert.Equal(1, RoleManager.roleCurrent.GetComponent<SingleAnimationWorker>().ClipIndex);
+            Assert.Equal("wave", RoleManager.roleCurrent.GetComponent<SingleAnimationWorker>().Clip.name);
+        }
+
+        // Job J55: choose the platform (none configured: no gifts listed), then the first platform with the host's gift
+        // list; fetching the room's gift list (the refresh button's handler) brings the room id and the room's gifts.
+        [Fact]
+        public void ChoosePlatformAndRoomAndFetchTheGiftList()
+        {
+            FentaroMsgManager host = StartView();
+            host.MsgHandle(GiftList);
+            GiftManager.GetInstance().SetAllGiftInfo(Sent("SetAllGiftInfo"));
+            PanelGiftView panel = NewGiftPanel();
+            Facade.Instance.SendNotification("show_gift", true);
+            Func<string[]> rows = () => panel.transGiftListContent.GetComponentsInChildren<GiftSettingObj>().Select(r => r.name).ToArray();
+            Assert.Equal(new[] { "1", "3" }, rows());
+
+            panel.dpdLivePlat.value = 1;
+            Assert.Equal(1, LiveConfigData.data.curLiveType);
+            Assert.Empty(rows());
+            panel.dpdLivePlat.value = 0;
+            Assert.Equal(new[] { "1", "3" }, rows());
+
+            panel.btnRefreshGiftList.onClick.Invoke();
+            Assert.StartsWith("live", panel.inputLiveRoomId.text);
+            Assert.Equal(panel.inputLiveRoomId.text, LiveConfigData.data.curLiveId);
+            Assert.Equal(new[] { "1", "2", "3" }, rows());
+            JObject saved = JObject.Parse(File.ReadAllText(Path.Combine(FilePath.DataPath, "LiveConfigSet.json")));
+            Assert.Equal(3, saved["configs"][0]["dropConfigs"].Count());
+            Assert.Contains(m_Server.Requests(), r => r.Contains("/rest/zt/live/web/gift/list"));
+        }
+
+        // Job J57: the host client's status: its first message starts the heartbeats; with no host window to answer, the
+        // fourth missed heartbeat closes the program (UIProcess) when it runs for that client.
+        [Fact]
+        public void FourMissedHeartbeatsCloseTheProgram()
+        {
+            bool quit = false;
+            FentaroMsgManager host = StartView(() => Application.wantsToQuit += () => { quit = true; return false; });
+            AppVar.IsFentaroLive = true;
+            new GameObject("UIProcess").AddComponent<UIProcess>();
+            host.MsgHandle(@"{""eventId"": 34, ""data"": {}}");
+            float start = Time.time;
+            MenuStartTests.Until(() => quit);
+            Assert.True(Time.time - start > 2.5f, "closed after " + (Time.time - start) + " s");
+        }
+
+        // Job J58: the partner client's shop items: the list it sends (0x44) is kept.
+        [Fact]
+        public void PartnerShopItems()
+        {
+            StartView();
+            var partner = new GameObject("PriveniaMsgManager").AddComponent<PriveniaMsgManager>();
+            Assert.Null(partner.commodityLib);
+            partner.MsgHandle(@"{""eventId"": 68, ""data"": {}}");
+            Assert.NotNull(partner.commodityLib);
+        }
+
+        // ---- the program ----
+
+        FentaroMsgManager StartView(Action seed = null)
+        {
+            MenuStartTests.Start(m_Server, dir =>
+            {
+                UserData.Json2Instance();
+                UserData.data.user = new User { id = "623456789", name = "yui", stToken = "st", avatar = "https://images.example/avatar/623456789.png" };
+                UserData.Instance2Json();
+                seed?.Invoke();
+            });
+            MenuStartTests.Until(() => MenuStartTests.Loaded.Contains("LiveToolUI"));
+            Engine.Frame();
+            // What AppMain does before StartUp in the single-process form: IsSplit false; then the stores StartUp loads.
+            Config.GlobalOtherConfig.IsSplit = false;
+            SceneData.Json2Instance();
+            GiftItemDataSet.Json2Instance();
+            GiftDropData.Json2Instance();
+            LiveConfigData.Json2Instance();
+            CdMsg.ProcessSender.Instance.OnSendMsg += (msg, source) => m_Calls.Add(msg);
+            SceneData.data.cache.roleType = (int)RoleType.Default;
+            RoleManager.roleCurrent = new GameObject("role");
+            return new GameObject("FentaroMsgManager").AddComponent<FentaroMsgManager>();
+        }
+
+        // The string argument of the last call of GiftManager's method.
+        string Sent(string method)
+        {
+            string call = m_Calls.Last(c => c.StartsWith("CallGift\nGiftManager\n" + method + "\n"));
+            return (string)JArray.Parse(call.Split(new[] { '\n' }, 4)[3])[0]["StringValue"];
+        }
+
+        // The view's gift drop: a container and the two drop templates (a picture, and a head picture on a child).
+        static GiftDropHandler NewDropHandler()
+        {
+            var handler = new GameObject("GiftDropHandler").AddComponent<GiftDropHandler>();
+            handler.m_emitter_config = new EmitterConfig();
+            handler.m_physics_config = new PhysicsConfig();
+            handler.m_container = new GameObject("GiftContainer").transform;
+            var gift = new GameObject("gift");
+            handler.m_giftOrigin = Particle(gift, gift);
+            var icon = new GameObject("giftIcon");
+            var child = new GameObject("head");
+            child.transform.SetParent(icon.transform, false);
+            handler.m_giftIconOrigin = Particle(icon, child);
+            return handler;
+        }
+
+        static GameObject Particle(GameObject go, GameObject sprite)
+        {
+            go.AddComponent<Rigidbody2D>();
+            go.AddComponent<GiftParticle>().m_spriteRenderer = sprite.AddComponent<SpriteRenderer>();
+            return go;
+        }
+
+        // The gift panel under the UI root as the scene holds it (its drop and trigger sub-panels bound by name), its
+        // mediators registered by the facade's launch.
+        PanelGiftView NewGiftPanel()
+        {
+            GameObject root = GameObject.Find("UIRoot");
+            PanelGiftView view;
+            Engine.BeginLoad();
+            try
+            {
+                var panel = new GameObject("Panel_gift");
+                panel.transform.SetParent(root.transform, false);
+                view = panel.AddComponent<PanelGiftView>();
+                var drop = new GameObject("Panel_display_giftDrop");
+                drop.transform.SetParent(panel.transform, false);
+                var rele = new GameObject("Panel_display_giftRele");
+                rele.transform.SetParent(panel.transform, false);
+                var added = new List<Component> { view, drop.AddComponent<PanelGiftDropView>(), rele.AddComponent<PanelGiftReleView>() };
+                panel.AddComponent<ViewObjBinder>().bindObjs = new List<GameObject> { drop, rele };
+                foreach (Component c in added) Cloner.FillSerializedFields(c);
+                view.dpdLivePlat.options.Add(new Dropdown.OptionData("fentaro"));
+                view.dpdLivePlat.options.Add(new Dropdown.OptionData("privenia"));
+                var front = new GameObject("front").AddComponent<Image>();
+                front.transform.SetParent(rele.GetComponent<PanelGiftReleView>().tgObjAction.transform, false);
+                new GameObject("InputField").AddComponent<InputField>().transform.SetParent(rele.GetComponent<PanelGiftReleView>().tgObjAction.transform, false);
+                front = new GameObject("front").AddComponent<Image>();
+                front.transform.SetParent(rele.GetComponent<PanelGiftReleView>().tgObjExp.transform, false);
+                new GameObject("InputField").AddComponent<InputField>().transform.SetParent(rele.GetComponent<PanelGiftReleView>().tgObjExp.transform, false);
+            }
+            finally { Engine.Loading--; }
+            Engine.Activate(view.gameObject);
+            MyFacade.GetInstance().Launch();
+            return view;
+        }
+    }
+}
