@@ -61,6 +61,7 @@ public class MyFacade : Facade
         if ((panel = FindPanel<PanelTalkingHeadView>(uiRoot)) != null) RegisterMediator(new PanelTalkingHeadMediator(panel));
         if ((panel = FindPanel<PanelTalkingHeadSelectView>(uiRoot)) != null) RegisterMediator(new PanelTalkingHeadSelectMediator(panel));
         if ((panel = FindPanel<PanelGiftView>(uiRoot)) != null) RegisterMediator(new PanelGiftMediator(panel));
+        if ((panel = FindPanel<PanelAnnounceView>(uiRoot)) != null) RegisterMediator(new PanelAnnounceMediator(panel));
     }
 
     private static GameObject FindPanel<T>(UIRootView uiRoot) where T : Component

@@ -1,4 +1,5 @@
 using AppMain;
+using GameLaunch;
 using PureMVC.Patterns;
 using Newtonsoft.Json;
 using UnityEngine;

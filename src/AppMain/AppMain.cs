@@ -126,6 +126,8 @@ namespace AppMain
             Application.targetFrameRate = ConstantConfig.fpsOfMenu[SettingData.FPSIndex];
 
             InitDefaultRole();
+
+            GuideManager.Instance.Init();
         }
 
         /// <summary>

@@ -31,6 +31,7 @@
 #   api.example, api-staging.example,      POST /rest/pc-client/live/mate/startUpConfig  data/startup_config.json
 #     test.api.example                     POST /rest/app/upgrade/check             built from data/versions.json
 #                                          POST /rest/pc-client/live/mate/file/upload  saves under <state>/uploads
+#                                          POST /rest/pc-client/live/mate/announce  {msg, data {version, data [...]}} of data/announce.json
 #                                          (below, under /rest/pc-client/live/mate; a user is the form's userId)
 #                                          POST /file/uploadToken                   a token for one upload (fileType, bizName)
 #                                          POST /file/cdnUpload?token=T             stores the body as <state>/cloud/T.<fileType>
@@ -284,6 +285,7 @@ class Data:
         self.cloud = self._json("cloud.json")
         self.talking_head = self._json("talking_head.json")
         self.live_gifts = self._json("live_gifts.json")
+        self.announce = self._json("announce.json")
         m = self._json("materials.json")
         self.material_hosts = {h.lower(): env for h, env in m["hosts"].items()}
         self.cdn_bases = list(m["cdn"])
@@ -456,6 +458,15 @@ def startup_config(req):
     if data is None:
         return error("unknown kpn " + kpn)
     return reply({"result": 1, "data": data}, note="start-up config of " + kpn)
+
+
+@route(API_HOSTS, "/rest/pc-client/live/mate/announce", methods=("POST",))
+def announce(req):
+    if not req.param("kpn"):
+        return reply({"result": 0, "msg": "kpn missing"}, note="error: kpn missing")
+    items = DATA.announce["announcements"]
+    return reply({"result": 1, "msg": "OK", "data": {"version": DATA.announce["version"], "data": items}},
+                 note="announcements v%d: %d item(s)" % (DATA.announce["version"], len(items)))
 
 
 def parse_version(text):
