@@ -1,5 +1,5 @@
 using CdMsg;
-using MultPlayerRoom;
+using static MultPlayerRoom;
 using MultPlayer.Toast;
 using System.Collections.Generic;
 using Config;

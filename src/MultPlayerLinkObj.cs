@@ -1,4 +1,4 @@
-using MultPlayerRoom;
+using static MultPlayerRoom;
 using UnityEngine;
 using UnityEngine.UI;
 

@@ -62,6 +62,7 @@ public class MyFacade : Facade
         if ((panel = FindPanel<PanelTalkingHeadSelectView>(uiRoot)) != null) RegisterMediator(new PanelTalkingHeadSelectMediator(panel));
         if ((panel = FindPanel<PanelGiftView>(uiRoot)) != null) RegisterMediator(new PanelGiftMediator(panel));
         if ((panel = FindPanel<PanelAnnounceView>(uiRoot)) != null) RegisterMediator(new PanelAnnounceMediator(panel));
+        if ((panel = FindPanel<PanelMultPlayerView>(uiRoot)) != null) RegisterMediator(new PanelMultPlayerMediator(panel));
     }
 
     private static GameObject FindPanel<T>(UIRootView uiRoot) where T : Component

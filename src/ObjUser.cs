@@ -40,4 +40,12 @@ public class ObjUser : MonoBehaviour
             StartCoroutine(GameUtils.LoadAvatar(user.avatar, 200, 200, sprite => imgIcon.sprite = sprite));
         }
     }
+
+    /// <summary>
+    /// The avatar shown now (the default icon until the user's avatar is loaded).
+    /// </summary>
+    public Sprite GetUserIcon()
+    {
+        return imgIcon.sprite;
+    }
 }

@@ -81,4 +81,17 @@ public static class ZipUtils
             return false;
         }
     }
+
+    /// <summary>
+    /// The gunzipped bytes of data (a gzip stream, as a server marks a compressed push payload).
+    /// </summary>
+    public static byte[] Decompress(byte[] data)
+    {
+        using (var input = new GZipStream(new MemoryStream(data), CompressionMode.Decompress))
+        using (var output = new MemoryStream())
+        {
+            input.CopyTo(output);
+            return output.ToArray();
+        }
+    }
 }

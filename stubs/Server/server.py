@@ -53,7 +53,12 @@
 #   id.oauth.example                       POST /rest/c/infra/ks/new/qr/start|scanResult|acceptResult  partner QR
 #   the three above                        POST /stand-in/scan?token=T[&account=A][&action=cancel]  the phone
 #   images.example                         GET  /avatar/<id>.png                    a user's avatar
+#   rooms.example, test.rooms.example      POST /CreateBnsRoom|JoinBnsRoom          multiplayer rooms {code, msg, data.room}
+#                                          POST /CreateRoom|EnterRoom|ExitRoom|Heartbeat|DestroyRoom  co-streaming
+#                                                                                   video rooms {code, msg, roomnum}
+#   link.example                           POST /klink/init|send|close, GET /klink/poll  the push link (klink stand-in)
 import argparse
+import binascii
 import datetime
 import email.utils
 import hashlib
@@ -1154,6 +1159,226 @@ def live_gift_list(req):
         return error("unknown live room %r" % live_id)
     gifts = DATA.live_gifts["giftList"]
     return reply({"result": 1, "data": {"giftList": gifts}}, note="%d gifts of room %s" % (len(gifts), live_id))
+# ---------------------------------------------------------------------------------------------- rooms and push link
+# The multiplayer rooms (PanelMultPlayerMediator through HttpHelper, on rooms.example): a room has a number, a
+# password and its members. The co-streaming video rooms (MultPlayerHttp, a JSON body, the room service's codes
+# 0 and 1001-1016): at most `maxusers` members, kept alive by heartbeats. The push link (the klink_interface
+# stand-in, on link.example): each client's requests are base64 VirtualCsCmd messages (src/Proto/Klink.proto);
+# the server hands each payload on as the matching server message (VirtualSc..., same field numbers) to the
+# members it concerns, queued per user until the user's next poll.
+
+ROOM_HOSTS = ("rooms.example", "test.rooms.example")
+LINK_HOSTS = ("link.example",)
+ROOMS_LOCK = threading.Condition()
+BNS_ROOMS = {}      # roomId -> {"password", "owner", "members": [userId]}
+VIDEO_ROOMS = {}    # roomnum -> {"password", "maxusers", "members": {membername: last beat}}
+LINK_QUEUES = {}    # userId -> [base64 VirtualScMessage]
+LINK_ROOMS = {}     # roomId -> [userId] (who entered through the push link)
+
+
+def pb_fields(data):
+    """The fields of a protobuf message: {number: [value]} (varints as int, length-delimited as bytes)."""
+    out, i = {}, 0
+    while i < len(data):
+        key, i = pb_varint(data, i)
+        num, wire = key >> 3, key & 7
+        if wire == 0:
+            value, i = pb_varint(data, i)
+        elif wire == 2:
+            n, i = pb_varint(data, i)
+            value, i = data[i:i + n], i + n
+        elif wire == 1:
+            value, i = data[i:i + 8], i + 8
+        elif wire == 5:
+            value, i = data[i:i + 4], i + 4
+        else:
+            raise ValueError("wire type %d" % wire)
+        out.setdefault(num, []).append(value)
+    return out
+
+
+def pb_varint(data, i):
+    shift = value = 0
+    while True:
+        b = data[i]
+        i += 1
+        value |= (b & 0x7F) << shift
+        shift += 7
+        if not b & 0x80:
+            return value, i
+
+
+def pb_key_bytes(num, raw):
+    def varint(v):
+        out = bytearray()
+        while True:
+            b = v & 0x7F
+            v >>= 7
+            out.append(b | (0x80 if v else 0))
+            if not v:
+                return bytes(out)
+    return varint(num << 3 | 2) + varint(len(raw)) + raw
+
+
+def pb_str(fields, num):
+    return fields.get(num, [b""])[0].decode("utf-8", "replace")
+
+
+def push(user, message_type, payload):
+    """Queues a VirtualScMessage {message_type, payload} (no compression) for user."""
+    msg = pb_key_bytes(1, message_type.encode()) + pb_key_bytes(2, payload)
+    LINK_QUEUES.setdefault(user, []).append(base64.b64encode(msg).decode())
+    ROOMS_LOCK.notify_all()
+
+
+@route(ROOM_HOSTS, "/CreateBnsRoom", methods=("POST",))
+def create_bns_room(req):
+    user, password = req.param("userId") or "", req.param("password") or ""
+    if not password:
+        return reply({"code": 1, "msg": "请输入密码"}, note="refused: no password")
+    with ROOMS_LOCK:
+        room_id = str(100000 + len(BNS_ROOMS) + 1)
+        BNS_ROOMS[room_id] = {"password": password, "owner": user, "members": [user]}
+    return reply({"code": 0, "msg": "ok", "data": {"room": {"roomId": room_id, "owner": user}}},
+                 note="room %s created by %s" % (room_id, user))
+
+
+@route(ROOM_HOSTS, "/JoinBnsRoom", methods=("POST",))
+def join_bns_room(req):
+    user, room_id, password = req.param("userId") or "", req.param("roomId") or "", req.param("password") or ""
+    with ROOMS_LOCK:
+        room = BNS_ROOMS.get(room_id)
+        if not room_id:
+            msg = "请输入房间号"
+        elif room is None:
+            msg = "房间不存在"
+        elif room["password"] != password:
+            msg = "密码错误"
+        else:
+            if user not in room["members"]:
+                room["members"].append(user)
+            return reply({"code": 0, "msg": "ok", "data": {"room": {"roomId": room_id, "owner": room["owner"]}}},
+                         note="%s joined room %s" % (user, room_id))
+    return reply({"code": 1, "msg": msg}, note="refused: " + msg)
+
+
+def video_room_request(req):
+    try:
+        body = json.loads(req.text or "{}")
+    except ValueError:
+        return None, reply({"code": 1002, "msg": "parse request"}, note="refused: not JSON")
+    if req.param("action") != body.get("action") or not req.param("signature"):
+        return None, reply({"code": 1003, "msg": "not signed"}, note="refused: unsigned")
+    return body, None
+
+
+@route(ROOM_HOSTS, "/CreateRoom", methods=("POST",))
+def video_create(req):
+    body, refused = video_room_request(req)
+    if refused:
+        return refused
+    with ROOMS_LOCK:
+        num = str(200000 + len(VIDEO_ROOMS) + 1)
+        VIDEO_ROOMS[num] = {"password": body.get("password", ""), "maxusers": int(body.get("maxusers", 2)),
+                            "members": {body.get("membername", ""): time.time()}}
+    return reply({"code": 0, "msg": "ok", "roomnum": num}, note="video room %s" % num)
+
+
+@route(ROOM_HOSTS, "/EnterRoom", methods=("POST",))
+@route(ROOM_HOSTS, "/ExitRoom", methods=("POST",))
+@route(ROOM_HOSTS, "/Heartbeat", methods=("POST",))
+@route(ROOM_HOSTS, "/DestroyRoom", methods=("POST",))
+def video_room(req):
+    body, refused = video_room_request(req)
+    if refused:
+        return refused
+    action, num, member = body.get("action"), str(body.get("roomnum", "")), body.get("membername", "")
+    with ROOMS_LOCK:
+        room = VIDEO_ROOMS.get(num)
+        if room is None:
+            code = 1007
+        elif room["password"] != body.get("password", ""):
+            code = 1010
+        elif action == "EnterRoom":
+            code = 1013 if member in room["members"] else 1014 if len(room["members"]) >= room["maxusers"] else 0
+            if code == 0:
+                room["members"][member] = time.time()
+        elif member not in room["members"]:
+            code = 1009
+        else:
+            code = 0
+            if action == "Heartbeat":
+                room["members"][member] = time.time()
+            elif action == "ExitRoom":
+                del room["members"][member]
+            elif action == "DestroyRoom":
+                del VIDEO_ROOMS[num]
+    return reply({"code": code, "msg": "ok" if code == 0 else "error", "roomnum": num},
+                 note="%s %s %s: %d" % (action, num, member, code))
+
+
+@route(LINK_HOSTS, "/klink/init", methods=("POST",))
+def klink_init(req):
+    with ROOMS_LOCK:
+        LINK_QUEUES.setdefault(req.param("uid") or "", [])
+    return reply({"result": 1}, note="link of %s" % req.param("uid"))
+
+
+@route(LINK_HOSTS, "/klink/close", methods=("POST",))
+def klink_close(req):
+    with ROOMS_LOCK:
+        LINK_QUEUES.pop(req.param("uid") or "", None)
+    return reply({"result": 1}, note="link of %s closed" % req.param("uid"))
+
+
+@route(LINK_HOSTS, "/klink/poll", methods=("GET",))
+def klink_poll(req):
+    user = req.param("uid") or ""
+    with ROOMS_LOCK:
+        if not LINK_QUEUES.get(user):
+            ROOMS_LOCK.wait(1.0)
+        lines = LINK_QUEUES.get(user) or []
+        if user in LINK_QUEUES:
+            LINK_QUEUES[user] = []
+    return Reply(200, "".join(l + "\n" for l in lines).encode(), content_type="text/plain",
+                 note="%d push(es) to %s" % (len(lines), user))
+
+
+@route(LINK_HOSTS, "/klink/send", methods=("POST",))
+def klink_send(req):
+    user = req.param("uid") or ""
+    try:
+        cmd = pb_fields(base64.b64decode(req.text or ""))
+        cmd_type, room_id = pb_str(cmd, 1), pb_str(cmd, 3)
+        payload = cmd.get(2, [b""])[0]
+        fields = pb_fields(payload)
+    except (ValueError, IndexError, binascii.Error) as e:
+        return reply({"result": 0, "error_msg": "bad request: %s" % e}, note="refused: %s" % e)
+    with ROOMS_LOCK:
+        members = LINK_ROOMS.setdefault(room_id, [])
+        others = [m for m in members if m != user]
+        if cmd_type == "VirtualCsEnterRoom":
+            if user not in members:
+                members.append(user)
+            targets = others
+            out = "VirtualScEnterRoomMessage"
+        elif cmd_type == "VirtualCsLeaveRoom":
+            if user in members:
+                members.remove(user)
+            targets, out = others, "VirtualScLeaveRoomMessage"
+        elif cmd_type == "VirtualCsLinkageInvitation":
+            targets, out = [pb_str(fields, 4)], "VirtualScLinkageInvitationMessage"
+        elif cmd_type == "VirtualCsLinkageInvitationRes":
+            targets, out = [pb_str(fields, 6)], "VirtualScLinkageInvitationResMessage"
+        elif cmd_type == "VirtualCsVideoRoomInfoSync":
+            targets, out = [pb_str(fields, 4)], "VirtualScVideoRoomInfoSyncMessage"
+        elif cmd_type == "VirtualCsVideoRoomUserStatusSync":
+            targets, out = list(members), "VirtualCsVideoRoomUserStatusSyncMessage"
+        else:  # heartbeats and unknown commands: recorded only
+            targets, out = [], None
+        for t in targets:
+            push(t, out, payload)
+    return reply({"result": 1}, note="%s from %s in room %s -> %s" % (cmd_type, user, room_id, targets))
 
 
 # ---------------------------------------------------------------------------------------------- HTTP handler
