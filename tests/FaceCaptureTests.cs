@@ -103,11 +103,14 @@ namespace Tests
             }
         }
 
-        // Job: replay a recorded capture file (the MCN panel's file, picked in the open dialog), then back to the camera.
+        // Job: replay a recorded capture file (the MCN panel's file, picked in the open dialog; its play and stop buttons reach
+        // the view's PelsaNiaHandler through the receiver), then back to the camera.
         [Fact]
         public void ReplaysACaptureFile()
         {
             PelsaNiaHandler handler = StartCapture();
+            // The view's receiver of the menu's calls, as the view's scene holds it.
+            new GameObject("ProcessReceiver").AddComponent<CdMsg.ProcessReceiver>();
             string record = Path.Combine(Application.persistentDataPath, "record.txt");
             File.WriteAllLines(record, Enumerable.Repeat("rect=0.3,0.2,0.4,0.5 eyeBlinkLeft=1 jawOpen=1", 40));
             Environment.SetEnvironmentVariable("WIN32_OPEN_FILE", record);
@@ -118,20 +121,16 @@ namespace Tests
                 view.inputFile = new GameObject("inputFile").AddComponent<UnityEngine.UI.InputField>();
                 view.btnPlay = new GameObject("btnPlay").AddComponent<UnityEngine.UI.Button>();
                 view.btnStop = new GameObject("btnStop").AddComponent<UnityEngine.UI.Button>();
-                var mediator = new PanelMcnMediator(view.gameObject);
+                new PanelMcnMediator(view.gameObject);
                 view.btnSelectFile.onClick.Invoke();
                 Assert.Equal("record.txt", view.inputFile.text.TrimEnd('\0'));
                 view.btnPlay.onClick.Invoke();
+                Frames(30);
+                Assert.True(handler.CurFace.expressions[(int)VCFExpressionIndex.jawOpen] > 0.5f);
+                view.btnStop.onClick.Invoke();
             }
             finally { Environment.SetEnvironmentVariable("WIN32_OPEN_FILE", null); }
-            string play = m_Calls.Last(c => c.Contains("PlayMcnData"));
-            Assert.StartsWith("CallPelsaNia\nPelsaNiaHandler\nPlayMcnData\n", play);
-            Assert.Contains(record, play.Replace("\\\\", "\\"));
-
-            handler.PlayMcnData(record);
-            Frames(30);
-            Assert.True(handler.CurFace.expressions[(int)VCFExpressionIndex.jawOpen] > 0.5f);
-            handler.StopMcnData();
+            Assert.StartsWith("CallPelsaNia\nPelsaNiaHandler\nPlayMcnData\n", m_Calls.Last(c => c.Contains("PlayMcnData")));
             Frames(60);
             Assert.True(handler.CurFace.expressions[(int)VCFExpressionIndex.jawOpen] < 0.2f);
         }
