@@ -166,16 +166,7 @@ namespace Tests
 
             static string ForcedUpdateData()
             {
-                string dir = AppDomain.CurrentDomain.BaseDirectory;
-                while (!File.Exists(Path.Combine(dir, "stubs", "Server", "server.py"))) dir = Path.GetDirectoryName(dir);
-                string data = Path.Combine(dir, "stubs", "Server", "data");
-                string copy = Path.Combine(Path.GetTempPath(), "server-data-" + Guid.NewGuid().ToString("N"));
-                foreach (string file in Directory.GetFiles(data, "*", SearchOption.AllDirectories))
-                {
-                    string target = Path.Combine(copy, file.Substring(data.Length + 1));
-                    Directory.CreateDirectory(Path.GetDirectoryName(target));
-                    File.Copy(file, target);
-                }
+                string copy = CopyOfData();
                 string versionsFile = Path.Combine(copy, "versions.json");
                 JObject versions = JObject.Parse(File.ReadAllText(versionsFile));
                 versions["products"]["FENTARO_APP.LIVE.PC"]["minVersion"] = "1.1.0";

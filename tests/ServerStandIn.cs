@@ -33,6 +33,22 @@ namespace Tests
 
         public string ServerDir { get; }
 
+        // A copy of stubs/Server/data in a new folder, for a stand-in on other data (the server's --data).
+        protected static string CopyOfData()
+        {
+            string dir = AppDomain.CurrentDomain.BaseDirectory;
+            while (!File.Exists(Path.Combine(dir, "stubs", "Server", "server.py"))) dir = Path.GetDirectoryName(dir);
+            string data = Path.Combine(dir, "stubs", "Server", "data");
+            string copy = Path.Combine(Path.GetTempPath(), "server-data-" + Guid.NewGuid().ToString("N"));
+            foreach (string file in Directory.GetFiles(data, "*", SearchOption.AllDirectories))
+            {
+                string target = Path.Combine(copy, file.Substring(data.Length + 1));
+                Directory.CreateDirectory(Path.GetDirectoryName(target));
+                File.Copy(file, target);
+            }
+            return copy;
+        }
+
         public string[] Requests() => File.Exists(Path.Combine(State, "requests.jsonl")) ? File.ReadAllLines(Path.Combine(State, "requests.jsonl")) : new string[0];
 
         public void Dispose()
