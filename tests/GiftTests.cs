@@ -202,6 +202,29 @@ namespace Tests
             Assert.Contains(m_Server.Requests(), r => r.Contains("/rest/zt/live/web/gift/list"));
         }
 
+        // Job J56: the gift catalogue download: the material server's gift group (the stand-in's gift 50401, a data.json and
+        // a blank picture) is listed and downloaded, copied under Gift/<id>, and its gifts join the saved catalogue under that
+        // id, which the other processes are told to reload. A gift id the material server lacks is not in its listing, so the
+        // download manager reports it up to date (success, nothing downloaded); it has no folder (没有礼物): its callback hears
+        // that success, and nothing is copied or added to the catalogue.
+        [Fact]
+        public void TheGiftCatalogueDownloads()
+        {
+            StartView();
+            AppManager.GiftDownloadManager.UpdateDownloadGift();
+            MenuStartTests.Until(() => GiftItemDataSet.GetGiftItem(50401) != null);
+            Assert.True(File.Exists(Path.Combine(FilePath.DataPath, "Gift", "50401", "candy.png")));
+            Assert.Contains("\"assetId\": 50401", File.ReadAllText(Path.Combine(FilePath.DataPath, "GiftItem.json")));
+            Assert.Contains("CallGift\nGiftItemDataSet\nJson2Instance\n", m_Calls.Last());
+
+            (int id, bool ok)? missing = null;
+            AppManager.GiftDownloadManager.DownloadRes(50499, (id, ok) => missing = (id, ok));
+            MenuStartTests.Until(() => missing != null);
+            Assert.Equal((50499, true), missing.Value);
+            Assert.Single(GiftItemDataSet.itemDataList.data);
+            Assert.False(Directory.Exists(Path.Combine(FilePath.DataPath, "Gift", "50499")));
+        }
+
         // Job J57: the host client's status: its first message starts the heartbeats; with no host window to answer, the
         // fourth missed heartbeat closes the program (UIProcess) when it runs for that client.
         [Fact]
