@@ -1,8 +1,4 @@
 using System;
-using System.Collections.Generic;
-using System.IO;
-using System.Text;
-using UnityEngine;
 
 namespace AppMain
 {
@@ -25,34 +21,8 @@ namespace AppMain
     }
 
     [Serializable]
-    public class DefaultLive2DRoleSet
+    public class DefaultLive2DRoleSet : DefaultRoleSet<DefaultLive2DRole>
     {
-        public List<DefaultLive2DRole> roles = new List<DefaultLive2DRole>();
-
-        /// <summary>
-        /// True only when a role with that id exists; role is null otherwise.
-        /// </summary>
-        public bool FindRoleById(string id, out DefaultLive2DRole role)
-        {
-            role = null;
-            if (!string.IsNullOrEmpty(id) && roles != null)
-            {
-                role = roles.Find((DefaultLive2DRole f) => f.id == id);
-                return role != null;
-            }
-            return false;
-        }
-
-        public bool FindRoleByName(string name, out DefaultLive2DRole role)
-        {
-            role = null;
-            if (!string.IsNullOrEmpty(name) && roles != null)
-            {
-                role = roles.Find((DefaultLive2DRole f) => f.name == name);
-                return role != null;
-            }
-            return false;
-        }
     }
 
     /// <summary>
@@ -65,32 +35,7 @@ namespace AppMain
 
         public static void Json2Instance()
         {
-            try
-            {
-                string text = FilePath.DataPath + "/DefaultLive2DRoleSet.json";
-                string package = FilePath.AssetsPath + "defaultRes/DefaultLive2DRoleSet.json";
-                data = null;
-                if (!File.Exists(text) && File.Exists(package))
-                {
-                    FileUtils.CreateDirectory(FilePath.DataPath);
-                    File.Copy(package, text);
-                }
-
-                if (File.Exists(text))
-                {
-                    data = JsonUtility.FromJson<DefaultLive2DRoleSet>(File.ReadAllText(text));
-                }
-
-                if (data == null)
-                {
-                    data = new DefaultLive2DRoleSet();
-                }
-            }
-            catch (Exception e)
-            {
-                Debug.LogError(e);
-                data = new DefaultLive2DRoleSet();
-            }
+            data = DefaultLive2DRoleSet.Load<DefaultLive2DRoleSet>("DefaultLive2DRoleSet.json");
         }
     }
 }

@@ -1,8 +1,4 @@
 using System;
-using System.Collections.Generic;
-using System.IO;
-using System.Text;
-using UnityEngine;
 
 namespace AppMain
 {
@@ -25,34 +21,8 @@ namespace AppMain
     }
 
     [Serializable]
-    public class DefaultVRMRoleSet
+    public class DefaultVRMRoleSet : DefaultRoleSet<DefaultVRMRole>
     {
-        public List<DefaultVRMRole> roles = new List<DefaultVRMRole>();
-
-        /// <summary>
-        /// True only when a role with that id exists; role is null otherwise.
-        /// </summary>
-        public bool FindRoleById(string id, out DefaultVRMRole role)
-        {
-            role = null;
-            if (!string.IsNullOrEmpty(id) && roles != null)
-            {
-                role = roles.Find((DefaultVRMRole f) => f.id == id);
-                return role != null;
-            }
-            return false;
-        }
-
-        public bool FindRoleByName(string name, out DefaultVRMRole role)
-        {
-            role = null;
-            if (!string.IsNullOrEmpty(name) && roles != null)
-            {
-                role = roles.Find((DefaultVRMRole f) => f.name == name);
-                return role != null;
-            }
-            return false;
-        }
     }
 
     /// <summary>
@@ -65,32 +35,7 @@ namespace AppMain
 
         public static void Json2Instance()
         {
-            try
-            {
-                string text = FilePath.DataPath + "/DefaultVRMRoleSet.json";
-                string package = FilePath.AssetsPath + "defaultRes/DefaultVRMRoleSet.json";
-                data = null;
-                if (!File.Exists(text) && File.Exists(package))
-                {
-                    FileUtils.CreateDirectory(FilePath.DataPath);
-                    File.Copy(package, text);
-                }
-
-                if (File.Exists(text))
-                {
-                    data = JsonUtility.FromJson<DefaultVRMRoleSet>(File.ReadAllText(text));
-                }
-
-                if (data == null)
-                {
-                    data = new DefaultVRMRoleSet();
-                }
-            }
-            catch (Exception e)
-            {
-                Debug.LogError(e);
-                data = new DefaultVRMRoleSet();
-            }
+            data = DefaultVRMRoleSet.Load<DefaultVRMRoleSet>("DefaultVRMRoleSet.json");
         }
     }
 }
