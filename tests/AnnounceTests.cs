@@ -241,6 +241,7 @@ namespace Tests
         [Fact]
         public void LauncherShowsNoRowsAndNoError()
         {
+            MenuStartTests.End();   // an earlier test's launcher may still stand
             int before = m_Server.Requests().Length;
             HttpHelper.SetValidation();
             TestData.NewDataPath();
