@@ -81,7 +81,6 @@ namespace Tests
         {
             StartCapture("jawOpen=0.9", "jawOpen=0.9");
             AddVrmRole(53);
-            ViewCamera();
             DefaultRoles.Set("波兔", new GameObject("波兔"));
             PanelExpMappingView view = MappingView();
             Facade.Instance.RegisterMediator(new PanelExpMappingMediator(view.gameObject));
@@ -89,9 +88,6 @@ namespace Tests
             try { Facade.Instance.SendNotification("show_ExpMapping", true); }
             finally { Facade.Instance.RemoveMediator(PanelExpMappingMediator.NAME); }
 
-            CdMsg.FunParam[] open = Params("ActiveExpMapping");
-            RoleExpManager.ActiveExpMapping(int.Parse(open[0].IntValue), open[1].StringValue);
-            SwitchMappingMode();
             GameObject reference = GameObject.Find("波兔(Clone)");
             Assert.NotNull(reference);
             Frames(30);
@@ -103,7 +99,6 @@ namespace Tests
             Assert.Equal("Fcl_MTH_A", Rows<ExpMapperObjSel>(view.selTemplate).Single().textExp.text);
             Assert.False(view.completed);
             view.tgPreview.isOn = true;
-            SwitchMappingMode();
             Assert.False(reference.activeSelf);
             Frames(30);
             Assert.True(face.GetBlendShapeWeight(0) > 80);
@@ -111,7 +106,6 @@ namespace Tests
             view.btnSave.onClick.Invoke();
             Assert.False(view.gameObject.activeSelf);
             Assert.StartsWith("CallAppMain\nRoleExpManager\nExitExpMapping\n", m_Calls.Last());
-            RoleExpManager.ExitExpMapping();
             Assert.False(RoleManager.roleCurrent.GetComponent<vrmDrive>().isMapping);
             VRMRoleData.Json2Instance();
             Assert.Equal("Fcl_MTH_A", VRMRoleData.data.roles[0].runtimeConfigInfo.bsMapper[(int)VCFExpressionIndex.jawOpen].mapMetas.Single().bsName);
@@ -196,7 +190,7 @@ namespace Tests
             Assert.Equal("微笑", saved.name);
             Assert.False(saved.isShow);
 
-            RoleExpManager.PlayNumExp(int.Parse(Params("PlayNumExp")[0].IntValue));
+            Assert.Contains(m_Calls, c => c.StartsWith("CallAppMain\nRoleExpManager\nPlayNumExp\n"));
             Transform smile = RoleManager.roleCurrent.transform.Find(saved.GetExpPathInModel());
             Assert.True(smile.gameObject.activeSelf);
             ExpressionManager.GetInstance().PlayShouhuiExp(saved.id);
@@ -249,31 +243,20 @@ namespace Tests
 
         // ---- the view's capture and roles ----
 
+        // The menu's start into LiveToolUI, whose AppMain starts the view's PelsaNiaHandler; the camera's frames are set
+        // before, the cross-process calls are heard from the start on.
         PelsaNiaHandler StartCapture(params string[] frames)
         {
             MenuStartTests.Start(m_Server, dir =>
             {
-                Login.UserData.Json2Instance();
-                Login.UserData.data.user = new Login.User { id = "623456789", name = "jun" };
-                Login.UserData.Instance2Json();
+                if (frames.Length == 0) return;
+                File.WriteAllLines(Path.Combine(dir, "frames.txt"), frames);
+                Environment.SetEnvironmentVariable("FACE_CAPTURE_FRAMES", Path.Combine(dir, "frames.txt"));
             });
+            CdMsg.ProcessSender.Instance.OnSendMsg += OnSendMsg;
             MenuStartTests.Until(() => MenuStartTests.Loaded.Contains("LiveToolUI"));
             Engine.Frame();
-            if (frames.Length > 0)
-            {
-                string file = Path.Combine(Application.persistentDataPath, "frames.txt");
-                File.WriteAllLines(file, frames);
-                Environment.SetEnvironmentVariable("FACE_CAPTURE_FRAMES", file);
-            }
-            Config.GlobalOtherConfig.IsSplit = false;
-            SceneData.Json2Instance();
-            CdMsg.ProcessSender.Instance.OnSendMsg += OnSendMsg;
-            new GameObject("LipSync").AddComponent<LipSync.LipSyncHandler>();
-            var handler = new GameObject("PelsaNiaHandler").AddComponent<PelsaNiaHandler>();
-            handler.mouthOpenCurve = AnimationCurve.Linear(0, 0, 1, 1);
-            handler.Init();
-            handler.Inited = true;
-            return handler;
+            return PelsaNiaHandler.GetInstance();
         }
 
         static void Frames(int n)
@@ -370,16 +353,6 @@ namespace Tests
             return glb.ToArray();
         }
 
-        // The view's camera, which the mapping moves (ViewInteractive on the main camera, as the view's scene has it).
-        static void ViewCamera()
-        {
-            var cam = new GameObject("Main Camera");
-            cam.AddComponent<Camera>();
-            var view = cam.AddComponent<ViewInteractive>();
-            view.postProcess = cam.AddComponent<UnityEngine.Rendering.PostProcessing.PostProcessVolume>();
-            view.Init();
-        }
-
         // The expression-mapping panel, each row template under a list of its own.
         static PanelExpMappingView MappingView()
         {
@@ -428,34 +401,10 @@ namespace Tests
         static T[] Rows<T>(Component template) where T : Component =>
             template.transform.parent.GetComponentsInChildren<T>().Where(r => r.transform.parent == template.transform.parent).ToArray();
 
-        // The parameters of the last captured call of the method.
-        CdMsg.FunParam[] Params(string method) =>
-            JsonConvert.DeserializeObject<CdMsg.FunParam[]>(m_Calls.Last(c => c.Split('\n')[2] == method).Split(new[] { '\n' }, 4)[3]);
-
-        // Receives the last SwitchMappingMode call: the edited config and the mode.
-        void SwitchMappingMode()
-        {
-            CdMsg.FunParam[] p = Params("SwitchMappingMode");
-            RoleExpManager.SwitchMappingMode(JsonUtility.FromJson<RuntimeConfig>(p[0].objectValue.JsonValue), bool.Parse(p[1].BoolValue));
-        }
-
-        // ActionManager.init over the packaged 3D motion bundles, here folders holding each motion's icon; the engine
-        // stand-in's bundles hold no animation clips, so the clips they would give are added after.
+        // The motions AppMain's ActionManager.init found in the packaged 3D motion bundles (each holds its icon); the
+        // engine stand-in's bundles hold no animation clips, so the clips they would give are added.
         static void InitActions()
         {
-            string dataPath = Application.s_DataPath;
-            Application.s_DataPath = Path.Combine(Application.persistentDataPath, "program");
-            try
-            {
-                foreach (string name in ActionManager.actionNames)
-                {
-                    string bundle = Path.Combine(Application.streamingAssetsPath, "defaultRes", "action3D", name + ".bundle");
-                    Directory.CreateDirectory(bundle);
-                    File.WriteAllBytes(Path.Combine(bundle, name + ".png"), new Texture2D(2, 2).EncodeToPNG());
-                }
-                ActionManager.init();
-            }
-            finally { Application.s_DataPath = dataPath; }
             Assert.Equal(ActionManager.actionNames.Length, ActionManager.clips3dIcon.Count);
             foreach (string name in ActionManager.actionNames) ActionManager.clips3d.Add(new AnimationClip { name = name });
         }

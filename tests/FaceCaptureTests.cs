@@ -109,8 +109,6 @@ namespace Tests
         public void ReplaysACaptureFile()
         {
             PelsaNiaHandler handler = StartCapture();
-            // The view's receiver of the menu's calls, as the view's scene holds it.
-            new GameObject("ProcessReceiver").AddComponent<CdMsg.ProcessReceiver>();
             string record = Path.Combine(Application.persistentDataPath, "record.txt");
             File.WriteAllLines(record, Enumerable.Repeat("rect=0.3,0.2,0.4,0.5 eyeBlinkLeft=1 jawOpen=1", 40));
             Environment.SetEnvironmentVariable("WIN32_OPEN_FILE", record);
@@ -153,32 +151,20 @@ namespace Tests
 
         // ---- the view's capture ----
 
+        // The menu's start into LiveToolUI, whose AppMain starts the view's PelsaNiaHandler; the camera's frames are set
+        // before, the cross-process calls are heard from the start on.
         PelsaNiaHandler StartCapture(params string[] frames)
         {
             MenuStartTests.Start(m_Server, dir =>
             {
-                Login.UserData.Json2Instance();
-                Login.UserData.data.user = new Login.User { id = "423456789", name = "hana" };
-                Login.UserData.Instance2Json();
+                if (frames.Length == 0) return;
+                File.WriteAllLines(Path.Combine(dir, "frames.txt"), frames);
+                Environment.SetEnvironmentVariable("FACE_CAPTURE_FRAMES", Path.Combine(dir, "frames.txt"));
             });
+            CdMsg.ProcessSender.Instance.OnSendMsg += (msg, source) => m_Calls.Add(msg);
             MenuStartTests.Until(() => MenuStartTests.Loaded.Contains("LiveToolUI"));
             Engine.Frame();
-            if (frames.Length > 0)
-            {
-                string file = Path.Combine(Application.persistentDataPath, "frames.txt");
-                File.WriteAllLines(file, frames);
-                Environment.SetEnvironmentVariable("FACE_CAPTURE_FRAMES", file);
-            }
-            // What AppMain does before StartUp in the single-process form: IsSplit false; then the stores StartUp loads.
-            Config.GlobalOtherConfig.IsSplit = false;
-            AppMain.SceneData.Json2Instance();
-            CdMsg.ProcessSender.Instance.OnSendMsg += (msg, source) => m_Calls.Add(msg);
-            new GameObject("LipSync").AddComponent<LipSync.LipSyncHandler>();
-            var handler = new GameObject("PelsaNiaHandler").AddComponent<PelsaNiaHandler>();
-            handler.mouthOpenCurve = AnimationCurve.Linear(0, 0, 1, 1);
-            handler.Init();
-            handler.Inited = true;
-            return handler;
+            return PelsaNiaHandler.GetInstance();
         }
 
         static void Frames(int n)

@@ -15,9 +15,10 @@ using Xunit;
 namespace Tests
 {
     // Gifts (issue 16) after the menu's start-up (MenuStartTests.Start: AppManager with its GiftManager, the downloaded
-    // config), in the single-process form: the host live client's messages go to FentaroMsgManager/PriveniaMsgManager's
-    // MsgHandle (as the Player's `live` command hands them); their cross-process calls are captured from
-    // ProcessSender.OnSendMsg and the receiving method is then called as the receiver will.
+    // config) into LiveToolUI, whose AppMain (IsSplit false) loads the stores and brings up the default avatar: the host
+    // live client's messages go to FentaroMsgManager/PriveniaMsgManager's MsgHandle (as the Player's `live` command hands
+    // them); their cross-process calls reach their classes through the scene's ProcessReceiver at once, and are recorded
+    // from ProcessSender.OnSendMsg.
     public class GiftTests : IClassFixture<ServerStandIn>, IDisposable
     {
         readonly ServerStandIn m_Server;
@@ -31,10 +32,9 @@ namespace Tests
                 PanelTopMediator.NAME, PanelTopMenuMediator.NAME, PanelWindowMediator.NAME, PanelSettingsMediator.NAME, PanelFaceSettingMediator.NAME,
                 PanelScreenShotMediator.NAME, PanelBaseSettingMediator.NAME, PanelUserSettingMediator.NAME }) Facade.Instance.RemoveMediator(name);
             Facade.Instance.RemoveProxy(PlayerDataProxy.NAME);
+            // The start-up's motion icons and the test's clips: the next start-up loads them again.
             ActionManager.clips3d.Clear();
             ActionManager.clips3dIcon.Clear();
-            ActionManager.clipTransName.Remove("idle");
-            ActionManager.clipTransName.Remove("wave");
             RoleManager.roleCurrent = null;
             Environment.SetEnvironmentVariable("WIN32_OPEN_FILE", null);
             MenuStartTests.End();
@@ -61,7 +61,6 @@ namespace Tests
             File.WriteAllBytes(picture.filePath, new Texture2D(8, 8).EncodeToPNG());
 
             host.MsgHandle(GiftList);
-            GiftManager.GetInstance().SetAllGiftInfo(Sent("SetAllGiftInfo"));
             LiveGiftConfig live = LiveConfigData.data.GetCurLiveConfig();
             var candy = new GiftDropConfig(live.liveGiftList[0]) { dropNum = 3 };
             candy.textures[0] = picture;
@@ -70,9 +69,7 @@ namespace Tests
             live.dropConfigs.AddRange(new[] { candy, rocket });
 
             host.MsgHandle(Gift(1, "u1", "https://images.example/avatar/u1.png"));
-            GiftManager.GetInstance().ReceiveGift(Sent("ReceiveGift"));
             host.MsgHandle(Gift(3, "u2", head));
-            GiftManager.GetInstance().ReceiveGift(Sent("ReceiveGift"));
             MenuStartTests.Until(() => drop.m_container.childCount == 33);
 
             Assert.NotNull(RoleManager.roleCurrent.GetComponent<RoleCollider>());
@@ -83,16 +80,20 @@ namespace Tests
             Assert.Equal(8, drops.First(d => d.name == candy.textures[0].guid).GetComponent<SpriteRenderer>().sprite.texture.width);
         }
 
-        // A gift that the room's gift list lacks: the drop looks it up by id and throws, as the code says; nothing drops.
+        // A gift that the room's gift list lacks: the drop looks it up by id and throws, as the code says (the receiver
+        // logs it); nothing drops.
         [Fact]
         public void AGiftMissingFromTheGiftListThrows()
         {
             FentaroMsgManager host = StartView();
             GiftDropHandler drop = NewDropHandler();
             host.MsgHandle(GiftList);
-            GiftManager.GetInstance().SetAllGiftInfo(Sent("SetAllGiftInfo"));
-            host.MsgHandle(Gift(9, "u1", "https://images.example/avatar/u1.png"));
-            Assert.Throws<KeyNotFoundException>(() => GiftManager.GetInstance().ReceiveGift(Sent("ReceiveGift")));
+            var exceptions = new List<string>();
+            Action<string, LogType> onLog = (text, type) => { if (type == LogType.Exception) exceptions.Add(text); };
+            Debug.Logged += onLog;
+            try { host.MsgHandle(Gift(9, "u1", "https://images.example/avatar/u1.png")); }
+            finally { Debug.Logged -= onLog; }
+            Assert.Contains(exceptions, e => e.Contains("KeyNotFoundException") && e.Contains("GiftManager.ReceiveGift"));
             Engine.Frame();
             Assert.Equal(0, drop.m_container.childCount);
         }
@@ -106,7 +107,6 @@ namespace Tests
             FentaroMsgManager host = StartView();
             GiftDropHandler drop = NewDropHandler();
             host.MsgHandle(GiftList);
-            GiftManager.GetInstance().SetAllGiftInfo(Sent("SetAllGiftInfo"));
             PanelGiftView panel = NewGiftPanel();
             Facade.Instance.SendNotification("show_gift", true);
 
@@ -114,14 +114,15 @@ namespace Tests
             var dropView = UnityEngine.Object.FindObjectOfType<PanelGiftDropView>();
             Assert.True(dropView.gameObject.activeSelf);
             Assert.Equal("棒棒糖", dropView.m_textGiftName.text);
-            dropView.m_inputFieldThreshold.inputField.text = "5";
             string picture = Path.Combine(FilePath.DataPath, "star.png");
             File.WriteAllBytes(picture, new Texture2D(10, 10).EncodeToPNG());
             Environment.SetEnvironmentVariable("WIN32_OPEN_FILE", picture);
-            // The gift's first picture (a live gift has none of its own yet) is replaced by the one picked.
+            // The gift's first picture (a live gift has none of its own yet) is replaced by the one picked, then the
+            // threshold is typed.
             var first = dropView.m_textureContent.GetChild(0).gameObject;
             EventListener.Get(first).onEnter(null);
             EventListener.Get(first).onLeftClick(null);
+            dropView.m_inputFieldThreshold.inputField.text = "5";
 
             GiftDropConfig setting = LiveConfigData.data.GetCurLiveConfig().FindDropConfig(1);
             Assert.Equal(5, setting.triggerThreshold);
@@ -130,7 +131,6 @@ namespace Tests
             Assert.True(File.Exists(setting.textures[0].filePath));
             dropView.m_btnPreview.onClick.Invoke();
             Assert.StartsWith("CallGiftDrop\nGiftDropHandler\nDropGift\n", m_Calls.Last());
-            drop.DropGift(setting);
             string star = setting.textures[0].guid;
             MenuStartTests.Until(() => drop.m_container.childCount > 0);
             Assert.Equal(star, drop.m_container.GetChild(0).name);
@@ -143,15 +143,13 @@ namespace Tests
         {
             FentaroMsgManager host = StartView();
             NewDropHandler();
+            // The role on show (the default avatar) as a 3D role with its Animator. The start-up loaded the motions' icons
+            // from the packaged bundles; their clips, which the stand-in's bundles (pictures only) lack, one per icon.
             SceneData.data.cache.roleType = (int)RoleType.VRM;
             RoleManager.roleCurrent.AddComponent<Animator>();
-            new GameObject("PelsaNiaHandler").AddComponent<PelsaNia.PelsaNiaHandler>();
-            ActionManager.clips3d.AddRange(new[] { new AnimationClip { name = "idle" }, new AnimationClip { name = "wave" } });
-            ActionManager.clips3dIcon.AddRange(new[] { new Texture2D(2, 2) { name = "idle" }, new Texture2D(2, 2) { name = "wave" } });
-            ActionManager.clipTransName["idle"] = "站立";
-            ActionManager.clipTransName["wave"] = "挥手";
+            ActionManager.clips3d.AddRange(ActionManager.clips3dIcon.Select(icon => new AnimationClip { name = icon.name }));
+            int waving = Array.IndexOf(ActionManager.actionNames, "Waving");
             host.MsgHandle(GiftList);
-            GiftManager.GetInstance().SetAllGiftInfo(Sent("SetAllGiftInfo"));
             PanelGiftView panel = NewGiftPanel();
             Facade.Instance.SendNotification("show_gift", true);
             // Chosen earlier for this role: the first motion.
@@ -161,17 +159,21 @@ namespace Tests
 
             var rele = UnityEngine.Object.FindObjectOfType<PanelGiftReleView>();
             rele.btnSelAction.onClick.Invoke();
-            GameObject wave = rele.panelAction.content.GetChild(0).gameObject;
+            GameObject wave = rele.panelAction.content.Cast<Transform>().First(t => t.GetComponentInChildren<InputField>().text == "挥手").gameObject;
             EventListener.Get(wave).onLeftClick(null);
             Assert.StartsWith("CallAppMain\nGiftReleHandler\nPlayMedia\n", m_Calls.Last());
-            Assert.Equal("1", choice.actionId);
+            Assert.Equal(waving.ToString(), choice.actionId);
             Assert.Equal("挥手", rele.tgObjAction.GetComponentInChildren<InputField>().text);
             Assert.Equal(SceneData.data.cache.roleIndex, choice.roleId);
+            // The preview played it once: the (empty) clip ends at the next frame.
+            var worker = RoleManager.roleCurrent.GetComponent<SingleAnimationWorker>();
+            Assert.Equal(waving, worker.ClipIndex);
+            Engine.Frame();
+            Assert.False(worker.IsPlaying);
 
             host.MsgHandle(Gift(3, "u1", "https://images.example/avatar/u1.png"));
-            GiftManager.GetInstance().ReceiveGift(Sent("ReceiveGift"));
-            Assert.Equal(1, RoleManager.roleCurrent.GetComponent<SingleAnimationWorker>().ClipIndex);
-            Assert.Equal("wave", RoleManager.roleCurrent.GetComponent<SingleAnimationWorker>().Clip.name);
+            Assert.Equal(waving, worker.ClipIndex);
+            Assert.Equal("Waving", worker.Clip.name);
         }
 
         // Job J55: choose the platform (none configured: no gifts listed), then the first platform with the host's gift
@@ -181,7 +183,6 @@ namespace Tests
         {
             FentaroMsgManager host = StartView();
             host.MsgHandle(GiftList);
-            GiftManager.GetInstance().SetAllGiftInfo(Sent("SetAllGiftInfo"));
             PanelGiftView panel = NewGiftPanel();
             Facade.Instance.SendNotification("show_gift", true);
             Func<string[]> rows = () => panel.transGiftListContent.GetComponentsInChildren<GiftSettingObj>().Select(r => r.name).ToArray();
@@ -245,10 +246,10 @@ namespace Tests
         public void PartnerShopItems()
         {
             StartView();
-            var partner = new GameObject("PriveniaMsgManager").AddComponent<PriveniaMsgManager>();
-            Assert.Null(partner.commodityLib);
+            var partner = PriveniaMsgManager.Instance;
+            CommodityLib before = partner.commodityLib;
             partner.MsgHandle(@"{""eventId"": 68, ""data"": {}}");
-            Assert.NotNull(partner.commodityLib);
+            Assert.NotSame(before, partner.commodityLib);
         }
 
         // ---- the program ----
@@ -262,25 +263,10 @@ namespace Tests
                 UserData.Instance2Json();
                 seed?.Invoke();
             });
-            MenuStartTests.Until(() => MenuStartTests.Loaded.Contains("LiveToolUI"));
-            Engine.Frame();
-            // What AppMain does before StartUp in the single-process form: IsSplit false; then the stores StartUp loads.
-            Config.GlobalOtherConfig.IsSplit = false;
-            SceneData.Json2Instance();
-            GiftItemDataSet.Json2Instance();
-            GiftDropData.Json2Instance();
-            LiveConfigData.Json2Instance();
+            // AppMain's start-up: its stores, and the default avatar on show.
+            MenuStartTests.Until(() => MenuStartTests.Loaded.Contains("LiveToolUI") && RoleManager.roleCurrent != null);
             CdMsg.ProcessSender.Instance.OnSendMsg += (msg, source) => m_Calls.Add(msg);
-            SceneData.data.cache.roleType = (int)RoleType.Default;
-            RoleManager.roleCurrent = new GameObject("role");
-            return new GameObject("FentaroMsgManager").AddComponent<FentaroMsgManager>();
-        }
-
-        // The string argument of the last call of GiftManager's method.
-        string Sent(string method)
-        {
-            string call = m_Calls.Last(c => c.StartsWith("CallGift\nGiftManager\n" + method + "\n"));
-            return (string)JArray.Parse(call.Split(new[] { '\n' }, 4)[3])[0]["StringValue"];
+            return FentaroMsgManager.Instance;
         }
 
         // The view's gift drop: a container and the two drop templates (a picture, and a head picture on a child).
@@ -307,7 +293,7 @@ namespace Tests
         }
 
         // The gift panel under the UI root as the scene holds it (its drop and trigger sub-panels bound by name), its
-        // mediators registered by the facade's launch.
+        // mediator registered as the facade's launch registers it (AppMain's launch, which found no gift panel, has run).
         PanelGiftView NewGiftPanel()
         {
             GameObject root = GameObject.Find("UIRoot");
@@ -336,7 +322,7 @@ namespace Tests
             }
             finally { Engine.Loading--; }
             Engine.Activate(view.gameObject);
-            MyFacade.GetInstance().Launch();
+            Facade.Instance.RegisterMediator(new PanelGiftMediator(view.gameObject));
             return view;
         }
     }

@@ -13,10 +13,9 @@ using Xunit;
 namespace Tests
 {
     // The menu's shell (issue 19): the menu program starts (MenuStartTests.Start) and loads LiveToolUI, whose UI root
-    // (stubs/Player/scenes.txt) holds the title bar, the top menu, the settings and the window overlays. The facade's
-    // launch (MyFacade) is called by Launch, which plays the rest of AppMain's start-up (not run by the scene yet): it
-    // takes AppMain's single-process flag, so that each ProcessSender call reaches OnSendMsg, which the tests record,
-    // and loads the start-up's stores.
+    // (stubs/Player/scenes.txt) holds the title bar, the top menu, the settings and the window overlays. The scene's
+    // AppMain (IsSplit false) runs the start-up: the stores and the facade's launch (MyFacade); each ProcessSender call
+    // reaches its class through the scene's ProcessReceiver at once, and the tests record it from OnSendMsg.
     public class MenuShellTests : IClassFixture<ServerStandIn>, IDisposable
     {
         readonly ServerStandIn m_Server;
@@ -52,6 +51,9 @@ namespace Tests
             Find(Base + "aa").GetComponent<Dropdown>().value = 1;
             Find(Base + "fps").GetComponent<Dropdown>().value = 2;
             Find(Base + "tgShowFps").GetComponent<Toggle>().isOn = true;
+            // The view's side of the two mipmap notices: the settings file is read again, the switch goes to its listeners.
+            var heard = new List<object>();
+            Facade.Instance.RegisterMediator(new Listener("MipMapEnableChanged", heard));
             Find(Base + "tgMipMap").GetComponent<Toggle>().isOn = true;
             // The switch slides its dot over animTime and takes clicks again when its colour has arrived.
             var mipMap = Find(Base + "tgMipMap").GetComponent<ToggleAnim>();
@@ -62,16 +64,11 @@ namespace Tests
             Assert.Contains(Calls, c => c.StartsWith("AppMain\nAppMain\nResolutionSetting\n") && c.Contains("\"IntValue\":\"2560\"") && c.Contains("\"IntValue\":\"1440\""));
             Assert.Contains(Calls, c => c.StartsWith("AppMain\nAppMain\nQualitySetting\n") && c.Contains("\"IntValue\":\"2\""));
             Assert.Contains(Calls, c => c.StartsWith("AppMain\nAppMain\nFpsSetting\n") && c.Contains("\"IntValue\":\"20\""));
-            Assert.Equal(24, Application.targetFrameRate);
+            // The menu's own rate (fpsOfMenu, 24), then the view's (20), which the receiver sets in this one process.
+            Assert.Equal(20, Application.targetFrameRate);
             Assert.Contains(Calls, c => c.StartsWith("\nShowFPS\nSwitchShowFPS\n") && c.Contains("\"BoolValue\":\"True\""));
             Assert.Contains("\nMessageNotifier\nForceSettingDataUpdate\n", Calls);
             Assert.Contains(Calls, c => c.StartsWith("\nMessageNotifier\nMipMapEnableChanged\n") && c.Contains("\"BoolValue\":\"True\""));
-
-            // The view's side of the two notices: the settings file is read again, the switch goes to its listeners.
-            var heard = new List<object>();
-            Facade.Instance.RegisterMediator(new Listener("MipMapEnableChanged", heard));
-            MessageNotifier.ForceSettingDataUpdate();
-            MessageNotifier.MipMapEnableChanged(true);
             Assert.True(SettingData.MipmapEnable);
             Assert.Equal(new object[] { true }, heard);
 
@@ -87,17 +84,24 @@ namespace Tests
         }
 
         // Job J45, a saved frame-rate index outside the list: the panel indexes its table with it, so its Start ends in
-        // IndexOutOfRangeException (logged), before it sends the frame rate or wires the rest of the panel.
+        // IndexOutOfRangeException (logged), before it sends the frame rate or wires the rest of the panel. The start-up
+        // indexes the view's rates with it first (PelsaNiaHandler's Init_Setting) and stops there, before the facade's
+        // launch, which the test then runs as AppMain would have.
         [Fact]
         public void FrameRateIndexOutsideTheListStopsThePanelStart()
         {
             var exceptions = new List<string>();
             Action<string, LogType> onLog = (text, type) => { if (type == LogType.Exception) exceptions.Add(text); };
-            Launch(m_Server, dir => { SettingData.Json2Instance(); SettingData.FPSIndex = 5; });
             Debug.Logged += onLog;
-            try { OpenBaseSettings(); }
+            try
+            {
+                Launch(m_Server, dir => { SettingData.Json2Instance(); SettingData.FPSIndex = 5; });
+                MyFacade.GetInstance().Launch();
+                OpenBaseSettings();
+            }
             finally { Debug.Logged -= onLog; }
 
+            Assert.Contains(exceptions, e => e.Contains("IndexOutOfRangeException") && e.Contains("PelsaNiaHandler.Init_Setting"));
             Assert.Contains(exceptions, e => e.Contains("IndexOutOfRangeException") && e.Contains("PanelBaseSettingView.Start"));
             Assert.DoesNotContain(Calls, c => c.Contains("\nFpsSetting\n"));
             Assert.Equal("", Find(Base + "verionText").GetComponent<Text>().text ?? "");
@@ -111,7 +115,7 @@ namespace Tests
         {
             string data = Launch(m_Server, dir =>
             {
-                File.WriteAllText(Path.Combine(dir, "HotKeySet.json"), "{\"mainKey\": \"Alt\", \"keysListener\": [\"Q\"]}");
+                File.WriteAllText(Path.Combine(dir, "HotKeySet.json"), "{\"mainKey\": \"Alt\", \"keysListener\": [\"q\"]}");
                 File.WriteAllText(Path.Combine(dir, "Live2DRoleSet.json"), "{\"roles\": [{\"id\": \"l2d\"}]}");
                 Directory.CreateDirectory(Path.Combine(dir, "Live2DRole", "l2d"));
             });
@@ -269,22 +273,15 @@ namespace Tests
             Calls.Add(msg.Substring(CdMsg.MsgType.Call.ToString().Length));
         }
 
-        // Starts the menu to LiveToolUI on a new data folder (seed fills it first), then runs the facade's launch.
+        // Starts the menu to LiveToolUI on a new data folder (seed fills it first); AppMain's start-up runs the facade's
+        // launch: the proxy, the UI root's mediator and the shell's panels' mediators on the scene's objects.
         static string Launch(ServerStandIn server, Action<string> seed = null)
         {
             End();
             string data = MenuStartTests.Start(server, seed ?? (dir => { }));
             MenuStartTests.Until(() => MenuStartTests.Loaded.Contains("LiveToolUI") && Engine.Roots().Any(r => r.name == "UIRoot"));
             Engine.Frame();
-            // AppMain (IsSplit false in the scene) and its start-up's stores.
-            Config.GlobalOtherConfig.IsSplit = Config.GlobalOtherConfig.IsSplitMenu = false;
-            SettingData.Json2Instance();
-            HotKeyData.Json2Instance();
-            Live2DRoleData.Json2Instance();
             CdMsg.ProcessSender.Instance.OnSendMsg += OnCall;
-
-            // The facade's launch: the proxy, the UI root's mediator and the shell's panels' mediators on the scene's objects.
-            MyFacade.GetInstance().Launch();
             Assert.Same(MyFacade.GetInstance(), Facade.Instance);
             return data;
         }

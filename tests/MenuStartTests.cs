@@ -4,6 +4,7 @@ using Stopwatch = System.Diagnostics.Stopwatch;
 using System.IO;
 using System.IO.Compression;
 using System.Linq;
+using System.Reflection;
 using System.Threading;
 using Newtonsoft.Json.Linq;
 using UnityEngine;
@@ -109,6 +110,10 @@ namespace Tests
             // Each fixture's stand-in makes a new certificate, which Mono's store may not hold yet.
             HttpHelper.SetValidation();
             string dir = TestData.NewDataPath();
+            // The launcher's login leaves its user before it starts the menu.
+            Login.UserData.Json2Instance();
+            Login.UserData.data.user = new Login.User { id = "423456789", name = "hana", token = "t", stToken = "st" };
+            Login.UserData.Instance2Json();
             seed(dir);
             // The program's folder (dataPath): the repository's StreamingAssets linked in, and room for what the code writes
             // beside it (TalkingHeadLibSum.json).
@@ -137,10 +142,19 @@ namespace Tests
             Engine.QuitRequested = false;
             AppManager.appAppManager = null;
             AppMain.MaterialDBInfoData.data = null;
+            // The packaged default-role list is read once per process, but each start has its own StreamingAssets.
+            typeof(AppMain.DefaultDownloadRoleSetData).GetField("packageData", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+            // AppMain's start-up loads the role stores only while RoleManager's model cache is empty (a new process).
+            Roles.Reset();
             AppVar.IsFentaroLive = AppVar.IsNewPriveniaLive = false;
             Config.GlobalOtherConfig.IsSplit = Config.GlobalOtherConfig.IsSplitMenu = false;
             lock (Entered) Entered.Clear();
             Loaded.Clear();
+        }
+
+        sealed class Roles : AppMain.RoleManager
+        {
+            public static void Reset() => defaultRoles.Clear();
         }
 
         // Runs frames until done, for at most 20 s.

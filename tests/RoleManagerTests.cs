@@ -17,7 +17,8 @@ namespace Tests
     // talking-head canvas and TalkingHeadHandler, lip sync), built as AppMain.StartUp builds them. The models are made
     // here: .vrm files (GLB with the VRM extension), Live2D folders (model3.json, moc3, physics3.json), PNG portraits,
     // and the default 3D roles' bundles (a zip file holding model.prefab, in the form of the Player's table). The cross-process
-    // calls are captured from ProcessSender.OnSendMsg; the test then calls the receiving method, as the receiver will.
+    // calls are captured from ProcessSender.OnSendMsg; without the menu's start (no receiver) the test then calls the
+    // receiving method, as the receiver will.
     public class RoleManagerTests : RoleView
     {
         // Job: restore the last or the default avatar. A first run's scene cache names default role "2" (downloadId 2,
@@ -323,7 +324,8 @@ namespace Tests
 
     }
 
-    // Job: delete a model, in the menu program as it runs (the deletion's toast needs AppManager).
+    // Job: delete a model, in the menu program as it runs (the deletion's toast needs AppManager) into LiveToolUI, whose
+    // receiver calls the view's side at once.
     public class RoleManagerDeleteTests : RoleView, IClassFixture<ServerStandIn>
     {
         public RoleManagerDeleteTests(ServerStandIn server) { m_Server = server; }
@@ -343,7 +345,6 @@ namespace Tests
             Assert.False(Directory.Exists(alice.GetDir()));
             Assert.Equal(new[] { "vrm-b" }, JObject.Parse(File.ReadAllText(Path.Combine(FilePath.DataPath, "VRMRoleSet.json")))["roles"].Select(r => (string)r["id"]));
             Assert.Contains("CallAppMain\nRoleManager\nDestroyCurRole\n", m_Calls);
-            RoleManager.DestroyCurRole();
             Assert.True(RoleManager.roleCurrent == null, "nothing is shown");
             Assert.Equal((int)RoleType.Null, SceneData.data.cache.roleType);
         }
@@ -359,19 +360,12 @@ namespace Tests
         protected ViewInteractive m_View;
         string m_ProgramPath;
 
-        // RoleManager keeps its default models in a static cache; this clears it between tests.
-        sealed class Roles : RoleManager
-        {
-            public static void Reset() => defaultRoles.Clear();
-        }
-
         public void Dispose()
         {
             if (m_View != null) RoleManager.DestroyCurRole();
             RoleManager.roleCurrent = null;
             RoleManager.CurRole = null;
             RoleManager.OnRoleTypeChanged = null;
-            Roles.Reset();
             RoleTransJson.clipboardData = new RoleTransClipboard();
             Live2DRoleData.editingIndex = -1;
             Environment.SetEnvironmentVariable("WIN32_DIALOG_ANSWERS", null);
@@ -386,8 +380,9 @@ namespace Tests
             return dir;
         }
 
-        // The view's parts as its main scene holds them, and the stores AppMain.StartUp loads; menu: after the menu's
-        // start-up (AppManager with its toasts); otherwise with two default 3D roles.
+        // The view's parts as its main scene holds them, and the stores AppMain.StartUp loads; menu: the menu's start-up
+        // (AppManager with its toasts) into LiveToolUI, whose AppMain starts the view; otherwise built here, with two
+        // default 3D roles.
         protected void StartView(bool menu = false)
         {
             if (menu)
@@ -395,6 +390,9 @@ namespace Tests
                 MenuStartTests.Start(m_Server, dir => { });
                 MenuStartTests.Until(() => MenuStartTests.Loaded.Contains("LiveToolUI"));
                 Engine.Frame();
+                CdMsg.ProcessSender.Instance.OnSendMsg += (msg, source) => m_Calls.Add(msg);
+                m_View = ViewInteractive.GetInstance();
+                return;
             }
             else
             {
@@ -413,7 +411,7 @@ namespace Tests
             Config.GlobalOtherConfig.IsSplit = false;
             CdMsg.ProcessSender.Instance.OnSendMsg += (msg, source) => m_Calls.Add(msg);
 
-            if (!menu) AddDefaultRoles();
+            AddDefaultRoles();
             RoleManager.InitRoles();
             SceneData.Json2Instance();
             RoleTransJson.init();

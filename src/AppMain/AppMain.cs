@@ -421,6 +421,15 @@ namespace AppMain
             RoleTransJson.Instance2Json();
         }
 
+        /// <summary>
+        /// The view's body-detection state (PelsaNiaHandler's BodyChecker), handed on to the menu's panels as
+        /// CameraHelper.SetFaceFullMessage hands on the face's.
+        /// </summary>
+        public static void SetBodyFullMessage(bool isFull)
+        {
+            PureMVC.Patterns.Facade.Instance.SendNotification("setBodyFullMessage", isFull);
+        }
+
         public void SwitchPendantMode(bool value)
         {
             isPendantMode = value;

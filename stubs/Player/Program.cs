@@ -33,6 +33,15 @@ namespace Player
                 program = Programs[shortIndex];
             }
             string dir = Path.GetDirectoryName(exe);
+            // A program that another one started (Process.Start runs a managed exe through the starter's Mono) starts
+            // again through its own copy of Mono beside it (see start), the name other processes see, as Windows shows
+            // <Name>.exe; this process ends.
+            string own = Path.Combine(dir, program);
+            if (File.Exists(own) && Path.GetFileName(System.Diagnostics.Process.GetCurrentProcess().MainModule.FileName) != program)
+            {
+                System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo(own, "\"" + exe + "\" " + string.Join(" ", args)) { UseShellExecute = false });
+                return 0;
+            }
             Application.s_DataPath = Path.Combine(dir, program + "_Data");
             Directory.CreateDirectory(Application.dataPath);
             // The four programs are one product: they share persistentDataPath, where the code keeps the user's data.

@@ -1,12 +1,20 @@
 /*
  * Stand-in for user32.dll (not the real one): this process has one window, the Unity player's, titled after the
- * program's exe; the window functions read and write its plain state. There is no other process's window here,
- * so FindWindow finds only this window, and messages reach no other program.
+ * program's exe; the window functions read and write its plain state. The only other program's window is the host
+ * live-streaming client's, when a setting names it:
+ *
+ *   WIN32_HOST_WINDOW    the host client's window title: FindWindow finds that window too, and the host takes the
+ *                        WM_COPYDATA messages sent to it, answering 1 (handled).
+ *   WIN32_HOST_MESSAGES  a file the host writes each message it takes to, one line "<dwData> <text>" (appended);
+ *                        standard output when unset.
+ *
+ * Without WIN32_HOST_WINDOW there is no other window: FindWindow finds only this one, and messages reach no program.
  */
 #define _GNU_SOURCE
 #include <errno.h>
 #include <pthread.h>
 #include <stdio.h>
+#include <stdlib.h>
 #include <string.h>
 #include <strings.h>
 #include <unistd.h>
@@ -32,6 +40,9 @@
 #define SWP_HIDEWINDOW 0x0080
 #define SM_CXSCREEN 0
 #define SM_CYSCREEN 1
+#define WM_COPYDATA 0x004A
+/* The host client's window; its low bits keep it apart from this process's window handles. */
+#define HOST_HWND ((HWND)0x10001)
 
 static window_t window;
 static pthread_once_t window_once = PTHREAD_ONCE_INIT;
@@ -122,10 +133,23 @@ EXPORT int32_t GetClassName(HWND hwnd, char *buffer, int32_t size)
     return (int32_t)strlen(buffer);
 }
 
-/* Class and title are matched without regard to case; a NULL or empty class and a NULL title match any. */
+/* The host client's window title, or NULL when there is no host window. */
+static const char *host_title(void)
+{
+    const char *title = getenv("WIN32_HOST_WINDOW");
+    return title != NULL && title[0] != '\0' ? title : NULL;
+}
+
+/* Class and title are matched without regard to case; a NULL or empty class and a NULL title match any. The host's
+   window is found by its title alone. */
 EXPORT HWND FindWindow(const char *class_name, const char *title)
 {
     window_t *w = standin_window();
+    const char *host = host_title();
+    if (host != NULL && (class_name == NULL || class_name[0] == '\0') && title != NULL && strcasecmp(title, host) == 0)
+    {
+        return HOST_HWND;
+    }
     if (class_name != NULL && class_name[0] != '\0' && strcasecmp(class_name, w->class_name) != 0)
     {
         return 0;
@@ -335,11 +359,45 @@ EXPORT int32_t GetSystemMetrics(int32_t index)
     }
 }
 
-/* This process's window has only the default window procedure, which handles none of the messages sent to it (for
-   WM_COPYDATA, 0 means "not handled"), and no other program's window is here: the result is 0. */
+/* WM_COPYDATA's block: the kind of the data, its size in bytes and where it is. */
+typedef struct
+{
+    intptr_t dwData;
+    uint32_t cbData;
+    const char *lpData;
+} COPYDATASTRUCT;
+
+/* The host's window takes WM_COPYDATA: it writes the message's kind and text (without the trailing NUL that the
+   sender counts) and answers 1. This process's window has only the default window procedure, which handles none of
+   the messages sent to it (for WM_COPYDATA, 0 means "not handled"): the result is 0, as for any other. */
 EXPORT intptr_t SendMessage(HWND hwnd, uint32_t message, intptr_t wparam, intptr_t lparam)
 {
-    return 0;
+    const COPYDATASTRUCT *data = (const COPYDATASTRUCT *)lparam;
+    if (hwnd != HOST_HWND || host_title() == NULL || message != WM_COPYDATA)
+    {
+        return 0;
+    }
+    const char *file = getenv("WIN32_HOST_MESSAGES");
+    FILE *f = file != NULL ? fopen(file, "ab") : stdout;
+    if (f == NULL)
+    {
+        return 0;
+    }
+    int length = (int)data->cbData;
+    if (length > 0 && data->lpData[length - 1] == '\0')
+    {
+        length--;
+    }
+    fprintf(f, "%ld %.*s\n", (long)data->dwData, length, data->lpData);
+    if (f == stdout)
+    {
+        fflush(f);
+    }
+    else
+    {
+        fclose(f);
+    }
+    return 1;
 }
 
 /* The screen's device context (gdi32.c answers for it); a window's is the screen's too, as there is one screen. */

@@ -1,0 +1,88 @@
+using System;
+using System.IO;
+using System.Reflection;
+using AppMain;
+using UnityEngine;
+using Xunit;
+
+namespace Tests
+{
+    // The program's main start (issue 22): the menu's procedures as the Player builds them, into LiveToolUI, whose AppMain
+    // (IsSplit false) runs the start-up, the facade's launch and the default avatar; the cross-process calls reach their
+    // classes through the scene's ProcessReceiver; the user's typed commands go through the Player's command reader.
+    public class MainStartTests : IClassFixture<ServerStandIn>, IDisposable
+    {
+        readonly ServerStandIn m_Server;
+        public MainStartTests(ServerStandIn server) { m_Server = server; }
+
+        sealed class Roles : RoleManager
+        {
+            public static void Reset() => defaultRoles.Clear();
+        }
+
+        public void Dispose()
+        {
+            Environment.SetEnvironmentVariable("WIN32_FOLDER", null);
+            RoleManager.DestroyCurRole();
+            RoleManager.roleCurrent = null;
+            RoleManager.CurRole = null;
+            Roles.Reset();
+            MenuStartTests.End();
+        }
+
+        // Job: the start command reaches LiveToolUI with AppMain; the first start brings up the packaged default avatar
+        // (AppMain's InitDefaultRole sends RoleManager.ActiveDefaultByIndex 2, which the receiver calls); a typed click on
+        // the talking-head picker's folder button shows the folder's first portrait as the avatar, one on its next
+        // button the second.
+        [Fact]
+        public void StartsIntoTheMainSceneAndSwitchesTheAvatarByAClick()
+        {
+            Start(dir => { });
+            Assert.True(AppMain.AppMain.GetInstance().Inited);
+            Assert.IsType<MyFacade>(PureMVC.Patterns.Facade.Instance);
+            GameObject avatar = GameObject.Find("avatar-c(Clone)");
+            Assert.NotNull(avatar);
+            Assert.Equal("avatar-c", RoleManager.CurRole.name);
+
+            string folder = Path.Combine(Application.persistentDataPath, "portraits");
+            Directory.CreateDirectory(folder);
+            File.WriteAllBytes(Path.Combine(folder, "a.png"), new Texture2D(16, 16).EncodeToPNG());
+            File.WriteAllBytes(Path.Combine(folder, "b.png"), new Texture2D(24, 24).EncodeToPNG());
+            Environment.SetEnvironmentVariable("WIN32_FOLDER", folder);
+            Command("click UIRoot/PanelTalkingHeadSelect/openPathButton");
+            Assert.True(avatar == null, "the default avatar is gone");
+            Assert.Equal("Canvas-TalkingHead", RoleManager.roleCurrent.transform.parent.name);
+            Assert.Equal(16, RoleManager.roleCurrent.GetComponentInChildren<TalkHeadRawImg>().texture.width);
+            Assert.Equal((int)RoleType.TALKINGHEAD, SceneData.data.cache.roleType);
+
+            Command("click UIRoot/PanelTalkingHeadSelect/nextButton");
+            Assert.Equal(24, RoleManager.roleCurrent.GetComponentInChildren<TalkHeadRawImg>().texture.width);
+            Assert.Equal("2/2", GameObject.Find("UIRoot/PanelTalkingHeadSelect/progressText").GetComponent<UnityEngine.UI.Text>().text);
+        }
+
+        // Job: a new start brings back the avatar of the last run (its scene cache), not the default one.
+        [Fact]
+        public void ANewStartBringsBackTheLastAvatar()
+        {
+            Start(dir => File.WriteAllText(Path.Combine(dir, "SceneSet.json"),
+                JsonUtility.ToJson(new SceneSet { cache = new SceneCache { roleType = (int)RoleType.Default, roleIndex = "1" } })));
+            Assert.NotNull(GameObject.Find("avatar-b(Clone)"));
+            Assert.Null(GameObject.Find("avatar-c(Clone)"));
+            Assert.Equal("1", SceneData.data.cache.roleIndex);
+        }
+
+        void Start(Action<string> seed)
+        {
+            MenuStartTests.Start(m_Server, seed);
+            MenuStartTests.Until(() => MenuStartTests.Loaded.Contains("LiveToolUI"));
+            for (int i = 0; i < 5; i++) Engine.Frame();
+        }
+
+        // One line typed into the Player, then a frame.
+        static void Command(string line)
+        {
+            typeof(Player.Program).GetMethod("Run", BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, new object[] { line });
+            Engine.Frame();
+        }
+    }
+}
