@@ -26,11 +26,11 @@ namespace Tests
         {
             var first = Start();
             first.process.StandardInput.WriteLine("tree");
-            Until(() => Has(first, "end of tree") == 1);
+            Until(() => Has(first, "end of tree") == 1, 300);   // the start script builds the Player first
             Assert.Single(Process.GetProcessesByName(m_Helper));
 
             var second = Start();
-            Assert.True(second.process.WaitForExit(20000), "the second launcher did not quit");
+            Assert.True(second.process.WaitForExit(120000), "the second launcher did not quit");
             Assert.Equal(1, Has(second, "Error: Has Instance exist"));
             Assert.Single(Process.GetProcessesByName(m_Helper));
 
@@ -67,13 +67,13 @@ namespace Tests
             lock (launcher.output) return launcher.output.Count(l => l == line);
         }
 
-        // Waits until done, for at most 20 s.
-        static void Until(Func<bool> done)
+        // Waits until done, for at most the given seconds.
+        static void Until(Func<bool> done, int seconds = 20)
         {
             var clock = Stopwatch.StartNew();
             while (!done())
             {
-                Assert.True(clock.Elapsed.TotalSeconds < 20, "timed out");
+                Assert.True(clock.Elapsed.TotalSeconds < seconds, "timed out");
                 Thread.Sleep(50);
             }
         }
