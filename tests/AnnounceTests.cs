@@ -7,16 +7,15 @@ using AppMain;
 using Newtonsoft.Json.Linq;
 using PureMVC.Patterns;
 using UnityEngine;
-using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using Xunit;
 
 namespace Tests
 {
     // Announcements, the new-user guide and the new-feature popup (issue 21). The launcher's announcements run from its
-    // scene (LoginAnnounceView in Launcher); in the menu, the guide is begun by AppMain's start-up (GuideManager.Init after
-    // the facade's launch), which the scene does not run yet: Launch plays it from its stores, CheckNewUser's answer
-    // (AppVar.IsNewUser) and MyFacade's launch, whose PanelAnnounceMediator shows the announcements the guide asks for.
+    // scene (LoginAnnounceView in Launcher); in the menu, LiveToolUI's AppMain begins the guide at the end of its start-up
+    // (CheckNewUser, the facade's launch, GuideManager.Init), and PanelAnnounceMediator shows the announcements the guide
+    // asks for. A known user is one with a saved scene whose tool toast was shown (SettingSet's isShowedToolToast).
     public class AnnounceTests : IClassFixture<ServerStandIn>, IDisposable
     {
         readonly ServerStandIn m_Server;
@@ -43,8 +42,7 @@ namespace Tests
         [Fact]
         public void KnownUserGetsTheAnnouncementsOnceAndNoGuide()
         {
-            string data = Launch(m_Server, newUser: false);
-            GuideManager.Instance.Init();
+            string data = Launch(m_Server, KnownUser);
 
             Assert.DoesNotContain(Heard, h => h.Key == "show_guide");
             Assert.Equal(new[] { "switch_topMenuTab 0:0", "init_announce " }, Heard.Select(h => h.Key + " " + h.Value));
@@ -59,24 +57,23 @@ namespace Tests
 
             string saved = File.ReadAllText(Path.Combine(data, "SceneSet.json"));
             End();
-            Launch(m_Server, newUser: false, seed: dir => File.WriteAllText(Path.Combine(dir, "SceneSet.json"), saved));
-            GuideManager.Instance.Init();
+            Launch(m_Server, dir => { KnownUser(dir); File.WriteAllText(Path.Combine(dir, "SceneSet.json"), saved); });
             Assert.Equal(2, Find(Anno + "content").transform.childCount);
             Assert.False(Find(Anno.TrimEnd('/')).activeSelf);
         }
 
-        // Job J51, a new user: each guide of the packaged data in turn opens its tab; finishing one begins the next (the
-        // effect guide, id 5, turns the effect toggle on), a stale finish is ignored, and after the last the
-        // announcements come. The steps done are kept in GuideSet.json.
+        // Job J51, a new user (a first start): each guide of the packaged data in turn opens its tab; finishing one (no
+        // code calls FinishGuide: through its class) begins the next (the effect guide, id 5, turns the effect toggle on),
+        // a stale finish is ignored, and after the last the announcements come. The steps done are kept in GuideSet.json.
         [Fact]
         public void NewUserIsGuidedThroughEachGuide()
         {
-            string data = Launch(m_Server, newUser: true);
+            string data = Launch(m_Server);
+            Assert.True(AppVar.IsNewUser);
             List<NewPlayerGuide> guides = GuideData.data.guides.ToList();
             Assert.True(guides.Count >= 2);
             Toggle[] tabs = Find("UIRoot/PanelTopMenu").GetComponent<PanelTopMenuView>().toggles;
 
-            GuideManager.Instance.Init();
             foreach (NewPlayerGuide guide in guides)
             {
                 Assert.Equal(guide.id, GuideManager.Instance.CurNewPlayerGuide.id);
@@ -96,22 +93,25 @@ namespace Tests
             Assert.Equal(guides.Select(g => g.id), JObject.Parse(File.ReadAllText(Path.Combine(data, "GuideSet.json")))["finishedIds"].Select(t => (int)t));
         }
 
-        // Job J50: the new-feature tip opens the new-feature window; once closed it stays hidden at the next start.
+        // Job J50: the scene's new-feature tip opens the new-feature window (typed clicks); once closed it stays hidden
+        // at the next start.
         [Fact]
         public void NewFeatureTipShowsOnce()
         {
-            string data = Launch(m_Server, newUser: false);
-            GameObject tip = NewFeatureTip();
+            string data = Launch(m_Server);
+            GameObject tip = Find("UIRoot/newFeatureTip");
             Assert.True(tip.activeSelf);
 
-            LeftClick(tip.transform.Find("readFeature").gameObject);
+            Command("click UIRoot/newFeatureTip/readFeature");
             Assert.True(Find("UIRoot/PanelWindow/newFeature").activeSelf);
-            LeftClick(tip.transform.Find("closeTip").gameObject);
+            Command("click UIRoot/newFeatureTip/closeTip");
             Assert.False(tip.activeSelf);
-            Assert.Contains("\"boolValue\": true", File.ReadAllText(Path.Combine(data, "OtherDataSet.json")));
+            string saved = File.ReadAllText(Path.Combine(data, "OtherDataSet.json"));
+            Assert.Contains("\"boolValue\": true", saved);
 
-            OtherData.data = null;
-            Assert.False(NewFeatureTip().activeSelf);
+            End();
+            Launch(m_Server, dir => File.WriteAllText(Path.Combine(dir, "OtherDataSet.json"), saved));
+            Assert.False(Find("UIRoot/newFeatureTip").activeSelf);
         }
 
         // ---- the parts ----
@@ -121,21 +121,30 @@ namespace Tests
             PanelSettingsMediator.NAME, PanelFaceSettingMediator.NAME, PanelScreenShotMediator.NAME, PanelBaseSettingMediator.NAME,
             PanelUserSettingMediator.NAME, PanelAnnounceMediator.NAME, Listener.NAME };
 
-        // The menu to LiveToolUI on a new data folder, then AppMain's start-up as far as the guide: its stores, whether the
-        // user is new (CheckNewUser's answer), the facade's launch. Each ProcessSender call goes in process (IsSplit false).
-        static string Launch(ServerStandIn server, bool newUser, Action<string> seed = null)
+        // The menu to LiveToolUI on a new data folder (seed fills it first), whose AppMain runs the start-up to the guide;
+        // the listener hears the guide from its start.
+        static string Launch(ServerStandIn server, Action<string> seed = null)
         {
             End();
-            string data = MenuStartTests.Start(server, seed ?? (dir => { }));
+            string data = MenuStartTests.Start(server, dir => { Facade.Instance.RegisterMediator(new Listener()); seed?.Invoke(dir); });
             MenuStartTests.Until(() => MenuStartTests.Loaded.Contains("LiveToolUI") && Engine.Roots().Any(r => r.name == "UIRoot"));
-            Engine.Frame();
-            SettingData.Json2Instance();
-            SceneData.Json2Instance();
-            GuideData.Json2Instance();
-            AppVar.IsNewUser = newUser;
-            MyFacade.GetInstance().Launch();
-            Facade.Instance.RegisterMediator(new Listener());
+            for (int i = 0; i < 5; i++) Engine.Frame();
             return data;
+        }
+
+        // An earlier run's files of a known user: a saved scene, and the tool toast shown.
+        static void KnownUser(string dir)
+        {
+            File.WriteAllText(Path.Combine(dir, "SceneSet.json"), JsonUtility.ToJson(new SceneSet { cache = new SceneCache() }));
+            SettingData.Json2Instance();
+            SettingData.IsShowedToolToast = true;
+        }
+
+        // One line typed into the Player, then a frame.
+        static void Command(string line)
+        {
+            typeof(Player.Program).GetMethod("Run", BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, new object[] { line });
+            Engine.Frame();
         }
 
         static void End()
@@ -163,27 +172,6 @@ namespace Tests
             Assert.True(table.BuildScene("Launcher"));
         }
 
-        // The new-feature tip as the inspector sets it up (enabled; readFeature's hover and normal looks; its close mark),
-        // started at the next frame.
-        static GameObject NewFeatureTip()
-        {
-            var tip = new GameObject("newFeatureTip");
-            tip.SetActive(false);
-            var read = new GameObject("readFeature");
-            read.transform.SetParent(tip.transform);
-            new GameObject("hover").transform.SetParent(read.transform);
-            new GameObject("normal").transform.SetParent(read.transform);
-            var close = new GameObject("closeTip");
-            close.transform.SetParent(tip.transform);
-            var feature = tip.AddComponent<PanelNewFeature>();
-            feature.readFeature = read;
-            feature.closeTip = close;
-            typeof(PanelNewFeature).GetField("enableNewFeatureTip", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(feature, true);
-            tip.SetActive(true);
-            Engine.Frame();
-            return tip;
-        }
-
         static string[] Titles(ServerStandIn server) =>
             JObject.Parse(File.ReadAllText(Path.Combine(server.ServerDir, "data", "announce.json")))["announcements"].Select(a => (string)a["title"]).ToArray();
 
@@ -198,9 +186,6 @@ namespace Tests
         }
 
         static void Click(string path) => Find(path).GetComponent<Button>().onClick.Invoke();
-
-        static void LeftClick(GameObject go) =>
-            go.GetComponent<EventListener>().OnPointerClick(new PointerEventData(EventSystem.current) { button = PointerEventData.InputButton.Left });
 
         // Hears what the guide sends, as the views of the program would.
         sealed class Listener : Mediator

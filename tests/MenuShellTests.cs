@@ -40,8 +40,9 @@ namespace Tests
             Assert.Contains(m_Server.Requests(), r => r.Contains("/rest/app/upgrade/check"));
         }
 
-        // Job J45: resolution, anti-aliasing, frame rate, show FPS and mip maps go to the view by name and stay in
-        // SettingSet.json; at the next start the panel shows them and sends the saved frame rate again.
+        // Job J45: resolution, anti-aliasing, frame rate, show FPS and mip maps go to the view by name (the scene's ShowFPS
+        // turns its display on); all but show FPS stay in SettingSet.json, and at the next start the panel shows them and
+        // sends the saved frame rate again.
         [Fact]
         public void BaseSettingsAreSentAndKeptAcrossARestart()
         {
@@ -67,6 +68,7 @@ namespace Tests
             // The menu's own rate (fpsOfMenu, 24), then the view's (20), which the receiver sets in this one process.
             Assert.Equal(20, Application.targetFrameRate);
             Assert.Contains(Calls, c => c.StartsWith("\nShowFPS\nSwitchShowFPS\n") && c.Contains("\"BoolValue\":\"True\""));
+            Assert.True(UnityEngine.Object.FindObjectOfType<ShowFPS>().fpsShow, "the scene's ShowFPS shows the rate");
             Assert.Contains("\nMessageNotifier\nForceSettingDataUpdate\n", Calls);
             Assert.Contains(Calls, c => c.StartsWith("\nMessageNotifier\nMipMapEnableChanged\n") && c.Contains("\"BoolValue\":\"True\""));
             Assert.True(SettingData.MipmapEnable);

@@ -146,6 +146,9 @@ namespace Tests
             typeof(AppMain.DefaultDownloadRoleSetData).GetField("packageData", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
             // AppMain's start-up loads the role stores only while RoleManager's model cache is empty (a new process).
             Roles.Reset();
+            // The facade's launch registers the scene's mediators, which a new process would not have.
+            var mediators = (System.Collections.IDictionary)typeof(PureMVC.Core.View).GetField("mediatorMap", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(PureMVC.Core.View.Instance);
+            foreach (string name in mediators.Keys.Cast<string>().ToArray()) PureMVC.Core.View.Instance.RemoveMediator(name);
             AppVar.IsFentaroLive = AppVar.IsNewPriveniaLive = false;
             Config.GlobalOtherConfig.IsSplit = Config.GlobalOtherConfig.IsSplitMenu = false;
             lock (Entered) Entered.Clear();

@@ -6,31 +6,34 @@ using System.Linq;
 using System.Reflection;
 using AppMain;
 using UnityEngine;
-using UnityEngine.UI;
 using Xunit;
 
 namespace Tests
 {
-    // Screenshots, recording and batch drive (issue 20). The menu's PanelScreenShotMediator sends its calls by name to the
-    // view's ScreenShotManager (no in-process receiver yet): the tests assert each call, then call the method as the
-    // receiver will. The view's objects are made as its scene will hold them: the main camera, AppMain (a split process
-    // not started, so its Awake launches nothing), FaceBuildManager, the receiver and ScreenShotManager with its
-    // VideoCapture. ScreenShotManager's Start points FFmpeg.folder at the system drive's ffmpeg folder (C:\ffmpeg\, here
-    // /ffmpeg/), where the start script links Debian's ffmpeg; View links it the same way. The debug recorder runs the
-    // ffmpeg that the program's StreamingAssets hold (RockVR's, the start script's link to stubs/Plugins/RockVR/ffmpeg).
-    public class ScreenShotTests : IDisposable
+    // Screenshots, recording and batch drive (issue 20). The screenshot button and the record switch run from the menu's
+    // start (LiveToolUI, typed into the Player): PanelScreenShotMediator's calls reach the scene's ScreenShotManager
+    // through its ProcessReceiver. The jobs with no entry in the code (batch drive, debug recorder, FFmpegUtility) make the
+    // view's objects as the scene holds them: the main camera, AppMain (a split process not started, so its Awake launches
+    // nothing), FaceBuildManager, the receiver and ScreenShotManager with its VideoCapture. ScreenShotManager's Start
+    // points FFmpeg.folder at the system drive's ffmpeg folder (C:\ffmpeg\, here /ffmpeg/), where the start script links
+    // Debian's ffmpeg; FfmpegLink links it the same way. The debug recorder runs the ffmpeg that the program's
+    // StreamingAssets hold (RockVR's, the start script's link to stubs/Plugins/RockVR/ffmpeg).
+    public class ScreenShotTests : IClassFixture<ServerStandIn>, IDisposable
     {
+        readonly ServerStandIn m_Server;
         readonly List<string> m_Calls = new List<string>();   // the cross-process calls, as ProcessSender hands them on
         readonly string m_Dir = TestData.NewDataPath();
 
-        public ScreenShotTests()
+        public ScreenShotTests(ServerStandIn server)
         {
+            m_Server = server;
             new GameObject("ProcessSender").AddComponent<CdMsg.ProcessSender>().OnSendMsg += (msg, source) => m_Calls.Add(msg);
         }
 
         public void Dispose()
         {
             PlayerCall("ReleaseKeys");
+            RemoveShell();
             MenuStartTests.End();
             Evereal.VideoCapture.FFmpeg.folder = null;
             if (m_ProgramPath != null) Application.s_DataPath = m_ProgramPath;
@@ -43,17 +46,13 @@ namespace Tests
         [Fact]
         public void ScreenshotsArePngsOfTheScreenInTheSettingsFolder()
         {
+            StartToScreenShotTab();
             string shots = Path.Combine(m_Dir, "shots");
             SettingData.ScreenShotPath = shots + "\\";
-            var panel = Panel();
-            panel.transform.Find("btnScreenShot").GetComponent<Button>().onClick.Invoke();
-            Assert.Equal("CallAppMain\nScreenShotManager\nScreenShot\n", Head(m_Calls.Single()));
-            Assert.Contains(Json(shots + "\\"), m_Calls[0]);
-
-            ScreenShotManager.ScreenShot(SettingData.ScreenShotPath);
+            Command("click " + Shot + "btnScreenShot");
             string first = DateTime.Now.ToString();
             while (DateTime.Now.ToString() == first) System.Threading.Thread.Sleep(50);
-            ScreenShotManager.ScreenShot(SettingData.ScreenShotPath);
+            Command("click " + Shot + "btnScreenShot");
 
             string[] files = Directory.GetFiles(shots, "*.png");
             Assert.Equal(2, files.Length);
@@ -72,24 +71,18 @@ namespace Tests
         [Fact]
         public void RecordingWritesAVideoThatFfmpegReadsBack()
         {
-            ScreenShotManager manager = View();
+            StartToScreenShotTab();
+            ScreenShotManager manager = ScreenShotManager.GetInstance();
             SettingData.RecordPath = Path.Combine(m_Dir, "videos") + "\\";
-            Toggle record = Panel().transform.Find("tgRecord").GetComponent<Toggle>();
-            record.isOn = true;
-            Assert.Equal("CallAppMain\nScreenShotManager\nScreenRecordStart\n", Head(m_Calls.Single()));
-            Assert.Contains(Json(SettingData.RecordPath), m_Calls[0]);
-
-            manager.ScreenRecordStart(SettingData.RecordPath);
+            Command("toggle " + Shot + "tgRecord on");
             Assert.True(manager.isRecording);
             Assert.False(CdMsg.ProcessReceiver.Instance.resizeable);
             Assert.True(Directory.Exists(SettingData.RecordPath));
             Frames(0.5);
-            manager.ScreenRecordStart(SettingData.RecordPath);
+            manager.ScreenRecordStart(SettingData.RecordPath);   // on the manager: the switch, already on, sends nothing
             Frames(0.5);
 
-            record.isOn = false;
-            Assert.Equal("CallAppMain\nScreenShotManager\nScreenRecordEnd\n", m_Calls[1]);
-            manager.ScreenRecordEnd();
+            Command("toggle " + Shot + "tgRecord off");
             Assert.False(manager.isRecording);
             Assert.True(CdMsg.ProcessReceiver.Instance.resizeable);
 
@@ -243,22 +236,48 @@ namespace Tests
 
         // ---- the menu's panel and the view's objects ----
 
-        GameObject Panel()
+        const string Shot = "UIRoot/PanelSettings/Panel_display_screenShot/";
+
+        // The menu's start to LiveToolUI, then the settings page and its screenshot tab, as the user clicks them.
+        void StartToScreenShotTab()
         {
-            var panel = new GameObject("Panel_display_screenShot");
-            new GameObject("btnScreenShot").AddComponent<Button>().transform.SetParent(panel.transform);
-            new GameObject("tgRecord").AddComponent<Toggle>().transform.SetParent(panel.transform);
-            new PanelScreenShotMediator(panel);
-            return panel;
+            FfmpegLink();
+            RemoveShell();
+            MenuStartTests.Start(m_Server, dir => { });
+            MenuStartTests.Until(() => MenuStartTests.Loaded.Contains("LiveToolUI"));
+            for (int i = 0; i < 5; i++) Engine.Frame();
+            Command("toggle UIRoot/PanelTopMenu/tgSettings on");
+            Command("toggle UIRoot/PanelSettings/tgScreenShot on");
         }
 
-        ScreenShotManager View()
+        // The shell's mediators of an earlier start, which the facade's launch would not replace.
+        static void RemoveShell()
+        {
+            foreach (string name in new[] { UIRootMediator.NAME, PanelTopMediator.NAME, PanelTopMenuMediator.NAME, PanelWindowMediator.NAME,
+                PanelSettingsMediator.NAME, PanelFaceSettingMediator.NAME, PanelScreenShotMediator.NAME, PanelBaseSettingMediator.NAME,
+                PanelUserSettingMediator.NAME }) PureMVC.Patterns.Facade.Instance.RemoveMediator(name);
+            PureMVC.Patterns.Facade.Instance.RemoveProxy(PlayerDataProxy.NAME);
+        }
+
+        // One line typed into the Player, then a frame.
+        static void Command(string line)
+        {
+            PlayerCall("Run", line);
+            Engine.Frame();
+        }
+
+        static void FfmpegLink()
         {
             if (!File.Exists("/ffmpeg/ffmpeg.exe"))
             {
                 Directory.CreateDirectory("/ffmpeg");
                 Process.Start("ln", "-sf " + Which("ffmpeg") + " /ffmpeg/ffmpeg.exe").WaitForExit();
             }
+        }
+
+        ScreenShotManager View()
+        {
+            FfmpegLink();
             new GameObject("Main Camera") { tag = "MainCamera" }.AddComponent<Camera>();
             var main = new GameObject("AppMain");
             main.SetActive(false);
@@ -314,8 +333,6 @@ namespace Tests
             return path;
         }
 
-        static string Head(string call) => call.Substring(0, call.LastIndexOf('\n') + 1);
-        static string Json(string s) => Newtonsoft.Json.JsonConvert.SerializeObject(s);
         static int BigEndian(byte[] b, int at) => b[at] << 24 | b[at + 1] << 16 | b[at + 2] << 8 | b[at + 3];
     }
 }
