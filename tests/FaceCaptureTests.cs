@@ -65,14 +65,26 @@ namespace Tests
             Assert.Equal(240, image.height);
         }
 
-        // Job: face-detection tips: frames without a face make the view tell the menu that no face is found.
+        // Job: face-detection tips: frames without a face make the view tell the menu that no face is found; for a known
+        // user the top menu's tip shows it once the announcements are closed (a typed click, as the Player reads it).
         [Fact]
         public void NoFaceFramesSayNoFaceIsFound()
         {
-            PelsaNiaHandler handler = StartCapture("face=0");
+            PelsaNiaHandler handler = StartCapture(dir =>
+            {
+                var settings = new AppMain.SettingSet(AppMain.SettingSet.curVersion);
+                settings.setting.isShowedToolToast = true;
+                File.WriteAllText(Path.Combine(dir, "SettingSet.json"), JsonUtility.ToJson(settings));
+                File.WriteAllText(Path.Combine(dir, "SceneSet.json"), JsonUtility.ToJson(new AppMain.SceneSet { cache = new AppMain.SceneCache() }));
+            }, "face=0");
             Frames(200);
             Assert.False(handler.HasFace);
             Assert.Contains(m_Calls, c => c.StartsWith("Call\nCameraHelper\nSetFaceFullMessage\n") && c.Contains("\"False\""));
+
+            typeof(Player.Program).GetMethod("Run", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static)
+                .Invoke(null, new object[] { "click UIRoot/PanelAnnounce/objContent/btnClose" });
+            Assert.True(GameObject.Find("UIRoot/PanelTopMenu/tip").activeSelf);
+            Assert.Equal("目前无法检测到人脸，请检查摄像头", GameObject.Find("UIRoot/PanelTopMenu/tip/Text").GetComponent<UnityEngine.UI.Text>().text);
         }
 
         // Job: lip sync from the microphone: with no face in view (and the lip-sync marker file in place), the voice in
@@ -153,10 +165,14 @@ namespace Tests
 
         // The menu's start into LiveToolUI, whose AppMain starts the view's PelsaNiaHandler; the camera's frames are set
         // before, the cross-process calls are heard from the start on.
-        PelsaNiaHandler StartCapture(params string[] frames)
+        PelsaNiaHandler StartCapture(params string[] frames) => StartCapture(dir => { }, frames);
+
+        // The same after seed has filled the data folder (an earlier run's files).
+        PelsaNiaHandler StartCapture(Action<string> seed, params string[] frames)
         {
             MenuStartTests.Start(m_Server, dir =>
             {
+                seed(dir);
                 if (frames.Length == 0) return;
                 File.WriteAllLines(Path.Combine(dir, "frames.txt"), frames);
                 Environment.SetEnvironmentVariable("FACE_CAPTURE_FRAMES", Path.Combine(dir, "frames.txt"));

@@ -52,7 +52,7 @@ namespace Tests
         public void GiftsFromTheRoomDropOntoTheAvatar()
         {
             FentaroMsgManager host = StartView();
-            GiftDropHandler drop = NewDropHandler();
+            GiftDropHandler drop = DropHandler();
             string head = Path.Combine(FilePath.DataPath, "head.gif");
             using (var gif = new System.Drawing.Bitmap(12, 6)) gif.Save(head, System.Drawing.Imaging.ImageFormat.Gif);
             // A picture the user gave the gift, kept as the drop panel keeps one (raw.png in its own folder).
@@ -86,7 +86,7 @@ namespace Tests
         public void AGiftMissingFromTheGiftListThrows()
         {
             FentaroMsgManager host = StartView();
-            GiftDropHandler drop = NewDropHandler();
+            GiftDropHandler drop = DropHandler();
             host.MsgHandle(GiftList);
             var exceptions = new List<string>();
             Action<string, LogType> onLog = (text, type) => { if (type == LogType.Exception) exceptions.Add(text); };
@@ -105,9 +105,9 @@ namespace Tests
         public void ConfigureAGiftDropAndPreviewIt()
         {
             FentaroMsgManager host = StartView();
-            GiftDropHandler drop = NewDropHandler();
+            GiftDropHandler drop = DropHandler();
             host.MsgHandle(GiftList);
-            PanelGiftView panel = NewGiftPanel();
+            PanelGiftView panel = GiftPanel();
             Facade.Instance.SendNotification("show_gift", true);
 
             panel.transGiftListContent.Find("1").GetComponent<GiftSettingObj>().btnDrop.onClick.Invoke();
@@ -142,7 +142,6 @@ namespace Tests
         public void AGiftTriggersItsMotion()
         {
             FentaroMsgManager host = StartView();
-            NewDropHandler();
             // The role on show (the default avatar) as a 3D role with its Animator. The start-up loaded the motions' icons
             // from the packaged bundles; their clips, which the stand-in's bundles (pictures only) lack, one per icon.
             SceneData.data.cache.roleType = (int)RoleType.VRM;
@@ -150,7 +149,7 @@ namespace Tests
             ActionManager.clips3d.AddRange(ActionManager.clips3dIcon.Select(icon => new AnimationClip { name = icon.name }));
             int waving = Array.IndexOf(ActionManager.actionNames, "Waving");
             host.MsgHandle(GiftList);
-            PanelGiftView panel = NewGiftPanel();
+            PanelGiftView panel = GiftPanel();
             Facade.Instance.SendNotification("show_gift", true);
             // Chosen earlier for this role: the first motion.
             GiftReleConfig choice = LiveConfigData.data.GetCurLiveConfig().FindReleConfig(3);
@@ -183,7 +182,7 @@ namespace Tests
         {
             FentaroMsgManager host = StartView();
             host.MsgHandle(GiftList);
-            PanelGiftView panel = NewGiftPanel();
+            PanelGiftView panel = GiftPanel();
             Facade.Instance.SendNotification("show_gift", true);
             Func<string[]> rows = () => panel.transGiftListContent.GetComponentsInChildren<GiftSettingObj>().Select(r => r.name).ToArray();
             Assert.Equal(new[] { "1", "3" }, rows());
@@ -227,14 +226,13 @@ namespace Tests
         }
 
         // Job J57: the host client's status: its first message starts the heartbeats; with no host window to answer, the
-        // fourth missed heartbeat closes the program (UIProcess) when it runs for that client.
+        // fourth missed heartbeat closes the program (the scene's UIProcess) when it runs for that client.
         [Fact]
         public void FourMissedHeartbeatsCloseTheProgram()
         {
             bool quit = false;
             FentaroMsgManager host = StartView(() => Application.wantsToQuit += () => { quit = true; return false; });
             AppVar.IsFentaroLive = true;
-            new GameObject("UIProcess").AddComponent<UIProcess>();
             host.MsgHandle(@"{""eventId"": 34, ""data"": {}}");
             float start = Time.time;
             MenuStartTests.Until(() => quit);
@@ -269,61 +267,12 @@ namespace Tests
             return FentaroMsgManager.Instance;
         }
 
-        // The view's gift drop: a container and the two drop templates (a picture, and a head picture on a child).
-        static GiftDropHandler NewDropHandler()
-        {
-            var handler = new GameObject("GiftDropHandler").AddComponent<GiftDropHandler>();
-            handler.m_emitter_config = new EmitterConfig();
-            handler.m_physics_config = new PhysicsConfig();
-            handler.m_container = new GameObject("GiftContainer").transform;
-            var gift = new GameObject("gift");
-            handler.m_giftOrigin = Particle(gift, gift);
-            var icon = new GameObject("giftIcon");
-            var child = new GameObject("head");
-            child.transform.SetParent(icon.transform, false);
-            handler.m_giftIconOrigin = Particle(icon, child);
-            return handler;
-        }
+        // The view's gift drop as the scene holds it (GiftDropHandler: its container and the two drop templates, a picture
+        // and a head picture on a child).
+        static GiftDropHandler DropHandler() => GiftDropHandler.GetInstance();
 
-        static GameObject Particle(GameObject go, GameObject sprite)
-        {
-            go.AddComponent<Rigidbody2D>();
-            go.AddComponent<GiftParticle>().m_spriteRenderer = sprite.AddComponent<SpriteRenderer>();
-            return go;
-        }
-
-        // The gift panel under the UI root as the scene holds it (its drop and trigger sub-panels bound by name), its
-        // mediator registered as the facade's launch registers it (AppMain's launch, which found no gift panel, has run).
-        PanelGiftView NewGiftPanel()
-        {
-            GameObject root = GameObject.Find("UIRoot");
-            PanelGiftView view;
-            Engine.BeginLoad();
-            try
-            {
-                var panel = new GameObject("Panel_gift");
-                panel.transform.SetParent(root.transform, false);
-                view = panel.AddComponent<PanelGiftView>();
-                var drop = new GameObject("Panel_display_giftDrop");
-                drop.transform.SetParent(panel.transform, false);
-                var rele = new GameObject("Panel_display_giftRele");
-                rele.transform.SetParent(panel.transform, false);
-                var added = new List<Component> { view, drop.AddComponent<PanelGiftDropView>(), rele.AddComponent<PanelGiftReleView>() };
-                panel.AddComponent<ViewObjBinder>().bindObjs = new List<GameObject> { drop, rele };
-                foreach (Component c in added) Cloner.FillSerializedFields(c);
-                view.dpdLivePlat.options.Add(new Dropdown.OptionData("fentaro"));
-                view.dpdLivePlat.options.Add(new Dropdown.OptionData("privenia"));
-                var front = new GameObject("front").AddComponent<Image>();
-                front.transform.SetParent(rele.GetComponent<PanelGiftReleView>().tgObjAction.transform, false);
-                new GameObject("InputField").AddComponent<InputField>().transform.SetParent(rele.GetComponent<PanelGiftReleView>().tgObjAction.transform, false);
-                front = new GameObject("front").AddComponent<Image>();
-                front.transform.SetParent(rele.GetComponent<PanelGiftReleView>().tgObjExp.transform, false);
-                new GameObject("InputField").AddComponent<InputField>().transform.SetParent(rele.GetComponent<PanelGiftReleView>().tgObjExp.transform, false);
-            }
-            finally { Engine.Loading--; }
-            Engine.Activate(view.gameObject);
-            Facade.Instance.RegisterMediator(new PanelGiftMediator(view.gameObject));
-            return view;
-        }
+        // The gift panel under the UI root as the scene holds it (its drop and trigger sub-panels bound by name), whose
+        // mediator the facade's launch registered.
+        static PanelGiftView GiftPanel() => GameObject.Find("UIRoot/PanelGift").GetComponent<PanelGiftView>();
     }
 }

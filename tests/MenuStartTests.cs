@@ -149,7 +149,7 @@ namespace Tests
             // The facade's launch registers the scene's mediators, which a new process would not have.
             var mediators = (System.Collections.IDictionary)typeof(PureMVC.Core.View).GetField("mediatorMap", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(PureMVC.Core.View.Instance);
             foreach (string name in mediators.Keys.Cast<string>().ToArray()) PureMVC.Core.View.Instance.RemoveMediator(name);
-            AppVar.IsFentaroLive = AppVar.IsNewPriveniaLive = false;
+            AppVar.IsFentaroLive = AppVar.IsNewPriveniaLive = AppVar.IsNewUser = false;   // CheckNewUser only ever sets IsNewUser
             Config.GlobalOtherConfig.IsSplit = Config.GlobalOtherConfig.IsSplitMenu = false;
             lock (Entered) Entered.Clear();
             Loaded.Clear();

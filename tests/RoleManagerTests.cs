@@ -349,6 +349,28 @@ namespace Tests
             Assert.Equal((int)RoleType.Null, SceneData.data.cache.roleType);
         }
 
+        // Job: a saved role whose folder lacks its model file, at the start: AppMain's restore of the scene cache gets
+        // nothing shown and resets the cache, so the start falls back to the packaged default avatar.
+        [Fact]
+        public void ASavedRoleWithoutItsModelFileFallsBackToTheDefaultAvatar()
+        {
+            MenuStartTests.Start(m_Server, dir =>
+            {
+                CustomRoleData.Json2Instance();
+                var role = new CustomRole("psd", "psd-1", RoleType.Custom) { id = "psd-1", modelAddress = "psd-1" };
+                CustomRoleData.data.roles.Add(role);
+                CustomRoleData.Instance2Json();
+                Directory.CreateDirectory(role.GetDir());
+                File.WriteAllText(Path.Combine(dir, "SceneSet.json"), JsonUtility.ToJson(new SceneSet { cache = new SceneCache
+                    { roleType = (int)RoleType.Custom, roleIndex = "psd-1", tabIndex = (int)TabIndex.Tab_Custom } }));
+            });
+            MenuStartTests.Until(() => MenuStartTests.Loaded.Contains("LiveToolUI"));
+            Frames(2);
+            Assert.NotNull(GameObject.Find("avatar-c(Clone)"));
+            Assert.Equal("avatar-c", RoleManager.CurRole.name);
+            Assert.Equal((int)RoleType.Default, SceneData.data.cache.roleType);
+            Assert.Equal("2", SceneData.data.cache.roleIndex);
+        }
     }
 
     // The view's parts that RoleManager works with, the stores it reads, the models made for the tests and the calls
