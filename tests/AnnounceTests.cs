@@ -102,9 +102,9 @@ namespace Tests
             GameObject tip = Find("UIRoot/newFeatureTip");
             Assert.True(tip.activeSelf);
 
-            Command("click UIRoot/newFeatureTip/readFeature");
+            MenuStartTests.Command("click UIRoot/newFeatureTip/readFeature");
             Assert.True(Find("UIRoot/PanelWindow/newFeature").activeSelf);
-            Command("click UIRoot/newFeatureTip/closeTip");
+            MenuStartTests.Command("click UIRoot/newFeatureTip/closeTip");
             Assert.False(tip.activeSelf);
             string saved = File.ReadAllText(Path.Combine(data, "OtherDataSet.json"));
             Assert.Contains("\"boolValue\": true", saved);
@@ -117,9 +117,6 @@ namespace Tests
         // ---- the parts ----
 
         static readonly List<KeyValuePair<string, object>> Heard = new List<KeyValuePair<string, object>>();
-        static readonly string[] Mediators = { UIRootMediator.NAME, PanelTopMediator.NAME, PanelTopMenuMediator.NAME, PanelWindowMediator.NAME,
-            PanelSettingsMediator.NAME, PanelFaceSettingMediator.NAME, PanelScreenShotMediator.NAME, PanelBaseSettingMediator.NAME,
-            PanelUserSettingMediator.NAME, PanelAnnounceMediator.NAME, Listener.NAME };
 
         // The menu to LiveToolUI on a new data folder (seed fills it first), whose AppMain runs the start-up to the guide;
         // the listener hears the guide from its start.
@@ -140,17 +137,9 @@ namespace Tests
             SettingData.IsShowedToolToast = true;
         }
 
-        // One line typed into the Player, then a frame.
-        static void Command(string line)
-        {
-            typeof(Player.Program).GetMethod("Run", BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, new object[] { line });
-            Engine.Frame();
-        }
 
         static void End()
         {
-            foreach (string name in Mediators) Facade.Instance.RemoveMediator(name);
-            Facade.Instance.RemoveProxy(PlayerDataProxy.NAME);
             typeof(GuideManager).GetField("instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
             AppVar.IsNewUser = false;
             GuideData.data = null;

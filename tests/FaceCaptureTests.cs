@@ -81,8 +81,7 @@ namespace Tests
             Assert.False(handler.HasFace);
             Assert.Contains(m_Calls, c => c.StartsWith("Call\nCameraHelper\nSetFaceFullMessage\n") && c.Contains("\"False\""));
 
-            typeof(Player.Program).GetMethod("Run", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static)
-                .Invoke(null, new object[] { "click UIRoot/PanelAnnounce/objContent/btnClose" });
+            MenuStartTests.Command("click UIRoot/PanelAnnounce/objContent/btnClose");
             Assert.True(GameObject.Find("UIRoot/PanelTopMenu/tip").activeSelf);
             Assert.Equal("目前无法检测到人脸，请检查摄像头", GameObject.Find("UIRoot/PanelTopMenu/tip/Text").GetComponent<UnityEngine.UI.Text>().text);
         }

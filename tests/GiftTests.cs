@@ -27,11 +27,6 @@ namespace Tests
 
         public void Dispose()
         {
-            // The facade's launch registers the shell's mediators too.
-            foreach (string name in new[] { PanelGiftMediator.NAME, PanelGiftDropMediator.NAME, PanelGiftReleMediator.NAME, UIRootMediator.NAME,
-                PanelTopMediator.NAME, PanelTopMenuMediator.NAME, PanelWindowMediator.NAME, PanelSettingsMediator.NAME, PanelFaceSettingMediator.NAME,
-                PanelScreenShotMediator.NAME, PanelBaseSettingMediator.NAME, PanelUserSettingMediator.NAME }) Facade.Instance.RemoveMediator(name);
-            Facade.Instance.RemoveProxy(PlayerDataProxy.NAME);
             // The start-up's motion icons and the test's clips: the next start-up loads them again.
             ActionManager.clips3d.Clear();
             ActionManager.clips3dIcon.Clear();

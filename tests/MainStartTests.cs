@@ -1,6 +1,5 @@
 using System;
 using System.IO;
-using System.Reflection;
 using AppMain;
 using UnityEngine;
 using Xunit;
@@ -49,13 +48,13 @@ namespace Tests
             File.WriteAllBytes(Path.Combine(folder, "a.png"), new Texture2D(16, 16).EncodeToPNG());
             File.WriteAllBytes(Path.Combine(folder, "b.png"), new Texture2D(24, 24).EncodeToPNG());
             Environment.SetEnvironmentVariable("WIN32_FOLDER", folder);
-            Command("click UIRoot/PanelTalkingHeadSelect/openPathButton");
+            MenuStartTests.Command("click UIRoot/PanelTalkingHeadSelect/openPathButton");
             Assert.True(avatar == null, "the default avatar is gone");
             Assert.Equal("Canvas-TalkingHead", RoleManager.roleCurrent.transform.parent.name);
             Assert.Equal(16, RoleManager.roleCurrent.GetComponentInChildren<TalkHeadRawImg>().texture.width);
             Assert.Equal((int)RoleType.TALKINGHEAD, SceneData.data.cache.roleType);
 
-            Command("click UIRoot/PanelTalkingHeadSelect/nextButton");
+            MenuStartTests.Command("click UIRoot/PanelTalkingHeadSelect/nextButton");
             Assert.Equal(24, RoleManager.roleCurrent.GetComponentInChildren<TalkHeadRawImg>().texture.width);
             Assert.Equal("2/2", GameObject.Find("UIRoot/PanelTalkingHeadSelect/progressText").GetComponent<UnityEngine.UI.Text>().text);
         }
@@ -76,13 +75,6 @@ namespace Tests
             MenuStartTests.Start(m_Server, seed);
             MenuStartTests.Until(() => MenuStartTests.Loaded.Contains("LiveToolUI"));
             for (int i = 0; i < 5; i++) Engine.Frame();
-        }
-
-        // One line typed into the Player, then a frame.
-        static void Command(string line)
-        {
-            typeof(Player.Program).GetMethod("Run", BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, new object[] { line });
-            Engine.Frame();
         }
     }
 }

@@ -266,9 +266,6 @@ namespace Tests
         }
 
         static readonly List<string> Calls = new List<string>();   // ProcessSender calls: "Namespace\nclass\nmethod\nparams"
-        static readonly string[] Mediators = { UIRootMediator.NAME, PanelTopMediator.NAME, PanelTopMenuMediator.NAME, PanelWindowMediator.NAME,
-            PanelSettingsMediator.NAME, PanelFaceSettingMediator.NAME, PanelScreenShotMediator.NAME, PanelBaseSettingMediator.NAME,
-            PanelUserSettingMediator.NAME, Listener.NAME };
 
         static void OnCall(string msg, CdMsg.MsgSource source)
         {
@@ -290,8 +287,6 @@ namespace Tests
 
         static void End()
         {
-            foreach (string name in Mediators) Facade.Instance.RemoveMediator(name);
-            Facade.Instance.RemoveProxy(PlayerDataProxy.NAME);
             Calls.Clear();
             messageBox_manager.cur = null;
             MenuStartTests.End();

@@ -149,6 +149,7 @@ namespace Tests
             // The facade's launch registers the scene's mediators, which a new process would not have.
             var mediators = (System.Collections.IDictionary)typeof(PureMVC.Core.View).GetField("mediatorMap", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(PureMVC.Core.View.Instance);
             foreach (string name in mediators.Keys.Cast<string>().ToArray()) PureMVC.Core.View.Instance.RemoveMediator(name);
+            PureMVC.Patterns.Facade.Instance.RemoveProxy(PlayerDataProxy.NAME);
             AppVar.IsFentaroLive = AppVar.IsNewPriveniaLive = AppVar.IsNewUser = false;   // CheckNewUser only ever sets IsNewUser
             Config.GlobalOtherConfig.IsSplit = Config.GlobalOtherConfig.IsSplitMenu = false;
             lock (Entered) Entered.Clear();
@@ -158,6 +159,13 @@ namespace Tests
         sealed class Roles : AppMain.RoleManager
         {
             public static void Reset() => defaultRoles.Clear();
+        }
+
+        // One line typed into the Player (its command reader), then a frame.
+        internal static void Command(string line)
+        {
+            typeof(Player.Program).GetMethod("Run", BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, new object[] { line });
+            Engine.Frame();
         }
 
         // Runs frames until done, for at most 20 s.

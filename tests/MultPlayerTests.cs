@@ -186,15 +186,13 @@ namespace Tests
         // ---- the program and its other member ----
 
         static readonly List<string> Calls = new List<string>();   // ProcessSender calls: "Namespace\nclass\nmethod\nparams"
-        static readonly string[] Mediators = { UIRootMediator.NAME, PanelTopMediator.NAME, PanelTopMenuMediator.NAME, PanelWindowMediator.NAME,
-            PanelSettingsMediator.NAME, PanelMultPlayerMediator.NAME };
 
         static MultPlayerRoom Room => Find(Panel).GetComponent<PanelMultPlayerView>().multPlayerRoom;
 
         static void OnCall(string msg, CdMsg.MsgSource source) => Calls.Add(msg.Substring(CdMsg.MsgType.Call.ToString().Length));
 
-        // The menu to LiveToolUI, signed in, with a role chosen (a room needs one), then the facade's launch; the room
-        // panel shown.
+        // The menu to LiveToolUI (AppMain's start-up runs the facade's launch), signed in, with a role chosen (a room
+        // needs one); the room panel shown.
         static void Launch(ServerStandIn server)
         {
             End();
@@ -206,12 +204,9 @@ namespace Tests
             });
             MenuStartTests.Until(() => MenuStartTests.Loaded.Contains("LiveToolUI") && Engine.Roots().Any(r => r.name == "UIRoot"));
             Engine.Frame();
-            Config.GlobalOtherConfig.IsSplit = Config.GlobalOtherConfig.IsSplitMenu = false;
-            SceneData.Json2Instance();
             SceneData.data.cache.roleIndex = "default-1";
             SceneData.data.cache.tabIndex = 0;
             CdMsg.ProcessSender.Instance.OnSendMsg += OnCall;
-            MyFacade.GetInstance().Launch();
             Facade.Instance.SendNotification("show_multPlayer", true);
             Assert.True(Find(Panel).activeSelf);
         }
@@ -219,8 +214,6 @@ namespace Tests
         static void End()
         {
             KLink.GetInstance()?.LinkBreak();
-            foreach (string name in Mediators) Facade.Instance.RemoveMediator(name);
-            Facade.Instance.RemoveProxy(PlayerDataProxy.NAME);
             Calls.Clear();
             messageBox_manager.cur = null;
             MultPlayerHelper.MutlLinking = false;

@@ -33,7 +33,6 @@ namespace Tests
         public void Dispose()
         {
             PlayerCall("ReleaseKeys");
-            RemoveShell();
             MenuStartTests.End();
             Evereal.VideoCapture.FFmpeg.folder = null;
             if (m_ProgramPath != null) Application.s_DataPath = m_ProgramPath;
@@ -49,10 +48,10 @@ namespace Tests
             StartToScreenShotTab();
             string shots = Path.Combine(m_Dir, "shots");
             SettingData.ScreenShotPath = shots + "\\";
-            Command("click " + Shot + "btnScreenShot");
+            MenuStartTests.Command("click " + Shot + "btnScreenShot");
             string first = DateTime.Now.ToString();
             while (DateTime.Now.ToString() == first) System.Threading.Thread.Sleep(50);
-            Command("click " + Shot + "btnScreenShot");
+            MenuStartTests.Command("click " + Shot + "btnScreenShot");
 
             string[] files = Directory.GetFiles(shots, "*.png");
             Assert.Equal(2, files.Length);
@@ -74,7 +73,7 @@ namespace Tests
             StartToScreenShotTab();
             ScreenShotManager manager = ScreenShotManager.GetInstance();
             SettingData.RecordPath = Path.Combine(m_Dir, "videos") + "\\";
-            Command("toggle " + Shot + "tgRecord on");
+            MenuStartTests.Command("toggle " + Shot + "tgRecord on");
             Assert.True(manager.isRecording);
             Assert.False(CdMsg.ProcessReceiver.Instance.resizeable);
             Assert.True(Directory.Exists(SettingData.RecordPath));
@@ -82,7 +81,7 @@ namespace Tests
             manager.ScreenRecordStart(SettingData.RecordPath);   // on the manager: the switch, already on, sends nothing
             Frames(0.5);
 
-            Command("toggle " + Shot + "tgRecord off");
+            MenuStartTests.Command("toggle " + Shot + "tgRecord off");
             Assert.False(manager.isRecording);
             Assert.True(CdMsg.ProcessReceiver.Instance.resizeable);
 
@@ -242,28 +241,11 @@ namespace Tests
         void StartToScreenShotTab()
         {
             FfmpegLink();
-            RemoveShell();
             MenuStartTests.Start(m_Server, dir => { });
             MenuStartTests.Until(() => MenuStartTests.Loaded.Contains("LiveToolUI"));
             for (int i = 0; i < 5; i++) Engine.Frame();
-            Command("toggle UIRoot/PanelTopMenu/tgSettings on");
-            Command("toggle UIRoot/PanelSettings/tgScreenShot on");
-        }
-
-        // The shell's mediators of an earlier start, which the facade's launch would not replace.
-        static void RemoveShell()
-        {
-            foreach (string name in new[] { UIRootMediator.NAME, PanelTopMediator.NAME, PanelTopMenuMediator.NAME, PanelWindowMediator.NAME,
-                PanelSettingsMediator.NAME, PanelFaceSettingMediator.NAME, PanelScreenShotMediator.NAME, PanelBaseSettingMediator.NAME,
-                PanelUserSettingMediator.NAME }) PureMVC.Patterns.Facade.Instance.RemoveMediator(name);
-            PureMVC.Patterns.Facade.Instance.RemoveProxy(PlayerDataProxy.NAME);
-        }
-
-        // One line typed into the Player, then a frame.
-        static void Command(string line)
-        {
-            PlayerCall("Run", line);
-            Engine.Frame();
+            MenuStartTests.Command("toggle UIRoot/PanelTopMenu/tgSettings on");
+            MenuStartTests.Command("toggle UIRoot/PanelSettings/tgScreenShot on");
         }
 
         static void FfmpegLink()
