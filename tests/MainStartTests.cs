@@ -70,6 +70,33 @@ namespace Tests
             Assert.Equal("1", SceneData.data.cache.roleIndex);
         }
 
+        // Job: the view's camera with the Player's mouse: a right drag orbits the default avatar, a left drag pans, the
+        // wheel zooms (ViewInteractive); the framing is kept per avatar and comes back when it is shown again.
+        [Fact]
+        public void TheMouseOrbitsPansAndZoomsTheView()
+        {
+            Start(dir => { });
+            Transform cam = ViewInteractive.GetInstance().vCam.transform;
+            Vector3 start = cam.position;
+            MenuStartTests.Command("mouse drag 1 640 360 700 360");
+            Assert.Equal(start.magnitude, cam.position.magnitude, 3);
+            Assert.NotEqual(start, cam.position);
+            Vector3 orbited = cam.position;
+            MenuStartTests.Command("mouse drag 0 640 360 640 460");
+            Assert.True(cam.position.y < orbited.y, "dragging up moves the camera down");
+            Vector3 panned = cam.position;
+            MenuStartTests.Command("mouse wheel -0.1");
+            Assert.NotEqual(panned.z, cam.position.z);
+
+            Vector3 framed = cam.position;
+            RoleManager.ActiveDefaultByIndex(1);
+            Engine.Frame(); Engine.Frame();
+            Assert.NotEqual(framed, cam.position);
+            RoleManager.ActiveDefaultByIndex(2);
+            Engine.Frame(); Engine.Frame();
+            Assert.Equal(framed, cam.position);
+        }
+
         void Start(Action<string> seed)
         {
             MenuStartTests.Start(m_Server, seed);

@@ -161,11 +161,15 @@ namespace Tests
             public static void Reset() => defaultRoles.Clear();
         }
 
-        // One line typed into the Player (its command reader), then a frame.
+        // One line typed into the Player (its command reader), then a frame (a mouse command: its frames).
         internal static void Command(string line)
         {
             typeof(Player.Program).GetMethod("Run", BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, new object[] { line });
-            Engine.Frame();
+            do
+            {
+                if (Player.Program.s_MouseFrames.Count > 0) Player.Program.s_MouseFrames.Dequeue()();
+                Engine.Frame();
+            } while (Player.Program.s_MouseFrames.Count > 0);
         }
 
         // Runs frames until done, for at most 20 s.

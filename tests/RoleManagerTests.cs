@@ -145,43 +145,6 @@ namespace Tests
             Assert.Equal(live2D, m_View.vCam.transform.position);
         }
 
-        // Job: orbit (right drag), pan (left drag) and zoom (wheel) the camera around a 3D model; the framing is kept per
-        // model and comes back when the model is shown again.
-        [Fact]
-        public void MouseOrbitsPansAndZoomsAndTheFramingIsKept()
-        {
-            StartView();
-            AddVrm("vrm-a", "Alice");
-            AddVrm("vrm-b", "Bella");
-            RoleManager.ActiveRole((int)RoleType.VRM, "vrm-a", (int)TabIndex.Tab_VRM);
-            Frames(2);
-            Transform cam = m_View.vCam.transform;
-            Vector3 start = cam.position;
-
-            Drag(1, new Vector3(100, 100), new Vector3(148, 100));
-            Assert.NotEqual(start, cam.position);
-            Assert.Equal(start.magnitude, cam.position.magnitude, 3);    // turned about the model at the origin
-            Assert.NotEqual(180f, cam.eulerAngles.y, 1);
-
-            Vector3 orbited = cam.position;
-            Drag(0, new Vector3(100, 100), new Vector3(100, 196));
-            Assert.True(cam.position.y < orbited.y, "dragging up moves the camera down");
-
-            Vector3 panned = cam.position;
-            Input.mouseScrollDelta = new Vector2(0, -0.1f);
-            Engine.Frame();
-            Assert.NotEqual(panned.z, cam.position.z);
-            Assert.Equal(cam.position, m_View.transform.position);
-
-            Vector3 framed = cam.position;
-            RoleManager.ActiveRole((int)RoleType.VRM, "vrm-b", (int)TabIndex.Tab_VRM);
-            Frames(2);
-            Assert.NotEqual(framed, cam.position);
-            RoleManager.ActiveRole((int)RoleType.VRM, "vrm-a", (int)TabIndex.Tab_VRM);
-            Frames(2);
-            Assert.Equal(framed, cam.position);
-        }
-
         // Job: Live2D physics strength and face calibration: the panels' sliders send each change to the view, which
         // applies it to the model; closing the panels saves it, and the saved values are applied when the model is shown.
         [Fact]
@@ -582,17 +545,6 @@ namespace Tests
         // The values of one kind in a call's parameters.
         protected static string[] Args(string call, string kind) =>
             JArray.Parse(call.Split('\n')[3]).Select(p => (string)p[kind]).ToArray();
-
-        // A mouse drag with the button held over three frames (the first frame of a drag moves nothing).
-        protected static void Drag(int button, Vector3 from, Vector3 to)
-        {
-            foreach (Vector3 at in new[] { from, to, to })
-            {
-                Input.PressMouse(button);
-                Input.mousePosition = at;
-                Engine.Frame();
-            }
-        }
 
         protected static void Frames(int n)
         {

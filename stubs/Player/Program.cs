@@ -74,12 +74,14 @@ namespace Player
             while (!Engine.QuitRequested)
             {
                 double start = clock.Elapsed.TotalSeconds;
+                // The mouse of a `mouse` command: its state for this frame (Input clears it after each frame).
+                if (s_MouseFrames.Count > 0) s_MouseFrames.Dequeue()();
                 Engine.Frame();
                 // The keys of a `key` command go up after the frame that saw them down, and the next command waits for
                 // one more frame with them up, so that each `key` command is a keystroke of its own.
                 if (s_KeyFrames > 0 && --s_KeyFrames == 1) ReleaseKeys();
                 if (waitUntil > 0 && Time.frameCount >= waitUntil) { Console.Out.WriteLine("frame " + Time.frameCount); waitUntil = 0; }
-                while (waitUntil == 0 && s_KeyFrames == 0 && !Engine.QuitRequested && commands.TryTake(out string command))
+                while (waitUntil == 0 && s_KeyFrames == 0 && s_MouseFrames.Count == 0 && !Engine.QuitRequested && commands.TryTake(out string command))
                 {
                     if (command == null)
                     {
@@ -163,8 +165,11 @@ namespace Player
                             throw new Exception("live (fentaro|privenia) JSON");
                         break;
                     }
+                case "mouse":
+                    Mouse(rest.Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries));
+                    break;
                 default:
-                    Console.Out.WriteLine("unknown command: " + w[0] + " (tree, click, type, toggle, select, key, live, frames, quit)");
+                    Console.Out.WriteLine("unknown command: " + w[0] + " (tree, click, type, toggle, select, key, mouse, live, frames, quit)");
                     return 0;
             }
             Console.Out.WriteLine("ok " + command);
@@ -203,6 +208,50 @@ namespace Player
         {
             for (int i = s_HeldKeys.Count - 1; i >= 0; i--) standin_keyboard_input(VirtualKey(s_HeldKeys[i]), false);
             s_HeldKeys.Clear();
+        }
+
+        // The mouse's state for each of the next frames.
+        internal static readonly System.Collections.Generic.Queue<Action> s_MouseFrames = new System.Collections.Generic.Queue<Action>();
+
+        // As a user moves the mouse: `press BUTTON X Y` (down for one frame at X Y), `drag BUTTON X1 Y1 X2 Y2 [FRAMES]`
+        // (down at X1 Y1, held while it moves to X2 Y2 over FRAMES frames, 10 unless given), `wheel DELTA` (the wheel
+        // turned for one frame; DELTA > 0 away from the user). Buttons: 0 left, 1 right, 2 middle; X Y in pixels from
+        // the window's bottom left corner, as Input.mousePosition.
+        static void Mouse(string[] p)
+        {
+            float F(int i) => float.Parse(p[i], CultureInfo.InvariantCulture);
+            switch (p.Length > 0 ? p[0] : "")
+            {
+                case "press":
+                    {
+                        int button = int.Parse(p[1]);
+                        var at = new Vector3(F(2), F(3));
+                        s_MouseFrames.Enqueue(() => { Input.mousePosition = at; Input.PressMouse(button); });
+                        break;
+                    }
+                case "drag":
+                    {
+                        int button = int.Parse(p[1]);
+                        var from = new Vector3(F(2), F(3));
+                        var to = new Vector3(F(4), F(5));
+                        int frames = p.Length > 6 ? int.Parse(p[6]) : 10;
+                        for (int i = 0; i <= frames; i++)
+                        {
+                            Vector3 at = Vector3.Lerp(from, to, (float)i / frames);
+                            bool down = i == 0;
+                            s_MouseFrames.Enqueue(() => { Input.mousePosition = at; Input.PressMouse(button, down); });
+                        }
+                        break;
+                    }
+                case "wheel":
+                    {
+                        var delta = new Vector2(0, F(1));
+                        s_MouseFrames.Enqueue(() => Input.mouseScrollDelta = delta);
+                        break;
+                    }
+                default:
+                    throw new Exception("mouse press BUTTON X Y | drag BUTTON X1 Y1 X2 Y2 [FRAMES] | wheel DELTA");
+            }
         }
 
         // Windows' virtual-key code of a Unity key (0 for none, and for the mouse buttons).

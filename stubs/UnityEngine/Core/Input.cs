@@ -49,7 +49,8 @@ namespace UnityEngine
         {
             foreach (KeyCode k in keys) { s_Held.Add(k); s_Down.Add(k); }
         }
-        internal static void PressMouse(int button) { s_Mouse.Add(button); s_MouseDown.Add(button); }
+        // A mouse button held during the next frame; down: it went down in that frame.
+        internal static void PressMouse(int button, bool down = true) { s_Mouse.Add(button); if (down) s_MouseDown.Add(button); }
 
         internal static void Gui(List<MonoBehaviour> live)
         {
