@@ -268,7 +268,8 @@ public class PanelGiftReleMediator : Mediator{
             var sprite = Sprite.Create(tex, new Rect(0, 0, tex.width, tex.height), new Vector2(0, 0));
             tgObj.transform.Find("front").GetComponent<Image>().sprite = sprite;
         }
-        tgObj.transform.GetComponentInChildren<InputField>().text = text;
+        // The chip is still hidden at a gift's first choice, so its inactive children are searched too.
+        tgObj.transform.GetComponentInChildren<InputField>(true).text = text;
         tgObj.SetActive(true);
     }
 

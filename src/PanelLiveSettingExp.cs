@@ -23,7 +23,8 @@ public class PanelLiveSettingExp : MonoBehaviour
 
     /// <summary>
     /// Rebuilds from scratch on every call, so old toggles are destroyed before new ones are made.
-    /// Only hand-drawn expressions are built here, and only a Custom role yields any.
+    /// The common expressions are built for every role kind but the talking head, then a Custom role's
+    /// hand-drawn ones.
     /// </summary>
     public void InitPanel(GiftReleConfig releSetting)
     {
@@ -31,6 +32,7 @@ public class PanelLiveSettingExp : MonoBehaviour
         ClearAll();
         var roleType = (RoleType)SceneData.data.cache.roleType; // 当前的角色类型
         var roleId = SceneData.data.cache.roleIndex;  //当前的角色id
+        InitDefaultExp(roleType, roleId);
         //初始化手绘表情
         InitShouhuiExp(roleType, roleId);
 

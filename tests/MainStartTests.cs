@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Reflection;
 using AppMain;
 using UnityEngine;
 using Xunit;
@@ -22,6 +23,8 @@ namespace Tests
         public void Dispose()
         {
             Environment.SetEnvironmentVariable("WIN32_FOLDER", null);
+            Environment.SetEnvironmentVariable("FACE_CAPTURE_FRAMES", null);
+            typeof(Player.Program).GetMethod("ReleaseKeys", BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, null);
             RoleManager.DestroyCurRole();
             RoleManager.roleCurrent = null;
             RoleManager.CurRole = null;
@@ -68,6 +71,27 @@ namespace Tests
             Assert.NotNull(GameObject.Find("avatar-b(Clone)"));
             Assert.Null(GameObject.Find("avatar-c(Clone)"));
             Assert.Equal("1", SceneData.data.cache.roleIndex);
+        }
+
+        // Job: from the start, face frames (FACE_CAPTURE_FRAMES) drive the packaged default avatar's face (the bundle's
+        // DefaultRoleDrive and face mesh), and an Expression hotkey saved in HotKeySet.json shows a packaged expression.
+        [Fact]
+        public void FaceFramesAndAnExpressionHotKeyDriveTheDefaultAvatar()
+        {
+            Start(dir =>
+            {
+                File.WriteAllText(Path.Combine(dir, "frames.txt"), "jawOpen=0.8");
+                Environment.SetEnvironmentVariable("FACE_CAPTURE_FRAMES", Path.Combine(dir, "frames.txt"));
+                File.WriteAllText(Path.Combine(dir, "HotKeySet.json"),
+                    "{\"models2\": [{\"keycode1\": 18, \"keycode2\": 66, \"type\": \"Expression\", \"mapId\": \"browInnerUp\"}]}");
+            });
+            var face = GameObject.Find("avatar-c(Clone)/Face").GetComponent<SkinnedMeshRenderer>();
+            MenuStartTests.Until(() => face.GetBlendShapeWeight(face.sharedMesh.GetBlendShapeIndex("jawOpen")) > 50);
+
+            WindowsTools.SetWindowForeground(WindowsTools.ThisWnd, false);   // an earlier test may have minimised it
+            MenuStartTests.Command("key LeftAlt+B");
+            Assert.Equal(100, face.GetBlendShapeWeight(face.sharedMesh.GetBlendShapeIndex("browInnerUp")));
+            Assert.Equal(0, face.GetBlendShapeWeight(face.sharedMesh.GetBlendShapeIndex("jawOpen")));
         }
 
         void Start(Action<string> seed)

@@ -4,10 +4,11 @@ using UnityEngine;
 namespace AppMain
 {
     /// <summary>
-    /// Plays expressions on the current role: the common expressions (ExpressionData) on the default 3D roles,
-    /// and the hand-drawn expressions (CustomRole.shouhuiExps) on PSD roles. Playing the expression that is
-    /// already on takes it off again. The Update*View methods run in the menu, called across processes by class
-    /// name (which therefore must stay ExpressionManager), and tell the expression lists what was played.
+    /// Plays expressions on the current role: the common expressions (ExpressionData) on the default 3D roles (and,
+    /// from hotkeys and gifts, on Live2D and VRM roles), and the hand-drawn expressions (CustomRole.shouhuiExps) on
+    /// PSD roles. Playing the expression that is already on takes it off again. The Update*View methods run in the
+    /// menu, called across processes by class name (which therefore must stay ExpressionManager), and tell the
+    /// expression lists what was played.
     /// </summary>
     public class ExpressionManager
     {
@@ -48,13 +49,22 @@ namespace AppMain
         /// </summary>
         public void playExp(string expId)
         {
+            DefaultRoleDrive drive = RoleManager.roleCurrent != null ? RoleManager.roleCurrent.GetComponentInChildren<DefaultRoleDrive>() : null;
+            PlayCommon(expId, drive != null ? drive.PlayExpBlendShape : (System.Action<int>)null);
+        }
+
+        /// <summary>
+        /// Plays the common expression with this id through a drive's PlayExpBlendShape (its place in the list,
+        /// or -1 to take it off). Unknown ids and a missing drive are logged and ignored.
+        /// </summary>
+        private void PlayCommon(string expId, System.Action<int> play)
+        {
             if (ExpressionData.data == null)
             {
                 ExpressionData.Json2Instance();
             }
             int index = ExpressionData.data.exps.FindIndex(f => f.id == expId);
-            DefaultRoleDrive drive = RoleManager.roleCurrent != null ? RoleManager.roleCurrent.GetComponentInChildren<DefaultRoleDrive>() : null;
-            if (index < 0 || drive == null)
+            if (index < 0 || play == null)
             {
                 Debug.Log("表情不适用: " + expId);
                 return;
@@ -63,16 +73,16 @@ namespace AppMain
             if (curExpId == expId)
             {
                 curExpId = null;
-                drive.PlayExpBlendShape(-1);
+                play(-1);
                 return;
             }
             curExpId = expId;
-            drive.PlayExpBlendShape(index);
+            play(index);
         }
 
         /// <summary>
-        /// A hotkey's expression on whatever role is shown: a common expression on a default 3D role, a
-        /// hand-drawn one (by id) on a PSD role.
+        /// A hotkey's or gift's expression on whatever role is shown: a common expression on a default 3D, Live2D or
+        /// VRM role, a hand-drawn one (by id) on a PSD role.
         /// </summary>
         public void playExpAll(string mapId)
         {
@@ -87,6 +97,14 @@ namespace AppMain
             else if (RoleManager.roleCurrent.GetComponentInChildren<VirtualArchorHandler>() != null)
             {
                 PlayShouhuiExp(mapId);
+            }
+            else if (RoleManager.roleCurrent.GetComponentInChildren<live2Ddrive>() != null)
+            {
+                PlayCommon(mapId, RoleManager.roleCurrent.GetComponentInChildren<live2Ddrive>().PlayExpBlendShape);
+            }
+            else if (RoleManager.roleCurrent.GetComponent<vrmDrive>() != null)
+            {
+                PlayCommon(mapId, RoleManager.roleCurrent.GetComponent<vrmDrive>().PlayExpBlendShape);
             }
             else
             {

@@ -288,6 +288,9 @@ namespace Player
                 case Slider s: return name + " " + s.value.ToString(CultureInfo.InvariantCulture);
                 case Dropdown d: return name + " " + d.value + (d.options.Count > d.value && d.value >= 0 ? " \"" + d.options[d.value].text + "\"" : "");
                 case Selectable s: return name + (s.interactable ? "" : " (not interactable)");
+                case SkinnedMeshRenderer r:   // its blend shapes that are not at 0: name=weight
+                    return name + string.Concat(Enumerable.Range(0, r.sharedMesh?.blendShapeCount ?? 0).Where(i => r.GetBlendShapeWeight(i) != 0)
+                        .Select(i => " " + r.sharedMesh.GetBlendShapeName(i) + "=" + r.GetBlendShapeWeight(i).ToString("G4", CultureInfo.InvariantCulture)));
                 default: return name;
             }
         }
