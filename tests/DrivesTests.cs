@@ -143,6 +143,35 @@ namespace Tests
             Assert.True(Param("ParamMouthOpenY").Value > 1);
         }
 
+        // Calls that the receiver matches by the sender's types: Ctrl+1 on a Live2D role tells the expression list its index
+        // (a number for UpdateL2dExpView's text), and the mapping panel's preview of a blend shape picks the overload of its
+        // class (RoleExpManager.PlayExpRole(BsQudongElement)), which shows it on the VRM role.
+        [Fact]
+        public void TheReceiverMatchesCallsByTheSendersTypes()
+        {
+            StartCapture();
+            var refused = new List<string>();
+            Action<string, LogType> onLog = (text, type) => { if (text.StartsWith("ProcessReceiver")) refused.Add(text); };
+            Debug.Logged += onLog;
+            try
+            {
+                AddLive2DRole();
+                RoleManager.ActiveLive2D(0);
+                Frames(5);
+                HotKeyManager.GetInstance().ActiveNumHotKey(HotKeyManager.ctrlKey, 1);
+                AddVrmRole(0);
+                DefaultRoles.Set("波兔", new GameObject("波兔"));
+                PanelExpMappingView view = MappingView();
+                VRMRoleData.editingIndex = 0;
+                view.Init();
+                Rows<ExpMapperObjPool>(view.poolTemplate)[0].btnPreivew.onClick.Invoke();
+                Frames(30);
+            }
+            finally { Debug.Logged -= onLog; }
+            Assert.Empty(refused);
+            Assert.Equal(100, RoleManager.roleCurrent.GetComponentInChildren<SkinnedMeshRenderer>().GetBlendShapeWeight(0));
+        }
+
         // Job: make a custom (hand-drawn) expression: a new expression of the shown PSD role is renamed and hidden from the
         // live settings in the editor and saved; a click on its row plays it on the role (its node shows), a second takes
         // it off.

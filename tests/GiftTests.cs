@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using AppMain;
 using Gift;
 using GiftDrop;
@@ -16,9 +17,9 @@ namespace Tests
 {
     // Gifts (issue 16) after the menu's start-up (MenuStartTests.Start: AppManager with its GiftManager, the downloaded
     // config) into LiveToolUI, whose AppMain (IsSplit false) loads the stores and brings up the default avatar: the host
-    // live client's messages go to FentaroMsgManager/PriveniaMsgManager's MsgHandle (as the Player's `live` command hands
-    // them); their cross-process calls reach their classes through the scene's ProcessReceiver at once, and are recorded
-    // from ProcessSender.OnSendMsg.
+    // live client's messages are sent to the program's window as the Player's `live` command sends them, whose
+    // ProcessReceiver hands them to FentaroMsgManager/PriveniaMsgManager; their cross-process calls reach their classes
+    // through that ProcessReceiver at once, and are recorded from ProcessSender.OnSendMsg.
     public class GiftTests : IClassFixture<ServerStandIn>, IDisposable
     {
         readonly ServerStandIn m_Server;
@@ -35,18 +36,18 @@ namespace Tests
             MenuStartTests.End();
         }
 
-        const string GiftList = @"{""eventId"": 64, ""data"": {""giftList"": [{""giftId"": 1, ""giftName"": ""棒棒糖"", ""giftPrice"": 1, ""payWalletType"": 1},
-            {""giftId"": 3, ""giftName"": ""火箭"", ""giftPrice"": 100, ""payWalletType"": 1}]}}";
+        const string GiftList = @"{""eventId"": 64, ""data"": {""giftList"": [{""giftId"": 1, ""giftName"": ""棒棒糖"", ""giftPrice"": 1, ""payWalletType"": 1}, "
+            + @"{""giftId"": 3, ""giftName"": ""火箭"", ""giftPrice"": 100, ""payWalletType"": 1}]}}";
 
         static string Gift(int id, string user, string head) => new JObject { ["eventId"] = 0x42, ["data"] = new JObject {
-            ["giftId"] = id, ["batchSize"] = 1, ["comboKey"] = "combo", ["liveId"] = "room", ["userId"] = user, ["userHeadUrl"] = head } }.ToString();
+            ["giftId"] = id, ["batchSize"] = 1, ["comboKey"] = "combo", ["liveId"] = "room", ["userId"] = user, ["userHeadUrl"] = head } }.ToString(Newtonsoft.Json.Formatting.None);
 
         // Job J52: the room's gift list, then two gifts: a picture drops onto the avatar for the first; the second also
         // drops its sender's GIF head picture (its first frame). The role gets its colliders.
         [Fact]
         public void GiftsFromTheRoomDropOntoTheAvatar()
         {
-            FentaroMsgManager host = StartView();
+            StartView();
             GiftDropHandler drop = DropHandler();
             string head = Path.Combine(FilePath.DataPath, "head.gif");
             using (var gif = new System.Drawing.Bitmap(12, 6)) gif.Save(head, System.Drawing.Imaging.ImageFormat.Gif);
@@ -55,7 +56,7 @@ namespace Tests
             Directory.CreateDirectory(picture.dir);
             File.WriteAllBytes(picture.filePath, new Texture2D(8, 8).EncodeToPNG());
 
-            host.MsgHandle(GiftList);
+            Live("fentaro", GiftList);
             LiveGiftConfig live = LiveConfigData.data.GetCurLiveConfig();
             var candy = new GiftDropConfig(live.liveGiftList[0]) { dropNum = 3 };
             candy.textures[0] = picture;
@@ -63,8 +64,8 @@ namespace Tests
             rocket.textures[0] = candy.textures[0];
             live.dropConfigs.AddRange(new[] { candy, rocket });
 
-            host.MsgHandle(Gift(1, "u1", "https://images.example/avatar/u1.png"));
-            host.MsgHandle(Gift(3, "u2", head));
+            Live("fentaro", Gift(1, "u1", "https://images.example/avatar/u1.png"));
+            Live("fentaro", Gift(3, "u2", head));
             MenuStartTests.Until(() => drop.m_container.childCount == 33);
 
             Assert.NotNull(RoleManager.roleCurrent.GetComponent<RoleCollider>());
@@ -80,13 +81,13 @@ namespace Tests
         [Fact]
         public void AGiftMissingFromTheGiftListThrows()
         {
-            FentaroMsgManager host = StartView();
+            StartView();
             GiftDropHandler drop = DropHandler();
-            host.MsgHandle(GiftList);
+            Live("fentaro", GiftList);
             var exceptions = new List<string>();
             Action<string, LogType> onLog = (text, type) => { if (type == LogType.Exception) exceptions.Add(text); };
             Debug.Logged += onLog;
-            try { host.MsgHandle(Gift(9, "u1", "https://images.example/avatar/u1.png")); }
+            try { Live("fentaro", Gift(9, "u1", "https://images.example/avatar/u1.png")); }
             finally { Debug.Logged -= onLog; }
             Assert.Contains(exceptions, e => e.Contains("KeyNotFoundException") && e.Contains("GiftManager.ReceiveGift"));
             Engine.Frame();
@@ -99,9 +100,9 @@ namespace Tests
         [Fact]
         public void ConfigureAGiftDropAndPreviewIt()
         {
-            FentaroMsgManager host = StartView();
+            StartView();
             GiftDropHandler drop = DropHandler();
-            host.MsgHandle(GiftList);
+            Live("fentaro", GiftList);
             PanelGiftView panel = GiftPanel();
             Facade.Instance.SendNotification("show_gift", true);
 
@@ -136,14 +137,14 @@ namespace Tests
         [Fact]
         public void AGiftTriggersItsMotion()
         {
-            FentaroMsgManager host = StartView();
+            StartView();
             // The role on show (the default avatar) as a 3D role with its Animator. The start-up loaded the motions' icons
             // from the packaged bundles; their clips, which the stand-in's bundles (pictures only) lack, one per icon.
             SceneData.data.cache.roleType = (int)RoleType.VRM;
             RoleManager.roleCurrent.AddComponent<Animator>();
             ActionManager.clips3d.AddRange(ActionManager.clips3dIcon.Select(icon => new AnimationClip { name = icon.name }));
             int waving = Array.IndexOf(ActionManager.actionNames, "Waving");
-            host.MsgHandle(GiftList);
+            Live("fentaro", GiftList);
             PanelGiftView panel = GiftPanel();
             Facade.Instance.SendNotification("show_gift", true);
             // Chosen earlier for this role: the first motion.
@@ -165,7 +166,7 @@ namespace Tests
             Engine.Frame();
             Assert.False(worker.IsPlaying);
 
-            host.MsgHandle(Gift(3, "u1", "https://images.example/avatar/u1.png"));
+            Live("fentaro", Gift(3, "u1", "https://images.example/avatar/u1.png"));
             Assert.Equal(waving, worker.ClipIndex);
             Assert.Equal("Waving", worker.Clip.name);
         }
@@ -175,8 +176,8 @@ namespace Tests
         [Fact]
         public void ChoosePlatformAndRoomAndFetchTheGiftList()
         {
-            FentaroMsgManager host = StartView();
-            host.MsgHandle(GiftList);
+            StartView();
+            Live("fentaro", GiftList);
             PanelGiftView panel = GiftPanel();
             Facade.Instance.SendNotification("show_gift", true);
             Func<string[]> rows = () => panel.transGiftListContent.GetComponentsInChildren<GiftSettingObj>().Select(r => r.name).ToArray();
@@ -226,9 +227,9 @@ namespace Tests
         public void FourMissedHeartbeatsCloseTheProgram()
         {
             bool quit = false;
-            FentaroMsgManager host = StartView(() => Application.wantsToQuit += () => { quit = true; return false; });
+            StartView(() => Application.wantsToQuit += () => { quit = true; return false; });
             AppVar.IsFentaroLive = true;
-            host.MsgHandle(@"{""eventId"": 34, ""data"": {}}");
+            Live("fentaro", @"{""eventId"": 34, ""data"": {}}");
             float start = Time.time;
             MenuStartTests.Until(() => quit);
             Assert.True(Time.time - start > 2.5f, "closed after " + (Time.time - start) + " s");
@@ -241,13 +242,13 @@ namespace Tests
             StartView();
             var partner = PriveniaMsgManager.Instance;
             CommodityLib before = partner.commodityLib;
-            partner.MsgHandle(@"{""eventId"": 68, ""data"": {}}");
+            Live("privenia", @"{""eventId"": 68, ""data"": {}}");
             Assert.NotSame(before, partner.commodityLib);
         }
 
         // ---- the program ----
 
-        FentaroMsgManager StartView(Action seed = null)
+        void StartView(Action seed = null)
         {
             MenuStartTests.Start(m_Server, dir =>
             {
@@ -259,8 +260,11 @@ namespace Tests
             // AppMain's start-up: its stores, and the default avatar on show.
             MenuStartTests.Until(() => MenuStartTests.Loaded.Contains("LiveToolUI") && RoleManager.roleCurrent != null);
             CdMsg.ProcessSender.Instance.OnSendMsg += (msg, source) => m_Calls.Add(msg);
-            return FentaroMsgManager.Instance;
         }
+
+        // The host live client's message, as the Player's `live` command sends it to the program's window between frames.
+        static void Live(string client, string json) => typeof(Player.Program).GetMethod("Run", BindingFlags.NonPublic | BindingFlags.Static)
+            .Invoke(null, new object[] { "live " + client + " " + json });
 
         // The view's gift drop as the scene holds it (GiftDropHandler: its container and the two drop templates, a picture
         // and a head picture on a child).

@@ -10,7 +10,7 @@ namespace Tests
 {
     // The menu started by the host live-streaming client (MenuStartTests.Start on its channel): the host's window is the
     // Win32 stand-in's (WIN32_HOST_WINDOW), which writes what it receives to a file (WIN32_HOST_MESSAGES); the host's
-    // answer goes to FentaroMsgManager.MsgHandle, as the Player's `live fentaro` command hands it.
+    // answer is sent to the program's window, as the Player's `live fentaro` command sends it.
     public class HostAccountTests : IClassFixture<ServerStandIn>, IDisposable
     {
         const string HostWindow = "PriveniaLiveForPriveniaYTechVirtualTool_7075BDC8-641D-4623-A893-F0FB31DD6A6B";
@@ -47,8 +47,10 @@ namespace Tests
             LoginAPI.GetVerCode("13900007777");
             string code = Regex.Matches(File.ReadAllText(Path.Combine(m_Server.State, "server.log")), @"SMS to 13900007777: verification code (\d+)").Cast<Match>().Last().Groups[1].Value;
             JObject host = JObject.Parse(LoginAPI.LoginWithVerCode("13900007777", code));
-            FentaroMsgManager.Instance.MsgHandle(new JObject { ["eventId"] = 0x31, ["data"] = new JObject { ["id"] = host["userid"],
-                ["userName"] = host["username"], ["acPassToken"] = host["acPassToken"], ["headUrl"] = host["avatar"] } }.ToString());
+            // The window takes the answer once LiveToolUI, which ProcedureDefault loads, holds its receiver.
+            MenuStartTests.Until(() => MenuStartTests.Loaded.Contains("LiveToolUI"));
+            MenuStartTests.Command("live fentaro " + new JObject { ["eventId"] = 0x31, ["data"] = new JObject { ["id"] = host["userid"],
+                ["userName"] = host["username"], ["acPassToken"] = host["acPassToken"], ["headUrl"] = host["avatar"] } }.ToString(Newtonsoft.Json.Formatting.None));
 
             JObject user = (JObject)JObject.Parse(File.ReadAllText(Path.Combine(data, "UserSet.json")))["user"];
             Assert.Equal((string)host["userid"], (string)user["id"]);

@@ -150,17 +150,22 @@ namespace Player
                     break;
                 case "live":
                     {
-                        // The host live client's message (its JSON text), as the program receives it (FucType
-                        // FentaroLiveAppMsg or PriveniaRoomMsg): handed to that client's manager's MsgHandle.
+                        // The host live client's message (its JSON text), sent as the host sends it: WM_COPYDATA to the
+                        // program's window, dwData its kind (FucType FentaroLiveAppMsg or PriveniaRoomMsg), the text in
+                        // UTF-8 with its trailing NUL.
                         int space = rest.IndexOf(' ');
                         string client = space < 0 ? rest : rest.Substring(0, space);
-                        string json = space < 0 ? "" : rest.Substring(space + 1);
-                        if (client == "fentaro")
-                            (FentaroMsgManager.Instance ?? throw new Exception("no FentaroMsgManager in the scene")).MsgHandle(json);
-                        else if (client == "privenia")
-                            (PriveniaMsgManager.Instance ?? throw new Exception("no PriveniaMsgManager in the scene")).MsgHandle(json);
-                        else
-                            throw new Exception("live (fentaro|privenia) JSON");
+                        var kind = client == "fentaro" ? CdMsg.FucType.FentaroLiveAppMsg
+                            : client == "privenia" ? CdMsg.FucType.PriveniaRoomMsg : throw new Exception("live (fentaro|privenia) JSON");
+                        byte[] text = Encoding.UTF8.GetBytes((space < 0 ? "" : rest.Substring(space + 1)) + "\0");
+                        var data = new CdMsg.COPYDATASTRUCT { dwData = (IntPtr)kind, cbData = text.Length, lpData = Marshal.AllocHGlobal(text.Length) };
+                        Marshal.Copy(text, 0, data.lpData, text.Length);
+                        try
+                        {
+                            if (SendMessage(FindWindow(AppVar.UnityClassName, null), WM_COPYDATA, IntPtr.Zero, ref data) == IntPtr.Zero)
+                                throw new Exception("the program's window did not take the message");
+                        }
+                        finally { Marshal.FreeHGlobal(data.lpData); }
                         break;
                     }
                 default:
@@ -170,6 +175,13 @@ namespace Player
             Console.Out.WriteLine("ok " + command);
             return 0;
         }
+
+        // The Windows API stand-in's window calls, as the host live client (another program) makes them.
+        const uint WM_COPYDATA = 0x004A;
+        [DllImport("win32standin")]
+        static extern IntPtr FindWindow(string className, string title);
+        [DllImport("win32standin")]
+        static extern IntPtr SendMessage(IntPtr hWnd, uint msg, IntPtr wParam, ref CdMsg.COPYDATASTRUCT data);
 
         // The keyboard of the Windows API stand-in (stubs/Win32): a key goes down or up, through the installed
         // low-level keyboard hooks to the key state; 1 when a hook swallowed it.

@@ -1,6 +1,7 @@
 /*
  * Stand-in for user32.dll (not the real one): this process has one window, the Unity player's, titled after the
- * program's exe; the window functions read and write its plain state. The only other program's window is the host
+ * program's exe; the window functions read and write its plain state, and a message sent to it goes to its window
+ * procedure (the default one handles none, until the program sets its own). The only other program's window is the host
  * live-streaming client's, when a setting names it:
  *
  *   WIN32_HOST_WINDOW    the host client's window title: FindWindow finds that window too, and the host takes the
@@ -8,7 +9,8 @@
  *   WIN32_HOST_MESSAGES  a file the host writes each message it takes to, one line "<dwData> <text>" (appended);
  *                        standard output when unset.
  *
- * Without WIN32_HOST_WINDOW there is no other window: FindWindow finds only this one, and messages reach no program.
+ * Without WIN32_HOST_WINDOW there is no other window: FindWindow finds only this one, and messages to other windows
+ * reach no program.
  */
 #define _GNU_SOURCE
 #include <errno.h>
@@ -30,6 +32,7 @@
 #define WS_EX_APPWINDOW 0x00040000
 #define GWL_STYLE (-16)
 #define GWL_EXSTYLE (-20)
+#define GWLP_WNDPROC (-4)
 #define HWND_TOPMOST ((HWND)-1)
 #define HWND_NOTOPMOST ((HWND)-2)
 #define SWP_NOSIZE 0x0001
@@ -46,6 +49,12 @@
 
 static window_t window;
 static pthread_once_t window_once = PTHREAD_ONCE_INIT;
+
+/* The default window procedure: it handles none of the messages it is given (0, "not handled", for WM_COPYDATA). */
+static intptr_t default_window_proc(HWND hwnd, uint32_t message, intptr_t wparam, intptr_t lparam)
+{
+    return 0;
+}
 
 /* The Unity player titles its window after the product, which is the exe's name: the first argument that ends in
    ".exe" (the program run by mono), else the process name. */
@@ -89,6 +98,7 @@ static void make_window(void)
     window.foreground = TRUE;
     window.style = WS_OVERLAPPEDWINDOW;
     window.ex_style = WS_EX_WINDOWEDGE | WS_EX_APPWINDOW;
+    window.wndproc = default_window_proc;
 }
 
 window_t *standin_window(void)
@@ -274,6 +284,26 @@ EXPORT int32_t SetWindowLong(HWND hwnd, int32_t index, int32_t value)
     return before;
 }
 
+/* GWLP_WNDPROC sets the window's procedure; the other indexes are SetWindowLong's. Returns the value before. */
+EXPORT intptr_t SetWindowLongPtr(HWND hwnd, int32_t index, intptr_t value)
+{
+    window_t *w = standin_window_of(hwnd);
+    if (w == NULL || index != GWLP_WNDPROC)
+    {
+        return SetWindowLong(hwnd, index, (int32_t)value);
+    }
+    intptr_t before = (intptr_t)w->wndproc;
+    w->wndproc = (intptr_t (*)(HWND, uint32_t, intptr_t, intptr_t))value;
+    return before;
+}
+
+/* Hands a message on to the procedure that a window had before its program set its own. */
+EXPORT intptr_t CallWindowProc(intptr_t (*proc)(HWND, uint32_t, intptr_t, intptr_t), HWND hwnd, uint32_t message,
+                               intptr_t wparam, intptr_t lparam)
+{
+    return proc(hwnd, message, wparam, lparam);
+}
+
 EXPORT BOOL SetWindowPos(HWND hwnd, HWND insert_after, int32_t x, int32_t y, int32_t cx, int32_t cy, uint32_t flags)
 {
     window_t *w = standin_window_of(hwnd);
@@ -367,12 +397,17 @@ typedef struct
     const char *lpData;
 } COPYDATASTRUCT;
 
-/* The host's window takes WM_COPYDATA: it writes the message's kind and text (without the trailing NUL that the
-   sender counts) and answers 1. This process's window has only the default window procedure, which handles none of
-   the messages sent to it (for WM_COPYDATA, 0 means "not handled"): the result is 0, as for any other. */
+/* This process's window: its window procedure's answer, on the caller's thread (the window's, as the program and the
+   Player's commands run on the main thread). The host's window takes WM_COPYDATA: it writes the message's kind and
+   text (without the trailing NUL that the sender counts) and answers 1. */
 EXPORT intptr_t SendMessage(HWND hwnd, uint32_t message, intptr_t wparam, intptr_t lparam)
 {
     const COPYDATASTRUCT *data = (const COPYDATASTRUCT *)lparam;
+    window_t *w = standin_window_of(hwnd);
+    if (w != NULL)
+    {
+        return w->wndproc(hwnd, message, wparam, lparam);
+    }
     if (hwnd != HOST_HWND || host_title() == NULL || message != WM_COPYDATA)
     {
         return 0;

@@ -41,6 +41,8 @@ typedef struct
     uint32_t layered_key;
     uint8_t layered_alpha;
     uint32_t layered_flags;
+    /* The window procedure that takes the messages sent to the window (SetWindowLongPtr, GWLP_WNDPROC). */
+    intptr_t (*wndproc)(HWND hwnd, uint32_t message, intptr_t wparam, intptr_t lparam);
 } window_t;
 
 /* This process's window, made on first use; NULL for a handle that is not it. */
