@@ -6,9 +6,9 @@ using System.Linq;
 
 namespace UnityEngine
 {
-    public enum RuntimePlatform { OSXEditor = 0, OSXPlayer = 1, WindowsPlayer = 2, WindowsEditor = 7, LinuxPlayer = 13, LinuxEditor = 16 }
-    public enum NetworkReachability { NotReachable, ReachableViaCarrierDataNetwork, ReachableViaLocalAreaNetwork }
-    public enum LogType { Error, Assert, Warning, Log, Exception }
+    public enum RuntimePlatform { OSXPlayer = 1, WindowsPlayer = 2, WindowsEditor = 7 }
+    public enum NetworkReachability { NotReachable, ReachableViaLocalAreaNetwork }
+    public enum LogType { Error, Warning, Log, Exception }
 
     public static class Application
     {
@@ -40,11 +40,8 @@ namespace UnityEngine
         internal static readonly List<string> OpenedUrls = new List<string>();
 
         public static event Func<bool> wantsToQuit { add => s_WantsToQuit.Add(value); remove => s_WantsToQuit.Remove(value); }
-        public static event Action quitting;
         internal static Func<bool>[] WantsToQuitHandlers() => s_WantsToQuit.ToArray();
-        internal static void RaiseQuitting() => quitting?.Invoke();
         public static void Quit() => Engine.Quit();
-        public static void Quit(int exitCode) => Engine.Quit();
         public static void OpenURL(string url)
         {
             OpenedUrls.Add(url);
@@ -58,12 +55,10 @@ namespace UnityEngine
         public static float deltaTime { get; internal set; }
         public static float unscaledTime { get; internal set; }
         public static float unscaledDeltaTime { get; internal set; }
-        public static float fixedDeltaTime { get; set; } = 0.02f;
         public static float maximumDeltaTime { get; set; } = 0.3333333f;
         public static float timeScale { get; set; } = 1f;
         public static int frameCount { get; internal set; }
         public static float realtimeSinceStartup => Engine.RealTime;
-        public static float timeSinceLevelLoad => time;
     }
 
     public static class Debug
@@ -84,18 +79,12 @@ namespace UnityEngine
             Logged?.Invoke(text, type);
         }
         public static void Log(object message) => Write(LogType.Log, message?.ToString() ?? "Null");
-        public static void Log(object message, Object context) => Log(message);
         public static void LogFormat(string format, params object[] args) => Log(string.Format(format, args));
         public static void LogWarning(object message) => Write(LogType.Warning, message?.ToString() ?? "Null");
-        public static void LogWarning(object message, Object context) => LogWarning(message);
         public static void LogWarningFormat(string format, params object[] args) => LogWarning(string.Format(format, args));
         public static void LogError(object message) => Write(LogType.Error, message?.ToString() ?? "Null");
-        public static void LogError(object message, Object context) => LogError(message);
         public static void LogErrorFormat(string format, params object[] args) => LogError(string.Format(format, args));
         public static void LogException(Exception exception) => Write(LogType.Exception, exception.ToString());
-        public static void LogException(Exception exception, Object context) => LogException(exception);
-        public static void Assert(bool condition) { if (!condition) Write(LogType.Assert, "Assertion failed"); }
-        public static void Assert(bool condition, object message) { if (!condition) Write(LogType.Assert, "Assertion failed: " + message); }
     }
 
     public static class Resources
@@ -127,7 +116,7 @@ namespace UnityEngine
         public static Resolution currentResolution => new Resolution { width = 1920, height = 1080, refreshRate = 60 };
     }
 
-    public enum CursorMode { Auto, ForceSoftware }
+    public enum CursorMode { Auto }
     public static class Cursor
     {
         public static Texture2D current { get; private set; }
@@ -137,11 +126,8 @@ namespace UnityEngine
 
 namespace UnityEngine.SceneManagement
 {
-    public enum LoadSceneMode { Single, Additive }
     public static class SceneManager
     {
         public static AsyncOperation LoadSceneAsync(string sceneName) => Engine.LoadScene(sceneName);
-        public static AsyncOperation LoadSceneAsync(string sceneName, LoadSceneMode mode) => Engine.LoadScene(sceneName);
-        public static void LoadScene(string sceneName) => Engine.LoadScene(sceneName);
     }
 }

@@ -199,10 +199,10 @@ namespace UnityEngine
         // ---- coroutines ----
         internal static Coroutine StartCoroutine(MonoBehaviour owner, IEnumerator routine)
         {
-            if (routine == null) throw new NullReferenceException("routine is null");
+            if (routine == null) throw new NullReferenceException("StartCoroutine was given no routine");
             if (!owner.gameObject.activeInHierarchy)
             {
-                Debug.LogError("Coroutine couldn't be started because the the game object '" + owner.name + "' is inactive!");
+                Debug.LogError("No coroutine started: " + owner.name + " is not active");
                 return null;
             }
             var co = new Coroutine { m_Owner = owner, m_Root = routine };
@@ -274,7 +274,6 @@ namespace UnityEngine
         // ---- Invoke ----
         internal static void Invoke(MonoBehaviour mb, string method, float time, float repeat) => s_Invokes.Add((mb, method, Time.time + time, repeat));
         internal static void CancelInvoke(MonoBehaviour mb, string method) => s_Invokes.RemoveAll(i => ReferenceEquals(i.mb, mb) && (method == null || i.method == method));
-        internal static bool IsInvoking(MonoBehaviour mb, string method) => s_Invokes.Any(i => ReferenceEquals(i.mb, mb) && i.method == method);
         static void RunInvokes()
         {
             foreach (var inv in s_Invokes.ToArray())
@@ -307,7 +306,7 @@ namespace UnityEngine
                 s_SceneLoads.Remove(load);
                 foreach (GameObject root in Roots().ToArray()) if (!root.m_DontDestroy) root.DestroyNow();
                 bool built = SceneBuilder != null && SceneBuilder(load.scene);
-                if (!built) Debug.LogError("Scene '" + load.scene + "' couldn't be loaded because it has not been added to the build settings");
+                if (!built) Debug.LogError("No scene " + load.scene + " to load: the scene table has none of that name");
                 load.op.Complete();
             }
         }
@@ -315,7 +314,6 @@ namespace UnityEngine
         {
             foreach (Func<bool> f in Application.WantsToQuitHandlers()) if (!f()) return false;
             CallAll("OnApplicationQuit");
-            Application.RaiseQuitting();
             QuitRequested = true;
             return true;
         }

@@ -14,7 +14,6 @@ namespace UnityEngine
         internal Object ShallowCopy() { var o = (Object)MemberwiseClone(); o.m_Id = ++s_NextId; return o; }
 
         public virtual string name { get => m_Name; set => m_Name = value ?? ""; }
-        public int GetInstanceID() => m_Id;
         public override string ToString() => name + " (" + GetType().FullName + ")";
         public override int GetHashCode() => m_Id;
         public override bool Equals(object other) => other is Object o ? this == o : other == null && IsNull(this);
@@ -74,10 +73,9 @@ namespace UnityEngine
         public static Object Instantiate(Object original, Transform parent) => Instantiate(original, parent, false);
         public static Object Instantiate(Object original, Transform parent, bool instantiateInWorldSpace)
         {
-            if (IsNull(original)) throw new ArgumentException("The Object you want to instantiate is null.");
+            if (IsNull(original)) throw new ArgumentException("Instantiate was given no object");
             return Cloner.Clone(original, parent, instantiateInWorldSpace);
         }
-        public static Object Instantiate(Object original, Vector3 position, Quaternion rotation) => Instantiate(original, position, rotation, null);
         public static Object Instantiate(Object original, Vector3 position, Quaternion rotation, Transform parent)
         {
             Object copy = Instantiate(original, parent, false);

@@ -4,7 +4,7 @@ using UnityEngine.EventSystems;
 
 namespace UnityEngine
 {
-    public enum RenderMode { ScreenSpaceOverlay = 0, ScreenSpaceCamera = 1, WorldSpace = 2 }
+    public enum RenderMode { ScreenSpaceOverlay = 0, ScreenSpaceCamera = 1 }
 
     public sealed class Canvas : Behaviour
     {
@@ -12,10 +12,6 @@ namespace UnityEngine
         public Camera worldCamera { get; set; }
         public float planeDistance { get; set; } = 100f;
         public float scaleFactor { get; set; } = 1f;
-        public float referencePixelsPerUnit { get; set; } = 100f;
-        public bool pixelPerfect { get; set; }
-        public bool overrideSorting { get; set; }
-        public int sortingOrder { get; set; }
         public bool isRootCanvas
         {
             get
@@ -67,45 +63,26 @@ namespace UnityEngine.UI
     [RequireComponent(typeof(Canvas))]
     public class CanvasScaler : UIBehaviour
     {
-        public enum ScaleMode { ConstantPixelSize, ScaleWithScreenSize, ConstantPhysicalSize }
-
-        [SerializeField] ScaleMode m_UiScaleMode = ScaleMode.ConstantPixelSize;
         [SerializeField] float m_ScaleFactor = 1f;
-        [SerializeField] float m_ReferencePixelsPerUnit = 100f;
 
-        public ScaleMode uiScaleMode { get => m_UiScaleMode; set => m_UiScaleMode = value; }
         public float scaleFactor { get => m_ScaleFactor; set { m_ScaleFactor = Mathf.Max(0.01f, value); Handle(); } }
-        public float referencePixelsPerUnit { get => m_ReferencePixelsPerUnit; set { m_ReferencePixelsPerUnit = value; Handle(); } }
 
         protected CanvasScaler() { }
         protected override void OnEnable() { base.OnEnable(); Handle(); }
 
-        // Only the constant-pixel-size mode is worked out: the canvas takes this scale factor.
+        // A root canvas takes this scale factor (a constant pixel size).
         protected virtual void Handle()
         {
             Canvas canvas = GetComponent<Canvas>();
             if (canvas == null || !canvas.isRootCanvas) return;
-            if (m_UiScaleMode == ScaleMode.ConstantPixelSize) canvas.scaleFactor = m_ScaleFactor;
-            canvas.referencePixelsPerUnit = m_ReferencePixelsPerUnit;
+            canvas.scaleFactor = m_ScaleFactor;
         }
     }
 
     [RequireComponent(typeof(Canvas))]
     public class GraphicRaycaster : BaseRaycaster
     {
-        public bool ignoreReversedGraphics = true;
         protected GraphicRaycaster() { }
-
-        Canvas canvas => GetComponent<Canvas>();
-        public override Camera eventCamera
-        {
-            get
-            {
-                Canvas c = canvas;
-                if (c == null || c.renderMode == RenderMode.ScreenSpaceOverlay) return null;
-                return c.worldCamera;
-            }
-        }
 
         // Hit-testing needs rendered geometry; the stand-in draws nothing, so no graphic is ever under the pointer and
         // nothing is appended.

@@ -11,7 +11,7 @@ namespace UnityEngine.UI
         public virtual bool ignoreLayout { get => m_IgnoreLayout; set => m_IgnoreLayout = value; }
     }
 
-    public abstract class LayoutGroup : UIBehaviour, ILayoutElement, ILayoutGroup
+    public abstract class LayoutGroup : UIBehaviour, ILayoutElement
     {
         [SerializeField] protected RectOffset m_Padding = new RectOffset();
         [SerializeField] protected TextAnchor m_ChildAlignment = TextAnchor.UpperLeft;
@@ -47,11 +47,8 @@ namespace UnityEngine.UI
         public abstract void SetLayoutVertical();
         public virtual float minWidth => GetTotalMinSize(0);
         public virtual float preferredWidth => GetTotalPreferredSize(0);
-        public virtual float flexibleWidth => 0f;
         public virtual float minHeight => GetTotalMinSize(1);
         public virtual float preferredHeight => GetTotalPreferredSize(1);
-        public virtual float flexibleHeight => 0f;
-        public virtual int layoutPriority => 0;
 
         protected float GetTotalMinSize(int axis) => axis == 0 ? m_TotalMin.x : m_TotalMin.y;
         protected float GetTotalPreferredSize(int axis) => axis == 0 ? m_TotalPreferred.x : m_TotalPreferred.y;
@@ -151,7 +148,7 @@ namespace UnityEngine.UI
         public override void SetLayoutVertical() => SetChildrenAlongAxis(1, true);
     }
 
-    public class ContentSizeFitter : UIBehaviour, ILayoutSelfController
+    public class ContentSizeFitter : UIBehaviour
     {
         public enum FitMode { Unconstrained, MinSize, PreferredSize }
 
@@ -159,9 +156,6 @@ namespace UnityEngine.UI
         [SerializeField] protected FitMode m_VerticalFit = FitMode.Unconstrained;
 
         protected ContentSizeFitter() { }
-
-        public FitMode horizontalFit { get => m_HorizontalFit; set => m_HorizontalFit = value; }
-        public FitMode verticalFit { get => m_VerticalFit; set => m_VerticalFit = value; }
 
         public virtual void SetLayoutHorizontal() => Fit(0);
         public virtual void SetLayoutVertical() => Fit(1);
@@ -192,19 +186,13 @@ namespace UnityEngine.UI
         [SerializeField] bool m_Horizontal = true;
         [SerializeField] bool m_Vertical = true;
         [SerializeField] bool m_Inertia = true;
-        [SerializeField] float m_DecelerationRate = 0.135f;
+        [SerializeField] float m_DecelerationRate = 0.1f;
         [SerializeField] float m_ScrollSensitivity = 1f;
         Vector2 m_Velocity, m_PointerStart, m_ContentStart, m_PrevPosition;
         bool m_Dragging;
 
         protected ScrollRect() { }
 
-        public RectTransform content { get => m_Content; set => m_Content = value; }
-        public bool horizontal { get => m_Horizontal; set => m_Horizontal = value; }
-        public bool vertical { get => m_Vertical; set => m_Vertical = value; }
-        public bool inertia { get => m_Inertia; set => m_Inertia = value; }
-        public float decelerationRate { get => m_DecelerationRate; set => m_DecelerationRate = value; }
-        public float scrollSensitivity { get => m_ScrollSensitivity; set => m_ScrollSensitivity = value; }
         public Vector2 velocity { get => m_Velocity; set => m_Velocity = value; }
 
         float Scale { get { Canvas c = GetComponentInParent<Canvas>(); return c != null && c.scaleFactor > 0 ? c.scaleFactor : 1f; } }
@@ -249,7 +237,7 @@ namespace UnityEngine.UI
             MoveContentTo(m_Content.anchoredPosition - delta * m_ScrollSensitivity);
         }
 
-        // Inertia: after a drag (or when velocity is set) the content keeps moving and slows by decelerationRate per second.
+        // Inertia: after a drag (or when velocity is set) the content keeps moving, and keeps a tenth of its speed after a second.
         protected virtual void LateUpdate()
         {
             if (m_Content == null) return;

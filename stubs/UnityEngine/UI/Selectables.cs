@@ -9,46 +9,18 @@ using UnityEngine.EventSystems;
 namespace UnityEngine.UI
 {
     [Serializable]
-    public struct ColorBlock : IEquatable<ColorBlock>
+    public struct ColorBlock
     {
-        [SerializeField] Color m_NormalColor, m_HighlightedColor, m_PressedColor, m_SelectedColor, m_DisabledColor;
-        [SerializeField] float m_ColorMultiplier, m_FadeDuration;
+        [SerializeField] Color m_NormalColor;
 
         public Color normalColor { get => m_NormalColor; set => m_NormalColor = value; }
-        public Color highlightedColor { get => m_HighlightedColor; set => m_HighlightedColor = value; }
-        public Color pressedColor { get => m_PressedColor; set => m_PressedColor = value; }
-        public Color selectedColor { get => m_SelectedColor; set => m_SelectedColor = value; }
-        public Color disabledColor { get => m_DisabledColor; set => m_DisabledColor = value; }
-        public float colorMultiplier { get => m_ColorMultiplier; set => m_ColorMultiplier = value; }
-        public float fadeDuration { get => m_FadeDuration; set => m_FadeDuration = value; }
-
-        public static ColorBlock defaultColorBlock => new ColorBlock
-        {
-            m_NormalColor = new Color32(255, 255, 255, 255),
-            m_HighlightedColor = new Color32(245, 245, 245, 255),
-            m_PressedColor = new Color32(200, 200, 200, 255),
-            m_SelectedColor = new Color32(245, 245, 245, 255),
-            m_DisabledColor = new Color32(200, 200, 200, 128),
-            m_ColorMultiplier = 1f,
-            m_FadeDuration = 0.1f,
-        };
-
-        public bool Equals(ColorBlock o) => normalColor == o.normalColor && highlightedColor == o.highlightedColor && pressedColor == o.pressedColor
-            && selectedColor == o.selectedColor && disabledColor == o.disabledColor && colorMultiplier == o.colorMultiplier && fadeDuration == o.fadeDuration;
-        public override bool Equals(object obj) => obj is ColorBlock b && Equals(b);
-        public override int GetHashCode() => normalColor.GetHashCode() ^ pressedColor.GetHashCode() ^ disabledColor.GetHashCode();
-        public static bool operator ==(ColorBlock a, ColorBlock b) => a.Equals(b);
-        public static bool operator !=(ColorBlock a, ColorBlock b) => !a.Equals(b);
     }
 
-    public class Selectable : UIBehaviour, IPointerDownHandler, IPointerUpHandler, IPointerEnterHandler, IPointerExitHandler, ISelectHandler, IDeselectHandler
+    public class Selectable : UIBehaviour, IPointerDownHandler
     {
-        protected enum SelectionState { Normal, Highlighted, Pressed, Selected, Disabled }
-
-        [SerializeField] ColorBlock m_Colors = ColorBlock.defaultColorBlock;
+        [SerializeField] ColorBlock m_Colors = new ColorBlock { normalColor = Color.white };
         [SerializeField] bool m_Interactable = true;
         [SerializeField] Graphic m_TargetGraphic;
-        [NonSerialized] bool m_PointerInside, m_PointerDown, m_HasSelection;
 
         protected Selectable() { }
 
@@ -70,41 +42,22 @@ namespace UnityEngine.UI
         // Interactable when the flag is set and no enclosing CanvasGroup turns interaction off.
         public virtual bool IsInteractable() => m_Interactable && CanvasGroup.AllowsInteraction(transform);
 
-        protected SelectionState currentSelectionState
-        {
-            get
-            {
-                if (!IsInteractable()) return SelectionState.Disabled;
-                if (m_PointerDown && m_PointerInside) return SelectionState.Pressed;
-                if (m_HasSelection) return SelectionState.Selected;
-                if (m_PointerInside) return SelectionState.Highlighted;
-                return SelectionState.Normal;
-            }
-        }
-
         // A control built in the editor takes the Graphic on its own object as target; the stand-in does it here.
         protected override void Awake()
         {
             base.Awake();
             if (m_TargetGraphic == null) m_TargetGraphic = GetComponent<Graphic>();
         }
-        protected override void OnDisable() { m_PointerInside = m_PointerDown = m_HasSelection = false; base.OnDisable(); }
         protected virtual void OnSetProperty() { }
 
         public virtual void OnPointerDown(PointerEventData eventData)
         {
             if (eventData.button != PointerEventData.InputButton.Left) return;
             if (IsInteractable() && EventSystem.current != null) EventSystem.current.SetSelectedGameObject(gameObject, eventData);
-            m_PointerDown = true;
         }
-        public virtual void OnPointerUp(PointerEventData eventData) { if (eventData.button == PointerEventData.InputButton.Left) m_PointerDown = false; }
-        public virtual void OnPointerEnter(PointerEventData eventData) => m_PointerInside = true;
-        public virtual void OnPointerExit(PointerEventData eventData) => m_PointerInside = false;
-        public virtual void OnSelect(BaseEventData eventData) => m_HasSelection = true;
-        public virtual void OnDeselect(BaseEventData eventData) => m_HasSelection = false;
     }
 
-    public class Button : Selectable, IPointerClickHandler, ISubmitHandler
+    public class Button : Selectable, IPointerClickHandler
     {
         [Serializable] public class ButtonClickedEvent : UnityEvent { }
 
@@ -119,14 +72,12 @@ namespace UnityEngine.UI
             m_OnClick.Invoke();
         }
         public virtual void OnPointerClick(PointerEventData eventData) { if (eventData.button == PointerEventData.InputButton.Left) Press(); }
-        public virtual void OnSubmit(BaseEventData eventData) => Press();
     }
 
-    public class Toggle : Selectable, IPointerClickHandler, ISubmitHandler
+    public class Toggle : Selectable, IPointerClickHandler
     {
         [Serializable] public class ToggleEvent : UnityEvent<bool> { }
 
-        public Graphic graphic;
         [SerializeField] ToggleGroup m_Group;
         public ToggleEvent onValueChanged = new ToggleEvent();
         [SerializeField] bool m_IsOn;
@@ -173,7 +124,6 @@ namespace UnityEngine.UI
             isOn = !isOn;
         }
         public virtual void OnPointerClick(PointerEventData eventData) { if (eventData.button == PointerEventData.InputButton.Left) InternalToggle(); }
-        public virtual void OnSubmit(BaseEventData eventData) => InternalToggle();
     }
 
     public class ToggleGroup : UIBehaviour
@@ -198,7 +148,7 @@ namespace UnityEngine.UI
         public void NotifyToggleOn(Toggle toggle, bool sendCallback = true)
         {
             if (toggle == null || !Live.Contains(toggle))
-                throw new ArgumentException(string.Format("Toggle {0} is not part of ToggleGroup {1}", toggle, this));
+                throw new ArgumentException(toggle + " is not a toggle of the group " + name);
             foreach (Toggle t in Live.ToArray())
             {
                 if (t == toggle) continue;
@@ -207,23 +157,13 @@ namespace UnityEngine.UI
         }
 
         public bool AnyTogglesOn() => Live.Any(t => t.isOn);
-        public IEnumerable<Toggle> ActiveToggles() => Live.Where(t => t.isOn).ToList();
-        public Toggle GetFirstActiveToggle() => Live.FirstOrDefault(t => t.isOn);
-
-        public void SetAllTogglesOff(bool sendCallback = true)
-        {
-            bool old = m_AllowSwitchOff;
-            m_AllowSwitchOff = true;
-            try { foreach (Toggle t in Live.ToArray()) { if (sendCallback) t.isOn = false; else t.SetIsOnWithoutNotify(false); } }
-            finally { m_AllowSwitchOff = old; }
-        }
 
         // Without allowSwitchOff one toggle must be on; never more than one is.
         public void EnsureValidState()
         {
             List<Toggle> live = Live;
             if (!m_AllowSwitchOff && !AnyTogglesOn() && live.Count != 0) live[0].isOn = true;
-            Toggle first = GetFirstActiveToggle();
+            Toggle first = live.FirstOrDefault(t => t.isOn);
             foreach (Toggle t in live.ToArray()) if (t != first && t.isOn) t.isOn = false;
         }
     }
@@ -234,7 +174,6 @@ namespace UnityEngine.UI
 
         [SerializeField] float m_MinValue = 0f;
         [SerializeField] float m_MaxValue = 1f;
-        [SerializeField] bool m_WholeNumbers;
         [SerializeField] protected float m_Value;
         [SerializeField] SliderEvent m_OnValueChanged = new SliderEvent();
 
@@ -242,18 +181,12 @@ namespace UnityEngine.UI
 
         public float minValue { get => m_MinValue; set { if (m_MinValue == value) return; m_MinValue = value; Set(m_Value); } }
         public float maxValue { get => m_MaxValue; set { if (m_MaxValue == value) return; m_MaxValue = value; Set(m_Value); } }
-        public bool wholeNumbers { get => m_WholeNumbers; set { if (m_WholeNumbers == value) return; m_WholeNumbers = value; Set(m_Value); } }
-        public virtual float value { get => m_WholeNumbers ? Mathf.Round(m_Value) : m_Value; set => Set(value); }
+        public virtual float value { get => m_Value; set => Set(value); }
         public SliderEvent onValueChanged { get => m_OnValueChanged; set => m_OnValueChanged = value; }
-        public virtual void SetValueWithoutNotify(float input) => Set(input, false);
 
         protected override void OnEnable() { base.OnEnable(); Set(m_Value, false); }
 
-        float ClampValue(float input)
-        {
-            float v = Mathf.Clamp(input, Mathf.Min(m_MinValue, m_MaxValue), Mathf.Max(m_MinValue, m_MaxValue));
-            return m_WholeNumbers ? Mathf.Round(v) : v;
-        }
+        float ClampValue(float input) => Mathf.Clamp(input, Mathf.Min(m_MinValue, m_MaxValue), Mathf.Max(m_MinValue, m_MaxValue));
         protected virtual void Set(float input, bool sendCallback = true)
         {
             float v = ClampValue(input);
@@ -263,7 +196,7 @@ namespace UnityEngine.UI
         }
     }
 
-    public class InputField : Selectable, ISubmitHandler
+    public class InputField : Selectable
     {
         public delegate char OnValidateInput(string text, int charIndex, char addedChar);
         [Serializable] public class SubmitEvent : UnityEvent<string> { }
@@ -282,7 +215,6 @@ namespace UnityEngine.UI
         public string text { get => m_Text; set => SetText(value, true); }
         public void SetTextWithoutNotify(string input) => SetText(input, false);
         public int characterLimit { get => m_CharacterLimit; set { m_CharacterLimit = Math.Max(0, value); UpdateLabel(); } }
-        public Text textComponent { get => m_TextComponent; set { m_TextComponent = value; UpdateLabel(); } }
         public Graphic placeholder { get => m_Placeholder; set { m_Placeholder = value; UpdateLabel(); } }
         public SubmitEvent onEndEdit { get => m_OnEndEdit; set => m_OnEndEdit = value; }
         public OnChangeEvent onValueChanged { get => m_OnValueChanged; set => m_OnValueChanged = value; }
@@ -321,12 +253,6 @@ namespace UnityEngine.UI
             if (m_TextComponent != null) m_TextComponent.text = m_Text;
             if (m_Placeholder != null) m_Placeholder.enabled = string.IsNullOrEmpty(m_Text);
         }
-
-        public virtual void OnSubmit(BaseEventData eventData)
-        {
-            if (!IsActive() || !IsInteractable()) return;
-            m_OnEndEdit.Invoke(m_Text);
-        }
     }
 
     public class Dropdown : Selectable
@@ -335,13 +261,9 @@ namespace UnityEngine.UI
         public class OptionData
         {
             [SerializeField] string m_Text;
-            [SerializeField] Sprite m_Image;
             public OptionData() { }
             public OptionData(string text) { m_Text = text; }
-            public OptionData(Sprite image) { m_Image = image; }
-            public OptionData(string text, Sprite image) { m_Text = text; m_Image = image; }
             public string text { get => m_Text; set => m_Text = value; }
-            public Sprite image { get => m_Image; set => m_Image = value; }
         }
 
         [Serializable]
@@ -355,7 +277,6 @@ namespace UnityEngine.UI
         [Serializable] public class DropdownEvent : UnityEvent<int> { }
 
         [SerializeField] Text m_CaptionText;
-        [SerializeField] Image m_CaptionImage;
         [SerializeField] int m_Value;
         [SerializeField] OptionDataList m_Options = new OptionDataList();
         [SerializeField] DropdownEvent m_OnValueChanged = new DropdownEvent();
@@ -363,7 +284,6 @@ namespace UnityEngine.UI
         protected Dropdown() { }
 
         public Text captionText { get => m_CaptionText; set { m_CaptionText = value; RefreshShownValue(); } }
-        public Image captionImage { get => m_CaptionImage; set { m_CaptionImage = value; RefreshShownValue(); } }
         public List<OptionData> options { get => m_Options.options; set { m_Options.options = value; RefreshShownValue(); } }
         public DropdownEvent onValueChanged { get => m_OnValueChanged; set => m_OnValueChanged = value; }
         public int value { get => m_Value; set => Set(value); }
@@ -380,12 +300,11 @@ namespace UnityEngine.UI
             if (sendCallback) m_OnValueChanged.Invoke(m_Value);
         }
 
-        // The caption shows the selected option's text and image.
+        // The caption shows the selected option's text.
         public void RefreshShownValue()
         {
             OptionData data = options.Count > 0 ? options[Mathf.Clamp(m_Value, 0, options.Count - 1)] : null;
             if (m_CaptionText != null) m_CaptionText.text = data?.text ?? "";
-            if (m_CaptionImage != null) { m_CaptionImage.sprite = data?.image; m_CaptionImage.enabled = m_CaptionImage.sprite != null; }
         }
     }
 }

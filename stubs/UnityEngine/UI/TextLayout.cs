@@ -5,45 +5,30 @@ using System.Text.RegularExpressions;
 
 namespace UnityEngine
 {
-    public enum FontStyle { Normal = 0, Bold = 1, Italic = 2, BoldAndItalic = 3 }
-    public enum TextAnchor { UpperLeft = 0, UpperCenter = 1, UpperRight = 2, MiddleLeft = 3, MiddleCenter = 4, MiddleRight = 5, LowerLeft = 6, LowerCenter = 7, LowerRight = 8 }
-    public enum HorizontalWrapMode { Wrap = 0, Overflow = 1 }
-    public enum VerticalWrapMode { Truncate = 0, Overflow = 1 }
+    public enum FontStyle { Normal = 0, Bold = 1 }
+    public enum TextAnchor { UpperLeft = 0, MiddleLeft = 3, MiddleCenter = 4, MiddleRight = 5 }
+    public enum HorizontalWrapMode { Wrap = 0 }
+    public enum VerticalWrapMode { Truncate = 0 }
 
     [System.Serializable]
     public class RectOffset
     {
         [SerializeField] int m_Left, m_Right, m_Top, m_Bottom;
         public RectOffset() { }
-        public RectOffset(int left, int right, int top, int bottom) { m_Left = left; m_Right = right; m_Top = top; m_Bottom = bottom; }
         public int left { get => m_Left; set => m_Left = value; }
-        public int right { get => m_Right; set => m_Right = value; }
         public int top { get => m_Top; set => m_Top = value; }
-        public int bottom { get => m_Bottom; set => m_Bottom = value; }
         public int horizontal => m_Left + m_Right;
         public int vertical => m_Top + m_Bottom;
-        public override string ToString() => $"RectOffset (l:{left} r:{right} t:{top} b:{bottom})";
     }
 
     public struct TextGenerationSettings
     {
-        public Color color;
         public int fontSize;
         public float lineSpacing;
         public bool richText;
-        public float scaleFactor;
-        public FontStyle fontStyle;
-        public TextAnchor textAnchor;
-        public bool alignByGeometry;
-        public bool resizeTextForBestFit;
-        public int resizeTextMinSize;
-        public int resizeTextMaxSize;
-        public bool updateBounds;
         public VerticalWrapMode verticalOverflow;
         public HorizontalWrapMode horizontalOverflow;
         public Vector2 generationExtents;
-        public Vector2 pivot;
-        public bool generateOutOfBounds;
     }
 
     public sealed class TextGenerator
@@ -52,18 +37,14 @@ namespace UnityEngine
         readonly List<string> m_Lines = new List<string>();
 
         public TextGenerator() { }
-        public TextGenerator(int initialCapacity) { }
 
-        public int characterCount { get; private set; }
         // The characters of the lines that fit the extents' height when vertical overflow truncates.
         public int characterCountVisible { get; private set; }
-        public int lineCount => m_Lines.Count;
 
         public bool Populate(string str, TextGenerationSettings settings)
         {
             m_Lines.Clear();
             string shown = Visible(str, settings.richText);
-            characterCount = shown.Length;
             m_Lines.AddRange(Lines(shown, settings));
             int fit = settings.verticalOverflow == VerticalWrapMode.Truncate && settings.generationExtents.y > 0
                 ? (int)(settings.generationExtents.y / LineHeight(settings)) : m_Lines.Count;
@@ -71,7 +52,6 @@ namespace UnityEngine
             for (int i = 0; i < fit && fit < m_Lines.Count; i++) characterCountVisible += m_Lines[i].Length;
             return true;
         }
-        public void Invalidate() { m_Lines.Clear(); characterCount = characterCountVisible = 0; }
 
         public float GetPreferredWidth(string str, TextGenerationSettings settings)
         {

@@ -6,7 +6,6 @@ namespace UnityEngine.Events
 {
     public delegate void UnityAction();
     public delegate void UnityAction<T0>(T0 arg0);
-    public delegate void UnityAction<T0, T1>(T0 arg0, T1 arg1);
     public delegate void UnityAction<T0, T1, T2>(T0 arg0, T1 arg1, T2 arg2);
     public delegate void UnityAction<T0, T1, T2, T3>(T0 arg0, T1 arg1, T2 arg2, T3 arg3);
 
@@ -23,7 +22,6 @@ namespace UnityEngine.Events
         protected void AddCall(Delegate call) { if (call != null) m_Calls.Add(call); }
         protected void RemoveCall(Delegate call) { m_Calls.RemoveAll(d => d.Equals(call)); }
         public void RemoveAllListeners() => m_Calls.Clear();
-        internal int listenerCount => m_Calls.Count;
 
         // Listeners added or removed while invoking take effect from the next Invoke; an exception in one
         // listener is logged and the others still run, as in Unity.
@@ -40,14 +38,12 @@ namespace UnityEngine.Events
                 catch (Exception e) { Debug.LogException(e); }
             }
         }
-        public override string ToString() => base.ToString() + " " + GetType().FullName;
     }
 
     [Serializable]
     public class UnityEvent : UnityEventBase
     {
         public void AddListener(UnityAction call) => AddCall(call);
-        public void RemoveListener(UnityAction call) => RemoveCall(call);
         public void Invoke() => InvokeAll(d => ((UnityAction)d)());
     }
 
@@ -60,18 +56,9 @@ namespace UnityEngine.Events
     }
 
     [Serializable]
-    public class UnityEvent<T0, T1> : UnityEventBase
-    {
-        public void AddListener(UnityAction<T0, T1> call) => AddCall(call);
-        public void RemoveListener(UnityAction<T0, T1> call) => RemoveCall(call);
-        public void Invoke(T0 arg0, T1 arg1) => InvokeAll(d => ((UnityAction<T0, T1>)d)(arg0, arg1));
-    }
-
-    [Serializable]
     public class UnityEvent<T0, T1, T2> : UnityEventBase
     {
         public void AddListener(UnityAction<T0, T1, T2> call) => AddCall(call);
-        public void RemoveListener(UnityAction<T0, T1, T2> call) => RemoveCall(call);
         public void Invoke(T0 arg0, T1 arg1, T2 arg2) => InvokeAll(d => ((UnityAction<T0, T1, T2>)d)(arg0, arg1, arg2));
     }
 }
