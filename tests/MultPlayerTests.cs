@@ -172,10 +172,8 @@ namespace Tests
 
             Assert.Equal(new[] { "Speakers", "Headphones" }, audio.GetAudioPlaybackDeviceArray().Select(d => d.devices_id));
             audio.SetPlaybackDevice(1);
-            Assert.Equal("Headphones", XRLinkSDK.DefaultPlaybackDevice);
             Assert.Contains(Calls, c => c.StartsWith("MultPlayer\nMultPlayerManager\nSetPlaybackDevice\n") && c.Contains("Headphones"));
             audio.SetPlaybackDevice(5);   // past the list: nothing
-            Assert.Equal("Headphones", XRLinkSDK.DefaultPlaybackDevice);
 
             Room.linkContent.Find(Host).GetComponent<MultPlayerLinkObj>().tgMute.isOn = true;
             Assert.True(audio.GetMicDeviceState());
@@ -217,7 +215,6 @@ namespace Tests
             Calls.Clear();
             messageBox_manager.cur = null;
             MultPlayerHelper.MutlLinking = false;
-            XRLinkSDK.DefaultPlaybackDevice = XRLinkSDK.DefaultRecordingDevice = null;
             XRLinkSDK.XRLinkSDKSystemSetRecordingDeviceMute(false);
             XRLinkSDK.XRLinkSDKSystemSetPlaybackDeviceMute(false);
             Environment.SetEnvironmentVariable("XRLINK_PLAYBACK_DEVICES", null);

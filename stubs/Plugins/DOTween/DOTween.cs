@@ -17,7 +17,6 @@ namespace DG.Tweening
         internal float duration;
         internal float elapsed;
         internal UnityEngine.Object target;
-        internal bool complete;
 
         // Sets the value at the fraction t (0..1) of the way.
         internal abstract void Apply(float t);
@@ -34,7 +33,6 @@ namespace DG.Tweening
             Apply(t);
             if (t >= 1f)
             {
-                complete = true;
                 onComplete?.Invoke();
                 return true;
             }

@@ -30,7 +30,7 @@ namespace Evereal.VideoCapture
         {
             if (m_Encoder != null && m_Encoder.IsEncoding)
             {
-                Debug.LogWarning("[VideoCapture] Capture is already in progress");
+                Debug.LogWarning("[VideoCapture] a recording runs already");
                 return;
             }
             string folder = string.IsNullOrEmpty(saveFolder) ? Directory.GetCurrentDirectory() : saveFolder;
@@ -44,10 +44,10 @@ namespace Evereal.VideoCapture
         {
             if (m_Encoder == null || !m_Encoder.IsEncoding)
             {
-                Debug.LogWarning("[VideoCapture] No capture is in progress");
+                Debug.LogWarning("[VideoCapture] no recording to stop");
                 return;
             }
-            m_Encoder.StopEncode(null);
+            m_Encoder.StopEncode();
         }
     }
 }

@@ -43,9 +43,7 @@ namespace PelsaNia
     /// </summary>
     public class KsFaceInfo
     {
-        public const int EXPRESSION_LENGTH = (int)VCFExpressionIndex.ARKit_EXPRESSION_COUNT + 1;
-        /// <summary>Emotion scores in the order happy, sad, surprise, angry.</summary>
-        public const int EMOTION_COUNT = 4;
+        const int EXPRESSION_LENGTH = (int)VCFExpressionIndex.ARKit_EXPRESSION_COUNT + 1;
 
         public int track_id = -1;
         public float[] rect = new float[4];
@@ -57,7 +55,8 @@ namespace PelsaNia
         public float[] expressions = new float[EXPRESSION_LENGTH];
         public float[] expressions_origin = new float[EXPRESSION_LENGTH];
         public float[] expressions_before = new float[EXPRESSION_LENGTH];
-        public float[] emotions = new float[EMOTION_COUNT];
+        /// <summary>Emotion scores in the order happy, sad, surprise, angry.</summary>
+        public float[] emotions = new float[4];
 
         /// <summary>A face was found in the frame.</summary>
         public bool IsValid()

@@ -18,7 +18,8 @@
 //                         finger joint N (Euler degrees)
 // Example:  rect=0.3,0.2,0.4,0.5 yaw=0.2 jawOpen=0.7 eyeBlinkLeft=1
 //
-// Each UpdateInfo takes the next frame (one capture per call), and the camera's file loops round at its end.
+// Each UpdateInfo takes the next frame (one capture per call), and the camera's file loops round at its end; the
+// work and model folders, the network type and the capture interval that the scripts pass are not needed for that.
 // Body and hand results are kept only while body tracking is on (Init / SetBodyHand). A recorded source set
 // with SetVideoPath plays once instead of the camera: a .txt path is read in the same format; another file (a
 // video) reads the .txt beside it with the same name, for video is not decoded here. The camera image
@@ -44,14 +45,10 @@ namespace PelsaNia
         const int IMG_WIDTH = 320, IMG_HEIGHT = 240;
         static readonly float[] DEFAULT_RECT = { 0.3f, 0.2f, 0.4f, 0.5f };
 
-        string m_work_dir;
-        string m_model_dir;
         bool m_inited;
         bool m_use_body;
-        int m_net_type;
         int m_camera_index = -1;
         bool m_capturing;
-        float m_capture_seg;
 
         List<string> m_camera_frames;     // null: the neutral face
         int m_camera_pos;
@@ -69,14 +66,11 @@ namespace PelsaNia
 
         public void SetWorkDir(string work_dir)
         {
-            m_work_dir = work_dir;
         }
 
         public void Init(string model_dir, bool use_body, int net_type)
         {
-            m_model_dir = model_dir;
             m_use_body = use_body;
-            m_net_type = net_type;
             m_inited = true;
             string file = Environment.GetEnvironmentVariable("FACE_CAPTURE_FRAMES");
             if (!string.IsNullOrEmpty(file))
@@ -89,7 +83,6 @@ namespace PelsaNia
         public void SetBodyHand(bool use_body, int net_type)
         {
             m_use_body = use_body;
-            m_net_type = net_type;
         }
 
         public List<string> GetCameraNames()
@@ -110,13 +103,11 @@ namespace PelsaNia
 
         public void StartCapture(float time_seg)
         {
-            m_capture_seg = time_seg;
             m_capturing = true;
         }
 
         public void SetCaptureTimeSeg(float time_seg)
         {
-            m_capture_seg = time_seg;
         }
 
         bool CameraOpen { get { return m_inited && m_capturing && m_camera_index >= 0 && m_camera_index < GetCameraNames().Count; } }

@@ -8,7 +8,6 @@
 // - parameter and part ids: from the files the model3.json names (see CubismModel3Json);
 // - a parameter's range: 0..1, widened to every value that the model's own motion files give it; its default
 //   and starting value: 0;
-// - a part's opacity: 1 (shown);
 // - drawables: none (their meshes live in the moc);
 // - canvas: 1 pixel high at 1 pixel per unit (the canvas data lives in the moc).
 using System.Collections.Generic;
@@ -25,10 +24,6 @@ namespace Live2D.Cubism.Core
         CubismPart[] m_Parts;
         CubismDrawable[] m_Drawables;
         CubismCanvasInformation m_CanvasInformation;
-
-        // The values kept by the last Save: parameter values and part opacities, in the order of the arrays.
-        float[] m_SavedValues;
-        float[] m_SavedOpacities;
 
         /// <summary>
         /// The parameters, from the children of the "Parameters" child, in order.
@@ -51,16 +46,10 @@ namespace Live2D.Cubism.Core
         public CubismCanvasInformation CanvasInformation => m_CanvasInformation ?? (m_CanvasInformation = new CubismCanvasInformation(1f, 1f));
 
         /// <summary>
-        /// Keeps the current parameter values and part opacities as the model's saved state.
+        /// The scripts call it after resetting the parameters; nothing reads a saved state, so none is kept.
         /// </summary>
         public void Save()
         {
-            CubismParameter[] parameters = Parameters;
-            m_SavedValues = new float[parameters.Length];
-            for (int i = 0; i < parameters.Length; i++) m_SavedValues[i] = parameters[i].Value;
-            CubismPart[] parts = Parts;
-            m_SavedOpacities = new float[parts.Length];
-            for (int i = 0; i < parts.Length; i++) m_SavedOpacities[i] = parts[i].Opacity;
         }
 
         T[] Collect<T>(string childName) where T : Component
@@ -89,7 +78,7 @@ namespace Live2D.Cubism.Core
         [SerializeField] float m_DefaultValue;
 
         /// <summary>
-        /// The current value (not clamped, as the SDK leaves clamping to the core).
+        /// The current value (not clamped to the range).
         /// </summary>
         public float Value;
 
@@ -112,9 +101,6 @@ namespace Live2D.Cubism.Core
     /// </summary>
     public sealed class CubismPart : MonoBehaviour
     {
-        public float Opacity = 1f;
-
-        public string Id => name;
     }
 
     /// <summary>
@@ -122,7 +108,6 @@ namespace Live2D.Cubism.Core
     /// </summary>
     public sealed class CubismDrawable : MonoBehaviour
     {
-        public string Id => name;
     }
 
     /// <summary>

@@ -22,11 +22,7 @@ namespace Live2D.Cubism.Framework.Json
     public sealed class CubismModel3Json
     {
         JObject m_Json;
-
-        /// <summary>
-        /// The path of the model3.json this was read from; the files it names are relative to its folder.
-        /// </summary>
-        public string AssetPath { get; private set; }
+        string m_AssetPath;   // the model3.json read; the files it names are relative to its folder
 
         /// <summary>
         /// Reads the model3.json at the path; null when there is no such file.
@@ -38,7 +34,7 @@ namespace Live2D.Cubism.Framework.Json
                 Debug.LogError("[Cubism] model3.json not found: " + assetPath);
                 return null;
             }
-            return new CubismModel3Json { AssetPath = assetPath, m_Json = JObject.Parse(File.ReadAllText(assetPath)) };
+            return new CubismModel3Json { m_AssetPath = assetPath, m_Json = JObject.Parse(File.ReadAllText(assetPath)) };
         }
 
         /// <summary>
@@ -139,7 +135,7 @@ namespace Live2D.Cubism.Framework.Json
                 }
             }
 
-            string fileName = Path.GetFileName(AssetPath);
+            string fileName = Path.GetFileName(m_AssetPath);
             string modelName = fileName.EndsWith(".model3.json", StringComparison.OrdinalIgnoreCase)
                 ? fileName.Substring(0, fileName.Length - ".model3.json".Length)
                 : Path.GetFileNameWithoutExtension(fileName);
@@ -173,7 +169,7 @@ namespace Live2D.Cubism.Framework.Json
         string FilePath(string relative)
         {
             if (string.IsNullOrEmpty(relative)) return null;
-            return Path.Combine(Path.GetDirectoryName(Path.GetFullPath(AssetPath)), relative);
+            return Path.Combine(Path.GetDirectoryName(Path.GetFullPath(m_AssetPath)), relative);
         }
 
         JObject ReadJson(string relative)

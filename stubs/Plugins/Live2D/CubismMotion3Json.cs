@@ -2,10 +2,10 @@
 // (its Meta and its curves) and ToAnimationClip turns the curves into an engine AnimationClip.
 // A curve's Segments are its first point (time, value) followed by segments, each a type and its points:
 // 0 linear (1 point), 1 bezier (2 control points and the end point), 2 stepped (1 point), 3 inverse stepped
-// (1 point). Parameter curves animate "Parameters/<Id>" (CubismParameter.Value), part opacity curves animate
-// "Parts/<Id>" (CubismPart.Opacity), as the model object from CubismModel3Json.ToModel is laid out. Curves of
-// target Model (the model's opacity, eye blink and lip sync) have no object in the stand-in to act on and are
-// left out; so the workflow and pose arguments of ToAnimationClip change nothing here.
+// (1 point). Parameter curves animate "Parameters/<Id>" (CubismParameter.Value), as the model object from
+// CubismModel3Json.ToModel is laid out. Part opacity curves and curves of target Model (the model's opacity, eye
+// blink and lip sync) would change only what the blank renderer draws, which nothing reads, and are left out; so
+// the workflow and pose arguments of ToAnimationClip change nothing here.
 using System;
 using System.Collections.Generic;
 using Live2D.Cubism.Core;
@@ -16,15 +16,12 @@ namespace Live2D.Cubism.Framework.Json
     [Serializable]
     public sealed class CubismMotion3Json
     {
-        public int Version;
         public SerializableMeta Meta;
         public SerializableCurve[] Curves;
 
         [Serializable]
         public class SerializableMeta
         {
-            /// <summary>Length of the motion in seconds.</summary>
-            public float Duration;
             /// <summary>Frames per second the motion was made at.</summary>
             public float Fps;
             /// <summary>Whether the motion repeats.</summary>
@@ -49,7 +46,7 @@ namespace Live2D.Cubism.Framework.Json
         }
 
         /// <summary>
-        /// A new legacy clip with one curve per parameter or part curve, at the motion's frame rate, looping when
+        /// A new legacy clip with one curve per parameter curve, at the motion's frame rate, looping when
         /// Meta.Loop says so and playing once otherwise.
         /// </summary>
         public AnimationClip ToAnimationClip(bool shouldImportAsOriginalWorkflow, bool shouldClearAnimationCurves, bool isCallFormModelJson, CubismPose3Json poseJson)
@@ -66,8 +63,6 @@ namespace Live2D.Cubism.Framework.Json
                 if (c == null || string.IsNullOrEmpty(c.Id)) continue;
                 if (c.Target == "Parameter")
                     clip.SetCurve("Parameters/" + c.Id, typeof(CubismParameter), "Value", new AnimationCurve(ToKeys(c.Segments)));
-                else if (c.Target == "PartOpacity")
-                    clip.SetCurve("Parts/" + c.Id, typeof(CubismPart), "Opacity", new AnimationCurve(ToKeys(c.Segments)));
             }
             return clip;
         }
@@ -135,12 +130,11 @@ namespace Live2D.Cubism.Framework.Json
     }
 
     /// <summary>
-    /// A *.pose3.json: which parts show one at a time. The stand-in's clips do not depend on it (see above).
+    /// A *.pose3.json: which parts show one at a time. The stand-in's clips do not depend on it (see above), and
+    /// the scripts pass none.
     /// </summary>
     [Serializable]
     public sealed class CubismPose3Json
     {
-        /// <summary>Seconds a part takes to fade in when its group switches to it.</summary>
-        public float FadeInTime;
     }
 }

@@ -37,11 +37,6 @@ namespace PureMVC.Core
             lock (syncRoot) return mediatorName != null && mediatorMap.TryGetValue(mediatorName, out var m) ? m : null;
         }
 
-        public bool HasMediator(string mediatorName)
-        {
-            lock (syncRoot) return mediatorName != null && mediatorMap.ContainsKey(mediatorName);
-        }
-
         public IMediator RemoveMediator(string mediatorName)
         {
             IMediator mediator;
@@ -94,11 +89,6 @@ namespace PureMVC.Core
         public IProxy RetrieveProxy(string proxyName)
         {
             lock (syncRoot) return proxyName != null && proxyMap.TryGetValue(proxyName, out var p) ? p : null;
-        }
-
-        public bool HasProxy(string proxyName)
-        {
-            lock (syncRoot) return proxyName != null && proxyMap.ContainsKey(proxyName);
         }
 
         public IProxy RemoveProxy(string proxyName)

@@ -7,12 +7,11 @@ namespace PureMVC.Interfaces
     {
         string Name { get; }
         object Body { get; set; }
-        string Type { get; set; }
     }
 
     public interface INotifier
     {
-        void SendNotification(string notificationName, object body = null, string type = null);
+        void SendNotification(string notificationName, object body = null);
     }
 
     public interface IMediator : INotifier
@@ -28,21 +27,15 @@ namespace PureMVC.Interfaces
     public interface IProxy : INotifier
     {
         string ProxyName { get; }
-        object Data { get; set; }
         void OnRegister();
         void OnRemove();
     }
 
     public interface IFacade : INotifier
     {
-        void RegisterProxy(IProxy proxy);
-        IProxy RetrieveProxy(string proxyName);
         IProxy RemoveProxy(string proxyName);
-        bool HasProxy(string proxyName);
         void RegisterMediator(IMediator mediator);
         IMediator RetrieveMediator(string mediatorName);
         IMediator RemoveMediator(string mediatorName);
-        bool HasMediator(string mediatorName);
-        void NotifyObservers(INotification notification);
     }
 }

@@ -7,11 +7,9 @@ namespace PureMVC.Patterns
 {
     public class Notification : INotification
     {
-        public Notification(string name, object body = null, string type = null) { Name = name; Body = body; Type = type; }
+        public Notification(string name, object body) { Name = name; Body = body; }
         public string Name { get; }
         public object Body { get; set; }
-        public string Type { get; set; }
-        public override string ToString() => "Notification Name: " + Name + "\nBody:" + (Body == null ? "null" : Body.ToString()) + "\nType:" + (Type ?? "null");
     }
 
     // Every Facade shares the View and Model singletons; Instance is the first Facade created
@@ -37,13 +35,11 @@ namespace PureMVC.Patterns
         public virtual void RegisterProxy(IProxy proxy) => m_model.RegisterProxy(proxy);
         public virtual IProxy RetrieveProxy(string proxyName) => m_model.RetrieveProxy(proxyName);
         public virtual IProxy RemoveProxy(string proxyName) => m_model.RemoveProxy(proxyName);
-        public virtual bool HasProxy(string proxyName) => m_model.HasProxy(proxyName);
         public virtual void RegisterMediator(IMediator mediator) => m_view.RegisterMediator(mediator);
         public virtual IMediator RetrieveMediator(string mediatorName) => m_view.RetrieveMediator(mediatorName);
         public virtual IMediator RemoveMediator(string mediatorName) => m_view.RemoveMediator(mediatorName);
-        public virtual bool HasMediator(string mediatorName) => m_view.HasMediator(mediatorName);
         public virtual void NotifyObservers(INotification notification) => m_view.NotifyObservers(notification);
-        public virtual void SendNotification(string notificationName, object body = null, string type = null) => NotifyObservers(new Notification(notificationName, body, type));
+        public virtual void SendNotification(string notificationName, object body = null) => NotifyObservers(new Notification(notificationName, body));
     }
 
     public class Notifier : INotifier
@@ -51,7 +47,7 @@ namespace PureMVC.Patterns
         // Typed as the class Facade, so inside subclasses both `Facade.Instance` (the type's static)
         // and `Facade.RegisterMediator(...)` (this property) compile.
         protected Facade Facade => (Facade)PureMVC.Patterns.Facade.Instance;
-        public virtual void SendNotification(string notificationName, object body = null, string type = null) => Facade.SendNotification(notificationName, body, type);
+        public virtual void SendNotification(string notificationName, object body = null) => Facade.SendNotification(notificationName, body);
     }
 
     public class Mediator : Notifier, IMediator
@@ -60,7 +56,6 @@ namespace PureMVC.Patterns
         protected string m_mediatorName;
         protected object m_viewComponent;
 
-        public Mediator() : this(NAME, null) { }
         public Mediator(string mediatorName) : this(mediatorName, null) { }
         public Mediator(string mediatorName, object viewComponent) { m_mediatorName = mediatorName ?? NAME; m_viewComponent = viewComponent; }
 
@@ -76,14 +71,10 @@ namespace PureMVC.Patterns
     {
         public const string NAME = "Proxy";
         protected string m_proxyName;
-        protected object m_data;
 
-        public Proxy() : this(NAME, null) { }
-        public Proxy(string proxyName) : this(proxyName, null) { }
-        public Proxy(string proxyName, object data) { m_proxyName = proxyName ?? NAME; m_data = data; }
+        public Proxy(string proxyName) { m_proxyName = proxyName ?? NAME; }
 
         public virtual string ProxyName => m_proxyName;
-        public virtual object Data { get => m_data; set => m_data = value; }
         public virtual void OnRegister() { }
         public virtual void OnRemove() { }
     }

@@ -1,9 +1,8 @@
 // Stand-in for RenderHeads AVPro Video (plugin stand-in): the media player component, its event, and the UI
 // graphic that shows its frames. A video player is a decoder and a renderer, which are plain stand-ins here: the
-// player holds its settings and state, opens a file that exists and reports it ready on its next Update (playing
-// it when asked to), and reports a file that is not there as a load error; no frames are decoded, so the display
-// draws nothing of its own.
-using System.Collections.Generic;
+// player holds its settings, opens a file that exists and reports it ready to play on its next Update, and logs a
+// file that is not there; no frames are decoded, so playing and stopping change nothing and the display draws
+// nothing of its own.
 using System.IO;
 using UnityEngine;
 using UnityEngine.Events;
@@ -17,34 +16,23 @@ namespace RenderHeads.Media.AVProVideo
     public enum FileLocation
     {
         AbsolutePathOrURL,
-        RelativeToProjectFolder,
         RelativeToStreamingAssetsFolder,
-        RelativeToDataFolder,
-        RelativeToPersistentDataFolder,
     }
 
     public enum ErrorCode
     {
         None,
-        LoadFailed,
-        DecodeFailed,
     }
 
     /// <summary>
-    /// The player's event: the player, what happened, and the error (None unless the event is Error).
+    /// The player's event: the player, what happened, and the error (None: a file that is not there is only logged).
     /// </summary>
     [System.Serializable]
     public class MediaPlayerEvent : UnityEvent<MediaPlayer, MediaPlayerEvent.EventType, ErrorCode>
     {
         public enum EventType
         {
-            MetaDataReady,
             ReadyToPlay,
-            Started,
-            FirstFrameReady,
-            FinishedPlaying,
-            Closing,
-            Error,
         }
     }
 
@@ -52,15 +40,14 @@ namespace RenderHeads.Media.AVProVideo
     {
         /// <summary>Open m_VideoPath in Start.</summary>
         public bool m_AutoOpen = true;
-        /// <summary>Play as soon as the video is ready.</summary>
+        /// <summary>Play as soon as the video is ready (held only: nothing is played).</summary>
         public bool m_AutoStart = true;
         public bool m_Loop;
         public FileLocation m_VideoLocation = FileLocation.RelativeToStreamingAssetsFolder;
         public string m_VideoPath;
 
         MediaPlayerEvent m_Events;
-        readonly Queue<(MediaPlayerEvent.EventType type, ErrorCode error)> m_Pending = new Queue<(MediaPlayerEvent.EventType, ErrorCode)>();
-        bool m_Open, m_Ready, m_Playing, m_Started;
+        bool m_Pending;
 
         public MediaPlayerEvent Events => m_Events ?? (m_Events = new MediaPlayerEvent());
 
@@ -71,8 +58,7 @@ namespace RenderHeads.Media.AVProVideo
         }
 
         /// <summary>
-        /// Closes any open video and opens the file; false (and an Error event with LoadFailed on the next Update)
-        /// when the file is not there.
+        /// Closes any open video and opens the file; false when the file is not there.
         /// </summary>
         public bool OpenVideoFromFile(FileLocation location, string path, bool autoPlay = true)
         {
@@ -83,43 +69,19 @@ namespace RenderHeads.Media.AVProVideo
             string full = GetFilePath(path, location);
             if (string.IsNullOrEmpty(path) || !File.Exists(full))
             {
-                Debug.LogError("[AVProVideo] Error: file not found: " + full);
-                m_Pending.Enqueue((MediaPlayerEvent.EventType.Error, ErrorCode.LoadFailed));
+                Debug.LogError("[AVProVideo] no video file at " + full);
                 return false;
             }
-            m_Open = true;
-            m_Pending.Enqueue((MediaPlayerEvent.EventType.MetaDataReady, ErrorCode.None));
-            m_Pending.Enqueue((MediaPlayerEvent.EventType.ReadyToPlay, ErrorCode.None));
+            m_Pending = true;
             return true;
         }
 
-        /// <summary>
-        /// Plays the open video; when none is ready yet, the play waits for it (m_AutoStart).
-        /// </summary>
         public void Play()
         {
-            if (m_Ready)
-            {
-                m_Playing = true;
-                if (!m_Started)
-                {
-                    m_Started = true;
-                    m_Pending.Enqueue((MediaPlayerEvent.EventType.Started, ErrorCode.None));
-                    m_Pending.Enqueue((MediaPlayerEvent.EventType.FirstFrameReady, ErrorCode.None));
-                }
-            }
-            else
-            {
-                m_AutoStart = true;
-            }
         }
 
-        /// <summary>
-        /// Pauses playback; the video stays open.
-        /// </summary>
         public void Stop()
         {
-            m_Playing = false;
         }
 
         /// <summary>
@@ -132,20 +94,14 @@ namespace RenderHeads.Media.AVProVideo
 
         void CloseVideo()
         {
-            m_Pending.Clear();
-            if (m_Open) Events.Invoke(this, MediaPlayerEvent.EventType.Closing, ErrorCode.None);
-            m_Open = m_Ready = m_Playing = m_Started = false;
+            m_Pending = false;
         }
 
         void Update()
         {
-            while (m_Pending.Count > 0)
-            {
-                var (type, error) = m_Pending.Dequeue();
-                if (type == MediaPlayerEvent.EventType.ReadyToPlay) m_Ready = true;
-                Events.Invoke(this, type, error);
-                if (type == MediaPlayerEvent.EventType.ReadyToPlay && m_AutoStart && m_Open) Play();
-            }
+            if (!m_Pending) return;
+            m_Pending = false;
+            Events.Invoke(this, MediaPlayerEvent.EventType.ReadyToPlay, ErrorCode.None);
         }
 
         static string GetFilePath(string path, FileLocation location)
@@ -153,10 +109,7 @@ namespace RenderHeads.Media.AVProVideo
             if (string.IsNullOrEmpty(path)) return path;
             switch (location)
             {
-                case FileLocation.RelativeToProjectFolder: return Path.GetFullPath(Path.Combine(Path.Combine(Application.dataPath, ".."), path));
                 case FileLocation.RelativeToStreamingAssetsFolder: return Path.Combine(Application.streamingAssetsPath, path);
-                case FileLocation.RelativeToDataFolder: return Path.Combine(Application.dataPath, path);
-                case FileLocation.RelativeToPersistentDataFolder: return Path.Combine(Application.persistentDataPath, path);
                 default: return path;
             }
         }

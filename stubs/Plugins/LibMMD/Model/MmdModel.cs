@@ -8,7 +8,6 @@ namespace LibMMD.Model
     public class MmdModel
     {
         public string Name = "";
-        public string NameEn = "";
         public Vertex[] Vertices = new Vertex[0];
         /// <summary>Vertex indices, three per triangle.</summary>
         public int[] TriangleIndexes = new int[0];
@@ -24,7 +23,6 @@ namespace LibMMD.Model
     public class Bone
     {
         public string Name = "";
-        public string NameEn = "";
         /// <summary>Position in model space.</summary>
         public Vector3 Position;
         /// <summary>Index of the parent bone, -1 for none.</summary>
@@ -33,17 +31,13 @@ namespace LibMMD.Model
 
     public class Morph
     {
-        /// <summary>The morph types of PMX 2.0 and 2.1, by their number in the file.</summary>
+        /// <summary>The morph types of PMX 2.0 and 2.1, by their number in the file (3 to 7, the UV morphs, are only
+        /// read past and need no name).</summary>
         public enum MorphType
         {
             MorphTypeGroup = 0,
             MorphTypeVertex = 1,
             MorphTypeBone = 2,
-            MorphTypeUv = 3,
-            MorphTypeExtUv1 = 4,
-            MorphTypeExtUv2 = 5,
-            MorphTypeExtUv3 = 6,
-            MorphTypeExtUv4 = 7,
             MorphTypeMaterial = 8,
             MorphTypeFlip = 9,
             MorphTypeImpulse = 10,
@@ -66,7 +60,6 @@ namespace LibMMD.Model
         }
 
         public string Name = "";
-        public string NameEn = "";
         public MorphType Type;
         /// <summary>GroupMorph entries for a group morph, VertexMorph entries for a vertex morph; the offsets of the
         /// other types are read past and not kept.</summary>

@@ -45,7 +45,7 @@ namespace LibMMD.Model
 
             var model = new MmdModel();
             model.Name = ReadText();
-            model.NameEn = ReadText();
+            ReadText();   // name in English
             ReadText();   // comment
             ReadText();   // comment, universal
 
@@ -159,7 +159,9 @@ namespace LibMMD.Model
 
         Bone ReadBone()
         {
-            var bone = new Bone { Name = ReadText(), NameEn = ReadText(), Position = ReadVector3() };
+            var bone = new Bone { Name = ReadText() };
+            ReadText();                                            // name in English
+            bone.Position = ReadVector3();
             bone.ParentIndex = ReadIndex(m_BoneIndexSize);
             m_Reader.ReadInt32();                                  // layer
             int flags = m_Reader.ReadUInt16();
@@ -185,7 +187,8 @@ namespace LibMMD.Model
 
         Morph ReadMorph()
         {
-            var morph = new Morph { Name = ReadText(), NameEn = ReadText() };
+            var morph = new Morph { Name = ReadText() };
+            ReadText();                                            // name in English
             m_Reader.ReadByte();                                   // panel
             int type = m_Reader.ReadByte();
             if (type > (int)Morph.MorphType.MorphTypeImpulse) throw new FormatException("PMX: morph type " + type);

@@ -28,7 +28,6 @@ namespace LibMMD.Motion
             public float Weight;
         }
 
-        public string ModelName = "";
         public readonly Dictionary<string, List<BoneKey>> Bones = new Dictionary<string, List<BoneKey>>();
         public readonly Dictionary<string, List<MorphKey>> Morphs = new Dictionary<string, List<MorphKey>>();
         public int LastFrame;
@@ -49,7 +48,8 @@ namespace LibMMD.Motion
             else if (magic.StartsWith("Vocaloid Motion Data file")) nameLength = 10;
             else throw new FormatException("VMD: bad header");
 
-            var motion = new VmdMotion { ModelName = Text(r.ReadBytes(nameLength), sjis) };
+            r.ReadBytes(nameLength);   // the model's name
+            var motion = new VmdMotion();
 
             uint bones = r.ReadUInt32();
             for (uint i = 0; i < bones; i++)

@@ -23,7 +23,6 @@ namespace LibMMD.Unity3D
         MmdModel m_Model;
         VmdMotion m_Motion;
         float m_MotionTime;
-        MmdUnityConfig m_Config = new MmdUnityConfig();
 
         Transform[] m_Bones = new Transform[0];
         Vector3[] m_BoneRest = new Vector3[0];
@@ -79,9 +78,9 @@ namespace LibMMD.Unity3D
             m_MotionTime = 0f;
         }
 
+        /// <summary>Shadow settings, for the renderer, which is blank: nothing to keep.</summary>
         public void UpdateConfig(MmdUnityConfig config)
         {
-            m_Config = config;
         }
 
         /// <summary>

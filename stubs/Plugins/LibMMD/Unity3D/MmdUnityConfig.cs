@@ -1,18 +1,15 @@
-// Stand-in for LibMMD's Unity-side settings (plugin stand-in): whether the model casts and receives shadows,
-// forced on or off or as its materials say. The engine stand-in's renderer is blank, so the settings are kept
-// by the MmdGameObject and draw nothing.
+// Stand-in for LibMMD's Unity-side settings (plugin stand-in): whether the model casts and receives shadows, which
+// the scripts force on. The engine stand-in's renderer is blank, so nothing reads the settings.
 namespace LibMMD.Unity3D
 {
     public enum MmdConfigSwitch
     {
-        AsModel,
         ForceTrue,
-        ForceFalse,
     }
 
     public class MmdUnityConfig
     {
-        public MmdConfigSwitch EnableDrawSelfShadow = MmdConfigSwitch.AsModel;
-        public MmdConfigSwitch EnableCastShadow = MmdConfigSwitch.AsModel;
+        public MmdConfigSwitch EnableDrawSelfShadow;
+        public MmdConfigSwitch EnableCastShadow;
     }
 }

@@ -5,10 +5,11 @@ using System.Collections.Generic;
 
 namespace VRM
 {
-    /// <summary>The presetName values of a VRM 0.x blend-shape group.</summary>
+    /// <summary>The presetName values of a VRM 0.x blend-shape group that the scripts look for; a group with another
+    /// presetName is Unknown, named by its name.</summary>
     public enum BlendShapePreset
     {
-        Unknown, Neutral, A, I, U, E, O, Blink, Joy, Angry, Sorrow, Fun,
+        Unknown, A, U,
         LookUp, LookDown, LookLeft, LookRight, Blink_L, Blink_R,
     }
 
@@ -30,7 +31,6 @@ namespace VRM
             Preset == other.Preset && (Preset != BlendShapePreset.Unknown || Name == other.Name);
         public override bool Equals(object obj) => obj is BlendShapeKey k && Equals(k);
         public override int GetHashCode() => Preset == BlendShapePreset.Unknown ? (Name ?? "").GetHashCode() : (int)Preset;
-        public override string ToString() => Preset == BlendShapePreset.Unknown ? Name : Preset.ToString();
     }
 
     /// <summary>One blend shape of one renderer that a clip moves: the renderer's path below the model's root,
