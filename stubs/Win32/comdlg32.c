@@ -97,12 +97,7 @@ static BOOL file_dialog(OPENFILENAME *ofn, dialog_kind kind)
     size_t length = strlen(path);
     if (ofn->lpstrFile == NULL || length + 1 > ofn->nMaxFile)
     {
-        /* FNERR_BUFFERTOOSMALL: the first two bytes of the buffer get the size that is needed. */
-        if (ofn->lpstrFile != NULL && ofn->nMaxFile >= 2)
-        {
-            uint16_t needed = (uint16_t)(length + 1);
-            memcpy(ofn->lpstrFile, &needed, sizeof(needed));
-        }
+        /* The caller's buffer cannot hold the path. */
         return FALSE;
     }
     memcpy(ofn->lpstrFile, path, length + 1);
@@ -110,9 +105,6 @@ static BOOL file_dialog(OPENFILENAME *ofn, dialog_kind kind)
     {
         snprintf(ofn->lpstrFileTitle, ofn->nMaxFileTitle, "%s", path + offset);
     }
-    ofn->nFileOffset = (uint16_t)offset;
-    const char *dot = strrchr(path + offset, '.');
-    ofn->nFileExtension = (uint16_t)(dot != NULL ? (size_t)(dot - path + 1) : length);
     return TRUE;
 }
 

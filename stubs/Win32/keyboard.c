@@ -7,7 +7,6 @@
  */
 #include <stdint.h>
 #include <stdlib.h>
-#include <time.h>
 
 #include "win32.h"
 
@@ -15,25 +14,15 @@
 #define HC_ACTION 0
 #define WM_KEYDOWN 0x0100
 #define WM_KEYUP 0x0101
-#define WM_SYSKEYDOWN 0x0104
-#define WM_SYSKEYUP 0x0105
-#define LLKHF_EXTENDED 0x01
-#define LLKHF_ALTDOWN 0x20
-#define LLKHF_UP 0x80
 #define VK_SHIFT 0x10
 #define VK_CONTROL 0x11
 #define VK_MENU 0x12
-#define VK_F10 0x79
 #define VK_LSHIFT 0xA0
-#define VK_RMENU 0xA5
 
+/* The event a hook gets: the hooks read only the key code, its first field. */
 typedef struct
 {
     uint32_t vkCode;
-    uint32_t scanCode;
-    uint32_t flags;
-    uint32_t time;
-    uintptr_t dwExtraInfo;
 } KBDLLHOOKSTRUCT;
 
 typedef intptr_t (*HOOKPROC)(int32_t code, uintptr_t wparam, intptr_t lparam);
@@ -125,30 +114,13 @@ EXPORT int16_t GetAsyncKeyState(int32_t vk)
     return state;
 }
 
-/* Right Ctrl and Alt, the arrows, Insert, Delete, Home, End, Page Up and Down are the keyboard's extended keys. */
-static BOOL is_extended(uint32_t vk)
-{
-    return vk == 0xA3 || vk == VK_RMENU || (vk >= 0x21 && vk <= 0x28) || vk == 0x2D || vk == 0x2E;
-}
-
 /* The keyboard: one key (a virtual-key code) goes down or up. Returns 1 when a hook swallowed it (the program does
    not get it), else 0. */
 EXPORT int32_t standin_keyboard_input(uint32_t vk, BOOL down)
 {
     vk &= 0xFF;
-    BOOL alt = is_down(VK_MENU);
-    struct timespec now;
-    clock_gettime(CLOCK_MONOTONIC, &now);
-    KBDLLHOOKSTRUCT info = {
-        .vkCode = vk,
-        .scanCode = 0,
-        .flags = (is_extended(vk) ? LLKHF_EXTENDED : 0) | (alt ? LLKHF_ALTDOWN : 0) | (down ? 0 : LLKHF_UP),
-        .time = (uint32_t)(now.tv_sec * 1000 + now.tv_nsec / 1000000),
-        .dwExtraInfo = 0,
-    };
-    /* With Alt held, and for F10 and Alt themselves, Windows sends the system key messages. */
-    BOOL sys = alt || vk == VK_F10 || vk == VK_MENU || vk == 0xA4 || vk == VK_RMENU;
-    uintptr_t message = down ? (sys ? WM_SYSKEYDOWN : WM_KEYDOWN) : (sys ? WM_SYSKEYUP : WM_KEYUP);
+    KBDLLHOOKSTRUCT info = {.vkCode = vk};
+    uintptr_t message = down ? WM_KEYDOWN : WM_KEYUP;
     if (hooks != NULL && hooks->proc(HC_ACTION, message, (intptr_t)&info) != 0)
     {
         return 1;

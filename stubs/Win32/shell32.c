@@ -8,9 +8,7 @@
  * made for (936, GBK), as the ANSI functions give them; a path that code page cannot hold comes back as it is.
  */
 #define _GNU_SOURCE
-#include <errno.h>
 #include <iconv.h>
-#include <malloc.h>
 #include <stdio.h>
 #include <stdlib.h>
 #include <string.h>
@@ -19,10 +17,6 @@
 #include "win32.h"
 
 #define MAX_PATH 260
-#define S_OK 0
-#define E_NOINTERFACE ((int32_t)0x80004002)
-#define E_INVALIDARG ((int32_t)0x80070057)
-#define E_POINTER ((int32_t)0x80004003)
 
 static const char pidl_marker[4] = {'P', 'A', 'T', 'H'};
 
@@ -147,141 +141,4 @@ EXPORT BOOL SHGetPathFromIDList(const void *pidl, char *path)
     }
     copy_ansi(path, MAX_PATH, p);
     return TRUE;
-}
-
-/* The special folders by their CSIDL, under the user's home folder. */
-EXPORT int32_t SHGetSpecialFolderLocation(HWND owner, int32_t folder, void **pidl)
-{
-    static const struct
-    {
-        int32_t csidl;
-        const char *under_home;
-    } folders[] = {
-        {0x0000, "Desktop"},       /* CSIDL_DESKTOP */
-        {0x0005, "Documents"},     /* CSIDL_PERSONAL */
-        {0x000d, "Music"},         /* CSIDL_MYMUSIC */
-        {0x000e, "Videos"},        /* CSIDL_MYVIDEO */
-        {0x0010, "Desktop"},       /* CSIDL_DESKTOPDIRECTORY */
-        {0x001a, ".config"},       /* CSIDL_APPDATA */
-        {0x001c, ".local/share"},  /* CSIDL_LOCAL_APPDATA */
-        {0x0027, "Pictures"},      /* CSIDL_MYPICTURES */
-        {0x0028, ""},              /* CSIDL_PROFILE */
-    };
-    if (pidl == NULL)
-    {
-        return E_POINTER;
-    }
-    *pidl = NULL;
-    const char *home = getenv("HOME");
-    for (size_t i = 0; i < sizeof(folders) / sizeof(folders[0]); i++)
-    {
-        if (folders[i].csidl == folder && home != NULL)
-        {
-            char path[4096];
-            snprintf(path, sizeof(path), "%s%s%s", home, folders[i].under_home[0] != '\0' ? "/" : "",
-                     folders[i].under_home);
-            *pidl = pidl_from_path(path);
-            return *pidl != NULL ? S_OK : E_INVALIDARG;
-        }
-    }
-    return E_INVALIDARG;
-}
-
-/* The shell's allocator, IMalloc: the task allocator, which here is malloc. */
-typedef struct malloc_object malloc_object;
-typedef struct
-{
-    int32_t (*QueryInterface)(malloc_object *self, const uint8_t *iid, void **object);
-    uint32_t (*AddRef)(malloc_object *self);
-    uint32_t (*Release)(malloc_object *self);
-    void *(*Alloc)(malloc_object *self, size_t size);
-    void *(*Realloc)(malloc_object *self, void *p, size_t size);
-    void (*Free)(malloc_object *self, void *p);
-    size_t (*GetSize)(malloc_object *self, void *p);
-    int32_t (*DidAlloc)(malloc_object *self, void *p);
-    void (*HeapMinimize)(malloc_object *self);
-} malloc_vtable;
-struct malloc_object
-{
-    const malloc_vtable *vtable;
-};
-
-/* IUnknown {00000000-0000-0000-C000-000000000046} and IMalloc {00000002-...}, as GUIDs lie in memory. */
-static int is_iid(const uint8_t *iid, uint8_t first)
-{
-    static const uint8_t tail[12] = {0, 0, 0, 0, 0xC0, 0, 0, 0, 0, 0, 0, 0x46};
-    return iid[0] == first && iid[1] == 0 && iid[2] == 0 && iid[3] == 0 && memcmp(iid + 4, tail, 12) == 0;
-}
-
-static int32_t malloc_query_interface(malloc_object *self, const uint8_t *iid, void **object)
-{
-    if (object == NULL)
-    {
-        return E_POINTER;
-    }
-    if (iid != NULL && (is_iid(iid, 0) || is_iid(iid, 2)))
-    {
-        *object = self;
-        return S_OK;
-    }
-    *object = NULL;
-    return E_NOINTERFACE;
-}
-
-/* The shell's allocator lives as long as the process: counting its references changes nothing. */
-static uint32_t malloc_add_ref(malloc_object *self)
-{
-    return 1;
-}
-
-static uint32_t malloc_release(malloc_object *self)
-{
-    return 1;
-}
-
-static void *malloc_alloc(malloc_object *self, size_t size)
-{
-    return malloc(size);
-}
-
-static void *malloc_realloc(malloc_object *self, void *p, size_t size)
-{
-    return realloc(p, size);
-}
-
-static void malloc_free(malloc_object *self, void *p)
-{
-    free(p);
-}
-
-static size_t malloc_get_size(malloc_object *self, void *p)
-{
-    return p != NULL ? malloc_usable_size(p) : (size_t)-1;
-}
-
-/* -1: this allocator cannot tell whether it made a block. */
-static int32_t malloc_did_alloc(malloc_object *self, void *p)
-{
-    return p != NULL ? -1 : 0;
-}
-
-static void malloc_heap_minimize(malloc_object *self)
-{
-    malloc_trim(0);
-}
-
-static const malloc_vtable shell_malloc_vtable = {
-    malloc_query_interface, malloc_add_ref, malloc_release,  malloc_alloc,        malloc_realloc,
-    malloc_free,            malloc_get_size, malloc_did_alloc, malloc_heap_minimize,
-};
-static malloc_object shell_malloc = {&shell_malloc_vtable};
-
-EXPORT int32_t SHGetMalloc(malloc_object **malloc_out)
-{
-    if (malloc_out == NULL)
-    {
-        return E_INVALIDARG;
-    }
-    *malloc_out = &shell_malloc;
-    return S_OK;
 }

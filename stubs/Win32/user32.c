@@ -178,16 +178,8 @@ EXPORT BOOL SetForegroundWindow(HWND hwnd)
     return TRUE;
 }
 
-#define SW_HIDE 0
 #define SW_SHOWNORMAL 1
 #define SW_SHOWMINIMIZED 2
-#define SW_SHOWMAXIMIZED 3
-#define SW_SHOWNOACTIVATE 4
-#define SW_SHOW 5
-#define SW_MINIMIZE 6
-#define SW_SHOWMINNOACTIVE 7
-#define SW_SHOWNA 8
-#define SW_RESTORE 9
 
 /* Returns whether the window was visible before. */
 EXPORT BOOL ShowWindow(HWND hwnd, int32_t command)
@@ -200,27 +192,13 @@ EXPORT BOOL ShowWindow(HWND hwnd, int32_t command)
     BOOL was_visible = w->visible;
     switch (command)
     {
-    case SW_HIDE:
-        w->visible = FALSE;
-        w->foreground = FALSE;
-        break;
     case SW_SHOWMINIMIZED:
-    case SW_MINIMIZE:
-    case SW_SHOWMINNOACTIVE:
         /* A minimized window gives up the keyboard to the window behind it. */
         w->visible = TRUE;
         w->minimized = TRUE;
         w->foreground = FALSE;
         break;
-    case SW_SHOWNOACTIVATE:
-    case SW_SHOWNA:
-        w->visible = TRUE;
-        w->minimized = FALSE;
-        break;
     case SW_SHOWNORMAL:
-    case SW_SHOWMAXIMIZED:
-    case SW_SHOW:
-    case SW_RESTORE:
     default:
         w->visible = TRUE;
         w->minimized = FALSE;
@@ -411,16 +389,9 @@ EXPORT int32_t ReleaseDC(HWND hwnd, intptr_t hdc)
     return hdc == SCREEN_DC ? 1 : 0;
 }
 
-/* Only a layered window (WS_EX_LAYERED) takes the attributes. */
+/* Only a layered window (WS_EX_LAYERED) takes the attributes; nothing here draws them, so none is kept. */
 EXPORT BOOL SetLayeredWindowAttributes(HWND hwnd, uint32_t key, uint8_t alpha, uint32_t flags)
 {
     window_t *w = standin_window_of(hwnd);
-    if (w == NULL || !(w->ex_style & WS_EX_LAYERED))
-    {
-        return FALSE;
-    }
-    w->layered_key = key;
-    w->layered_alpha = alpha;
-    w->layered_flags = flags;
-    return TRUE;
+    return w != NULL && (w->ex_style & WS_EX_LAYERED);
 }

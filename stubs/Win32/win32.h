@@ -37,10 +37,6 @@ typedef struct
     BOOL topmost;
     int32_t style;
     int32_t ex_style;
-    /* SetLayeredWindowAttributes: the colour keyed out, the opacity and which of the two apply. */
-    uint32_t layered_key;
-    uint8_t layered_alpha;
-    uint32_t layered_flags;
 } window_t;
 
 /* This process's window, made on first use; NULL for a handle that is not it. */
