@@ -37,10 +37,6 @@ typedef struct
     BOOL topmost;
     int32_t style;
     int32_t ex_style;
-    /* SetLayeredWindowAttributes: the colour keyed out, the opacity and which of the two apply. */
-    uint32_t layered_key;
-    uint8_t layered_alpha;
-    uint32_t layered_flags;
     /* The window procedure that takes the messages sent to the window (SetWindowLongPtr, GWLP_WNDPROC). */
     intptr_t (*wndproc)(HWND hwnd, uint32_t message, intptr_t wparam, intptr_t lparam);
 } window_t;
