@@ -17,15 +17,9 @@ namespace UnityEngine
         readonly Dictionary<string, Object> m_Loaded = new Dictionary<string, Object>();
         AssetBundle() { }
 
-        public static AssetBundle LoadFromFile(string path) => LoadFromFile(path, 0, 0);
-        public static AssetBundle LoadFromFile(string path, uint crc) => LoadFromFile(path, crc, 0);
-        public static AssetBundle LoadFromFile(string path, uint crc, ulong offset)
+        public static AssetBundle LoadFromFile(string path)
         {
-            if (string.IsNullOrEmpty(path) || !(File.Exists(path) || Directory.Exists(path)))
-            {
-                Debug.LogError("Unable to open archive file: " + path);
-                return null;
-            }
+            if (string.IsNullOrEmpty(path) || !(File.Exists(path) || Directory.Exists(path))) return null;
             string full = Path.GetFullPath(path);
             if (File.Exists(full) && IsZip(full)) full = Unpack(full);
             return new AssetBundle { m_Path = full, name = Path.GetFileName(path) };
@@ -52,11 +46,10 @@ namespace UnityEngine
                 }
             return dir;
         }
-        public static AssetBundleCreateRequest LoadFromFileAsync(string path) => LoadFromFileAsync(path, 0);
-        public static AssetBundleCreateRequest LoadFromFileAsync(string path, uint crc)
+        public static AssetBundleCreateRequest LoadFromFileAsync(string path)
         {
             var req = new AssetBundleCreateRequest();
-            Engine.Post(() => { req.assetBundle = LoadFromFile(path, crc); req.Done(); });
+            Engine.Post(() => { req.assetBundle = LoadFromFile(path); req.Done(); });
             return req;
         }
 
@@ -66,7 +59,6 @@ namespace UnityEngine
             : Enumerable.Empty<string>();
         string AssetName(string file) => file.Substring(m_Path.Length).TrimStart(Path.DirectorySeparatorChar, '/').Replace('\\', '/').ToLowerInvariant();
         public string[] GetAllAssetNames() => Files().Select(AssetName).ToArray();
-        public bool Contains(string name) => Find(name) != null;
 
         string Find(string name)
         {
@@ -89,15 +81,10 @@ namespace UnityEngine
             if (o != null) m_Loaded[file] = o;
             return o;
         }
-        void CheckLoaded() { if (m_Destroyed || m_Path == null) throw new InvalidOperationException("This AssetBundle has been unloaded"); }
 
-        public Object LoadAsset(string name) => LoadAsset(name, typeof(Object));
         public T LoadAsset<T>(string name) where T : Object => (T)LoadAsset(name, typeof(T));
         public Object LoadAsset(string name, Type type)
         {
-            CheckLoaded();
-            if (name == null) throw new NullReferenceException("The input asset name cannot be null.");
-            if (name.Length == 0) throw new ArgumentException("The input asset name cannot be empty.");
             string file = Find(name);
             Object o = file == null ? null : Load(file);
             return o != null && type.IsInstanceOfType(o) ? o : null;
@@ -106,14 +93,11 @@ namespace UnityEngine
         public T[] LoadAllAssets<T>() where T : Object => LoadAllAssets(typeof(T)).Cast<T>().ToArray();
         public Object[] LoadAllAssets(Type type)
         {
-            CheckLoaded();
             return Files().Select(Load).Where(o => o != null && type.IsInstanceOfType(o)).ToArray();
         }
 
-        public AssetBundleRequest LoadAssetAsync(string name) => LoadAssetAsync(name, typeof(Object));
         public AssetBundleRequest LoadAssetAsync<T>(string name) => LoadAssetAsync(name, typeof(T));
         public AssetBundleRequest LoadAssetAsync(string name, Type type) => Later(() => { Object o = LoadAsset(name, type); return o == null ? new Object[0] : new[] { o }; });
-        public AssetBundleRequest LoadAllAssetsAsync() => LoadAllAssetsAsync(typeof(Object));
         public AssetBundleRequest LoadAllAssetsAsync<T>() => LoadAllAssetsAsync(typeof(T));
         public AssetBundleRequest LoadAllAssetsAsync(Type type) => Later(() => LoadAllAssets(type));
         static AssetBundleRequest Later(Func<Object[]> load)
@@ -121,13 +105,6 @@ namespace UnityEngine
             var req = new AssetBundleRequest();
             Engine.Post(() => { try { req.allAssets = load(); } finally { req.Done(); } });
             return req;
-        }
-
-        public void Unload(bool unloadAllLoadedObjects)
-        {
-            if (unloadAllLoadedObjects) foreach (Object o in m_Loaded.Values) DestroyImmediate(o);
-            m_Loaded.Clear();
-            DestroyImmediate(this);
         }
     }
 

@@ -7,7 +7,7 @@ using System.Text;
 
 namespace UnityEngine
 {
-    public enum AudioType { UNKNOWN = 0, ACC = 1, AIFF = 2, IT = 10, MOD = 12, MPEG = 13, OGGVORBIS = 14, S3M = 17, WAV = 20, XM = 21, XMA = 22, VAG = 23, AUDIOQUEUE = 24 }
+    public enum AudioType { UNKNOWN = 0, WAV = 20 }
 
     public sealed class AudioClip : Object
     {
@@ -17,13 +17,9 @@ namespace UnityEngine
         public int channels { get; private set; }
         public int frequency { get; private set; }
         public float length => frequency > 0 ? (float)samples / frequency : 0f;
-        public bool loadInBackground => false;
 
         public static AudioClip Create(string name, int lengthSamples, int channels, int frequency, bool stream)
         {
-            if (channels <= 0) throw new ArgumentException("Number of channels must be above zero");
-            if (frequency <= 0) throw new ArgumentException("Frequency must be above zero");
-            if (lengthSamples <= 0) throw new ArgumentException("Length of the clip must be above zero");
             return new AudioClip { name = name, samples = lengthSamples, channels = channels, frequency = frequency, m_Data = new float[lengthSamples * channels] };
         }
         // Reads interleaved samples from offsetSamples on; a looping clip wraps round its end, as Unity does.
@@ -97,23 +93,20 @@ namespace UnityEngine
     public sealed class AudioSource : AudioBehaviour
     {
         AudioClip m_Clip;
-        bool m_Playing, m_Paused;
-        float m_StartGameTime, m_Offset, m_Pitch = 1f;
-        public float volume { get; set; } = 1f;
-        public bool mute { get; set; }
+        bool m_Playing;
+        float m_StartGameTime, m_Offset;
         public bool loop { get; set; }
         public bool playOnAwake { get; set; } = true;
-        public float pitch { get => m_Pitch; set { float t = time; m_Pitch = value; Seek(t); } }
         public AudioClip clip { get => m_Clip; set { if (m_Clip == value) return; Stop(); m_Clip = value; } }
 
-        float Elapsed => m_Offset + (m_Paused || !m_Playing ? 0f : (Time.time - m_StartGameTime) * m_Pitch);
+        float Elapsed => m_Offset + (!m_Playing ? 0f : Time.time - m_StartGameTime);
         void Seek(float t) { m_Offset = t; m_StartGameTime = Time.time; }
 
         public bool isPlaying
         {
             get
             {
-                if (!m_Playing || m_Paused || m_Clip == null) return false;
+                if (!m_Playing || m_Clip == null) return false;
                 if (!loop && Elapsed >= m_Clip.length) { m_Playing = false; m_Offset = 0f; return false; }
                 return true;
             }
@@ -123,37 +116,32 @@ namespace UnityEngine
             get
             {
                 if (m_Clip == null || m_Clip.length <= 0f) return 0f;
-                if (!isPlaying && !m_Paused) return m_Offset;
+                if (!isPlaying) return m_Offset;
                 float t = Elapsed;
                 return loop ? t % m_Clip.length : Mathf.Min(t, m_Clip.length);
             }
             set { if (m_Clip == null) return; Seek(Mathf.Clamp(value, 0f, m_Clip.length)); }
         }
-        public int timeSamples { get => m_Clip == null ? 0 : (int)(time * m_Clip.frequency); set { if (m_Clip != null) time = (float)value / m_Clip.frequency; } }
 
         public void Play()
         {
             if (m_Clip == null) return;
-            float start = m_Paused ? time : (m_Playing ? 0f : m_Offset);
-            m_Playing = true; m_Paused = false;
+            float start = m_Playing ? 0f : m_Offset;
+            m_Playing = true;
             Seek(start);
         }
-        public void Play(ulong delay) => Play();
-        public void Pause() { if (!isPlaying) return; m_Offset = time; m_Paused = true; }
-        public void UnPause() { if (!m_Paused) return; m_Paused = false; Seek(m_Offset); }
-        public void Stop() { m_Playing = false; m_Paused = false; m_Offset = 0f; }
-        public void PlayOneShot(AudioClip clip) { }
+        public void Stop() { m_Playing = false; m_Offset = 0f; }
         public void GetOutputData(float[] samples, int channel)
         {
             Array.Clear(samples, 0, samples.Length);
-            if (!isPlaying || mute) return;
-            int ch = m_Clip.channels, pos = timeSamples - samples.Length;
+            if (!isPlaying) return;
+            int ch = m_Clip.channels, pos = (int)(time * m_Clip.frequency) - samples.Length;
             float[] raw = m_Clip.RawData;
             for (int i = 0; i < samples.Length; i++)
             {
                 int s = pos + i;
                 if (s < 0) continue;
-                samples[i] = raw[(s * ch + Math.Min(channel, ch - 1)) % raw.Length] * volume;
+                samples[i] = raw[(s * ch + Math.Min(channel, ch - 1)) % raw.Length];
             }
         }
     }
@@ -174,8 +162,7 @@ namespace UnityEngine
         // the record head moves with real time.
         public static AudioClip Start(string deviceName, bool loop, int lengthSec, int frequency)
         {
-            if (!Known(deviceName)) { Debug.LogError("Starting Microphone failed. Unknown device \"" + deviceName + "\""); return null; }
-            if (lengthSec <= 0) throw new ArgumentException("Length of recording must be greater than zero seconds");
+            if (!Known(deviceName)) return null;
             if (frequency <= 0) frequency = 44100;
             AudioClip clip = AudioClip.Create("Microphone", lengthSec * frequency, 1, frequency, false);
             AudioClip src = null;
@@ -196,12 +183,6 @@ namespace UnityEngine
             s_Clip = clip; s_Loop = loop; s_Start = Time.realtimeSinceStartup;
             return clip;
         }
-        public static bool IsRecording(string deviceName)
-        {
-            if (s_Clip == null || !Known(deviceName)) return false;
-            if (!s_Loop && (Time.realtimeSinceStartup - s_Start) >= s_Clip.length) return false;
-            return true;
-        }
         public static int GetPosition(string deviceName)
         {
             if (s_Clip == null || !Known(deviceName)) return 0;
@@ -209,6 +190,5 @@ namespace UnityEngine
             return (int)(s_Loop ? pos % s_Clip.samples : Math.Min(pos, s_Clip.samples));
         }
         public static void End(string deviceName) { if (Known(deviceName)) s_Clip = null; }
-        public static void GetDeviceCaps(string deviceName, out int minFreq, out int maxFreq) { minFreq = 0; maxFreq = 0; }
     }
 }

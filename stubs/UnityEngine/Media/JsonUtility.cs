@@ -45,12 +45,12 @@ namespace UnityEngine
         {
             if (type == null) throw new ArgumentNullException(nameof(type));
             if (string.IsNullOrEmpty(json)) return null;
-            if (typeof(Object).IsAssignableFrom(type)) throw new ArgumentException("Cannot deserialize JSON to new instances of type '" + type.Name + ".'");
-            if (type.IsAbstract || type.IsInterface || UnitySerialization.IsLeaf(type)) throw new ArgumentException("Cannot deserialize JSON to type '" + type.Name + "'");
+            if (typeof(Object).IsAssignableFrom(type)) throw new ArgumentException("JsonUtility makes no engine objects such as " + type.Name);
+            if (type.IsAbstract || type.IsInterface || UnitySerialization.IsLeaf(type)) throw new ArgumentException("JsonUtility has no fields to fill in " + type.Name);
             JToken root;
             try { root = JToken.Parse(json); }
-            catch (JsonReaderException) { throw new ArgumentException("JSON parse error: Invalid value."); }
-            if (!(root is JObject o)) throw new ArgumentException("JSON must represent an object type.");
+            catch (JsonReaderException) { throw new ArgumentException("the text is not JSON"); }
+            if (!(root is JObject o)) throw new ArgumentException("the JSON is not an object");
             object target = UnitySerialization.Create(type);
             UnitySerialization.Populate(o, target, 0);
             return target;

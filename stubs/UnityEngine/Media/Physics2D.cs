@@ -2,37 +2,28 @@
 // there is no simulation, so nothing moves and no collision messages are sent by the stand-in itself.
 using System;
 using System.Collections.Generic;
-using System.Linq;
 
 namespace UnityEngine
 {
-    public enum RigidbodyType2D { Dynamic = 0, Kinematic = 1, Static = 2 }
-    [Flags] public enum RigidbodyConstraints2D { None = 0, FreezePositionX = 1, FreezePositionY = 2, FreezeRotation = 4, FreezePosition = 3, FreezeAll = 7 }
+    public enum RigidbodyType2D { Dynamic = 0, Kinematic = 1 }
+    [Flags] public enum RigidbodyConstraints2D { FreezeRotation = 4 }
 
     [DisallowMultipleComponent]
     public sealed class Rigidbody2D : Component
     {
         float m_Mass = 1f;
         public RigidbodyType2D bodyType { get; set; } = RigidbodyType2D.Dynamic;
-        public bool isKinematic { get => bodyType == RigidbodyType2D.Kinematic; set => bodyType = value ? RigidbodyType2D.Kinematic : RigidbodyType2D.Dynamic; }
         public RigidbodyConstraints2D constraints { get; set; }
-        public bool freezeRotation { get => (constraints & RigidbodyConstraints2D.FreezeRotation) != 0; set => constraints = value ? constraints | RigidbodyConstraints2D.FreezeRotation : constraints & ~RigidbodyConstraints2D.FreezeRotation; }
         public bool simulated { get; set; } = true;
         public float gravityScale { get; set; } = 1f;
         public float mass { get => m_Mass; set => m_Mass = Mathf.Max(0.0001f, value); }
-        public float drag { get; set; }
-        public float angularDrag { get; set; } = 0.05f;
         public Vector2 velocity { get; set; }
         public float angularVelocity { get; set; }
-        public Vector2 position { get => transform.position; set => transform.position = new Vector3(value.x, value.y, transform.position.z); }
-        public float rotation { get => transform.eulerAngles.z; set { Vector3 e = transform.eulerAngles; transform.eulerAngles = new Vector3(e.x, e.y, value); } }
     }
 
     public class Collider2D : Behaviour
     {
         public Vector2 offset { get; set; }
-        public bool isTrigger { get; set; }
-        public Rigidbody2D attachedRigidbody => GetComponentInParent<Rigidbody2D>();
     }
 
     public sealed class BoxCollider2D : Collider2D
@@ -55,25 +46,11 @@ namespace UnityEngine
             get => m_Paths.Count;
             set
             {
-                if (value < 0) throw new ArgumentOutOfRangeException(nameof(value), "Path count must not be negative");
                 while (m_Paths.Count > value) m_Paths.RemoveAt(m_Paths.Count - 1);
                 while (m_Paths.Count < value) m_Paths.Add(new Vector2[0]);
             }
         }
-        public Vector2[] points { get => pathCount > 0 ? GetPath(0) : new Vector2[0]; set { pathCount = 1; SetPath(0, value); } }
-        public int GetTotalPointCount() => m_Paths.Sum(p => p.Length);
-        public Vector2[] GetPath(int index)
-        {
-            if (index < 0 || index >= m_Paths.Count) throw new ArgumentOutOfRangeException(nameof(index), "Path " + index + " does not exist.");
-            return (Vector2[])m_Paths[index].Clone();
-        }
-        public void SetPath(int index, Vector2[] points)
-        {
-            if (points == null) throw new ArgumentNullException(nameof(points));
-            if (index < 0 || index >= m_Paths.Count) throw new ArgumentOutOfRangeException(nameof(index), "Path " + index + " does not exist.");
-            m_Paths[index] = (Vector2[])points.Clone();
-        }
-        public void SetPath(int index, List<Vector2> points) => SetPath(index, points?.ToArray());
+        public void SetPath(int index, Vector2[] points) { m_Paths[index] = (Vector2[])points.Clone(); }
     }
 
     [RequireComponent(typeof(Rigidbody2D))]
@@ -83,7 +60,6 @@ namespace UnityEngine
         public bool enableCollision { get; set; }
         public float breakForce { get; set; } = float.PositiveInfinity;
         public float breakTorque { get; set; } = float.PositiveInfinity;
-        public Rigidbody2D attachedRigidbody => GetComponent<Rigidbody2D>();
     }
 
     public sealed class RelativeJoint2D : Joint2D
@@ -97,19 +73,11 @@ namespace UnityEngine
         public float angularOffset { get; set; }
     }
 
-    // What OnCollisionEnter2D and friends receive; the core or a test builds it when it reports a contact.
+    // What OnCollisionEnter2D receives; with no simulation the stand-in never sends one.
     public class Collision2D
     {
-        public Collision2D() { }
-        public Collision2D(Collider2D collider, Collider2D otherCollider, Vector2 relativeVelocity)
-        { this.collider = collider; this.otherCollider = otherCollider; this.relativeVelocity = relativeVelocity; }
         public Collider2D collider { get; internal set; }
-        public Collider2D otherCollider { get; internal set; }
-        public Rigidbody2D rigidbody => collider != null ? collider.attachedRigidbody : null;
-        public Rigidbody2D otherRigidbody => otherCollider != null ? otherCollider.attachedRigidbody : null;
-        public Transform transform => collider != null ? collider.transform : null;
         public GameObject gameObject => collider != null ? collider.gameObject : null;
         public Vector2 relativeVelocity { get; internal set; }
-        public bool enabled { get; internal set; } = true;
     }
 }

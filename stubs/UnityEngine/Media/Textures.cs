@@ -1,5 +1,5 @@
-// Stand-in for Unity's textures (engine stand-in): Texture2D holds 8-bit pixels (row 0 is the bottom), PNG/JPG go
-// through System.Drawing, RenderTextures hold pixels that Blit, ReadPixels, Camera.Render and ScreenCapture fill.
+// Stand-in for Unity's textures (engine stand-in): Texture2D holds 8-bit pixels (row 0 is the bottom), PNG/JPG decoding
+// and PNG encoding go through System.Drawing, RenderTextures hold pixels that Blit, ReadPixels, Camera.Render and ScreenCapture fill.
 using System;
 using System.Collections.Generic;
 using System.Drawing;
@@ -11,24 +11,18 @@ using UnityEngine.Experimental.Rendering;
 
 namespace UnityEngine
 {
-    public enum TextureFormat { Alpha8 = 1, ARGB4444 = 2, RGB24 = 3, RGBA32 = 4, ARGB32 = 5, RGB565 = 7, R8 = 63, BGRA32 = 14 }
-    public enum RenderTextureFormat { ARGB32 = 0, Depth = 1, ARGBHalf = 2, Default = 7, ARGBFloat = 11, R8 = 16, BGRA32 = 20, DefaultHDR = 9 }
-    public enum RenderTextureReadWrite { Default = 0, Linear = 1, sRGB = 2 }
-    public enum FilterMode { Point = 0, Bilinear = 1, Trilinear = 2 }
-    public enum TextureWrapMode { Repeat = 0, Clamp = 1, Mirror = 2, MirrorOnce = 3 }
-    public enum ScaleMode { StretchToFill = 0, ScaleAndCrop = 1, ScaleToFit = 2 }
+    public enum TextureFormat { RGB24 = 3, RGBA32 = 4, ARGB32 = 5 }
+    public enum RenderTextureFormat { ARGB32 = 0, Default = 7 }
+    public enum RenderTextureReadWrite { Default = 0, Linear = 1 }
+    public enum ScaleMode { StretchToFill = 0, ScaleToFit = 2 }
 
     public class Texture : Object
     {
         internal int m_Width, m_Height;
         internal Color32[] m_Pixels;
         protected Texture() { }
-        public virtual int width { get => m_Width; set => throw new NotSupportedException("Texture.width cannot be set on this texture type"); }
-        public virtual int height { get => m_Height; set => throw new NotSupportedException("Texture.height cannot be set on this texture type"); }
-        public FilterMode filterMode { get; set; } = FilterMode.Bilinear;
-        public TextureWrapMode wrapMode { get; set; } = TextureWrapMode.Repeat;
-        public int anisoLevel { get; set; } = 1;
-        public Vector2 texelSize => new Vector2(m_Width == 0 ? 0 : 1f / m_Width, m_Height == 0 ? 0 : 1f / m_Height);
+        public int width => m_Width;
+        public int height => m_Height;
 
         internal Color32[] Pixels => m_Pixels ?? (m_Pixels = new Color32[Math.Max(0, m_Width * m_Height)]);
 
@@ -44,7 +38,7 @@ namespace UnityEngine
         }
         internal Color Texel(int x, int y, bool clamp)
         {
-            if (clamp || wrapMode == TextureWrapMode.Clamp) { x = Mathf.Clamp(x, 0, m_Width - 1); y = Mathf.Clamp(y, 0, m_Height - 1); }
+            if (clamp) { x = Mathf.Clamp(x, 0, m_Width - 1); y = Mathf.Clamp(y, 0, m_Height - 1); }
             else { x = ((x % m_Width) + m_Width) % m_Width; y = ((y % m_Height) + m_Height) % m_Height; }
             return Pixels[y * m_Width + x];
         }
@@ -62,54 +56,35 @@ namespace UnityEngine
     public sealed class Texture2D : Texture
     {
         TextureFormat m_Format;
-        bool m_Readable = true;
         public Texture2D(int width, int height) : this(width, height, TextureFormat.RGBA32, true) { }
-        public Texture2D(int width, int height, TextureFormat textureFormat, bool mipChain) : this(width, height, textureFormat, mipChain, false) { }
-        public Texture2D(int width, int height, TextureFormat textureFormat, bool mipChain, bool linear)
+        public Texture2D(int width, int height, TextureFormat textureFormat, bool mipChain)
         {
-            if (width < 0 || height < 0) throw new ArgumentException("Texture dimensions must not be negative");
-            m_Width = width; m_Height = height; m_Format = textureFormat; mipmapCount = mipChain ? MipCount(width, height) : 1;
+            m_Width = width; m_Height = height; m_Format = textureFormat;
             // A new texture is not cleared in Unity; here it starts transparent black.
             m_Pixels = new Color32[width * height];
             if (!HasAlpha(textureFormat)) Fill(new Color32(0, 0, 0, 255));
         }
-        static int MipCount(int w, int h) { int n = 1; for (int s = Math.Max(w, h); s > 1; s >>= 1) n++; return n; }
-        static bool HasAlpha(TextureFormat f) => f != TextureFormat.RGB24 && f != TextureFormat.RGB565 && f != TextureFormat.R8;
+        static bool HasAlpha(TextureFormat f) => f != TextureFormat.RGB24;
         public TextureFormat format => m_Format;
-        public int mipmapCount { get; private set; }
-        public bool isReadable => m_Readable;
-        public GraphicsFormat graphicsFormat => GraphicsFormat.R8G8B8A8_UNorm;
 
-        void CheckReadable() { if (!m_Readable) throw new UnityException("Texture '" + name + "' is not readable, the texture memory can not be accessed from scripts."); }
         Color32 Store(Color32 c)
         {
-            switch (m_Format)
-            {
-                case TextureFormat.RGB24: case TextureFormat.RGB565: c.a = 255; break;
-                case TextureFormat.R8: c.g = 0; c.b = 0; c.a = 255; break;
-                case TextureFormat.Alpha8: c.r = 255; c.g = 255; c.b = 255; break;
-            }
+            if (m_Format == TextureFormat.RGB24) c.a = 255;
             return c;
         }
 
-        public Color GetPixel(int x, int y) { CheckReadable(); return Texel(x, y, false); }
-        public Color GetPixel(int x, int y, int mipLevel) => GetPixel(x, y);
-        public Color GetPixelBilinear(float u, float v) { CheckReadable(); return Sample(u, v, false); }
-        public Color GetPixelBilinear(float u, float v, int mipLevel) => GetPixelBilinear(u, v);
+        public Color GetPixel(int x, int y) => Texel(x, y, false);
+        public Color GetPixelBilinear(float u, float v) => Sample(u, v, false);
         public void SetPixel(int x, int y, Color color)
         {
-            CheckReadable();
             if (x < 0 || y < 0 || x >= m_Width || y >= m_Height) return;
             m_Pixels[y * m_Width + x] = Store(color);
         }
-        public void SetPixel(int x, int y, Color color, int mipLevel) => SetPixel(x, y, color);
 
         public Color[] GetPixels() => GetPixels(0);
         public Color[] GetPixels(int miplevel) => GetPixels(0, 0, m_Width, m_Height);
-        public Color[] GetPixels(int x, int y, int blockWidth, int blockHeight, int miplevel) => GetPixels(x, y, blockWidth, blockHeight);
         public Color[] GetPixels(int x, int y, int blockWidth, int blockHeight)
         {
-            CheckReadable();
             CheckBlock(x, y, blockWidth, blockHeight);
             var result = new Color[blockWidth * blockHeight];
             for (int j = 0; j < blockHeight; j++)
@@ -117,50 +92,40 @@ namespace UnityEngine
                     result[j * blockWidth + i] = m_Pixels[(y + j) * m_Width + x + i];
             return result;
         }
-        public Color32[] GetPixels32() => GetPixels32(0);
-        public Color32[] GetPixels32(int miplevel) { CheckReadable(); return (Color32[])m_Pixels.Clone(); }
+        public Color32[] GetPixels32() => (Color32[])m_Pixels.Clone();
 
         public void SetPixels(Color[] colors) => SetPixels(0, 0, m_Width, m_Height, colors);
         public void SetPixels(Color[] colors, int miplevel) => SetPixels(0, 0, m_Width, m_Height, colors);
-        public void SetPixels(int x, int y, int blockWidth, int blockHeight, Color[] colors, int miplevel) => SetPixels(x, y, blockWidth, blockHeight, colors);
         public void SetPixels(int x, int y, int blockWidth, int blockHeight, Color[] colors)
         {
-            CheckReadable();
             if (colors == null) throw new ArgumentNullException(nameof(colors));
             CheckBlock(x, y, blockWidth, blockHeight);
-            if (colors.Length < blockWidth * blockHeight) throw new ArgumentException("Array size must be at least width*height");
+            if (colors.Length < blockWidth * blockHeight) throw new ArgumentException("fewer colours than the block has pixels");
             for (int j = 0; j < blockHeight; j++)
                 for (int i = 0; i < blockWidth; i++)
                     m_Pixels[(y + j) * m_Width + x + i] = Store(colors[j * blockWidth + i]);
         }
-        public void SetPixels32(Color32[] colors) => SetPixels32(colors, 0);
-        public void SetPixels32(Color32[] colors, int miplevel)
+        public void SetPixels32(Color32[] colors)
         {
-            CheckReadable();
             if (colors == null) throw new ArgumentNullException(nameof(colors));
-            if (colors.Length < m_Pixels.Length) throw new ArgumentException("Array size must be at least width*height");
+            if (colors.Length < m_Pixels.Length) throw new ArgumentException("fewer colours than the texture has pixels");
             for (int i = 0; i < m_Pixels.Length; i++) m_Pixels[i] = Store(colors[i]);
         }
         void CheckBlock(int x, int y, int w, int h)
         {
             if (x < 0 || y < 0 || w < 0 || h < 0 || x + w > m_Width || y + h > m_Height)
-                throw new ArgumentException("Texture rectangle is out of bounds (" + x + " + " + w + " > " + m_Width + " or " + y + " + " + h + " > " + m_Height + ")");
+                throw new ArgumentException("block " + x + "," + y + " " + w + "x" + h + " is not inside the " + m_Width + "x" + m_Height + " texture");
         }
 
-        // Pixels live in memory only, so there is nothing to upload; makeNoLongerReadable is honoured.
-        public void Apply() => Apply(true, false);
-        public void Apply(bool updateMipmaps) => Apply(updateMipmaps, false);
-        public void Apply(bool updateMipmaps, bool makeNoLongerReadable) { CheckReadable(); if (makeNoLongerReadable) m_Readable = false; }
+        // Pixels live in memory only, so there is nothing to upload.
+        public void Apply() { }
 
-        public bool Resize(int width, int height) => Reinitialize(width, height);
-        public bool Resize(int width, int height, TextureFormat format, bool hasMipMap) => Reinitialize(width, height, format, hasMipMap);
-        public bool Reinitialize(int width, int height) => Reinitialize(width, height, m_Format, mipmapCount > 1);
-        public bool Reinitialize(int width, int height, TextureFormat format, bool hasMipMap)
+        public bool Reinitialize(int width, int height)
         {
-            if (!m_Readable || width < 0 || height < 0) return false;
-            m_Width = width; m_Height = height; m_Format = format; mipmapCount = hasMipMap ? MipCount(width, height) : 1;
+            if (width < 0 || height < 0) return false;
+            m_Width = width; m_Height = height;
             m_Pixels = new Color32[width * height];
-            if (!HasAlpha(format)) Fill(new Color32(0, 0, 0, 255));
+            if (!HasAlpha(m_Format)) Fill(new Color32(0, 0, 0, 255));
             return true;
         }
 
@@ -168,11 +133,8 @@ namespace UnityEngine
         public void ReadPixels(Rect source, int destX, int destY) => ReadPixels(source, destX, destY, true);
         public void ReadPixels(Rect source, int destX, int destY, bool recalculateMipMaps)
         {
-            CheckReadable();
             Texture src = RenderTexture.active ?? (Texture)ScreenCapture.Screen();
             int sx = (int)source.x, sy = (int)source.y, w = (int)source.width, h = (int)source.height;
-            if (sx < 0 || sy < 0 || sx + w > src.m_Width || sy + h > src.m_Height || destX < 0 || destY < 0 || destX + w > m_Width || destY + h > m_Height)
-                Debug.LogError("Trying to read pixel out of bounds");
             Color32[] from = src.Pixels;
             for (int j = 0; j < h; j++)
                 for (int i = 0; i < w; i++)
@@ -191,30 +153,11 @@ namespace UnityEngine
             catch (Exception) { return false; }
             bool jpg = data.Length > 2 && data[0] == 0xFF && data[1] == 0xD8;
             m_Width = w; m_Height = h; m_Format = jpg ? TextureFormat.RGB24 : TextureFormat.ARGB32;
-            mipmapCount = mipmapCount > 1 ? MipCount(w, h) : 1;
             m_Pixels = px;
             if (jpg) for (int i = 0; i < px.Length; i++) px[i].a = 255;
             return true;
         }
-        public byte[] EncodeToPNG() { CheckReadable(); return ImageCodec.Encode(this, ImageFormat.Png, HasAlpha(m_Format), 0); }
-        public byte[] EncodeToJPG() => EncodeToJPG(75);
-        public byte[] EncodeToJPG(int quality) { CheckReadable(); return ImageCodec.Encode(this, ImageFormat.Jpeg, false, Mathf.Clamp(quality, 1, 100)); }
-    }
-
-    public class UnityException : Exception { public UnityException(string message) : base(message) { } }
-
-    public static class ImageConversion
-    {
-        public static bool LoadImage(this Texture2D tex, byte[] data) => tex.LoadImage(data);
-        public static bool LoadImage(this Texture2D tex, byte[] data, bool markNonReadable)
-        {
-            if (!tex.LoadImage(data)) return false;
-            if (markNonReadable) tex.Apply(false, true);
-            return true;
-        }
-        public static byte[] EncodeToPNG(this Texture2D tex) => tex.EncodeToPNG();
-        public static byte[] EncodeToJPG(this Texture2D tex) => tex.EncodeToJPG();
-        public static byte[] EncodeToJPG(this Texture2D tex, int quality) => tex.EncodeToJPG(quality);
+        public byte[] EncodeToPNG() => ImageCodec.EncodePng(this, HasAlpha(m_Format));
     }
 
     internal static class ImageCodec
@@ -243,7 +186,7 @@ namespace UnityEngine
             }
         }
 
-        internal static byte[] Encode(Texture tex, ImageFormat format, bool alpha, int quality)
+        internal static byte[] EncodePng(Texture tex, bool alpha)
         {
             int w = tex.m_Width, h = tex.m_Height;
             if (w == 0 || h == 0) return new byte[0];
@@ -263,17 +206,8 @@ namespace UnityEngine
                 finally { bmp.UnlockBits(bd); }
                 using (var ms = new MemoryStream())
                 {
-                    if (format.Equals(ImageFormat.Jpeg))
-                    {
-                        ImageCodecInfo codec = ImageCodecInfo.GetImageEncoders().First(c => c.FormatID == ImageFormat.Jpeg.Guid);
-                        using (var ps = new EncoderParameters(1))
-                        {
-                            ps.Param[0] = new EncoderParameter(System.Drawing.Imaging.Encoder.Quality, (long)quality);
-                            bmp.Save(ms, codec, ps);
-                        }
-                    }
-                    else if (alpha) bmp.Save(ms, format);
-                    else using (var rgb = bmp.Clone(new Rectangle(0, 0, w, h), PixelFormat.Format24bppRgb)) rgb.Save(ms, format);
+                    if (alpha) bmp.Save(ms, ImageFormat.Png);
+                    else using (var rgb = bmp.Clone(new Rectangle(0, 0, w, h), PixelFormat.Format24bppRgb)) rgb.Save(ms, ImageFormat.Png);
                     return ms.ToArray();
                 }
             }
@@ -284,7 +218,6 @@ namespace UnityEngine
     {
         static readonly List<RenderTexture> s_Free = new List<RenderTexture>();
         static RenderTexture s_Active;
-        bool m_Created;
         public RenderTexture(int width, int height, int depth) : this(width, height, depth, RenderTextureFormat.Default) { }
         public RenderTexture(int width, int height, int depth, RenderTextureFormat format) : this(width, height, depth, format, RenderTextureReadWrite.Default) { }
         public RenderTexture(int width, int height, int depth, RenderTextureFormat format, RenderTextureReadWrite readWrite)
@@ -292,15 +225,11 @@ namespace UnityEngine
             m_Width = width; m_Height = height; this.depth = depth; this.format = format; sRGB = readWrite != RenderTextureReadWrite.Linear;
         }
         public RenderTexture(int width, int height, int depth, GraphicsFormat format) : this(width, height, depth, RenderTextureFormat.ARGB32) { graphicsFormat = format; }
-        public RenderTexture(RenderTexture textureToCopy) : this(textureToCopy.width, textureToCopy.height, textureToCopy.depth, textureToCopy.format) { }
 
-        public override int width { get => m_Width; set { if (m_Created) throw new InvalidOperationException("Setting the size of an already created RenderTexture is not supported"); m_Width = value; m_Pixels = null; } }
-        public override int height { get => m_Height; set { if (m_Created) throw new InvalidOperationException("Setting the size of an already created RenderTexture is not supported"); m_Height = value; m_Pixels = null; } }
         public int depth { get; set; }
         public RenderTextureFormat format { get; set; }
         public GraphicsFormat graphicsFormat { get; set; } = GraphicsFormat.R8G8B8A8_UNorm;
         public bool sRGB { get; private set; }
-        public int antiAliasing { get; set; } = 1;
         internal bool m_Temporary;
 
         public static RenderTexture active
@@ -308,15 +237,11 @@ namespace UnityEngine
             get => s_Active;
             set { s_Active = value; value?.Create(); }
         }
-        public bool Create() { m_Created = true; _ = Pixels; return true; }
-        public void Release() { m_Created = false; m_Pixels = null; }
-        public bool IsCreated() => m_Created;
-        public void DiscardContents() { }
+        public bool Create() { _ = Pixels; return true; }
+        public void Release() { m_Pixels = null; }
         internal override void DestroyNow() { Release(); if (s_Active == this) s_Active = null; base.DestroyNow(); }
 
         public static RenderTexture GetTemporary(int width, int height) => GetTemporary(width, height, 0, RenderTextureFormat.Default, RenderTextureReadWrite.Default);
-        public static RenderTexture GetTemporary(int width, int height, int depthBuffer) => GetTemporary(width, height, depthBuffer, RenderTextureFormat.Default, RenderTextureReadWrite.Default);
-        public static RenderTexture GetTemporary(int width, int height, int depthBuffer, RenderTextureFormat format) => GetTemporary(width, height, depthBuffer, format, RenderTextureReadWrite.Default);
         public static RenderTexture GetTemporary(int width, int height, int depthBuffer, RenderTextureFormat format, RenderTextureReadWrite readWrite)
         {
             RenderTexture rt = Take(width, height, depthBuffer, t => t.format == format && t.sRGB == (readWrite != RenderTextureReadWrite.Linear))
@@ -355,15 +280,11 @@ namespace UnityEngine
             if (source == null) return;
             dest.CopyFrom(source);
         }
-        public static void Blit(Texture source, RenderTexture dest, Material mat) => Blit(source, dest, mat, -1);
         public static void Blit(Texture source, RenderTexture dest, Material mat, int pass)
         {
             if (mat == null) throw new ArgumentNullException(nameof(mat));
-            if (source != null) mat.mainTexture = source;
             Blit(source, dest);
         }
-        public static void Blit(Texture source, Material mat) => Blit(source, mat, -1);
-        public static void Blit(Texture source, Material mat, int pass) { if (mat == null) throw new ArgumentNullException(nameof(mat)); }
     }
 
     public class Sprite : Object
@@ -371,10 +292,8 @@ namespace UnityEngine
         Sprite() { }
         public Texture2D texture { get; private set; }
         public Rect rect { get; private set; }
-        public Rect textureRect => rect;
         public Vector2 pivot { get; private set; }
         public float pixelsPerUnit { get; private set; }
-        public Vector4 border { get; private set; }
         public Bounds bounds
         {
             get
@@ -384,23 +303,18 @@ namespace UnityEngine
                 return new Bounds(new Vector3(centre.x, centre.y, 0f), new Vector3(size.x, size.y, 0.2f));
             }
         }
-        public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot) => Create(texture, rect, pivot, 100f);
-        public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot, float pixelsPerUnit) => Create(texture, rect, pivot, pixelsPerUnit, 0);
-        public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot, float pixelsPerUnit, uint extrude) => Create(texture, rect, pivot, pixelsPerUnit, extrude, Vector4.zero);
-        public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot, float pixelsPerUnit, uint extrude, Vector4 border)
+        // 100 pixels to the unit; the pivot is given as a fraction of the rect.
+        public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot)
         {
             if (texture == null) return null;
-            if (rect.x < 0 || rect.y < 0 || rect.xMax > texture.width || rect.yMax > texture.height)
-                throw new ArgumentException("Could not create sprite (" + rect.x + ", " + rect.y + ", " + rect.width + ", " + rect.height + ") from a " + texture.width + "x" + texture.height + " texture.");
-            if (pixelsPerUnit <= 0) throw new ArgumentException("Sprite pixelsPerUnit must be above zero");
-            return new Sprite { texture = texture, rect = rect, pivot = new Vector2(pivot.x * rect.width, pivot.y * rect.height), pixelsPerUnit = pixelsPerUnit, border = border, name = texture.name };
+            return new Sprite { texture = texture, rect = rect, pivot = new Vector2(pivot.x * rect.width, pivot.y * rect.height), pixelsPerUnit = 100f, name = texture.name };
         }
     }
 }
 
 namespace UnityEngine.Experimental.Rendering
 {
-    public enum GraphicsFormat { None = 0, R8G8B8A8_SRGB = 8, R8G8B8A8_UNorm = 4, B8G8R8A8_UNorm = 88, R16G16B16A16_SFloat = 48, R32G32B32A32_SFloat = 52 }
+    public enum GraphicsFormat { R8G8B8A8_UNorm = 4 }
 }
 
 namespace UnityEngine.Rendering
