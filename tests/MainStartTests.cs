@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using System.Reflection;
 using AppMain;
 using UnityEngine;
@@ -113,12 +114,13 @@ namespace Tests
                     "{\"models2\": [{\"keycode1\": 18, \"keycode2\": 66, \"type\": \"Expression\", \"mapId\": \"browInnerUp\"}]}");
             });
             var face = GameObject.Find("avatar-c(Clone)/Face").GetComponent<SkinnedMeshRenderer>();
-            MenuStartTests.Until(() => face.GetBlendShapeWeight(face.sharedMesh.GetBlendShapeIndex("jawOpen")) > 50);
+            float Weight(string shape) => face.GetBlendShapeWeight(Enumerable.Range(0, face.sharedMesh.blendShapeCount).First(i => face.sharedMesh.GetBlendShapeName(i) == shape));
+            MenuStartTests.Until(() => Weight("jawOpen") > 50);
 
             WindowsTools.SetWindowForeground(WindowsTools.ThisWnd, false);   // an earlier test may have minimised it
             MenuStartTests.Command("key LeftAlt+B");
-            Assert.Equal(100, face.GetBlendShapeWeight(face.sharedMesh.GetBlendShapeIndex("browInnerUp")));
-            Assert.Equal(0, face.GetBlendShapeWeight(face.sharedMesh.GetBlendShapeIndex("jawOpen")));
+            Assert.Equal(100, Weight("browInnerUp"));
+            Assert.Equal(0, Weight("jawOpen"));
         }
 
         void Start(Action<string> seed)

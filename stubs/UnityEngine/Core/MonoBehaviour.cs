@@ -81,26 +81,7 @@ namespace UnityEngine
     public class AsyncOperation : YieldInstruction
     {
         bool m_Done;
-        bool m_Fired;
-        Action<AsyncOperation> m_Completed;
         public virtual bool isDone => m_Done;
-        public float progress { get; protected internal set; }
-        public event Action<AsyncOperation> completed
-        {
-            add { if (m_Fired) value(this); else m_Completed += value; }
-            remove { m_Completed -= value; }
-        }
-        protected internal void Complete()
-        {
-            m_Done = true;
-            progress = 1f;
-            FireCompleted();
-        }
-        protected internal void FireCompleted()
-        {
-            if (m_Fired) return;
-            m_Fired = true;
-            m_Completed?.Invoke(this);
-        }
+        protected internal void Complete() => m_Done = true;
     }
 }

@@ -1,6 +1,6 @@
 // Stand-in for Unity's UnityEngine.Networking (engine stand-in): UnityWebRequest does real HTTP through .NET's
 // HttpWebRequest (and reads file:// URLs and local paths) on a background task; the task only sets fields, and
-// `completed` and the handlers' results are raised on the main thread (a posted action or the isDone poll).
+// the handlers' results are made on the main thread (a posted action or the isDone poll).
 using System;
 using System.IO;
 using System.Net;
@@ -22,7 +22,6 @@ namespace UnityEngine.Networking
                 return true;
             }
         }
-        internal void Raise() { progress = 1f; FireCompleted(); }
     }
 
     public class UnityWebRequest : IDisposable
@@ -124,14 +123,13 @@ namespace UnityEngine.Networking
             }
         }
 
-        // Main-thread part: handlers finish their content, then `completed` fires once.
+        // Main-thread part: handlers finish their content, once.
         internal bool FinishOnMainThread()
         {
             if (!m_Finished) return false;
             if (m_MainDone) return true;
             m_MainDone = true;
             downloadHandler?.OnRequestDone(this);
-            m_Op?.Raise();
             return true;
         }
 

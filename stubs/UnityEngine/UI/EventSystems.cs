@@ -59,8 +59,8 @@ namespace UnityEngine.EventSystems
 
     public enum EventTriggerType { Drag = 5, Scroll = 7, InitializePotentialDrag = 12, BeginDrag = 13, EndDrag = 14 }
 
-    // The scripts register entries for the drag and wheel events only (src/PropogateDrag.cs).
-    public class EventTrigger : MonoBehaviour, IInitializePotentialDragHandler, IBeginDragHandler, IDragHandler, IEndDragHandler, IScrollHandler
+    // The scripts register entries for the drag and wheel events only (src/PropogateDrag.cs); no input here sends them.
+    public class EventTrigger : MonoBehaviour
     {
         [Serializable] public class TriggerEvent : UnityEvent<BaseEventData> { }
 
@@ -75,18 +75,6 @@ namespace UnityEngine.EventSystems
         public List<Entry> triggers { get => m_Delegates ?? (m_Delegates = new List<Entry>()); set => m_Delegates = value; }
 
         protected EventTrigger() { }
-
-        void Execute(EventTriggerType id, BaseEventData eventData)
-        {
-            foreach (Entry entry in triggers.ToArray())
-                if (entry != null && entry.eventID == id) entry.callback?.Invoke(eventData);
-        }
-
-        public virtual void OnInitializePotentialDrag(PointerEventData eventData) => Execute(EventTriggerType.InitializePotentialDrag, eventData);
-        public virtual void OnBeginDrag(PointerEventData eventData) => Execute(EventTriggerType.BeginDrag, eventData);
-        public virtual void OnDrag(PointerEventData eventData) => Execute(EventTriggerType.Drag, eventData);
-        public virtual void OnEndDrag(PointerEventData eventData) => Execute(EventTriggerType.EndDrag, eventData);
-        public virtual void OnScroll(PointerEventData eventData) => Execute(EventTriggerType.Scroll, eventData);
     }
 
     public class EventSystem : UIBehaviour
