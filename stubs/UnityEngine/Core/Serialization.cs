@@ -60,7 +60,7 @@ namespace UnityEngine
 
         static GameObject CopyTree(GameObject src, Dictionary<Object, Object> map)
         {
-            var go = new GameObject(src.name) { m_ActiveSelf = src.m_ActiveSelf, tag = src.tag, layer = src.layer };
+            var go = new GameObject(src.name) { m_ActiveSelf = src.m_ActiveSelf, tag = src.tag };
             map[src] = go;
             RectTransform st = (RectTransform)src.transform, dt = (RectTransform)go.transform;
             map[st] = dt;
