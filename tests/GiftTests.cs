@@ -228,6 +228,7 @@ namespace Tests
         {
             bool quit = false;
             StartView(() => Application.wantsToQuit += () => { quit = true; return false; });
+            AppMain.AppMain.GetInstance().IsSplit = true;   // its quit (AppQuit) would end the test host's process
             AppVar.IsFentaroLive = true;
             Live("fentaro", @"{""eventId"": 34, ""data"": {}}");
             float start = Time.time;

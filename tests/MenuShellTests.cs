@@ -153,13 +153,12 @@ namespace Tests
             Assert.Equal(Path.GetDirectoryName(data), Path.GetFullPath(url.Substring("file:///".Length)).TrimEnd('/'));
         }
 
-        // Job J48: the title bar minimises the menu window; its close button asks to quit, which the menu refuses
-        // (LoadingSceneUI's wantsToQuit handler). The UI root sized the window to 448x720 times the scale.
+        // Job J48: the title bar minimises the menu window (its close button ends the program: ProcessHandleTests, a real
+        // process). The UI root sized the window to 448x720 times the scale.
         [Fact]
-        public void TitleBarMinimisesAndTheMenuRefusesToClose()
+        public void TitleBarMinimisesTheMenu()
         {
-            bool quitAsked = false;
-            Launch(m_Server, dir => Application.wantsToQuit += () => { quitAsked = true; return true; });
+            Launch(m_Server, dir => { });
             int[] rect = WindowRect();
             Assert.Equal((int)(448 * AppVar.scaleRate), rect[2] - rect[0]);
             Assert.Equal((int)(720 * AppVar.scaleRate), rect[3] - rect[1]);
@@ -167,11 +166,6 @@ namespace Tests
 
             Click("UIRoot/PanelTop/btnMinisize");
             Assert.NotEqual(0, WindowLong(-16) & 0x20000000);   // WS_MINIMIZE
-
-            Click("UIRoot/PanelTop/btnClose");
-            Assert.True(quitAsked);
-            Assert.False(Engine.QuitRequested);
-            Assert.NotNull(Find("UIRoot"));
         }
 
         // Job J49: desktop pendant mode (AppMain.SwitchPendantMode has no caller): each refresh keeps the window

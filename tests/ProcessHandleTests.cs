@@ -12,6 +12,7 @@ namespace Tests
     // program (the setting LOCKED_EXE, here a name of this test's own) running and stops it when it quits. The launchers
     // are real processes of the start script, each with a new home folder (Application.persistentDataPath and Mono's
     // certificate store), so with no saved login; the script's build keeps this machine's NuGet and dotnet folders.
+    // The one-process menu's close is tested here too: AppMain's quit ends its process.
     public class ProcessHandleTests : IClassFixture<ServerStandIn>, IDisposable
     {
         readonly ServerStandIn m_Server;
@@ -42,12 +43,38 @@ namespace Tests
             Until(() => Process.GetProcessesByName(m_Helper).Length == 0);
         }
 
-        (Process process, List<string> output) Start()
+        // Job: the menu's close (the Player's quit, as the window's close button) runs AppMain's quit, which saves the scene
+        // cache and the framing the mouse gave the avatar (RoleTransSet.json), then ends the process.
+        [Fact]
+        public void ClosingTheMenuSavesTheFramingAndEndsIt()
+        {
+            string data = null;
+            var menu = Start("menu true", home =>
+            {
+                data = Path.Combine(home, ".config", "unity3d", "DefaultCompany", "FentaroVirtual");
+                Directory.CreateDirectory(data);
+                File.WriteAllText(Path.Combine(data, "UserSet.json"), @"{""user"": {""id"": ""423456789"", ""name"": ""hana"", ""token"": ""t"", ""stToken"": ""st""}}");
+            });
+            menu.process.StandardInput.WriteLine("frames 300");
+            menu.process.StandardInput.WriteLine("tree");
+            Until(() => Has(menu, "end of tree") == 1, 300);
+            lock (menu.output) Assert.Contains(menu.output, l => l.StartsWith("avatar-c(Clone)"));
+            menu.process.StandardInput.WriteLine("mouse drag 1 640 360 700 360");
+            menu.process.StandardInput.WriteLine("quit");
+            Assert.True(menu.process.WaitForExit(20000), "the menu did not end");
+
+            var saved = UnityEngine.JsonUtility.FromJson<AppMain.RoleTransSet>(File.ReadAllText(Path.Combine(data, "RoleTransSet.json")));
+            AppMain.RoleTrans framing = saved.roleTranss.Single(t => t.id == "2");
+            Assert.NotEqual(180f, framing.playerAng.y, 1);   // orbited from the default 3D framing
+        }
+
+        (Process process, List<string> output) Start(string args = "launcher", Action<string> seed = null)
         {
             string home = Path.Combine(Path.GetTempPath(), "home-" + Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(home);
             m_Homes.Add(home);
-            var info = new ProcessStartInfo("bash", "\"" + Path.Combine(m_Server.ServerDir, "..", "Player", "start") + "\" launcher")
+            seed?.Invoke(home);
+            var info = new ProcessStartInfo("bash", "\"" + Path.Combine(m_Server.ServerDir, "..", "Player", "start") + "\" " + args)
             { UseShellExecute = false, RedirectStandardInput = true, RedirectStandardOutput = true, RedirectStandardError = true };
             info.EnvironmentVariables["HOME"] = home;
             info.EnvironmentVariables["DOTNET_CLI_HOME"] = Environment.GetFolderPath(Environment.SpecialFolder.UserProfile);

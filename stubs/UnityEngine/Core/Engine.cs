@@ -310,10 +310,16 @@ namespace UnityEngine
                 load.op.Complete();
             }
         }
+        static bool s_Quitting;
+        // As in the Unity versions the scripts were written for, OnApplicationQuit runs before the wantsToQuit handlers
+        // are asked, so a refused quit runs it too; a quit asked for from OnApplicationQuit is part of the one running.
         internal static bool Quit()
         {
+            if (s_Quitting) return false;
+            s_Quitting = true;
+            try { CallAll("OnApplicationQuit"); }
+            finally { s_Quitting = false; }
             foreach (Func<bool> f in Application.WantsToQuitHandlers()) if (!f()) return false;
-            CallAll("OnApplicationQuit");
             QuitRequested = true;
             return true;
         }
