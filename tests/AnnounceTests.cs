@@ -152,13 +152,7 @@ namespace Tests
         void StartLauncher()
         {
             End();
-            HttpHelper.SetValidation();
-            TestData.NewDataPath();
-            Login.UserData.Json2Instance();
-            var table = new Player.SceneTable(Path.Combine(m_Server.ServerDir, "..", "Player", "scenes.txt"));
-            Engine.SceneBuilder = table.BuildScene;
-            Engine.PrefabProvider = table.Prefab;
-            Assert.True(table.BuildScene("Launcher"));
+            LoginTests.Launcher(m_Server);
         }
 
         static string[] Titles(ServerStandIn server) =>
@@ -217,13 +211,7 @@ namespace Tests
         {
             MenuStartTests.End();   // an earlier test's launcher may still stand
             int before = m_Server.Requests().Length;
-            HttpHelper.SetValidation();
-            TestData.NewDataPath();
-            Login.UserData.Json2Instance();
-            var table = new Player.SceneTable(Path.Combine(m_Server.ServerDir, "..", "Player", "scenes.txt"));
-            Engine.SceneBuilder = table.BuildScene;
-            Engine.PrefabProvider = table.Prefab;
-            Assert.True(table.BuildScene("Launcher"));
+            LoginTests.Launcher(m_Server);
             MenuStartTests.Until(() => m_Server.Requests().Skip(before).Any(r => r.Contains("/live/mate/announce")));
             Engine.Frame();
 

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Reflection;
 using AppMain;
 using Gift;
 using GiftDrop;
@@ -264,8 +263,7 @@ namespace Tests
         }
 
         // The host live client's message, as the Player's `live` command sends it to the program's window between frames.
-        static void Live(string client, string json) => typeof(Player.Program).GetMethod("Run", BindingFlags.NonPublic | BindingFlags.Static)
-            .Invoke(null, new object[] { "live " + client + " " + json });
+        static void Live(string client, string json) => Player.Program.Run("live " + client + " " + json);
 
         // The view's gift drop as the scene holds it (GiftDropHandler: its container and the two drop templates, a picture
         // and a head picture on a child).

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
-using System.Reflection;
 using AppMain;
 using DanmuManage;
 using UnityEngine;
@@ -19,7 +18,7 @@ namespace Tests
 
         public void Dispose()
         {
-            PlayerCall("ReleaseKeys");
+            Player.Program.ReleaseKeys();
             MenuStartTests.End();
             RoleManager.roleCurrent = null;
             HotKeyData.data = null;
@@ -127,15 +126,10 @@ namespace Tests
         // The Player's `key` command: its keys go down (Windows' keyboard, then Unity's) for one frame, then up for one.
         static void Key(string keys)
         {
-            PlayerCall("Run", "key " + keys);
+            Player.Program.Run("key " + keys);
             Engine.Frame();
-            PlayerCall("ReleaseKeys");
+            Player.Program.ReleaseKeys();
             Engine.Frame();
-        }
-
-        static void PlayerCall(string method, params object[] args)
-        {
-            typeof(Player.Program).GetMethod(method, BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, args);
         }
     }
 }

@@ -210,14 +210,17 @@ namespace Tests
 
         // ---- the launcher ----
 
-        string StartLauncher(bool keepData = false)
+        string StartLauncher(bool keepData = false) => Launcher(m_Server, keepData);
+
+        // The launcher's first scene, on a new data folder (no saved user: the login screen) unless keepData.
+        internal static string Launcher(ServerStandIn server, bool keepData = false)
         {
             foreach (GameObject root in Engine.Roots().ToArray()) root.DestroyNow();
             // Each fixture's stand-in makes a new certificate, which Mono's store may not hold yet.
             HttpHelper.SetValidation();
             string dir = keepData ? Application.persistentDataPath : TestData.NewDataPath();
             if (!keepData) UserData.Json2Instance();
-            var table = new Player.SceneTable(Path.Combine(m_Server.ServerDir, "..", "Player", "scenes.txt"));
+            var table = new Player.SceneTable(Path.Combine(server.ServerDir, "..", "Player", "scenes.txt"));
             Engine.SceneBuilder = table.BuildScene;
             Engine.PrefabProvider = table.Prefab;
             Assert.True(table.BuildScene("Launcher"));

@@ -1,7 +1,6 @@
 using System;
 using System.IO;
 using System.Linq;
-using System.Reflection;
 using AppMain;
 using UnityEngine;
 using Xunit;
@@ -25,7 +24,7 @@ namespace Tests
         {
             Environment.SetEnvironmentVariable("WIN32_FOLDER", null);
             Environment.SetEnvironmentVariable("FACE_CAPTURE_FRAMES", null);
-            typeof(Player.Program).GetMethod("ReleaseKeys", BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, null);
+            Player.Program.ReleaseKeys();
             RoleManager.DestroyCurRole();
             RoleManager.roleCurrent = null;
             RoleManager.CurRole = null;

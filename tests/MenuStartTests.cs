@@ -164,7 +164,7 @@ namespace Tests
         // One line typed into the Player (its command reader), then a frame (a mouse command: its frames).
         internal static void Command(string line)
         {
-            typeof(Player.Program).GetMethod("Run", BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, new object[] { line });
+            Player.Program.Run(line);
             do
             {
                 if (Player.Program.s_MouseFrames.Count > 0) Player.Program.s_MouseFrames.Dequeue()();

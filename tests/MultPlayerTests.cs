@@ -174,6 +174,7 @@ namespace Tests
             audio.SetPlaybackDevice(1);
             Assert.Contains(Calls, c => c.StartsWith("MultPlayer\nMultPlayerManager\nSetPlaybackDevice\n") && c.Contains("Headphones"));
             audio.SetPlaybackDevice(5);   // past the list: nothing
+            Assert.Single(Calls, c => c.StartsWith("MultPlayer\nMultPlayerManager\nSetPlaybackDevice\n"));
 
             Room.linkContent.Find(Host).GetComponent<MultPlayerLinkObj>().tgMute.isOn = true;
             Assert.True(audio.GetMicDeviceState());

@@ -102,7 +102,7 @@ namespace Player
         }
 
         // Runs one command; returns the frame to wait for before the next command (0: none).
-        static int Run(string command)
+        internal static int Run(string command)
         {
             if (command.Length == 0) return 0;
             string[] w = command.Split(new[] { ' ' }, 2);
@@ -216,7 +216,7 @@ namespace Player
             s_KeyFrames = 2;
         }
 
-        static void ReleaseKeys()
+        internal static void ReleaseKeys()
         {
             for (int i = s_HeldKeys.Count - 1; i >= 0; i--) standin_keyboard_input(VirtualKey(s_HeldKeys[i]), false);
             s_HeldKeys.Clear();
