@@ -31,7 +31,7 @@ public class AnnounceObj : MonoBehaviour
         diff += (oldSize.y - newHeight);//更新最终高度
         textContent.rectTransform.sizeDelta = new Vector2(oldSize.x, newHeight);
 
-        SetTextWithEllipsis(textLink, anno.linkText);
+        SetTextWithEllipsis(textLink, anno.linkText ?? string.Empty);
         if (string.IsNullOrEmpty(anno.linkText))
         {
             textLink.gameObject.SetActive(false);
