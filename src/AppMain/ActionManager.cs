@@ -249,6 +249,8 @@ namespace AppMain
             // Rebuilds the graph when Release or a missing init has left it invalid.
             if (!m_graph.IsValid())
                 init();
+            if (!m_graph.IsValid())
+                m_graph = PlayableGraph.Create();
             AnimationPlayableOutput playableOutput;
             playableOutput = AnimationPlayableOutput.Create(m_graph, "AnimationOutput", anim);
 
