@@ -136,7 +136,7 @@ namespace AppMain
                             // A package role replaces the local one only when it is newer or the
                             // local version is negative; package roles missing locally are not
                             // added here.
-                            if(data.roles[index].version < 0 || data.roles[index].version < item.version) {
+                            if(data.roles[index].version < 0 || data.roles[index].version < Math.Min(item.version, 10)) {
                                 data.roles[index] = item;
                             }
                         }
@@ -149,7 +149,10 @@ namespace AppMain
             catch (System.Exception e)
             {
                 Debug.LogError(e.ToString());
-                data = new BundleCustomRoleSet();
+                if (data == null)
+                {
+                    data = new BundleCustomRoleSet();
+                }
             }
         }
 
