@@ -50,7 +50,8 @@ namespace Tests
             Assert.DoesNotContain(m_Server.Requests().Skip(before), r => r.Contains("/rest/app/upgrade/check"));
         }
 
-        // Job: old avatar data upgraded (CustomRoleData's version steps) and the last log uploaded.
+        // Job: old avatar data upgraded (CustomRoleData's version steps; a role with no parameter sets is kept as it is)
+        // and the last log uploaded.
         [Fact]
         public void UpgradesOldAvatarDataAndUploadsTheLog()
         {
@@ -59,7 +60,8 @@ namespace Tests
             {
                 File.WriteAllText(Path.Combine(dir, "CustomRoleSet.json"), @"{""version"": 1, ""roles"": [{""id"": ""old"", ""version"": 1,
                     ""roleType"": 1, ""isLocal"": false, ""isCloud"": true, ""windStrength"": 0.1, ""componentList"": [],
-                    ""modelParams"": [{""jawopen"": 0.3, ""flexEnabled"": true}]}]}");
+                    ""modelParams"": [{""jawopen"": 0.3, ""flexEnabled"": true}]}, {""id"": ""bare"", ""version"": 1, ""roleType"": 1,
+                    ""componentList"": [], ""modelParams"": []}]}");
                 Application.s_ConsoleLogPath = Path.Combine(dir, "Logs", "Player.log");
                 Directory.CreateDirectory(Path.GetDirectoryName(Application.consoleLogPath));
                 File.WriteAllText(Application.consoleLogPath, marker + "\n");
@@ -68,7 +70,9 @@ namespace Tests
             Until(() => Entered.Contains("ProcedureHandlerFiles") && Directory.Exists(uploads)
                 && Directory.GetFiles(uploads).Any(f => File.ReadAllText(f).Contains(marker)));
 
-            JToken role = JObject.Parse(File.ReadAllText(Path.Combine(data, "CustomRoleSet.json")))["roles"][0];
+            JArray roles = (JArray)JObject.Parse(File.ReadAllText(Path.Combine(data, "CustomRoleSet.json")))["roles"];
+            Assert.Equal(new[] { "old", "bare" }, roles.Select(r => (string)r["id"]));
+            JToken role = roles[0];
             Assert.Equal(10, (int)role["version"]);
             Assert.True((bool)role["isLocal"]);
             Assert.False((bool)role["isCloud"]);

@@ -142,11 +142,10 @@ namespace AppMain
                     if (customRole.version < 5)
                     {
                         //增加摇摆参数
-                        if (customRole.roleType == RoleType.Custom || customRole.roleType == RoleType.WELTERIA)
+                        if ((customRole.roleType == RoleType.Custom || customRole.roleType == RoleType.WELTERIA) && customRole.modelParams.Any())
                         {
-                            // First() throws on an empty modelParams list, and the exception falls
-                            // to Json2Instance's catch, which replaces all roles with an empty
-                            // set.
+                            // Roles with an empty modelParams list have no parameters to update
+                            // and are skipped.
                             ModelParam p = customRole.modelParams.First();
                             p.hipFlex = 1f;
                             p.spineFlex = 1f;
@@ -171,7 +170,7 @@ namespace AppMain
 
                     if (customRole.version < 7)
                     {
-                        if (customRole.roleType == RoleType.Custom || customRole.roleType == RoleType.WELTERIA)
+                        if ((customRole.roleType == RoleType.Custom || customRole.roleType == RoleType.WELTERIA) && customRole.modelParams.Any())
                         {
                             // 修改人物身体肩膀是否启动摇摆默认为false：关闭状态
                             ModelParam p = customRole.modelParams.First();
@@ -182,7 +181,7 @@ namespace AppMain
 
                     if (customRole.version < 8)
                     {
-                        if(customRole.roleType == RoleType.Custom || customRole.roleType == RoleType.WELTERIA)
+                        if((customRole.roleType == RoleType.Custom || customRole.roleType == RoleType.WELTERIA) && customRole.modelParams.Any())
                         {
                             ModelParam p = customRole.modelParams.First();
                             p.jawopen = 0.9f;
