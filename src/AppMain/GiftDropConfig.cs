@@ -94,7 +94,7 @@ namespace AppMain
         /// </summary>
         public void RemoveTexture(GiftDropTexture texture)
         {
-            if (texture.guid != GiftDropCache.defTextureGUID && texture.guid!=defaultTexture.guid)
+            if (texture.guid != GiftDropCache.defTextureGUID && (defaultTexture == null || texture.guid!=defaultTexture.guid))
             {
                 if (Directory.Exists(texture.dir))
                     Directory.Delete(texture.dir, true);
