@@ -3,6 +3,7 @@ using PureMVC.Interfaces;
 using PureMVC.Patterns;
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Text.RegularExpressions;
@@ -244,10 +245,10 @@ namespace AppMain
                                 // The quotes around the pose name are stripped, e.g. 'smile'
                                 // becomes smile.
                                 specialPose.poseName = lines[2].Replace("'", "");
-                                // float.Parse follows the current culture. A missing field or a
+                                // float.Parse uses the invariant culture. A missing field or a
                                 // bad number throws, is logged, and only that line is lost.
-                                specialPose.offParam = float.Parse(lines[3]);
-                                specialPose.onParam = float.Parse(lines[4]);
+                                specialPose.offParam = float.Parse(lines[3], CultureInfo.InvariantCulture);
+                                specialPose.onParam = float.Parse(lines[4], CultureInfo.InvariantCulture);
                                 role.specialPosesSet.Add(specialPose);
                             }
                             catch (Exception ex)
