@@ -90,6 +90,9 @@ namespace Tests
             Vector3 panned = cam.position;
             MenuStartTests.Command("mouse wheel -0.1");
             Assert.NotEqual(panned.z, cam.position.z);
+            Vector3 zoomed = cam.position;
+            MenuStartTests.Command("mouse wheel -1");
+            Assert.Equal(zoomed, cam.position);     // a notch that would take the camera past the avatar leaves it
 
             Vector3 framed = cam.position;
             RoleManager.ActiveDefaultByIndex(1);

@@ -148,8 +148,8 @@ namespace AppMain{
             }
             lastPosition=position;
             lastFrame=currentFrame;
-            // Converts pixels to inches. Screen.dpi is 0 when Unity cannot detect it.
-            return delta/Screen.dpi;
+            // Converts pixels to inches. Screen.dpi is 0 when Unity cannot detect it; 96 is assumed then.
+            return delta/(Screen.dpi>0?Screen.dpi:96f);
         }
 
         //移动视野
@@ -247,10 +247,10 @@ namespace AppMain{
                     // faces down the z axis.
                     var delta=zoomSpeed*sens*Input.mouseScrollDelta.y*defalutSize2D;
                     if(Input.mouseScrollDelta.y<0){
-                        if(dis_2dCam+delta<60){//移近镜头
+                        if(dis_2dCam+delta>2){//移近镜头
                             vCam.transform.Translate(0,0,delta,Space.World);
                         }
-                    }else if(dis_2dCam-2>delta){//移远镜头
+                    }else if(dis_2dCam+delta<60){//移远镜头
                         vCam.transform.Translate(0,0,delta,Space.World);
                     }
                 }
@@ -287,7 +287,6 @@ namespace AppMain{
 
         private void OnRoleTypeChanged(RoleType roleType){
             StartCoroutine(ChangeRoleView(roleType));
-            LipSyncHandler.GetInstance().UpdateConfig(is2D);
         }
 
         /// <summary>
@@ -303,6 +302,7 @@ namespace AppMain{
             // Order matters: ResetView branches on is2D and isTalkingHead, and 3D framing reads
             // cam.fieldOfView.
             SetCurRoleType(roleType);
+            LipSyncHandler.GetInstance().UpdateConfig(is2D);
             cam.orthographic=is2D;
             ResetViewWithRole();
         }
@@ -313,7 +313,14 @@ namespace AppMain{
         public void ResetViewWithRole(){
             ResetView();
             if(RoleManager.GetCurRolePlayerTrans(out RoleTrans playerTrans)){
-                vCam.transform.position=playerTrans.playerPos;
+                if(isTalkingHead){
+                    GameObject curRole=RoleManager.GetCurRole();
+                    if(curRole!=null){
+                        curRole.transform.localPosition=playerTrans.playerPos;
+                    }
+                }else{
+                    vCam.transform.position=playerTrans.playerPos;
+                }
                 vCam.transform.eulerAngles=playerTrans.playerAng;
                 vOrtSize=playerTrans.playerSize;
                 if(is2D&&!isTalkingHead){
