@@ -164,7 +164,7 @@ public class AppSceneDownloadManager
             List<T> hotDatas = new List<T>();
             foreach (var data in dataList)
             {
-                if (!data.IsDownloadData() || !AppManager.MDManager.IsHaveUpdate(data.GetDownloadId(), MaterialItemType.ICON))
+                if (!data.IsDownloadData() || AppManager.MDManager.IsHaveUpdate(data.GetDownloadId(), MaterialItemType.ICON))
                 {
                     hotDatas.Add(data);
                 }
