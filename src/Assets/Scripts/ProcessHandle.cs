@@ -23,7 +23,7 @@ namespace Assets.Scripts
             UniqueProcess();
             // GetProcessesByName expects the name without the ".exe" extension, while StartProcess
             // uses the same string as a file name.
-            var isRun = Process.GetProcessesByName(lockedExe).Length > 0;
+            var isRun = Process.GetProcessesByName(System.IO.Path.GetFileNameWithoutExtension(lockedExe)).Length > 0;
             if (!isRun)
             {
               StartProcess();
@@ -47,7 +47,7 @@ namespace Assets.Scripts
         void EndProcess()
         {
             // Kills every process with this name, including ones not started here.
-            var processes  = Process.GetProcessesByName(lockedExe);
+            var processes  = Process.GetProcessesByName(System.IO.Path.GetFileNameWithoutExtension(lockedExe));
             var count = processes.Length;
             if (count <= 0) return;
             for(var i=0; i<count; i++)
