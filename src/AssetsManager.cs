@@ -164,7 +164,7 @@ public class AssetsManager : MonoBehaviour
         else
         {
             // Two requests for the same unloaded bundle before either finishes both start
-            // LoadBundleAsync, and the second Add into bundleDic throws.
+            // LoadBundleAsync; the one finishing later reuses the bundle already in bundleDic.
             StartCoroutine(LoadBundleAsync(bundleName, f =>
             {
                 StartCoroutine(LoadAssetAsync<T>(f, onLoad));
@@ -191,16 +191,22 @@ public class AssetsManager : MonoBehaviour
 
     private IEnumerator LoadBundleAsync(string bundleName, Action<AssetBundle> onLoad)
     {
-        // Unlike LoadBundle this reads only from the bundle path and never checks the data path
-        // copy first.
-        AssetBundleCreateRequest bundleReqst = AssetBundle.LoadFromFileAsync(FilePath.bundlePath + bundleName);
+        // Like LoadBundle the data path copy is tried first, then the bundle path.
+        string filePath = FilePath.DataPath + "/" + bundleName;
+        if (!System.IO.File.Exists(filePath)) filePath = FilePath.bundlePath + bundleName;
+        AssetBundleCreateRequest bundleReqst = AssetBundle.LoadFromFileAsync(filePath);
         yield return bundleReqst;
         if (bundleReqst.isDone)
         {
-            // A failed load still reaches here with a null assetBundle, which gets cached and
+            // A failed load reaches here with a null assetBundle, which is neither cached nor
             // handed to the callback.
-            bundleDic.Add(bundleName, bundleReqst.assetBundle);
-            onLoad(bundleReqst.assetBundle);
+            AssetBundle loaded;
+            if (!bundleDic.TryGetValue(bundleName, out loaded))
+            {
+                loaded = bundleReqst.assetBundle;
+                if (loaded != null) bundleDic.Add(bundleName, loaded);
+            }
+            if (loaded != null) onLoad(loaded);
         }
     }
 
