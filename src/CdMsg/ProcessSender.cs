@@ -132,6 +132,7 @@ namespace CdMsg
                 // SendMessage blocks until the receiver has handled WM_COPYDATA, so the buffer has
                 // to stay valid only for this call.
                 SendMessage(rcvWnd, WM_COPYDATA, (int)WindowsTools.ThisWnd, ref cdata);
+                Marshal.FreeHGlobal(data);
             }
             catch (Exception e)
             {
