@@ -22,7 +22,7 @@ public class ConfigDownload {
 			if (detailInfos != null) {
 				int groupId = AppManager.MDManager.GetGroupId(groupType);
 				GroupMaterials groupMaterials = AppManager.MDManager.GetGroupMaterials(groupId);
-				if (groupMaterials == null) {
+				if (groupMaterials == null || groupMaterials.material == null) {
 					finishCallBack?.Invoke(0, false);
 					return;
 				}

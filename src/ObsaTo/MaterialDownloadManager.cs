@@ -230,7 +230,7 @@ namespace ObsaTo
             // 获取包中所有的 material
             MaterialDownload.GroupMaterials groupMaterials = GetGroupMaterials(id);
 
-            if (groupMaterials == null)
+            if (groupMaterials == null || groupMaterials.material == null)
             {
                 Debug.LogError(String.Format("InnerDownloadGroupMaterialsInfo callback null groupId : {0}", id));
                 callback?.Invoke(null);
