@@ -67,7 +67,7 @@ public class GlobalConfigData {
 
 			if (File.Exists(fileCfg)) {
 				string curConfig = File.ReadAllText(fileCfg);
-				globalConfig = JsonUtility.FromJson<GlobalConfig>(curConfig);
+				globalConfig = JsonUtility.FromJson<GlobalConfig>(curConfig) ?? new GlobalConfig();
 			}
 			else {
 				globalConfig = new GlobalConfig();
@@ -83,9 +83,9 @@ public class GlobalConfigData {
 
 			if (File.Exists(fileCfg)) {
 				string curConfig = File.ReadAllText(fileCfg);
-				// JsonUtility.FromJson returns null for empty text, so the getter can still return
-				// null.
-				globalAllowList = JsonUtility.FromJson<GlobalAllowList>(curConfig);
+				// JsonUtility.FromJson returns null for empty text, so an empty instance is used
+				// instead.
+				globalAllowList = JsonUtility.FromJson<GlobalAllowList>(curConfig) ?? new GlobalAllowList();
 			}
 			else {
 				globalAllowList = new GlobalAllowList();
