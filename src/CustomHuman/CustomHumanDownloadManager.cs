@@ -23,6 +23,7 @@ namespace CustomHuman
         private bool fbxSucc;
 
         private int fbxCount;
+        private int fbxGroupCount;
         private System.Action OnUpdateCompleted;
 
         private static int updateResCount;
@@ -64,6 +65,7 @@ namespace CustomHuman
                 // Called once here so that when every resource was already current (list emptied
                 // above) resSucc is set without waiting for a download callback.
                 CheckResCompleted();
+                fbxGroupCount = 2;
                 AppManager.MDManager.DownloadGroupMaterialsInfo(MaterialGroupType.WELTERIA_RES_ELSE
                     , MaterialKpnType.FENTARO_APP_LIVE_PC, DownloadFbxCallBack);
                 AppManager.MDManager.DownloadGroupMaterialsInfo(MaterialGroupType.WELTERIA_MALE_RES_ELSE
@@ -95,10 +97,10 @@ namespace CustomHuman
                 messageBox_manager.getDoubleButton("升级失败", "网络异常，下载素材失败，请手动重试", "重新加载", "取消", delegate
                 {
                     messageBox_manager.Close();
-                    // The retry goes through the general male/female queue, not this update list,
-                    // so this resource stays in updateResList until some successful callback with
-                    // its id removes it.
-                    QueueDownLoad();
+                    // The retry downloads this resource again through the same update callback,
+                    // so a later success removes it from updateResList.
+                    FBDownloadRes res = updateResList.Find(f => f.downloadId == id);
+                    DownloadData(id, res.IsMaleRes(), DataVerDownloadCompleted);
                 }, delegate
                 {
                     messageBox_manager.Close();
@@ -121,6 +123,19 @@ namespace CustomHuman
             }
         }
 
+        private void CheckFbxCompleted()
+        {
+            if (fbxCount == 0 && fbxGroupCount == 0)
+            {
+                fbxSucc = true;
+                if (resSucc && fbxSucc)
+                {
+                    //需要升级的角色列表，升级完成后刷新页面
+                    VerUpdate(updateRoleList);
+                }
+            }
+        }
+
         /// <summary>
         /// 下载Fbx
         /// </summary>
@@ -129,8 +144,7 @@ namespace CustomHuman
             if (detailInfos != null)
             {
                 // Both the female and male group requests add to the same counter, so fbxSucc is
-                // set only when every fbx from both groups is done, unless one group's downloads
-                // all finish before the other group's list has been added.
+                // set only when both group lists have arrived and every fbx from them is done.
                 fbxCount += detailInfos.materialList.Count();
                 foreach (MaterialDetailInfo md in detailInfos.materialList)
                 {
@@ -138,6 +152,8 @@ namespace CustomHuman
                         , MaterialKpnType.FENTARO_APP_LIVE_PC, DownloadFbxCallBack, null);
                 }
             }
+            fbxGroupCount--;
+            CheckFbxCompleted();
         }
 
         /// <summary>
@@ -154,19 +170,10 @@ namespace CustomHuman
                     //资源需要拷贝到对应资源目录
                     FileUtils.CopyFolder(dataPath, CustomHumanManager.GetInstance().GetRootPath(false));
                 }
-                // Only successful downloads decrement the counter, so one failed fbx keeps fbxSucc
-                // false and VerUpdate never runs for this pass.
-                fbxCount--;
-                if(fbxCount == 0)
-                {
-                    fbxSucc = true;
-                    if (resSucc && fbxSucc)
-                    {
-                        //需要升级的角色列表，升级完成后刷新页面
-                        VerUpdate(updateRoleList);
-                    }
-                }
             }
+            // Every finished fbx, successful or not, decrements the counter.
+            fbxCount--;
+            CheckFbxCompleted();
         }
 
         /// <summary>
@@ -183,6 +190,8 @@ namespace CustomHuman
                         , MaterialKpnType.FENTARO_APP_LIVE_PC, DownloadMaleFbxCallBack, null);
                 }
             }
+            fbxGroupCount--;
+            CheckFbxCompleted();
         }
         /// <summary>
         /// MaleFbx下载回调
@@ -198,17 +207,9 @@ namespace CustomHuman
                     //资源需要拷贝到对应资源目录
                     FileUtils.CopyFolder(dataPath, CustomHumanManager.GetInstance().GetRootPath(true));
                 }
-                fbxCount--;
-                if (fbxCount == 0)
-                {
-                    fbxSucc = true;
-                    if (resSucc && fbxSucc)
-                    {
-                        //需要升级的角色列表，升级完成后刷新页面
-                        VerUpdate(updateRoleList);
-                    }
-                }
             }
+            fbxCount--;
+            CheckFbxCompleted();
         }
 
         private List<string> GetList(List<CustomRole> roleList)
@@ -491,8 +492,8 @@ namespace CustomHuman
         /// </summary>
         public void DownloadData(int id, bool isMale, System.Action<int, bool> finishCallBack)
         {
-            // The lambda continues past the retry dialog on failure, so finishCallBack can run
-            // both for this failed attempt and again from the retry or cancel button.
+            // On failure the lambda stops at the retry dialog, so finishCallBack runs once, from
+            // the cancel button or from the retried download.
             AppManager.MDManager.StartDownload(id, ObsaTo.MaterialItemType.RES, MaterialKpnType.FENTARO_APP_LIVE_PC, (downloadId, isSuccess, isDownload) =>
             {
                 if (!isSuccess)
@@ -508,6 +509,7 @@ namespace CustomHuman
                         finishCallBack(id, isSuccess);
                         messageBox_manager.Close();
                     }, true);
+                    return;
                 }
 
                 string dataPath = AppManager.MDManager.GetDataPath(id);
