@@ -44,6 +44,7 @@ public class DecorationDownloadManager
                         finishCallBack(id, isSuccess);
                         messageBox_manager.Close();
                     }, true);
+                return;
             }
             var path = AppManager.MDManager.GetDataPath(id);
             // Without a local data folder there is nothing to load, so the caller gets the raw
@@ -114,6 +115,8 @@ public class DecorationDownloadManager
                     var group = AppManager.MDManager.GetGroupMaterials(groupId);
                     if (group == null)
                     {
+                        requestCallBack(false);
+                        m_DownInitDatasCallback(true);
                         return;
                     }
                     // Snapshot of the server's material order, used below as the sort key.
@@ -171,7 +174,7 @@ public class DecorationDownloadManager
             var accessories = new List<DownloadDecoration>();
             foreach (var accessory in SceneData.data.downloadDecorations)
             {
-                if (!accessory.IsDownloadData() || !AppManager.MDManager.IsHaveUpdate(accessory.GetDownloadId(), MaterialItemType.ICON))
+                if (!accessory.IsDownloadData() || AppManager.MDManager.IsHaveUpdate(accessory.GetDownloadId(), MaterialItemType.ICON))
                 {
                     accessories.Add(accessory);
                 }
