@@ -29,7 +29,7 @@ public class DragDrop : MonoBehaviour, IBeginDragHandler, IDragHandler, IEndDrag
 
     public void OnBeginDrag(PointerEventData eventData)
     {
-        transform.SetSiblingIndex(transform.parent.GetSiblingIndex() - 1);
+        transform.SetSiblingIndex(transform.parent.childCount - 1);
         // Taken out of layout so the row can follow the pointer while the other rows close up.
         GetComponent<LayoutElement>().ignoreLayout = true;
     }
