@@ -44,6 +44,7 @@ public class EventDecorationDownloadManager
                         finishCallBack(id, isSuccess);
                         messageBox_manager.Close();
                     }, true);
+                return;
             }
             var path = AppManager.MDManager.GetDataPath(id);
             // No data folder means nothing to parse, so only the result is reported.
@@ -112,6 +113,8 @@ public class EventDecorationDownloadManager
                     var group = AppManager.MDManager.GetGroupMaterials(groupId);
                     if (group == null)
                     {
+                        requestCallBack(false);
+                        m_DownInitDatasCallback(true);
                         return;
                     }
                     // The server's material order, kept for the sort below.
@@ -167,7 +170,7 @@ public class EventDecorationDownloadManager
             var accessories = new List<EventDecoration>();
             foreach (var accessory in SceneData.data.eventDecorations)
             {
-                if (!accessory.IsDownloadData() || !AppManager.MDManager.IsHaveUpdate(accessory.GetDownloadId(), MaterialItemType.ICON))
+                if (!accessory.IsDownloadData() || AppManager.MDManager.IsHaveUpdate(accessory.GetDownloadId(), MaterialItemType.ICON))
                 {
                     accessories.Add(accessory);
                 }
