@@ -39,7 +39,11 @@ public class FFmpegUtility
         {
             Process p = new Process();
             p.StartInfo.FileName = FFmpeg.path;
-            string arg = string.Format(" -i \"{0}\" -c:v hap -format hap_alpha \"{1}\"", path1, path2);
+            if (File.Exists(path2))
+            {
+                File.Delete(path2);
+            }
+            string arg = string.Format(" -y -i \"{0}\" -c:v hap -format hap_alpha \"{1}\"", path1, path2);
             UnityEngine.Debug.Log(FFmpeg.path+"\n"+ arg);
             p.StartInfo.Arguments = arg;
             p.StartInfo.UseShellExecute = false;        //是否使用操作系统shell启动
@@ -60,6 +64,13 @@ public class FFmpegUtility
             long lastFileSize = 0;
             bool loopLock = true;
             while (loopLock) {
+                if (p.HasExited && p.ExitCode != 0)
+                {
+                    UnityEngine.Debug.LogWarning("[FFmpegUtility][ConvertMovHapCmd] FFmpeg exited with code " + p.ExitCode);
+                    p.Close();
+                    return false;
+                }
+
                 if (File.Exists(path2))
                 {
                     FileInfo fi = new FileInfo(path2);
