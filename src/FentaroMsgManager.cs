@@ -86,8 +86,8 @@ public class FentaroMsgManager : MonoBehaviour
             lastCheckFaceTicks = DateTime.Now.Ticks;
             isConnectBeats = true;
         }
-        Debug.Log("MsgHandle AcLivemsg." + str);
         int eventId = JsonUtility.FromJson<PriveniaEventMessage>(str).eventId;
+        Debug.Log("MsgHandle AcLivemsg." + (eventId == (int)AcMessageType.msg_send_login_info ? "" : str));
         Debug.Log("MsgHandle AcLivemsg.eventId:" + eventId);
         switch (eventId)
         {
