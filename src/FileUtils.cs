@@ -96,7 +96,7 @@ public class FileUtils {
         while ((line = reader.ReadLine()) != null)
         {
             var cell = line.Split(',');
-            dic.Add(va++, new Vector2(float.Parse(cell[0]), float.Parse(cell[1])));
+            dic.Add(va++, new Vector2(float.Parse(cell[0], System.Globalization.CultureInfo.InvariantCulture), float.Parse(cell[1], System.Globalization.CultureInfo.InvariantCulture)));
         }
         reader.Close();
     }
