@@ -19,8 +19,8 @@ public class HoverPopUpText : MonoBehaviour
 
     void Start()
     {
-        // The tip is created on the first enter or toggle change. Exit and ShowToast need it to
-        // exist already.
+        // The tip is created on the first enter, toggle change or ShowToast call. Exit needs it
+        // to exist already.
         EventListener.Get(gameObject).onEnter = (_) =>
         {
             if (tip == null)
@@ -86,6 +86,10 @@ public class HoverPopUpText : MonoBehaviour
 
     public void ShowToast(bool value)
     {
+        if (tip == null)
+        {
+            InitTip();
+        }
         tip.SetActive(value);
     }
 }
