@@ -129,9 +129,10 @@ namespace JYCommon
                 return false;
             }
 
-            // The record is a struct, so this sets StopTime on a copy; the ongoing entry is never
-            // removed, and a second Stop adds another record.
+            // The record is a struct, so this sets StopTime on a copy; the ongoing entry is then
+            // removed, so a second Stop returns false.
             data.StopTime = DateTime.Now;
+            m_OngoingDataDict.Remove(id);
 
             EnsureDoneDataListForKey(data.Key).Add(data);
             return true;
