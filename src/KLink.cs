@@ -73,6 +73,7 @@ public class KLink : MonoBehaviour
         private static string fullPath;
         private static bool init = false;
         private static bool enable = true;
+        private static readonly object sync = new object();
         private static void Init()
         {
             // Every "Player.log" in the path is replaced, e.g. ".../Player.log" becomes
@@ -94,18 +95,21 @@ public class KLink : MonoBehaviour
             {
                 return;
             }
-            if (!init)
+            lock (sync)
             {
-                Init();
-            }
-
-            if (File.Exists(fullPath))
-            {
-                using (StreamWriter sw = File.AppendText(fullPath))
+                if (!init)
                 {
-                    sw.WriteLine("******************************************************************************************");
-                    sw.WriteLine(System.DateTime.Now);
-                    sw.WriteLine(text);
+                    Init();
+                }
+
+                if (File.Exists(fullPath))
+                {
+                    using (StreamWriter sw = File.AppendText(fullPath))
+                    {
+                        sw.WriteLine("******************************************************************************************");
+                        sw.WriteLine(System.DateTime.Now);
+                        sw.WriteLine(text);
+                    }
                 }
             }
         }
@@ -603,9 +607,9 @@ public class KLink : MonoBehaviour
     /// </summary>
     static void ServerMessageHandle(IntPtr intPtr, int size)
     {
-        Logger.Log("ServerMessageHandle size:" + size);
         try
         {
+            Logger.Log("ServerMessageHandle size:" + size);
             byte[] data = new byte[size];
             Marshal.Copy(intPtr, data, 0, size);
             // The buffer holds base64 text, decoded with Encoding.Default, mirroring the base64
