@@ -83,7 +83,7 @@ public class Live2DBSMapperUtility
             str = Regex.Replace(str, @"[0-9]", "", RegexOptions.IgnoreCase);
             for (int i = 0; i < matchList.Length; i++)
             {
-                if (matchList[i].Contains(str))
+                if (matchList[i] != null && matchList[i].Contains(str))
                 {
                     // An exact keyword hit returns the first matching slot at once and skips the
                     // score threshold below.
@@ -102,7 +102,7 @@ public class Live2DBSMapperUtility
                     count = 0;
                     foreach (var item in strs)
                     {
-                        if (matchList[i].Contains(item))
+                        if (matchList[i] != null && matchList[i].Contains(item))
                         {
                             count++;
                             if ((float)count / strs.Length > max)
