@@ -22,8 +22,8 @@ public class Live2DPhysicsView : MonoBehaviour
     private float _physicsCache;
 
     /// <summary>
-    /// When no role is being edited, the index is -1 and the controls are disabled, but the physics
-    /// value is still read at that index below.
+    /// When no role is being edited, the index is -1 and the controls are disabled, and the default
+    /// physics value is shown instead.
     /// </summary>
     private void OnEnable()
     {
@@ -38,14 +38,19 @@ public class Live2DPhysicsView : MonoBehaviour
         disableHint.gameObject.SetActive(!flag);
 
         _indexCache = Live2DRoleData.editingIndex;
-        _physicsCache = Live2DRoleData.data.roles[_indexCache].physics;
+        _physicsCache = _indexCache != -1
+            ? Live2DRoleData.data.roles[_indexCache].physics
+            : Live2DRoleData.GetDefaultPhysics();
         
         retrieve.onClick.AddListener(SetToDefault);
         // The slider is set after its listener is added, so opening the panel also sends the
-        // current physics value once to the renderer.
+        // current physics value once to the renderer; with no role being edited nothing is sent.
         _physicsVal = _physicsCache;
         
-        slider.slider.onValueChanged.AddListener(OnValueChanged);
+        if (_indexCache != -1)
+        {
+            slider.slider.onValueChanged.AddListener(OnValueChanged);
+        }
         slider.SetValue(_physicsVal);
     }
     
