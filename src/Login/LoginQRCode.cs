@@ -149,6 +149,10 @@ namespace Login
                     ScanAcceptQR(qrLoginToken, jObject["qrLoginSignature"].ToString());
                 }
             }
+            else
+            {
+                ShowErrorMsg("出错了,请检查网络环境");
+            }
         }
 
         /// <summary>
