@@ -48,6 +48,8 @@ namespace ObsaTo.HotUpdate
         private Action<AsyncHttpDownload> notifyCallback = null;
         private Action<AsyncHttpDownload> notifyErrorCallback = null;
 
+        private readonly object syncLock = new object();
+
         public void Start(string url, string downloadPath, string downloadFileName, Action<AsyncHttpDownload> notify, Action<AsyncHttpDownload> notifyError)
         {
             URL = url;
@@ -134,25 +136,40 @@ namespace ObsaTo.HotUpdate
 
         private void OnReadSteamCallBack(IAsyncResult result)
         {
-            var downloadContent = result.AsyncState as DownloadContent;
-            var readNumber = downloadContent.webResponse.GetResponseStream().EndRead(result);
-            if (readNumber > 0)
+            lock (syncLock)
             {
-                downloadContent.fileStream.Write(downloadContent.byteBuffer, 0, readNumber);
-                downloadContent.fileStream.Flush();
-                curCompleteSize += readNumber;
-                progress = (float)curCompleteSize / (float)allDownloadSize;
-                notifyCallback?.Invoke(this);
-                // Receiving data resets the polling timer used by TimeOut().
-                checkTime = 0;
-                ReadStream(OnReadSteamCallBack);
-            }
-            else
-            {
-                // A zero-byte read means the stream has ended. The temporary file is moved into
-                // place before the final notify.
-                OnDownloadFinish();
-                notifyCallback?.Invoke(this);
+                var downloadContent = result.AsyncState as DownloadContent;
+                if (content != downloadContent)
+                {
+                    return;
+                }
+                try
+                {
+                    var readNumber = downloadContent.webResponse.GetResponseStream().EndRead(result);
+                    if (readNumber > 0)
+                    {
+                        downloadContent.fileStream.Write(downloadContent.byteBuffer, 0, readNumber);
+                        downloadContent.fileStream.Flush();
+                        curCompleteSize += readNumber;
+                        progress = (float)curCompleteSize / (float)allDownloadSize;
+                        notifyCallback?.Invoke(this);
+                        // Receiving data resets the polling timer used by TimeOut().
+                        checkTime = 0;
+                        ReadStream(OnReadSteamCallBack);
+                    }
+                    else
+                    {
+                        // A zero-byte read means the stream has ended. The temporary file is moved into
+                        // place before the final notify.
+                        OnDownloadFinish();
+                        notifyCallback?.Invoke(this);
+                    }
+                }
+                catch (Exception e)
+                {
+                    OnFail(EErrorStatus.Abort);
+                    Debug.Log(e.ToString());
+                }
             }
         }
 
@@ -169,22 +186,29 @@ namespace ObsaTo.HotUpdate
 
         private void OnFail(EErrorStatus status)
         {
-            // Marks the download finished before cleanup, so callers polling isFinish stop
-            // waiting.
-            isFinish = true;
-            if (content != null)
+            lock (syncLock)
             {
-                content.state = DownloadContent.EDownloadState.Failed;
-                content.Close();
-                content = null;
+                if (isFinish)
+                {
+                    return;
+                }
+                // Marks the download finished before cleanup, so callers polling isFinish stop
+                // waiting.
+                isFinish = true;
+                if (content != null)
+                {
+                    content.state = DownloadContent.EDownloadState.Failed;
+                    content.Close();
+                    content = null;
+                }
+                if (httpRequest != null)
+                {
+                    httpRequest.Abort();
+                    httpRequest = null;
+                }
+                errorStatus = status;
+                notifyErrorCallback?.Invoke(this);
             }
-            if (httpRequest != null)
-            {
-                httpRequest.Abort();
-                httpRequest = null;
-            }
-            errorStatus = status;
-            notifyErrorCallback?.Invoke(this);
         }
 
         private void RegisterTimeOut(WaitHandle handle)
