@@ -107,8 +107,8 @@ namespace ObsaTo.HotUpdate
         }
 
         /// <summary>
-        /// Does nothing while webResponse is null, so the temporary file stays open if the download
-        /// fails before any response arrives.
+        /// Closes the temporary file even while webResponse is null, so nothing stays open if the
+        /// download fails before any response arrives.
         /// </summary>
         public void Close()
         {
@@ -117,6 +117,10 @@ namespace ObsaTo.HotUpdate
                 CloseFile(webResponse.LastModified);
                 webResponse.GetResponseStream().Close();
                 webResponse.Close();
+            }
+            else
+            {
+                CloseFile(DateTime.MinValue);
             }
         }
     }
