@@ -110,10 +110,10 @@ namespace Tests
             Assert.Equal(lantern.dir + "/back1.gif", lantern.GetDecMatPath(lantern.GetStageIndex(150)));
         }
 
-        // A download whose file does not match the server's MD5 is deleted and fetched again, with no limit: the caller
-        // hears nothing and nothing is unpacked until a download matches.
+        // A download whose file does not match the server's MD5 is deleted and fetched once more from the second address;
+        // when that one fails too, the user is asked, and the caller hears nothing until the retried download matches.
         [Fact]
-        public void MismatchedDownloadIsFetchedAgainUntilItMatches()
+        public void MismatchedDownloadIsFetchedOnceMoreThenRetriedByTheUser()
         {
             StartMenu();
             SceneData.data.downloadDecorations.Add(new DownloadDecoration(50202, "ribbon"));
@@ -126,12 +126,13 @@ namespace Tests
             {
                 bool? done = null;
                 AppManager.AppSceneDownloadManager.DecorationDownloadManager.DownloadData(50202, (id, ok) => done = ok);
-                int Fetches() => m_Server.Requests().Count(r => r.Contains("/material/stickers/ribbon.zip"));
-                MenuStartTests.Until(() => Fetches() >= 3);
+                MenuStartTests.Until(() => messageBox_manager.cur != null);
+                Assert.Equal(2, m_Server.Requests().Count(r => r.Contains("/material/stickers/ribbon.zip")));
                 Assert.Null(done);
                 Assert.False(Directory.Exists(AppManager.MDManager.GetDataPath(50202)));
 
                 File.WriteAllBytes(served, good);
+                messageBox_manager.cur.GetComponent<MessageBox>().Btn1.onClick.Invoke();
                 MenuStartTests.Until(() => done != null);
                 Assert.True(done.Value);
                 Assert.True(File.Exists(SceneData.data.downloadDecorations.Single().mediaPath));

@@ -295,15 +295,15 @@ namespace ObsaTo
                     }
                     else
                     {
-                        // On a mismatch the file is deleted and the download restarts at the same
-                        // index, with no limit on how many times this repeats.
+                        // On a mismatch the file is deleted and the failed state decides whether
+                        // to retry.
                         File.Delete(resDownloadFile);
-                        ChangeState<DownloadFilesState>(fsm);
+                        ChangeState<UpdateFailedState>(fsm);
                     }
                 }
                 else
                 {
-                    ChangeState<DownloadFilesState>(fsm);
+                    ChangeState<UpdateFailedState>(fsm);
                 }
             }
 
@@ -434,9 +434,9 @@ namespace ObsaTo
         {
             public override void OnEnter(IFsm<MDDownload> fsm)
             {
-                // A first failure retries once with the second file entry; the second failure ends
-                // the download.
-                if (fsm.Owner.m_Index == 0)
+                // A first failure retries once with the second file entry when detail info exists;
+                // otherwise the download ends.
+                if (fsm.Owner.m_Index == 0 && fsm.Owner.materialDetailInfo != null)
                 {
                     fsm.Owner.m_Index = 1;
                     ChangeState<DownloadFilesState>(fsm);
