@@ -141,13 +141,13 @@ public class LocalDialog
     /// </summary>
     public  static string SelectFolder(string caption,string initialPath)
     {
-        // SHGetPathFromIDList expects room for a full path; 256 characters is the buffer passed.
-        StringBuilder sb = new StringBuilder(256);
+        // SHGetPathFromIDList expects room for a full path; 260 characters is the buffer passed.
+        StringBuilder sb = new StringBuilder(260);
         IntPtr pidlRoot = IntPtr.Zero;
         BROWSEINFO bInfo;
         bInfo.hwndOwner = WindowsTools.ThisWnd;
         bInfo.pidlRoot = IntPtr.Zero;
-        bInfo.pszDisplayName = initialPath;
+        bInfo.pszDisplayName = new string('\0', 260);
         bInfo.lpszTitle = caption;
         bInfo.ulFlags = 0;
         bInfo.lpfn = null;
