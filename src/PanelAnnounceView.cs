@@ -71,8 +71,11 @@ public class PanelAnnounceView : MonoBehaviour
             hasShow = true;
             //显示普通问题和更新的指引
             objGuideNormal.SetActive(true);
-            SceneData.data.cache.annoVerRead = true;
-            SceneData.SaveAndSync();
+            if (SceneData.data != null && SceneData.data.cache != null)
+            {
+                SceneData.data.cache.annoVerRead = true;
+                SceneData.SaveAndSync();
+            }
         }
     }
 
@@ -92,7 +95,7 @@ public class PanelAnnounceView : MonoBehaviour
                 Facade.Instance.SendNotification("enable_ShowCameraTips");
             }
         }
-        else
+        else if (SceneData.data != null && SceneData.data.cache != null)
         {
             SceneData.data.cache.annoVerRead = true;
             SceneData.SaveAndSync();
