@@ -184,7 +184,7 @@ public class PanelGiftDropMediator : Mediator
 
         EventListener.Get(toggle.gameObject).onEnter = (e) =>
         {
-            if (dropSetting.textures.Count > 1 || dropSetting.dropUserIcon)
+            if (dropSetting != null && (dropSetting.textures.Count > 1 || dropSetting.dropUserIcon))
             {
                 hover.SetActive(true);
             }
@@ -252,6 +252,10 @@ public class PanelGiftDropMediator : Mediator
         {
             return;
         }
+        if (!CheckConfigExist())
+        {
+            return;
+        }
         // Caps the panel at 30 images, meaning c_maxTextureLimit.
         if (dropSetting.textures.Count >= c_maxTextureLimit)
         {
@@ -270,6 +274,10 @@ public class PanelGiftDropMediator : Mediator
 
     public void OnBtnChangeTexture()
     {
+        if (!CheckConfigExist())
+        {
+            return;
+        }
         m_isUploadingTexture = true;
         if (Application.platform == RuntimePlatform.WindowsPlayer || Application.platform == RuntimePlatform.WindowsEditor)
         {
@@ -375,6 +383,10 @@ public class PanelGiftDropMediator : Mediator
     /// </summary>
     private void OnBtnPreview()
     {
+        if (!CheckConfigExist())
+        {
+            return;
+        }
         // Sends the current config to the drop process, which drops a preview with it.
         ProcessSender.Instance.DoProcessCall(new FunCall()
         {
