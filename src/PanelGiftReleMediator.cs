@@ -55,9 +55,10 @@ public class PanelGiftReleMediator : Mediator{
             {
                 // No matching setting keeps the previous one in releSetting and the panel contents
                 // unchanged.
-                releSetting = liveGiftConfig.FindReleConfig(giftItemId);
-                if (releSetting != null)
+                var foundSetting = liveGiftConfig.FindReleConfig(giftItemId);
+                if (foundSetting != null)
                 {
+                    releSetting = foundSetting;
                     RefreshPanel();
                 }
             }
