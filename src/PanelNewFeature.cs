@@ -20,17 +20,18 @@ public class PanelNewFeature : MonoBehaviour
         //如果不是第一次下载或者第一次开启本次的更新，则不显示此提示
         OtherData.Json2Instance();
         bool isCopyFeatureHide;
-        // Any failure to read the flag, including a missing item, resets OtherData to a new set
-        // with this single item.
+        // Any failure to read the flag, including a missing item, adds this item to OtherData,
+        // creating the set first when none was loaded.
         try
         {
             isCopyFeatureHide = OtherData.data.FindItem("isCopyFeatureHide").boolValue;
         }
         catch (System.Exception)
         {
-            // Replacing the whole data set discards any other entries that were stored in
-            // OtherData.
-            OtherData.data = new OtherData.OtherDataSet();
+            // A new data set is created only when none was loaded, so other entries stored in
+            // OtherData are kept.
+            if (OtherData.data == null)
+                OtherData.data = new OtherData.OtherDataSet();
             OtherData.data.AddItem("isCopyFeatureHide");
             isCopyFeatureHide = false;
             OtherData.Instance2Json();
