@@ -27,7 +27,7 @@ public class PanelTopMenuView : MonoBehaviour {
         {
             return;
         }
-        // Once set, this blocks every later tip on this view.
+        // While set, this blocks later tips until the current one is hidden.
         if (isHappened)
         {
             return;
@@ -62,5 +62,6 @@ public class PanelTopMenuView : MonoBehaviour {
     public void HideCameraTips()
     {
         tipObj.SetActive(false);
+        isHappened = false;
     }
 }
