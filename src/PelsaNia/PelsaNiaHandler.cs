@@ -401,7 +401,7 @@ namespace PelsaNia
         public bool Simulation_Capture { get { return m_simulation_capture; } }
 
         public float Eyebrow_Form_Bias_Left { get { return m_adjuster.Eyebrow_Form_Bias_Left; } }
-        public float Eyebrow_Form_Bias_Right { get { return m_adjuster.Eyebrow_Form_Bias_Left; } }
+        public float Eyebrow_Form_Bias_Right { get { return m_adjuster.Eyebrow_Form_Bias_Right; } }
         public float Mouth_Form_Bias { get { return m_adjuster.Mouth_Form_Bias; } }
         public float Mouth_Y_Bias { get { return m_adjuster.Mouth_Y_Bias; } }
         public float Mouth_Pucker_Bias { get { return m_adjuster.Mouth_Pucker_Bias; } }

@@ -14,6 +14,7 @@ namespace UI
         float m_pitch, m_yaw, m_roll;
 
         public float Eyebrow_Form_Bias_Left { get; private set; }
+        public float Eyebrow_Form_Bias_Right { get; private set; }
         public float Mouth_Form_Bias { get; private set; }
         public float Mouth_Y_Bias { get; private set; }
         public float Mouth_Pucker_Bias { get; private set; }
@@ -29,7 +30,7 @@ namespace UI
                 m_save_next = false;
                 m_adjust = false;
                 m_pitch = m_yaw = m_roll = 0f;
-                Eyebrow_Form_Bias_Left = Mouth_Form_Bias = Mouth_Y_Bias = Mouth_Pucker_Bias = 0f;
+                Eyebrow_Form_Bias_Left = Eyebrow_Form_Bias_Right = Mouth_Form_Bias = Mouth_Y_Bias = Mouth_Pucker_Bias = 0f;
             }
         }
 
@@ -46,6 +47,7 @@ namespace UI
                 m_yaw = face.yaw;
                 m_roll = face.roll;
                 Eyebrow_Form_Bias_Left = exps[(int)VCFExpressionIndex.browInnerUp] - exps[(int)VCFExpressionIndex.browDownLeft];
+                Eyebrow_Form_Bias_Right = exps[(int)VCFExpressionIndex.browInnerUp] - exps[(int)VCFExpressionIndex.browDownRight];
                 Mouth_Form_Bias = (exps[(int)VCFExpressionIndex.mouthSmileLeft] + exps[(int)VCFExpressionIndex.mouthSmileRight]) * 0.5f
                     - (exps[(int)VCFExpressionIndex.mouthFrownLeft] + exps[(int)VCFExpressionIndex.mouthFrownRight]) * 0.5f;
                 Mouth_Y_Bias = exps[(int)VCFExpressionIndex.jawOpen] - exps[(int)VCFExpressionIndex.mouthClose];
