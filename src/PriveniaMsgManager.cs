@@ -259,6 +259,7 @@ public class PriveniaMsgManager : MonoBehaviour
                                 if (priveniaGiftLib.gifts != null && priveniaGiftLib.gifts.Count > 0)
                                 {
                                     PriveniaGift item = priveniaGiftLib.gifts.Find((f) => { return f.id == giftInfo.data.giftId; });
+                                    if (item != null)
                                     giftItem = new MessageGiftItem() {
                                         giftId = item.id,
                                         giftName = item.name,
