@@ -43,7 +43,7 @@ public class RealisticEyeMovementsInterface : MonoBehaviour
         // before the handler clamps it.
         movementsInfo[1] = -info[1] / 18f * eyeXIntensity;
         movementsInfo[2] = info[2] / 24f * eyeYIntensity;
-        movementsInfo[3] = -info[3] / 8f * eyeXIntensity;
+        movementsInfo[3] = -info[3] / 18f * eyeXIntensity;
         movementsInfo[4] = info[4] / 24f * eyeYIntensity;
         movementsInfo[5] = info[5] / 20f;
         movementsInfo[6] = info[6] / 20f;
