@@ -73,6 +73,14 @@ public class SingleAnimationWorker : MonoBehaviour
         }
     }
 
+    private void OnDestroy()
+    {
+        if (m_graph.IsValid())
+        {
+            m_graph.Destroy();
+        }
+    }
+
     private void Update()
     {
 
