@@ -18,6 +18,7 @@ public class ToggleFoldPanel : MonoBehaviour
 
     void Start()
     {
+        toggle.SetIsOnWithoutNotify(rectContent.gameObject.activeSelf);
         toggle.onValueChanged.AddListener((isOn) =>
         {
             rectContent.gameObject.SetActive(isOn);
