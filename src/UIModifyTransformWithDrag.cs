@@ -174,11 +174,12 @@ public class UIModifyTransformWithDrag : MonoBehaviour, IDragHandler, IPointerDo
         }
         else
         {
-            // A press on no handle counts as the end of editing, but pressing is still set below.
+            // A press on no handle counts as the end of editing, and no drag starts.
             if (OnDragingEnd != null)
             {
                 OnDragingEnd();
             }
+            return;
         }
         pressing = true;
     }
