@@ -78,9 +78,12 @@ public class VRMRoleView : BaseRoleView
             Toggle[] allToggle = transform.GetComponentsInChildren<Toggle>();
             if (allToggle.Length > 0)
             {
-                // Assumes the toggles appear in the same order as the role list; a reordered
-                // child, such as one moved to first sibling, can select the wrong toggle.
-                allToggle[index_RightClick].isOn = true;
+                // Each role toggle is named after its role id, so the match holds whatever the
+                // sibling order.
+                foreach (Toggle t in allToggle)
+                {
+                    if (t.name == curVrmRole.id) { t.isOn = true; break; }
+                }
             }
             Facade.Instance.SendNotification("show_ExpMapping", true);
         }
@@ -258,6 +261,7 @@ public class VRMRoleView : BaseRoleView
                     retRole.isCloud = true;
                     retRole.isLocal = true;
                     UpdateRoleByIndex(index, retRole);
+                    index_RightClick = index;
                     SaveDataAndAsync();
                     UpdateCloudSignal(retRole);
                     UpdateCloudDownloadSignal(retRole.id, false);
