@@ -194,9 +194,9 @@ public class LoadUtils
     public static void saveTexture(Texture2D png, string strSaveFile)
     {
         byte[] pngdata = png.EncodeToPNG();
-        // OpenOrCreate does not truncate, so a shorter PNG written over a longer file leaves its
-        // old tail bytes.
-        FileStream file = System.IO.File.Open(strSaveFile, FileMode.OpenOrCreate);
+        // Create truncates an existing file, so a shorter PNG written over a longer file leaves
+        // none of its old tail bytes.
+        FileStream file = System.IO.File.Open(strSaveFile, FileMode.Create);
         file.Write(pngdata, 0, pngdata.Length);
         file.Flush();
         file.Close();
@@ -209,7 +209,7 @@ public class LoadUtils
         Texture2D png = new Texture2D(rt.width, rt.height, TextureFormat.ARGB32, false);
         png.ReadPixels(new Rect(0, 0, rt.width, rt.height), 0, 0);
         byte[] pngdata = png.EncodeToPNG();
-        FileStream file = System.IO.File.Open(strSaveFile, FileMode.OpenOrCreate);
+        FileStream file = System.IO.File.Open(strSaveFile, FileMode.Create);
         file.Write(pngdata, 0, pngdata.Length);
         file.Flush();
         file.Close();
