@@ -383,7 +383,7 @@ public class vrmDrive : MonoBehaviour
     private void SetBackBSValue(KsFaceInfo cur_info)
     {
         var bsinfo = this.vrmRole.runtimeConfigInfo.bsInfo;
-        if (bs.Count == 0)
+        if (bs.Count == 0 && mergeBs == null)
         {
             this.Init();
         }

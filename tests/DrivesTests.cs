@@ -73,6 +73,20 @@ namespace Tests
             Assert.True(face.GetBlendShapeWeight(1) > 90);
         }
 
+        // A VRM model without preset clips: face frames take the drive's fallback, which sets the model up once, so its
+        // scale stays as the first frame left it.
+        [Fact]
+        public void AVrmModelWithoutPresetClipsKeepsItsScale()
+        {
+            StartCapture("jawOpen=0.8");
+            AddVrmRole(0, clips: false);
+            RoleManager.ActiveVRM(0, false);
+            Frames(5);
+            Vector3 scale = RoleManager.roleCurrent.transform.localScale;
+            Frames(30);
+            Assert.Equal(scale, RoleManager.roleCurrent.transform.localScale);
+        }
+
         // Job: map expressions: the mapping panel opens the role beside the reference model; in mapping mode the face does
         // not drive the role; jawOpen is mapped onto Fcl_MTH_A, the preview drives the role with the edited mapping, and
         // Save keeps it in the role and leaves the mapping.
@@ -324,14 +338,15 @@ namespace Tests
             RoleManager.roleCurrent.GetComponentInChildren<live2Ddrive>().Parameters.First(p => p.Id == id);
 
         // A VRM role from a small GLB: hips, spine and head bones, a face mesh with the blend shapes Fcl_MTH_A and
-        // Fcl_EYE_Close_L, the preset clips A and Blink_L; its config lists both shapes and has `slots` empty mapping slots.
-        static VRMRole AddVrmRole(int slots)
+        // Fcl_EYE_Close_L, the preset clips A and Blink_L (unless `clips` is false); its config lists both shapes and has
+        // `slots` empty mapping slots.
+        static VRMRole AddVrmRole(int slots, bool clips = true)
         {
             VRMRoleData.Json2Instance();
             var role = new VRMRole { id = "vrm-1", name = "tester", modelAddress = "vrm-1" };
             Directory.CreateDirectory(role.GetDir());
             role.vrm = Path.Combine(role.GetDir(), "model.vrm");
-            File.WriteAllBytes(role.vrm, Glb());
+            File.WriteAllBytes(role.vrm, Glb(clips));
             string[] shapes = { "Fcl_MTH_A", "Fcl_EYE_Close_L" };
             for (int i = 0; i < shapes.Length; i++)
                 role.runtimeConfigInfo.bsInfo.Add(new BsQudongElement { bs_name = shapes[i], bs_show_name = shapes[i], index = i, idx_bs_in_mesh = i, max_v = 1 });
@@ -342,7 +357,7 @@ namespace Tests
             return role;
         }
 
-        static byte[] Glb()
+        static byte[] Glb(bool clips)
         {
             var bin = new List<byte>();
             void Vec3s(params float[] v) { foreach (float f in v) bin.AddRange(BitConverter.GetBytes(f)); }
@@ -368,7 +383,7 @@ namespace Tests
                     {
                         ["meta"] = new JObject { ["title"] = "Tester" },
                         ["humanoid"] = JObject.Parse("{\"humanBones\":[{\"bone\":\"hips\",\"node\":0},{\"bone\":\"spine\",\"node\":1},{\"bone\":\"head\",\"node\":2}]}"),
-                        ["blendShapeMaster"] = new JObject { ["blendShapeGroups"] = new JArray(Bind("A", "a", 0), Bind("Blink_L", "blink_l", 1)) },
+                        ["blendShapeMaster"] = new JObject { ["blendShapeGroups"] = clips ? new JArray(Bind("A", "a", 0), Bind("Blink_L", "blink_l", 1)) : new JArray() },
                     },
                 },
             };
