@@ -12,7 +12,7 @@ using Xunit;
 
 namespace Tests
 {
-    // Announcements, the new-user guide and the new-feature popup (issue 21). The launcher's announcements run from its
+    // Announcements, the new-user guide and the new-feature popup. The launcher's announcements run from its
     // scene (LoginAnnounceView in Launcher); in the menu, LiveToolUI's AppMain begins the guide at the end of its start-up
     // (CheckNewUser, the facade's launch, GuideManager.Init), and PanelAnnounceMediator shows the announcements the guide
     // asks for. A known user is one with a saved scene whose tool toast was shown (SettingSet's isShowedToolToast).

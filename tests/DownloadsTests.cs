@@ -8,7 +8,7 @@ using Xunit;
 
 namespace Tests
 {
-    // Downloads of scenes, stickers and event stickers (issue 18) in the menu program as it runs (MenuStartTests.Start: the
+    // Downloads of scenes, stickers and event stickers in the menu program as it runs (MenuStartTests.Start: the
     // start-up has read the material server's list), from the stand-in's materials (stubs/Server/data/materials.json: the
     // scene 50101, the stickers 50201 and 50202, the event sticker 50301). Nothing in the code calls the download managers
     // yet: the tests call AppManager.AppSceneDownloadManager as the scene panel will, on the entries its group listing

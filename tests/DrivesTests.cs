@@ -14,7 +14,7 @@ using Xunit;
 
 namespace Tests
 {
-    // The drives of issue 14 in the view, as the program joins them: RoleManager loads a Live2D or VRM role and adds its
+    // The face drives in the view, as the program joins them: RoleManager loads a Live2D or VRM role and adds its
     // drive, the view's PelsaNiaHandler (started as AppMain.StartUp starts it, after the menu's start-up) gives the face
     // from the capture stand-in's FACE_CAPTURE_FRAMES; expression mapping, hand-drawn expressions and the expression and
     // motion buttons through their views and managers. Cross-process calls are captured and then received by calling

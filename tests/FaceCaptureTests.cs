@@ -9,7 +9,7 @@ using Xunit;
 
 namespace Tests
 {
-    // Face capture (issue 14): the view's PelsaNiaHandler, started as AppMain.StartUp starts it (Init, then Inited), after
+    // Face capture: the view's PelsaNiaHandler, started as AppMain.StartUp starts it (Init, then Inited), after
     // the menu's start-up (MenuStartTests.Start: AppManager, the downloaded config). Face frames come from the capture
     // stand-in's FACE_CAPTURE_FRAMES file, audio from the microphone stand-in's MIC_WAV.
     public class FaceCaptureTests : IClassFixture<ServerStandIn>, IDisposable

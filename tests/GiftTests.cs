@@ -14,7 +14,7 @@ using Xunit;
 
 namespace Tests
 {
-    // Gifts (issue 16) after the menu's start-up (MenuStartTests.Start: AppManager with its GiftManager, the downloaded
+    // Gifts after the menu's start-up (MenuStartTests.Start: AppManager with its GiftManager, the downloaded
     // config) into LiveToolUI, whose AppMain (IsSplit false) loads the stores and brings up the default avatar: the host
     // live client's messages are sent to the program's window as the Player's `live` command sends them, whose
     // ProcessReceiver hands them to FentaroMsgManager/PriveniaMsgManager; their cross-process calls reach their classes

@@ -8,7 +8,7 @@ using Xunit;
 
 namespace Tests
 {
-    // Hotkeys (issue 15): the view's HotKeyManager started as AppMain.StartUp starts it (HotKeyManager.GetInstance().Init(),
+    // Hotkeys: the view's HotKeyManager started as AppMain.StartUp starts it (HotKeyManager.GetInstance().Init(),
     // single process: IsSplit false), keys typed as the Player's `key` command types them (through the Win32 stand-in's
     // keyboard, then one frame with them down and one with them up). The cross-process calls are captured from
     // ProcessSender.Instance.OnSendMsg.

@@ -7,7 +7,7 @@ using Xunit;
 
 namespace Tests
 {
-    // The program's main start (issue 22): the menu's procedures as the Player builds them, into LiveToolUI, whose AppMain
+    // The program's main start: the menu's procedures as the Player builds them, into LiveToolUI, whose AppMain
     // (IsSplit false) runs the start-up, the facade's launch and the default avatar; the cross-process calls reach their
     // classes through the scene's ProcessReceiver; the user's typed commands go through the Player's command reader.
     public class MainStartTests : IClassFixture<ServerStandIn>, IDisposable

@@ -12,7 +12,7 @@ using Xunit;
 
 namespace Tests
 {
-    // The menu's shell (issue 19): the menu program starts (MenuStartTests.Start) and loads LiveToolUI, whose UI root
+    // The menu's shell: the menu program starts (MenuStartTests.Start) and loads LiveToolUI, whose UI root
     // (stubs/Player/scenes.txt) holds the title bar, the top menu, the settings and the window overlays. The scene's
     // AppMain (IsSplit false) runs the start-up: the stores and the facade's launch (MyFacade); each ProcessSender call
     // reaches its class through the scene's ProcessReceiver at once, and the tests record it from OnSendMsg.

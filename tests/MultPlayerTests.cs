@@ -17,7 +17,7 @@ using Xunit;
 
 namespace Tests
 {
-    // Multiplayer rooms (issue 17): the menu starts to LiveToolUI (MenuStartTests.Start), whose UI root holds the room
+    // Multiplayer rooms: the menu starts to LiveToolUI (MenuStartTests.Start), whose UI root holds the room
     // panel (PanelMultPlayerView, its room and the push link object, stubs/Player/scenes.txt), and the facade's launch
     // registers PanelMultPlayerMediator. The other member of a room is the test itself (Peer): it calls the rooms'
     // stand-in and the push link's routes (stubs/Server) as a second program would. The program's push link goes

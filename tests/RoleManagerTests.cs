@@ -13,7 +13,7 @@ using Xunit;
 
 namespace Tests
 {
-    // Roles (issue 13) through RoleManager and the parts of the view it works with (the camera's ViewInteractive, the
+    // Roles through RoleManager and the parts of the view it works with (the camera's ViewInteractive, the
     // talking-head canvas and TalkingHeadHandler, lip sync), built as AppMain.StartUp builds them. The models are made
     // here: .vrm files (GLB with the VRM extension), Live2D folders (model3.json, moc3, physics3.json), PNG portraits,
     // and the default 3D roles' bundles (a zip file holding model.prefab, in the form of the Player's table). The cross-process

@@ -6,7 +6,7 @@ using Xunit;
 
 namespace Tests
 {
-    // Roles (issue 13) in the menu program as it runs (MenuStartTests.Start: AppManager with its toasts), against the web
+    // Roles in the menu program as it runs (MenuStartTests.Start: AppManager with its toasts), against the web
     // services' stand-in.
     public class RolesTests : IClassFixture<ServerStandIn>, System.IDisposable
     {

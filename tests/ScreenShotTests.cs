@@ -10,7 +10,7 @@ using Xunit;
 
 namespace Tests
 {
-    // Screenshots, recording and batch drive (issue 20). The screenshot button and the record switch run from the menu's
+    // Screenshots, recording and batch drive. The screenshot button and the record switch run from the menu's
     // start (LiveToolUI, typed into the Player): PanelScreenShotMediator's calls reach the scene's ScreenShotManager
     // through its ProcessReceiver. The jobs with no entry in the code (batch drive, debug recorder, FFmpegUtility) make the
     // view's objects as the scene holds them: the main camera, AppMain (a split process not started, so its Awake launches
