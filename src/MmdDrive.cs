@@ -78,27 +78,23 @@ public class MmdDrive : MonoBehaviour
                 // The depth span is 10, so each unit of expression difference gives 5 degrees.
                 // With 10 and 11 at 1 and 16 and 17 at 0 this is 10 degrees. Both eyes receive the
                 // same rotation.
-                float peekLeftRight = (face.expressions[10] + face.expressions[11]
+                float peekUpDown = (face.expressions[10] + face.expressions[11]
                 - (face.expressions[16] + face.expressions[17])) * 0.5f * (maxCameraDepth1 - minCameraDepth1);
 
-                float peekUpDown = (face.expressions[15] + face.expressions[12]
+                float peekLeftRight = (face.expressions[15] + face.expressions[12]
                 - (face.expressions[14] + face.expressions[13])) * 0.5f * (maxCameraDepth1 - minCameraDepth1);
 
-                Vector3 dir = new Vector3(peekLeftRight, peekUpDown, 0);
-
-                _boneMap.Add(i, Quaternion.Euler(peekLeftRight, peekUpDown, 0));
+                _boneMap.Add(i, Quaternion.Euler(peekUpDown, peekLeftRight, 0));
             }
             else if (boneName.Equals("左目"))
             {
-                float peekLeftRight = (face.expressions[10] + face.expressions[11]
+                float peekUpDown = (face.expressions[10] + face.expressions[11]
                 - (face.expressions[16] + face.expressions[17])) * 0.5f * (maxCameraDepth1 - minCameraDepth1);
 
-                float peekUpDown = (face.expressions[15] + face.expressions[12]
+                float peekLeftRight = (face.expressions[15] + face.expressions[12]
                 - (face.expressions[14] + face.expressions[13])) * 0.5f * (maxCameraDepth1 - minCameraDepth1);
 
-                Vector3 dir = new Vector3(peekLeftRight, peekUpDown, 0);
-
-                _boneMap.Add(i, Quaternion.Euler(peekLeftRight, peekUpDown, 0));
+                _boneMap.Add(i, Quaternion.Euler(peekUpDown, peekLeftRight, 0));
             }
         }
     }
