@@ -102,11 +102,12 @@ public class LoadingScene : MonoBehaviour
 
     private void StartProcess()
     {
-        // Goes three directories above the data folder and switches to forward slashes. The
-        // executable path becomes <that folder>/FentaRoVirtualMenu/FentaRoVirtualMenu.exe.
-        string x = new DirectoryInfo(Application.dataPath + @"..\..\..\").FullName.Replace(@"\", "/");
+        // The first ".." joins the data folder's name, so this climbs two directories, from
+        // <install>/<view>/<view>_Data to <install>, and switches to forward slashes. The
+        // executable path becomes <install>/FentaRoVirtualMenu/FentaRoVirtualMenu.exe.
+        string installDir = new DirectoryInfo(Application.dataPath + @"..\..\..\").FullName.Replace(@"\", "/");
         string proceName= "FentaRoVirtualMenu";
-        string path = string.Format("{0}{1}/{1}.exe", x, proceName);
+        string path = string.Format("{0}{1}/{1}.exe", installDir, proceName);
         try
         {
             UnityEngine.Debug.Log(path + " " + "true" + " " + channel);

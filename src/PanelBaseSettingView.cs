@@ -214,8 +214,8 @@ public class PanelBaseSettingView : MonoBehaviour
         try
         {
             //打开文件夹
-            var ddd = string.Format("{0}..\\..\\", Application.persistentDataPath);
-            DirectoryInfo root = new DirectoryInfo(ddd);
+            var rootPath = string.Format("{0}..\\..\\", Application.persistentDataPath);
+            DirectoryInfo root = new DirectoryInfo(rootPath);
             var fullpath = root.FullName.Replace("\\", "/");
             if (!Directory.Exists(fullpath))
             {

@@ -93,12 +93,12 @@ public class PanelGiftReleMediator : Mediator{
     {
         View.textGiftName.text = releSetting.name;
         //由于结果界面和表情界面不长在一起，所以要在隐藏界面的时候分开控制
-        bool flag = releSetting.roleId == SceneData.data.cache.roleIndex;
-        bool flag2 = flag && !string.IsNullOrEmpty(releSetting.expId);
-        bool tgObjactionVisibility = flag && !string.IsNullOrEmpty(releSetting.actionId);
-        View.tgObjExp.SetActive(flag2);
+        bool isCurRole = releSetting.roleId == SceneData.data.cache.roleIndex;
+        bool tgObjExpVisibility = isCurRole && !string.IsNullOrEmpty(releSetting.expId);
+        bool tgObjactionVisibility = isCurRole && !string.IsNullOrEmpty(releSetting.actionId);
+        View.tgObjExp.SetActive(tgObjExpVisibility);
         View.tgObjAction.SetActive(tgObjactionVisibility);
-        if (flag2)
+        if (tgObjExpVisibility)
         {
             SetExpMedia(releSetting.expType, releSetting.expId);
         }

@@ -44,31 +44,31 @@ namespace AppMain
         {
             try
             {
-                string text = FilePath.DataPath + "/CustomRoleSet.json";
+                string filePath = FilePath.DataPath + "/CustomRoleSet.json";
 
                 // First run: create the CustomRole folder, copy the packaged role list, then copy
                 // bundled role assets if they exist.
-                if (!File.Exists(text))
+                if (!File.Exists(filePath))
                 {
-                    string text2 = FilePath.AssetsPath + "defaultRes/CustomRole";
-                    string text3 = FilePath.DataPath + "/CustomRole";
+                    string assetRoleDir = FilePath.AssetsPath + "defaultRes/CustomRole";
+                    string dataRoleDir = FilePath.DataPath + "/CustomRole";
                     //拷贝原默认捏脸模型
-                    if (!Directory.Exists(text3))
+                    if (!Directory.Exists(dataRoleDir))
                     {
-                        Directory.CreateDirectory(text3);
+                        Directory.CreateDirectory(dataRoleDir);
                     }
 
                     File.Copy(FilePath.AssetsPath + "defaultRes/CustomRoleSet.json", FilePath.DataPath + "/CustomRoleSet.json");
 
-                    if (Directory.Exists(text2))
+                    if (Directory.Exists(assetRoleDir))
                     {
-                        LoadUtils.CopyFolder(text2, text3);
+                        LoadUtils.CopyFolder(assetRoleDir, dataRoleDir);
                     }
                 }
 
-                if (File.Exists(text))
+                if (File.Exists(filePath))
                 {
-                    data = JsonUtility.FromJson<CustomRoleSet>(File.ReadAllText(text));
+                    data = JsonUtility.FromJson<CustomRoleSet>(File.ReadAllText(filePath));
                 }
 
                 // Falls back to an empty set so CheckVersion and callers never see null.

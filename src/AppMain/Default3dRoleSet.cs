@@ -18,17 +18,17 @@ namespace AppMain
         {
             try
             {
-                string text = FilePath.DataPath + "/Default3dRoleSet.json";
-                if (!File.Exists(text))
+                string filePath = FilePath.DataPath + "/Default3dRoleSet.json";
+                if (!File.Exists(filePath))
                 {
-                    string text2 = FilePath.AssetsPath + "defaultRes/Default3dRoleSet.json";
+                    string filePathAsset = FilePath.AssetsPath + "defaultRes/Default3dRoleSet.json";
                     FileUtils.CreateDirectory(FilePath.DataPath);
-                    File.Copy(text2, text);
+                    File.Copy(filePathAsset, filePath);
                 }
 
-                if (File.Exists(text))
+                if (File.Exists(filePath))
                 {
-                    data = JsonUtility.FromJson<Default3dRoleSet>(File.ReadAllText(text));
+                    data = JsonUtility.FromJson<Default3dRoleSet>(File.ReadAllText(filePath));
                 }
 
                 if (data == null)

@@ -126,18 +126,18 @@ namespace AppMain
                 foreach (ModelHotKey2 m in HotKeyData.data.models2)
                 {
                     // 根据键盘事件判断相关 触发 是否自己、role应用程序正在活动中
-                    bool b1 = KeyboardHook.IsKeyDown(m.keycode1);
-                    bool b2 = KeyboardHook.IsKeyDown(m.keycode2);
+                    bool key1Down = KeyboardHook.IsKeyDown(m.keycode1);
+                    bool key2Down = KeyboardHook.IsKeyDown(m.keycode2);
                     // keyState counts consecutive polls a key has been down and resets to 0 on
                     // release, so a count of exactly 1 marks the first poll after a press.
                     if (!keyState.ContainsKey(m.keycode1))
                         keyState.Add(m.keycode1, 0);
                     if (!keyState.ContainsKey(m.keycode2))
                         keyState.Add(m.keycode2, 0);
-                    if (b1)
+                    if (key1Down)
                         keyState[m.keycode1]++;
                     else keyState[m.keycode1] = 0;
-                    if (b2)
+                    if (key2Down)
                         keyState[m.keycode2]++;
                     else keyState[m.keycode2] = 0;
                     // Fires once per press of the second key while the first is held; holding both

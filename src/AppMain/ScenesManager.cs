@@ -58,9 +58,9 @@ namespace AppMain
             // so a later call with that index also does nothing.
             if (index < SceneData.data.scenes.Count)
             {
-                foreach (var go2 in curScenes)
+                foreach (var go in curScenes)
                 {
-                    DestroyImmediate(go2);
+                    DestroyImmediate(go);
                 }
                 curScenes.Clear();
                 var scene = SceneData.data.scenes[index];
@@ -113,9 +113,9 @@ namespace AppMain
             {
                 return;
             }
-            foreach (var go2 in curScenes)
+            foreach (var go in curScenes)
             {
-                DestroyImmediate(go2);
+                DestroyImmediate(go);
             }
             curScenes.Clear();
             if (string.IsNullOrEmpty(scene.mediaType) || scene.mediaType == Scene.SceneMediaType.Picture.ToString())

@@ -48,10 +48,10 @@ namespace AppMain
             }
             // The name comes from the current-culture date text with "/", spaces and ":" removed,
             // so it has one-second resolution and shots in the same second share a name.
-            var text = DateTime.Now.ToString().Replace("/", "").Replace(" ", "").Replace(":", "") + ".png";
-            var text2 = path + text;
-            Debug.Log("CaptureScreenshot at:" + text2);
-            ScreenCapture.CaptureScreenshot(text2);
+            var fileName = DateTime.Now.ToString().Replace("/", "").Replace(" ", "").Replace(":", "") + ".png";
+            var filePath = path + fileName;
+            Debug.Log("CaptureScreenshot at:" + filePath);
+            ScreenCapture.CaptureScreenshot(filePath);
             exeFilePath = FilePath.AssetsPath + "RockVR/FFmpeg/Windows/ffmpeg.exe";
         }
 

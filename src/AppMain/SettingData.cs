@@ -387,8 +387,8 @@ namespace AppMain
 		{
 			try
 			{
-				string json1 = JsonUtility.ToJson(data, true);
-				File.WriteAllText(FilePath.DataPath + "/SettingSet.json", json1, Encoding.UTF8);
+				string json = JsonUtility.ToJson(data, true);
+				File.WriteAllText(FilePath.DataPath + "/SettingSet.json", json, Encoding.UTF8);
 			}
 			catch (Exception ex)
 			{

@@ -238,9 +238,9 @@ namespace ObsaTo
             }
             
             List<int> groupMaterialsList = new List<int>();
-            foreach (var VARIABLE in groupMaterials.material)
+            foreach (var material in groupMaterials.material)
             {
-                groupMaterialsList.Add(VARIABLE.id);
+                groupMaterialsList.Add(material.id);
             }
             
             MaterialDownload.MaterialDownloadNetHelper.Instance().GetDetailInfoResponse((object obj) =>
@@ -357,15 +357,15 @@ namespace ObsaTo
         // 添加详细信息
         public void AddMaterialDetailInfo(MaterialDownload.MaterialDownloadDetailInfo infos)
         {
-            foreach (var VARIABLE in infos.materialList)
+            foreach (var detail in infos.materialList)
             {
-                if (!materialDetailList.ContainsKey(VARIABLE.id))
+                if (!materialDetailList.ContainsKey(detail.id))
                 {
-                    materialDetailList.Add(VARIABLE.id, VARIABLE);
+                    materialDetailList.Add(detail.id, detail);
                 }
                 else
                 {
-                    materialDetailList[VARIABLE.id] = VARIABLE;
+                    materialDetailList[detail.id] = detail;
                     
                 }
             }
