@@ -11,7 +11,7 @@ public static class BoundsExtansions
     /// Clear the given bounds
     /// Only affect the bounds passed and will not modify the AABB in children.
     /// </summary>
-    public static void Clear(this Bounds aabb)
+    public static void Clear(this ref Bounds aabb)
     {
         // Inverted box with min above max, so the first Encapsulate sets both corners to that
         // point.
@@ -19,7 +19,7 @@ public static class BoundsExtansions
         aabb.max = new Vector3(-999999f, -999999f, -999999f);
     }
 
-    public static void Merge(this Bounds aabb, Bounds aabb2)
+    public static void Merge(this ref Bounds aabb, Bounds aabb2)
     {
         aabb.Encapsulate(aabb2);
     }
@@ -35,9 +35,9 @@ public static class BoundsExtansions
         return true;
     }
 
-    public static void  Build(this Bounds aabb, Vector3[] lstVerPos)
+    public static void  Build(this ref Bounds aabb, Vector3[] lstVerPos)
     {
-        Clear(aabb);
+        Clear(ref aabb);
         for (int i = 0; i < lstVerPos.Length; ++i)
         {
             aabb.Encapsulate(lstVerPos[i]);

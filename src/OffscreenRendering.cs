@@ -44,8 +44,8 @@ public class OffscreenRendering : MonoBehaviour
             this.FrameCounter++;
             byte[] sceneScreenShotData = image.EncodeToPNG();
             
-            // The counter makes names unique per run; StopCapturing resets it, so a later resume
-            // overwrites earlier files.
+            // The counter makes names unique per run; it carries on across StopCapturing and
+            // ResumeCapturing, so a resumed capture adds files after the earlier ones.
             System.IO.File.WriteAllBytes(Application.dataPath + "/../" + "capturedframe" + this.FrameCounter + ".png", sceneScreenShotData);
             Object.Destroy(image);
 
@@ -61,7 +61,6 @@ public class OffscreenRendering : MonoBehaviour
     public void StopCapturing()
     {
         this.StopCoroutine("CaptureAndSaveFrames");
-        this.FrameCounter = 0;
     }
 
     /// <summary>

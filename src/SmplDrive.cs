@@ -304,14 +304,14 @@ public class SmplDrive : MonoBehaviour
 
                 m_bone_dic["RightLowerArm"].transform.rotation = Quaternion.Slerp(last_rightRot2, m_bone_dic["RightLowerArm"].transform.rotation, blendFactor);
 
-                // Right rotations are stored only when the correction ran.
-                last_rightRot = m_bone_dic["RightUpperArm"].transform.rotation;
-                last_rightRot2 = m_bone_dic["RightLowerArm"].transform.rotation;
-
 
 
             }
         }
+
+        // Right rotations are stored every frame too, even when no correction ran.
+        last_rightRot = m_bone_dic["RightUpperArm"].transform.rotation;
+        last_rightRot2 = m_bone_dic["RightLowerArm"].transform.rotation;
 
 
 

@@ -22,7 +22,8 @@ namespace Tests
         public void Dispose() => End();
 
         // Job: remote config and first-run files. The test plays the installer: it leaves an archive and the list naming it.
-        // This channel is not a live one: no update check.
+        // This channel is not a live one: no update check. The session token, as tokens often do, holds "+", "/" and "=",
+        // which the material request's form carries as they are.
         [Fact]
         public void DownloadsTheConfigAndUnpacksTheFirstRunFiles()
         {
@@ -38,6 +39,8 @@ namespace Tests
                 Directory.CreateDirectory(Path.Combine(dir, "Config"));
                 File.WriteAllText(Path.Combine(dir, "Config", "HandlerInitFilesJson.json"),
                     new JObject { ["fileInfos"] = new JArray(new JObject { ["srcPath"] = zip, ["dstPath"] = dst }) }.ToString());
+                Login.UserData.data.user.stToken = "st+Kd/9==";
+                Login.UserData.Instance2Json();
             });
             Until(() => Entered.Contains("ProcedureDefault"));
 
@@ -48,6 +51,8 @@ namespace Tests
             Assert.Empty(JObject.Parse(File.ReadAllText(Path.Combine(data, "Config", "HandlerInitFilesJson.json")))["fileInfos"]);
             Assert.Equal(new[] { "ProcedureLaunch", "ProcedureCheckAppVersion", "ProcedureDownloadRes", "ProcedureHandlerFiles", "ProcedureDefault" }, Entered);
             Assert.DoesNotContain(m_Server.Requests().Skip(before), r => r.Contains("/rest/app/upgrade/check"));
+            Assert.Contains(m_Server.Requests().Skip(before), r => r.Contains("/rest/zt/material/briefs")
+                && r.Contains("\"fentaro.midground.api_st\": \"st+Kd/9==\""));
         }
 
         // Job: old avatar data upgraded (CustomRoleData's version steps; a role with no parameter sets is kept as it is)

@@ -857,15 +857,15 @@ namespace AppMain
                 InitRoles();
             }
 
-            DestroyCurRole();
-            // The edit role is always the built-in default named "波兔", so that entry must be
-            // present in defaultRoles.
-            roleCurrent = UnityEngine.Object.Instantiate(defaultRoles["波兔"]) as GameObject;
-
             // 把当前角色缓存起来，以便还原
             tempType = (RoleType)SceneData.data.cache.roleType;
             tempIndex = SceneData.data.cache.roleIndex;
             tempTable = (TabIndex)SceneData.data.cache.tabIndex;
+
+            DestroyCurRole();
+            // The edit role is always the built-in default named "波兔", so that entry must be
+            // present in defaultRoles.
+            roleCurrent = UnityEngine.Object.Instantiate(defaultRoles["波兔"]) as GameObject;
             SetSceneCacheData(TabIndex.Tab_Null, RoleType.Null, "", "");
         }
 

@@ -275,7 +275,7 @@ namespace MaterialDownload
                     request.ContentType = "application/x-www-form-urlencoded";
                     // The request stream is opened even when there are no parameters, and in that
                     // case nothing is written to it.
-                    Stream requestStream = request.GetRequestStream();
+                    using (Stream requestStream = request.GetRequestStream())
                     // Extra parameters are only appended inside this block, so they are silently
                     // dropped when the base parameters are empty.
                     if (parameters != null && parameters.Count > 0)
@@ -288,14 +288,13 @@ namespace MaterialDownload
                             // every later pair gets a leading "&".
                             if (index > 0)
                             {
-                                // Keys and values are written without URL encoding, so a value
-                                // containing "&", "=" or a non-ASCII character changes or corrupts
-                                // the body.
-                                requestParams.AppendFormat("&{0}={1}", key, parameters[key]);
+                                // Values are form-encoded, so "&", "=", "+" and non-ASCII
+                                // characters reach the server as they are.
+                                requestParams.AppendFormat("&{0}={1}", key, WebUtility.UrlEncode(parameters[key]));
                             }
                             else
                             {
-                                requestParams.AppendFormat("{0}={1}", key, parameters[key]);
+                                requestParams.AppendFormat("{0}={1}", key, WebUtility.UrlEncode(parameters[key]));
                                 index++;
                             }
                         }
@@ -305,11 +304,11 @@ namespace MaterialDownload
                             {
                                 if (index > 0)
                                 {
-                                    requestParams.AppendFormat("&{0}={1}", key, extParameters[key]);
+                                    requestParams.AppendFormat("&{0}={1}", key, WebUtility.UrlEncode(extParameters[key]));
                                 }
                                 else
                                 {
-                                    requestParams.AppendFormat("{0}={1}", key, extParameters[key]);
+                                    requestParams.AppendFormat("{0}={1}", key, WebUtility.UrlEncode(extParameters[key]));
                                     index++;
                                 }
                             }
@@ -332,6 +331,8 @@ namespace MaterialDownload
                             Stream responseStream = response.GetResponseStream();
                             StreamReader streamReader = new StreamReader(responseStream, Encoding.UTF8);
                             string responseText = streamReader.ReadToEnd();
+                            streamReader.Close();
+                            response.Close();
                             callback(callback2, responseText);
                         }
                         catch (Exception ex)
@@ -455,7 +456,7 @@ namespace MaterialDownload
                 {
                     request.Method = "POST";
                     request.ContentType = "application/x-www-form-urlencoded";
-                    Stream requestStream = request.GetRequestStream();
+                    using (Stream requestStream = request.GetRequestStream())
                     if (parameters != null && parameters.Count > 0)
                     {
                         StringBuilder requestParams = new StringBuilder();
@@ -464,11 +465,11 @@ namespace MaterialDownload
                         {
                             if (index > 0)
                             {
-                                requestParams.AppendFormat("&{0}={1}", key, parameters[key]);
+                                requestParams.AppendFormat("&{0}={1}", key, WebUtility.UrlEncode(parameters[key]));
                             }
                             else
                             {
-                                requestParams.AppendFormat("{0}={1}", key, parameters[key]);
+                                requestParams.AppendFormat("{0}={1}", key, WebUtility.UrlEncode(parameters[key]));
                                 index++;
                             }
                         }
@@ -478,11 +479,11 @@ namespace MaterialDownload
                             {
                                 if (index > 0)
                                 {
-                                    requestParams.AppendFormat("&{0}={1}", key, extParameters[key]);
+                                    requestParams.AppendFormat("&{0}={1}", key, WebUtility.UrlEncode(extParameters[key]));
                                 }
                                 else
                                 {
-                                    requestParams.AppendFormat("{0}={1}", key, extParameters[key]);
+                                    requestParams.AppendFormat("{0}={1}", key, WebUtility.UrlEncode(extParameters[key]));
                                     index++;
                                 }
                             }
@@ -501,6 +502,8 @@ namespace MaterialDownload
                             Stream responseStream = response.GetResponseStream();
                             StreamReader streamReader = new StreamReader(responseStream, Encoding.UTF8);
                             string responseText = streamReader.ReadToEnd();
+                            streamReader.Close();
+                            response.Close();
                             callback(callback2, responseText);
                         }
                         catch (Exception ex)
